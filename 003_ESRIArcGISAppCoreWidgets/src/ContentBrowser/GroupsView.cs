@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
+{
+	internal partial class GroupsView : UserControl
+	{
+        /// <summary>
+        /// Constructs the view; the ItemOverviewVisible state slides the overview pane using
+        /// ItemOverviewTransform.
+        /// </summary>
+        public GroupsView()
+        {
+            this.InitializeComponent();
+        }
+	}
+}

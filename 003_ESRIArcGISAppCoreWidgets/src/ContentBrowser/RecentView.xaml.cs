@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
+{
+    internal partial class RecentView : UserControl
+    {
+      
+        public RecentView()
+        {
+            // Named elements like ItemOverviewTransform stay null until this loads the markup.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using System.Windows;
+using ESRI.ArcGIS.Client;
+using ESRI.ArcGIS.Client.Portal;
+using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
+using ESRI.ArcGIS.AppCore.Infrastructure;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.BasemapGallery
+{
+    class BasemapGalleryViewModel : MapToolViewModel
+    {
+        #region Fields
+
+        private bool _isOpen;
+        private bool _isBusy;
+        private ArcGISPortalItem[] _basemaps;
+
+        #endregion Fields
+
+        #region Constructors
+
+        public BasemapGalleryViewModel(MapWidgetViewModel mapWidget, BasemapGalleryTool mapTool) :
+            base(mapWidget, mapTool)
+        {
+        }
+
+        #endregion Constructors
+
+        #region Public Methods
+
+        public void SetBasemap(ArcGISPortalItem basemap)
+        {
+            MapWidget.SetBasemap(basemap);
+
+            // Applying a choice also closes the gallery.
+            IsOpen = false;
+        }
+
+        #endregion Public Methods
+
+        #region Properties
+
+        public BasemapGalleryTool MapTool
+        {
+            get { return Tool as BasemapGalleryTool; }
+        }
+
+        public bool IsOpen
+        {
+            get { return _isOpen; }
+            set
+            {
+                SetProperty(ref _isOpen, value, () => IsOpen);
+
+                // Searches only when opened with no list cached, so reopening reuses the earlier
+                // result. If no group was found, Basemaps stays null and the next open tries
+                // again.
+                if (_isOpen)
+                {
+                    if (Basemaps == null)
+                    {
+                        GetBasemaps();
+                    }
+                }
+            }
+        }
+
+        public bool IsBusy
+        {
+            get { return _isBusy; }
+            private set
+            {
+                SetProperty(ref _isBusy, value, () => IsBusy);
+            }
+        }
+
+        public ArcGISPortalItem[] Basemaps
+        {
+            get { return _basemaps; }
+            private set
+            {
+                SetProperty(ref _basemaps, value, () => Basemaps);
+            }
+        }
+
+        /// <summary>
+        /// Loads the gallery in two searches: first the basemap group (only the first match is
+        /// used), then up to 100 of its items sorted by title. IsBusy is cleared on both the
+        /// no-group path and the finished path.
+        /// </summary>
+        private async void GetBasemaps()
+        {
+            string query = Portal.Instance.ArcGISPortalInfo.BasemapGalleryGroupQuery;
+
+            // Cleared before searching, so the view never shows an old list while IsBusy is true.
+            Basemaps = null;
+            IsBusy = true;
+
+            SearchResultInfo<ArcGISPortalGroup> groupsResult = await ESRI.ArcGIS.AppCore.Infrastructure.Portal.SearchGroupsTaskAsync(ESRI.ArcGIS.AppCore.Infrastructure.Portal.Instance,
+                    query, 1, 1);
+
+            if (groupsResult == null || groupsResult.Results == null || groupsResult.Results.Count() == 0)
+            {
+                IsBusy = false;
+
+                return;
+            }
+
+            string itemsQuery = string.Format("group:{0}", groupsResult.Results.First().Id);
+
+            SearchResultInfo<ArcGISPortalItem> result = await ESRI.ArcGIS.AppCore.Infrastructure.Portal.SearchItemsTaskAsync(Infrastructure.Portal.Instance,
+                itemsQuery, QuerySortField.Title, QuerySortOrder.asc, 100, 1);
+
+            if (result.Results != null)
+            {
+                // The group can hold other item types. Only web maps are kept, since only those
+                // are offered as basemaps.
+                Basemaps = result.Results.Where(item => item.Type == ItemType.WebMap).ToArray();
+            }
+
+            IsBusy = false;
+        }
+
+        #endregion Properties
+    }
+}

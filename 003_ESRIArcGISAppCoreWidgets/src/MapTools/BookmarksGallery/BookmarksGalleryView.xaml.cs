@@ -1,0 +1,24 @@
+using System.Windows;
+using System.Windows.Controls;
+using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.BookmarksGallery
+{
+    /// <summary>
+    /// Interaction logic for BookmarksGalleryView.xaml
+    /// </summary>
+    partial class BookmarksGalleryView
+    {
+        #region Constructors
+
+        public BookmarksGalleryView()
+        {
+            // Builds the XAML-defined content. Named elements are null until this has run.
+            InitializeComponent();
+        }
+
+        #endregion Constructors
+
+    }
+
+}

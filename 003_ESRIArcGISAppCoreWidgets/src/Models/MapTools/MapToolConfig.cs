@@ -1,0 +1,5 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
+{
+}

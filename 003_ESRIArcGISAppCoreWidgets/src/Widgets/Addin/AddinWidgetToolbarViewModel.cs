@@ -1,0 +1,309 @@
+using ESRI.ArcGIS.AppCore.Infrastructure.Attributed;
+using ESRI.ArcGIS.AppCore.Infrastructure.Attributes;
+using ESRI.ArcGIS.AppCore.Infrastructure.Commanding;
+using ESRI.ArcGIS.AppCore.Infrastructure.Constants;
+using ESRI.ArcGIS.AppCore.Infrastructure.Events;
+using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using ESRI.ArcGIS.AppCore.Widgets.Addins;
+using ESRI.ArcGIS.AppCore.Widgets.Data;
+using ESRI.ArcGIS.AppCore.Widgets.Interfaces;
+using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
+using ESRI.ArcGIS.AppCore.Widgets.Services.Data.ResponseModels;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Directory.Item;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Directory.Shortcuts;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.Editor;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.Group;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.ItemPopup;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.ItemSelector;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.ItemViewer;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.ItemViewer.Tiled;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.Manager;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.Observer;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Layers.Service;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Menu;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Popup;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Toolbar.MeasureToolbar;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Upload;
+using ESRI.ArcGIS.Client.Geometry;
+using ESRI.ArcGIS.Client.Portal;
+using ESRI.ArcGIS.Client.Symbols;
+using ESRI.ArcGIS.Client.Tasks;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Markup;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
+{
+    /// <summary>
+    /// Toolbar through which a hosted extension asks the user to draw one shape on a map. Each
+    /// finished or cancelled sketch is posted back to the extension as a "DrawComplete" message.
+    /// </summary>
+    class AddinWidgetToolbarViewModel : ViewModel, IScreen
+    {
+        private IAddinScriptHandler _addinController;
+        private SketchShapeType _sketchShapeType;
+        private bool _autoDeactivate;
+        private string _message;
+        private SketchShapeType _currentShapeType;
+
+        public AddinWidgetToolbarViewModel(MapWidgetViewModel mapWidget, List<SketchShapeType> shapeTypes, SketchShapeType currentShapeType, IAddinScriptHandler addinController, bool autoDeactivate)
+        {
+            this.MapWidget = mapWidget;
+            this.SketchShapeTypes = shapeTypes;
+            this._currentShapeType = currentShapeType;
+            this._addinController = addinController;
+            this._autoDeactivate = autoDeactivate;
+        }
+
+        /// <summary>
+        /// Always horizontal, whatever the host layout.
+        /// </summary>
+        public System.Windows.Controls.Orientation Orientation { get { return Orientation.Horizontal; } }
+
+        public MapWidgetViewModel MapWidget { get; private set; }
+
+        public List<SketchShapeType> SketchShapeTypes { get; private set; }
+
+        public SketchShapeType SelectSketchShape
+        {
+            get { return _sketchShapeType; }
+            set
+            {
+                // The handler is installed even when the value is unchanged, so re-selecting the
+                // same shape installs it again. None never installs a handler.
+                SetProperty(ref _sketchShapeType, value, "SelectSketchShape");
+                if (_sketchShapeType != SketchShapeType.None)
+                {
+                    OperationViewProxy.Instance.GetMapWidgetProxy(MapWidget.Id).
+                        InstallInputHandler(_sketchShapeType, DrawComplete);
+                }
+            }
+        }
+
+        public string Message
+        {
+            get { return _message; }
+            set { SetProperty(ref _message, value, "Message"); }
+        }
+
+        /// <summary>
+        /// Posts the cancel notice before removing the toolbar. With auto-deactivate on, the input
+        /// handler is cleared inside that call, before Toolbar is set to null.
+        /// </summary>
+        public void Cancel()
+        {
+            OnDrawCompleted(true);
+            this.MapWidget.Toolbar = null;
+        }
+
+        private void OnDrawCompleted(bool isCancelled)
+        {
+            DrawComplete(null, isCancelled);
+        }
+
+        /// <summary>
+        /// Every message carries mapWidgetId plus exactly one of "cancelled" or "geometry". A null
+        /// geometry counts as a cancel even when cancelled is false.
+        /// </summary>
+        private void DrawComplete(Geometry geometry, bool cancelled = false)
+        {
+            var paramters = new Dictionary<string, object>();
+            paramters.Add("mapWidgetId", this.MapWidget.Id);
+            if (cancelled || geometry == null)
+            {
+                paramters.Add("cancelled", true);
+            }
+            else
+            {
+                // The geometry is sent as JSON text, not as an object.
+                paramters.Add("geometry", geometry.ToJson());
+            }
+            this._addinController.PostMessage(paramters, "DrawComplete");
+
+            // Deactivation runs only after the message is posted, so the extension is told about
+            // the result even when the handler is then removed.
+            if (_autoDeactivate)
+            {
+                this.Deactivate();
+            }
+        }
+
+        /// <summary>
+        /// Auto-starts drawing only when exactly one shape is offered. Otherwise it returns without
+        /// setting a message or a shape.
+        /// </summary>
+        public void Activate()
+        {
+            if (this.SketchShapeTypes.Count != 1)
+            {
+                return;
+            }
+            // A message already set is kept; only a null or empty one falls back to the default
+            // prompt.
+            this.Message = string.IsNullOrEmpty(this.Message) ? StringResources.ClickToDrawShape : this.Message;
+            // The requested shape wins unless it is None. For example, list [Polygon] with current
+            // None draws Polygon, and list [Polygon] with current Point draws Point.
+            this.SelectSketchShape = _currentShapeType != SketchShapeType.None ? this._currentShapeType : this.SketchShapeTypes[0];
+        }
+
+        /// <summary>
+        /// Only clears the map's input handler; no message is posted to the extension.
+        /// </summary>
+        public void Deactivate()
+        {
+            this.MapWidget.InputHandler = null;
+        }
+    }
+
+    /// <summary>
+    /// Decides whether a shape button is shown, by checking if the button's shape parameter appears
+    /// in the offered list.
+    /// </summary>
+    class SelectSketchToolToVisibilityConverter : MarkupExtension, IValueConverter
+    {
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return this;
+        }
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            var value1 = (List<SketchShapeType>)value;
+            var parameter1 = (SketchShapeType)parameter;
+            if (parameter1 == SketchShapeType.Circle && value1.Contains(SketchShapeType.Circle))
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Extent && value1.Contains(SketchShapeType.Extent))
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Freehand_Polygon && value1.Contains(SketchShapeType.Freehand_Polygon))
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Freehand_Polyline && value1.Contains(SketchShapeType.Freehand_Polyline))
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Line && value1.Contains(SketchShapeType.Line))
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Point && value1.Contains(SketchShapeType.Point))
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Polygon && value1.Contains(SketchShapeType.Polygon))
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Polyline && value1.Contains(SketchShapeType.Polyline))
+            {
+                return true;
+            }
+            return Visibility.Collapsed;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    class SelectSketchToolToBoolConverter : MarkupExtension, IValueConverter
+    {
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return this;
+        }
+
+        /// <summary>
+        /// True only when the bound shape equals the parameter and is one of the eight listed
+        /// shapes. For example, Point with Point gives true; None with None gives false.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            var value1 = (SketchShapeType)value;
+            var parameter1 = (SketchShapeType)parameter;
+            if (parameter1 == SketchShapeType.Circle && value1 == SketchShapeType.Circle)
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Extent && value1 == SketchShapeType.Extent)
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Freehand_Polygon && value1 == SketchShapeType.Freehand_Polygon)
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Freehand_Polyline && value1 == SketchShapeType.Freehand_Polyline)
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Line && value1 == SketchShapeType.Line)
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Point && value1 == SketchShapeType.Point)
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Polygon && value1 == SketchShapeType.Polygon)
+            {
+                return true;
+            }
+            if (parameter1 == SketchShapeType.Polyline && value1 == SketchShapeType.Polyline)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            var value1 = (bool)value;
+            var parameter1 = (SketchShapeType)parameter;
+            if (parameter1 == SketchShapeType.Circle)
+            {
+                return SketchShapeType.Circle;
+            }
+            if (parameter1 == SketchShapeType.Extent)
+            {
+                return SketchShapeType.Extent;
+            }
+            if (parameter1 == SketchShapeType.Freehand_Polygon)
+            {
+                return SketchShapeType.Freehand_Polygon;
+            }
+            if (parameter1 == SketchShapeType.Freehand_Polyline)
+            {
+                return SketchShapeType.Freehand_Polyline;
+            }
+            if (parameter1 == SketchShapeType.Line)
+            {
+                return SketchShapeType.Line;
+            }
+            if (parameter1 == SketchShapeType.Point)
+            {
+                return SketchShapeType.Point;
+            }
+            if (parameter1 == SketchShapeType.Polygon)
+            {
+                return SketchShapeType.Polygon;
+            }
+            if (parameter1 == SketchShapeType.Polyline)
+            {
+                return SketchShapeType.Polyline;
+            }
+            return SketchShapeType.None;
+        }
+    }
+
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
+{
+    /// <summary>
+    /// Interaction logic for MessageHistoryView.xaml
+    /// </summary>
+    internal partial class MessageHistoryView : UserControl
+    {
+        /// <summary>
+        /// Loads the XAML layout; this must run before the controls are used.
+        /// </summary>
+        public MessageHistoryView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Custom
+{
+  /// <summary>Interaction logic for CustomWidgetView.xaml</summary>
+  internal partial class CustomWidgetView
+  {
+    public CustomWidgetView()
+    {
+      // Loads CustomWidgetView.xaml, which declares no child elements.
+      InitializeComponent();
+    }
+  }
+}

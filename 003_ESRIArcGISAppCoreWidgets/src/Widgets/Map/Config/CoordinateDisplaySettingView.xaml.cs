@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
+{
+    internal partial class CoordinateDisplaySettingView : UserControl
+    {
+        public CoordinateDisplaySettingView()
+        {
+            // Loads the XAML; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
+using ESRI.ArcGIS.AppCore.Widgets.Infrastructure.Behaviors;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
+{
+    internal partial class MapDialogView : Window
+    {
+        public MapDialogView()
+        {
+            // Builds the window from its XAML, including OKButton.
+            InitializeComponent();
+        }
+    }
+}

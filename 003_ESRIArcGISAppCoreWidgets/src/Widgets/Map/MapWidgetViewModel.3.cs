@@ -1,0 +1,1047 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Resources;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
+using ESRI.ArcGIS.AppCore.Mapping;
+using ESRI.ArcGIS.AppCore.Widgets.Messages;
+using ESRI.ArcGIS.AppCore.Widgets.Models;
+using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Models.Map;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
+using ESRI.ArcGIS.AppCore.Widgets.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Query;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Tool;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Tool.Navigate;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Tool.Operation;
+using ESRI.ArcGIS.Client;
+using ESRI.ArcGIS.Client.Geometry;
+using ESRI.ArcGIS.Client.Portal;
+using ESRI.ArcGIS.Client.Projection;
+using ESRI.ArcGIS.Client.Symbols;
+using ESRI.ArcGIS.Client.Tasks;
+using ESRI.ArcGIS.Client.Toolkit.DataSources;
+using ESRI.ArcGIS.Client.WebMap;
+using ESRI.ArcGIS.AppCore.Infrastructure;
+using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using System.Threading;
+using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
+{
+    internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
+    {
+        private async Task<IEnumerable<Graphic>> FindGraphics(DataSource datasource, Query query, CancellationToken cancellationToken)
+        {
+            List<Graphic> graphics = new List<Graphic>();
+
+            if (datasource.FeatureLayer != null)
+            {
+                FeatureSet featureSet = null;
+                if (query != null)
+                {
+                    featureSet = await datasource.ExecuteQueryAsync(query, cancellationToken);
+                }
+
+                if (featureSet != null && featureSet.Features != null)
+                {
+                    graphics.AddRange(featureSet.Features);
+                }
+            }
+            return graphics;
+        }
+
+        internal IEnumerable<Graphic> FindGraphics(GraphicsLayer layer, MapPoint point)
+        {
+            var mapToScreen = Map.MapToScreen(point);
+            // FindGraphicsInHostCoordinates expects a point relative to the hosting visual. The
+            // screen point from MapToScreen is therefore mapped into the window's coordinates
+            // first.
+            var layerToParent = TransformToParent();
+            var layerPoint = layerToParent.Transform(mapToScreen);
+            var graphics = new List<Graphic>();
+
+            // int.MaxValue places no limit on how many graphics are returned at that point.
+            graphics.AddRange(layer.FindGraphicsInHostCoordinates(layerPoint, int.MaxValue));
+
+            return graphics;
+        }
+
+        private GeneralTransform TransformToParent()
+        {
+            var ancestor = Window.GetWindow(Map);
+            Visual visualAncestor = ancestor;
+            // In the main window, the window's Content is used as the reference visual rather than
+            // the window itself.
+            if (ancestor == Application.Current.MainWindow)
+            {
+                visualAncestor = ancestor.Content as Visual;
+            }
+            var layerToParent = Map.TransformToVisual(visualAncestor);
+            return layerToParent;
+        }
+
+        public async void SetBasemap(ArcGISPortalItem basemap)
+        {
+            // The old basemap entries are cleared from both the web map and the map before the new
+            // item loads, so the layers fetched below are only the new basemap's.
+            WebMap.BaseMapLayers.Clear();
+            foreach (var item in Map.Layers.Where(l => l.IsBasemap).ToList())
+            {
+                Map.Layers.Remove(item);
+            }
+
+            await this.LoadItemAsync(basemap);
+            var layers = await WebMapUtil.GetLayersAsync(WebMap.BaseMapLayers, MapWidget.WebApplication.Credentials != null ? MapWidget.WebApplication.Credentials.Token : null);
+            var referenceIndex = GetReferenceIndex(Map.Layers);
+            // Every layer is inserted at the same index, so inserting in reverse leaves them in
+            // the same order as WebMap.BaseMapLayers.
+            foreach (var layer in layers.Reverse())
+            {
+                Map.Layers.Insert(referenceIndex, layer);
+                layer.IsBasemap = true;
+            }
+            RefreshBasemapSpatialReference();
+        }
+
+        private int GetReferenceIndex(IList<Layer> layers)
+        {
+            // This scans from the top of the list down. It returns the index just after the
+            // highest layer whose ID matches an operational layer, or 0 if none match. For [op A,
+            // op B, C] it returns 2.
+            for (var i = layers.Count - 1; i >= 0; i--)
+                if (WebMap.OperationalLayers.Any(layer => layer.Id.Equals(layers[i].ID)))
+                    return i + 1;
+            return 0;
+        }
+
+        private async void RefreshDynamicLayer(FeatureLayerDataSource dataSource)
+        {
+            //after refreshing a dynamic layer, Graphics object instance may change.
+            //here we need to refresh associated object with the new Graphics
+
+            var selectedGraphics = dataSource.SelectedFeatures.ToList();
+            var refreshedSelectedGraphics = new List<Graphic>();
+            if (selectedGraphics.Any())
+            {
+                RefreshSelectedGraphicsOutsideOfMapExtent(dataSource, selectedGraphics);
+
+                refreshedSelectedGraphics = (await FindGraphics(selectedGraphics)).ToList();
+                // The selection is rebuilt only when matching graphics were found and the widget
+                // allows it. Otherwise the old selection stays.
+                if (refreshedSelectedGraphics.Any() && MapWidget.RefreshSelection)
+                {
+                    dataSource.SelectedFeatures.Clear();
+                    foreach (var item in refreshedSelectedGraphics)
+                    {
+                        dataSource.SelectedFeatures.Add(item);
+                    }
+                }
+            }
+
+            var selectedObjectIds = new List<long>();
+            // The ids are assigned only if the whole projection succeeds. Otherwise the list keeps
+            // its empty initial value.
+            Utility.SafeExecute(() => selectedObjectIds = selectedGraphics.Select(g => Convert.ToInt64(g.Attributes[dataSource.FeatureLayer.LayerInfo.ObjectIdField])).ToList());
+            // Ids from both the old and the refreshed graphics are collected, so an id may appear
+            // twice.
+            selectedObjectIds.AddRange(refreshedSelectedGraphics.Select(g => Convert.ToInt64(g.Attributes[dataSource.FeatureLayer.LayerInfo.ObjectIdField])).ToList());
+
+            var filteredFeatures = await RefreshGraphicsForMapExtent(dataSource);
+            // When the refreshed features disagree on their object-id field, the data source is
+            // reset and the collected ids are passed on so the selection can be restored.
+            if(!HaveTheSameOIDFields(filteredFeatures))
+            {
+                if(!await dataSource.RefreshAndResetOIDFieldAsync(selectedObjectIds))
+                {
+                    Messenger.Default.Send(MessageFactory.CreateFeatureLayerToolTipMessage(dataSource, Properties.Resources.FailedTorefreshAfterCannotRetrieveOIDMessage));
+                }
+            }
+
+            // If the newest graphic is the followed feature and centring is on, the method returns
+            // before the layer is updated.
+            if (SkipFollowedFeature(dataSource.FeatureLayer, dataSource.FeatureLayer.Graphics.LastOrDefault()))
+            {
+                return;
+            }
+            dataSource.FeatureLayer.Update();
+
+            // The "no data" message is sent only when the followed feature could not be refreshed
+            // and the layer holds no graphics.
+            if(!await RefreshFollowedFeature(dataSource) && !dataSource.FeatureLayer.Graphics.Any())
+            {
+                Messenger.Default.Send(MessageFactory.CreateFeatureLayerToolTipMessage(dataSource, Properties.Resources.FeatureLayerRetriveNoDataMessage));
+            }
+            IsRefreshing = false;
+        }
+
+        [DebuggerStepThrough]
+        private async void RefreshSelectedGraphicsOutsideOfMapExtent(FeatureLayerDataSource dataSource, IList<Graphic> nonRefreshedSelectedGraphics)
+        {
+            foreach (Graphic selectedGraphic in nonRefreshedSelectedGraphics)
+            {
+                UpdateMapPoint(selectedGraphic);
+
+                var graphic = await FindGraphic(dataSource.FeatureLayer, selectedGraphic);
+                // The matched graphic is removed from the layer and the selection, then given its
+                // selection symbol again.
+                dataSource.FeatureLayer.Graphics.Remove(graphic);
+                
+                // The flag silences the selection-changed handling while this code changes the
+                // selection. It must be reset after every graphic.
+                _ignoreSelectionChanged = true;
+
+                dataSource.SelectedFeatures.Remove(graphic);
+                if (graphic != null)
+                {
+                    dataSource.RefreshSelectionSymbol(graphic);
+                }
+
+                _ignoreSelectionChanged = false;
+            }
+        }
+
+        [DebuggerStepThrough]
+        private async Task<IList<Graphic>> RefreshGraphicsForMapExtent(FeatureLayerDataSource dataSource)
+        {
+            // Feature collection layers are not queried here; they yield an empty list.
+            if (dataSource.FeatureLayer is FeatureCollectionLayer)
+            {
+                return new List<Graphic>();
+            }
+
+            var query = OperationViewModel.Instance.CreateQuery(dataSource);
+
+            var parentMapService = GetParentDynamicMapServiceDataSource(dataSource);
+            // A feature layer under a dynamic map service is refreshed through that service, and
+            // its current graphics are returned.
+            if (parentMapService != null)
+            {
+                await parentMapService.RefreshAsync();
+                return dataSource.FeatureLayer.Graphics;
+            }
+
+            // Without a query built for the data source, its default query is run.
+            if (query == null)
+            {
+                return await dataSource.ExecuteQueryAsync();
+            }
+            
+
+            var featureSet = await dataSource.ExecuteQueryAsync(query);
+            return featureSet == null ? new List<Graphic>() : featureSet.Features;
+        }
+
+        private bool SkipFollowedFeature(FeatureLayer featureLayer, Graphic newGraphic)
+        {
+            var feature = FollowedFeature;
+            if (featureLayer != FollowedFeatureLayer || !IsCenteringOnFollowedFeature)
+                return false;
+            var objectIdFieldName = featureLayer.LayerInfo.ObjectIdField;
+            // Object ids are unboxed as int, so the attribute values must be boxed Int32. Other
+            // numeric types throw here.
+            return ((int)newGraphic.Attributes[objectIdFieldName] == (int)feature.Attributes[objectIdFieldName]);
+        }
+
+        private async Task<bool> UpdateMapExtentOnFollowedFeatureUpdate(FeatureLayerDataSource dataSource)
+        {
+            var feature = FollowedFeature;
+            var slayer = dataSource.FeatureLayer;
+            var objectIdFieldName = slayer.LayerInfo.ObjectIdField;
+            // The followed feature is looked up in the layer by object id, not by instance.
+            var graphic = slayer.Graphics.FirstOrDefault(g => (int) g.Attributes[objectIdFieldName] == (int) feature.Attributes[objectIdFieldName]);
+            if (graphic == null)
+                return false;
+
+            UpdateMapPoint(feature);
+            PanToFollowedFeature();
+            return true;
+        }
+
+        private async Task<bool> RefreshFollowedFeature(FeatureLayerDataSource dataSource)
+        {
+            var feature = FollowedFeature;
+            // This returns false when there is no layer, no graphics or no followed feature.
+            if (dataSource.FeatureLayer == null || !dataSource.FeatureLayer.Graphics.Any() || feature == null)
+                return false;
+            var slayer = dataSource.FeatureLayer;
+            var objectIdFieldName = slayer.LayerInfo.ObjectIdField;
+            var graphic = slayer.Graphics.FirstOrDefault(g => (int)g.Attributes[objectIdFieldName] == (int)feature.Attributes[objectIdFieldName]);
+            if (graphic == null)
+                return false;
+            // The graphic found in the layer is moved to the followed feature's position.
+            UpdateMapPoint(graphic, (MapPoint)feature.Geometry);
+            if (IsCenteringOnFollowedFeature)
+            {
+                // A pan happens only when centring is on and the map is not already centred, which
+                // avoids a pan on every refresh.
+                if (!IsFollowedFeatureCenteredOnMap)
+                {
+                    PanToFollowedFeature();
+                }
+            }
+            return true;
+        }
+
+        private void UpdateMapPoint(Graphic graphic, MapPoint newPoint)
+        {
+            // A graphic with no geometry takes the new point as is. A null new point clears the
+            // geometry.
+            if (graphic.Geometry == null)
+            {
+                graphic.Geometry = newPoint;
+                return;
+            }
+
+            if (newPoint == null)
+            {
+                graphic.Geometry = null;
+                return;
+            }
+
+            var point = graphic.Geometry as MapPoint;
+            // The existing MapPoint is moved in place, so holders of the same instance see the new
+            // position. The cast assumes the geometry is a point.
+            point.MoveTo(newPoint.X, newPoint.Y);
+        }
+
+        public async Task<Graphic> FindGraphic(FeatureLayer featureLayer, Graphic graphic)
+        {
+            // Lookup runs in three steps: geometry text match, the same match after a layer
+            // update, and finally a server query by object id after a one-second pause.
+            var retVal = featureLayer.Graphics.FirstOrDefault(graph =>
+                string.Equals(graph.Geometry.ToString(), graphic.Geometry.ToString()));
+
+            if (retVal == null)
+            {
+                featureLayer.Update();
+                retVal = featureLayer.Graphics.FirstOrDefault(graph =>
+                    string.Equals(graph.Geometry.ToString(), graphic.Geometry.ToString()));
+            }
+
+            if (retVal == null)
+            {
+                var field = featureLayer.LayerInfo.ObjectIdField;
+                await Task.Delay(1000);
+                featureLayer.Update();
+                int oid = (int)graphic.Attributes[field];
+                QueryTask task = new QueryTask(featureLayer.Url);
+                Query q = task.CreateValidDefaultQuery();
+                // The filter is built from the object-id field and an int value, for example
+                // "OBJECTID=42".
+                q.Where = field + "=" + oid;
+                var result = await task.ExecuteTaskAsync(q);
+                retVal = result.FeatureSet.Features.FirstOrDefault();
+            }
+            return retVal;
+        }
+
+        [DebuggerStepThrough]
+        public async void SelectGraphics(FeatureSelectionDataSource dataSource, IEnumerable<int> objectIds)
+        {
+            // Nothing is done without a feature layer. An empty layer is updated first so that
+            // graphics can be found.
+            if (dataSource.FeatureLayer == null) return;
+            if (dataSource.FeatureLayer.Graphics.Count == 0)
+                dataSource.FeatureLayer.Update();
+
+            // The data source's own id field wins. The layer's object-id field is the fallback.
+            var idField = dataSource.IdField ?? dataSource.FeatureLayer.LayerInfo.ObjectIdField;
+
+            _ignoreSelectionChanged = true;
+
+            var colGraphics = dataSource.FeatureLayer.Graphics;
+            var filteredGraphics = colGraphics.Where(graphic =>
+            {
+                // Graphics lacking the id attribute are skipped rather than throwing.
+                if (!graphic.Attributes.ContainsKey(idField))
+                    return false;
+
+                return objectIds.Contains((int)graphic.Attributes[idField]);
+            }).ToList();
+            // The selection is replaced only when at least one id matched. An empty match leaves
+            // the current selection untouched.
+            if (filteredGraphics.Any())
+            {
+                dataSource.SelectedFeatures.Clear();
+                foreach (var item in filteredGraphics)
+                {
+                    dataSource.SelectedFeatures.Add(item);
+                }
+            }
+
+            _ignoreSelectionChanged = false;
+
+            // Only the data source with this name triggers a full operation update after
+            // selection.
+            if (MapWidget.DataSourceName == Map_Constants.FLAG_UPDATE_SUMMARY_DATASOURCE)
+            {
+                OperationViewModel.Instance.Update();
+            }
+
+        }
+
+        public MapToolbarViewModel DefaultToolbar { get; private set; }
+
+        public IScreen Toolbar
+        {
+            get { return _toolbar; }
+            set
+            {
+                // The old toolbar is deactivated before the swap and the new one is activated
+                // after it. Both steps happen only once the view model is initialised.
+                if (_toolbar != null && IsInitialized)
+                {
+                    _toolbar.Deactivate();
+                }
+                // Setting null falls back to DefaultToolbar, so the property holds null only if
+                // DefaultToolbar is null.
+                if (value == null)
+                {
+                    SetProperty(ref _toolbar, DefaultToolbar, "Toolbar");
+                }
+                else
+                {
+                    SetProperty(ref _toolbar, value, "Toolbar");
+                }
+                if (_toolbar != null && IsInitialized)
+                {
+                    _toolbar.Activate();
+                }
+            }
+        }
+
+        public bool ShowToolbar
+        {
+            get { return _showToolbar; }
+            set { SetProperty(ref _showToolbar, value, "ShowToolbar"); }
+        }
+
+        public MapStatusBarViewModel StatusBar { get; private set; }
+
+        public bool ShowStatusBar
+        {
+            get { return _showStatusBar; }
+            set { SetProperty(ref _showStatusBar, value, "ShowStatusBar"); }
+        }
+
+        public void SelectGraphics(Envelope extent, bool clearSelection = true)
+        {
+            foreach (var dataSource in ProvidedSelectionDataSources.Where(d => d.FeatureLayer != null && d.FeatureLayer.Visible))
+            {
+                // The cast assumes every provided feature layer is a GraphicsLayer.
+                IEnumerable<Graphic> graphics = FindGraphics((GraphicsLayer) dataSource.FeatureLayer, extent);
+                _ignoreSelectionChanged = true;
+                // With clearSelection false, the hits are added to the existing selection.
+                if (clearSelection) dataSource.FeatureLayer.ClearSelection();
+                foreach (var graphic in graphics.Where(g => g != null))
+                {
+                    graphic.Select();
+                }
+                _ignoreSelectionChanged = false;
+                OperationViewModel.Instance.UpdateDataSource(dataSource);
+            }
+        }
+
+        [DebuggerStepThrough]
+        public async Task SelectGraphics(Geometry geometry, CancellationToken cancellationToken, bool clearSelection = true)
+        {
+            foreach (var dataSource in DataSources)
+            {
+                await SelectGraphics(dataSource, geometry, cancellationToken);
+            }
+        }
+
+        [DebuggerStepThrough]
+        public async Task SelectGraphics(DataSource dataSource, Geometry geometry, CancellationToken cancellationToken, bool clearSelection = true)
+        {
+            if (MapWidget == null || MapWidget.WebApplication == null)
+                return;
+            // While the tab is active and another item is selected, the existing selection is
+            // kept.
+            if (TabActive && SelectedItem != dataSource)
+            {
+                clearSelection = false;
+            }
+            // A data source without a feature layer is initialised and queried first. Otherwise it
+            // goes straight to the query-based selection.
+            if (dataSource.FeatureLayer == null)
+            {
+                try
+                {
+                    dataSource.Initialize(MapWidget, ProxyURL);
+                    dataSource.SelectionGeometry = geometry;
+                    var geometryType = GeometryUtility.GetGeometryType(geometry);
+                    await dataSource.QuerySource(geometryType);
+
+                    if (dataSource.FeatureLayer != null)
+                    {
+                        // Every initialised source gets a locator entry. A null locator is
+                        // replaced by the source's id as text.
+                        if (!EditedLocators.ContainsKey(dataSource.ID.ToString()))
+                            EditedLocators.Add(dataSource.ID.ToString(), dataSource.Locator);
+                        else
+                            EditedLocators[dataSource.ID.ToString()] = dataSource.Locator;
+                        if (EditedLocators[dataSource.ID.ToString()] == null)
+                            EditedLocators[dataSource.ID.ToString()] = dataSource.ID.ToString();
+
+                        var dialogWindow = WindowManager.DialogWindows.FirstOrDefault(dw => dw is PopupWindow) as PopupWindow;
+                        if (dialogWindow != null && dialogWindow.DataContext is QueryViewModel)
+                        {
+                            if (GeometryUtility.GetGeometryType(geometry) != GeometryType.Unknown)
+                            {
+                                Log.MemoryUsage("before selection");
+                                SelectGraphics(dataSource, null as Query, cancellationToken);
+                                Log.MemoryUsage("after selection");
+                            }
+                        }
+                    }
+
+                    try
+                    {
+                        dataSource.FeatureLayer.PropertyChanged += FeatureLayer_PropertyChanged;
+                    }
+                    catch (Exception e)
+                    {
+                        Utility.ManageExceptions(e);
+                    }
+                    // Because clearSelection was forced to false above, this branch also runs for
+                    // sources other than the selected item while the tab is active.
+                    if (clearSelection == false || SelectedItem == dataSource)
+                    {
+                        var layer = dataSource.FeatureLayer;
+                        _ignoreSelectionChanged = true;
+                        layer.ClearSelection();
+                        _ignoreSelectionChanged = false;
+                        SelectionGeometry = geometry;
+
+                        var map = GetWebMap(layer.Map);
+                        // The feature-based selection runs only when a persisted data source
+                        // belongs to this layer's web map and is a FeatureSelectionDataSource.
+                        var item = MapWidget.PersistedDataSources.FirstOrDefault(ds => null != map && map.OperationalLayers.Contains(ds.WebmapLayer));
+                        if (item is FeatureSelectionDataSource)
+                        {
+                            dataSource.SelectedFeatures.Clear();
+                            await SelectGraphics(dataSource, new Query { Geometry = geometry }, cancellationToken);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // On failure the operation result is reset to an empty list before the
+                    // exception is handled.
+                    OperationViewModel.Instance.Result = new List<DataProvider>();
+                    Utility.ManageExceptions(ex);
+                }
+            }
+            else
+            {
+                await SelectGraphics(dataSource, new Query { Geometry = geometry }, cancellationToken);
+            }
+        }
+
+        public void ClearSelection()
+        {
+            foreach (var dataSource in ProvidedSelectionDataSources.Where(d => d.FeatureLayer != null))
+            {
+                _ignoreSelectionChanged = true;
+                dataSource.FeatureLayer.ClearSelection();
+                _ignoreSelectionChanged = false;
+                OperationViewModel.Instance.UpdateDataSource(dataSource);
+            }
+        }
+
+        public Graphic FollowedFeature
+        {
+            get { return _followedFeature; }
+            private set { SetProperty(ref _followedFeature, value, "FollowedFeature"); }
+        }
+
+        public FeatureLayer FollowedFeatureLayer
+        {
+            get { return _followedFeatureLayer; }
+            private set { SetProperty(ref _followedFeatureLayer, value, "FollowedFeatureLayer"); }
+        }
+
+        public bool IsCenteringOnFollowedFeature
+        {
+            // This reads false whenever no feature is followed, whatever the stored flag says.
+            get { return _isCenteringOnFollowedFeature && FollowedFeature != null; }
+            private set { SetProperty(ref _isCenteringOnFollowedFeature, value, "IsCenteringOnFollowedFeature"); }
+        }
+
+        private GraphicsLayer FollowedFeatureFeedbackGraphicLayer
+        {
+            get
+            {
+                var mapLayerCollection = Map.Layers;
+                // The feedback layer is created on first access and looked up by id each time.
+                if (mapLayerCollection[FollowedFeatureFeedbacGraphicLayerId] == null)
+                {
+                    MappingUtils.CreateFeedbackLayer(Map, FollowedFeatureFeedbacGraphicLayerId);
+                }
+                return mapLayerCollection[FollowedFeatureFeedbacGraphicLayerId] as GraphicsLayer;
+            }
+        }
+        private DynamicMapServiceDataSource GetParentDynamicMapServiceDataSource(DataSource dataSource)
+        {
+            var parentDataSource = dataSource.ParentDataSource;
+            // This walks up the parent chain and returns the nearest DynamicMapServiceDataSource,
+            // or null.
+            while (parentDataSource != null)
+            {
+                if (parentDataSource is DynamicMapServiceDataSource)
+                {
+                    return parentDataSource as DynamicMapServiceDataSource;
+                }
+                parentDataSource = parentDataSource.ParentDataSource;
+            }
+            return null;
+        }
+
+        [DebuggerStepThrough]
+        internal async Task<bool> StartFollowingFeature(DataSource dataSource, Graphic feature)
+        {
+            // The feature and the centring flag are set before navigating. FollowedFeatureLayer is
+            // set last, so until then SkipFollowedFeature does not match this layer.
+            FollowedFeature = feature;
+            IsCenteringOnFollowedFeature = true;
+            // A query toolbar is dropped, which restores the default toolbar.
+            if (Toolbar is QueryViewModel)
+            {
+                Toolbar = null;
+            }
+
+            IScreen screen;
+            // The navigation stack gets no shutdown callback when navigating to the map succeeds.
+            if (await NavigateTo(NavigateTarget.Map))
+            {
+                screen = new MapNavigationStackViewModel(MapWidget, null);
+            }
+            else
+            {
+                screen = new MapNavigationStackViewModel(MapWidget, ShutDown);
+            }
+            // A preferred view extent wins. Without one, the map only pans to the feature.
+            var extent = await DataPointLoader.GetFollowMapViewExtentAsync(FollowedFeature.Geometry);
+            if (extent != null)
+            {
+                Map.ZoomTo(extent);
+            }
+            else
+            {
+                PanToFollowedFeature();
+            }
+            screen.Activate();
+
+            // The feature is added to the feedback layer once, and the layer to the map once.
+            if (!FollowedFeatureFeedbackGraphicLayer.Graphics.Contains(FollowedFeature))
+            {
+                FollowedFeatureFeedbackGraphicLayer.Graphics.Add(FollowedFeature);
+                if (!Map.Layers.Contains(FollowedFeatureFeedbackGraphicLayer))
+                {
+                    Map.Layers.Add(FollowedFeatureFeedbackGraphicLayer);
+                }
+            }
+            FollowedFeature.Select();
+            FollowedFeatureLayer = dataSource.FeatureLayer;
+
+            return true;
+        }
+
+        internal void StopFollowingFeature()
+        {
+            // This is a no-op when nothing is followed, so it can be called repeatedly.
+            if (FollowedFeature == null) return;
+            IsCenteringOnFollowedFeature = false;
+            Map.Layers.Remove(FollowedFeatureFeedbackGraphicLayer);
+            FollowedFeature = null;
+            FollowedFeatureLayer = null;
+        }
+
+        internal bool ResumeFollowingFeature()
+        {
+            if (FollowedFeature == null) return false;
+            IsCenteringOnFollowedFeature = true;
+            // The map pans only if it is not already centred. The result is true either way.
+            return IsFollowedFeatureCenteredOnMap || PanToFollowedFeature();
+        }
+
+        internal void SuspendFollowingFeature()
+        {
+            if (FollowedFeature == null) return;
+            IsCenteringOnFollowedFeature = false;
+        }
+
+        private bool IsFollowedFeatureCenteredOnMap
+        {
+            get
+            {
+                if (FollowedFeature == null) return false;
+
+                var followedFeatureCenter = FollowedFeature.Geometry.Extent.GetCenter();
+                // The tolerance is five screen pixels in map units. At a resolution of 2 map units
+                // per pixel it is 10, so the map centre must fall strictly inside a 20 x 20 square
+                // around the feature centre.
+                var tolerance = 5*Map.Resolution;
+                var xMin = followedFeatureCenter.X - tolerance;
+                var xMax = followedFeatureCenter.X + tolerance;
+                var yMin = followedFeatureCenter.Y - tolerance;
+                var yMax = followedFeatureCenter.Y + tolerance;
+
+                var mapCenter = Map.Extent.GetCenter();
+
+                // The comparisons are strict, so a map centre exactly on the tolerance edge counts
+                // as not centred.
+                return (mapCenter.X > xMin && mapCenter.X < xMax && mapCenter.Y > yMin && mapCenter.Y < yMax);
+            }
+        }
+
+        private bool PanToFollowedFeature()
+        {
+            // The flag is set before PanTo so the extent-change that follows can be told apart
+            // from a user pan.
+            _mapExtentChangedRequestdByFollowedFeature = true;
+            Map.PanTo(FollowedFeature.Geometry.Extent.GetCenter());
+            return true;
+        }
+
+        public bool IsBroken
+        {
+            // Only broken sources that come from a web map layer count.
+            get { return ProvidedFeatureLayerDataSources.Any(d => d.IsBroken && d.WebmapLayer != null); }
+        }
+
+        [DebuggerStepThrough]
+        public async void Repair()
+        {
+            try
+            {
+                WindowManager.BusyContent = Properties.Resources.RepairWebMap;
+                IsBusy = true;
+                // Both repairs are awaited in turn. The notice appears only when neither found
+                // anything to repair.
+                var unitializedExist = await RepairUnitializedFeatureLayerDataSources();
+                var brokenExist = await RepairBrokenFeatureLayerDataSources();
+                if (!unitializedExist & !brokenExist)
+                {
+                    Messenger.Default.Send(new GeneralNotificationMessage { Title = Properties.Resources.RepairWebMap, Message = Properties.Resources.ResolveLayerProblemsNotRepairable });
+                }
+            }
+            finally
+            {
+                // The busy state is cleared even when a repair throws.
+                IsBusy = false;
+            }
+        }
+
+        [DebuggerStepThrough]
+        private async Task<bool> RepairUnitializedFeatureLayerDataSources()
+        {
+            var repaired = false;
+            // This returns early when every source is initialised and none needs a refresh.
+            if (DataSources.All(s => !s.HasToBeRefreshed && (s.FeatureLayer == null || s.FeatureLayer.IsInitialized))) return false;
+            var selIdsPerLayer = new Dictionary<int, List<int>>();
+            var layerCount = 0;
+            DataSource lastEditedDataSouce = null;
+            var editGraphics = new List<Graphic>();
+            foreach (var dataSource in DataSources.Where(s => s.FeatureLayer != null))
+            {
+                layerCount++;
+                if (dataSource.IsEdited)
+                {
+                    lastEditedDataSouce = dataSource;
+                    if (!editGraphics.Contains(dataSource.Graphic))
+                        editGraphics.Add(dataSource.Graphic);
+                }
+
+                // Sources needing a refresh, or lacking a template picker, are reset and queried
+                // again. They skip the selection restore below.
+                if (dataSource.HasToBeRefreshed || dataSource.TemplatePicker == null)
+                {
+                    dataSource.Reset();
+                    dataSource.QuerySource(GeometryType.Envelope);
+                    repaired = true;
+                    continue;
+                }
+
+                var selIds = new List<int>();
+                var relGraphics = new List<Graphic>();
+                if (dataSource.ResetFeatures(relGraphics))
+                {
+                    // The related graphics become the selection before the layer is cleared and
+                    // initialised again.
+                    dataSource.SelectedFeatures = new ObservableCollection<Graphic>(relGraphics);
+                    dataSource.FeatureLayer.ClearGraphics();
+                    dataSource.FeatureLayer.Graphics.Clear();
+                    dataSource.FeatureLayer.Initialize();
+                    repaired = true;
+                    dataSource.Reset();
+                }
+                else
+                {
+                    dataSource.ResetFeatures(relGraphics, true);
+                    foreach (var graph in relGraphics)
+                    {
+                        // The id is read under the field alias when one exists, otherwise under
+                        // the object-id field name.
+                        selIds.Add((int)graph.Attributes[dataSource.FieldAliases.ContainsKey(dataSource.FeatureLayer.LayerInfo.ObjectIdField) ? dataSource.FieldAliases[dataSource.FeatureLayer.LayerInfo.ObjectIdField] : dataSource.FeatureLayer.LayerInfo.ObjectIdField]);
+                    }
+                    if (selIds.Any())
+                    {
+                        selIdsPerLayer.Add(dataSource.ID, selIds);
+                    }
+                }
+                dataSource.ResetFeatures(relGraphics);
+                if (selIdsPerLayer.ContainsKey(dataSource.ID))
+                {
+                    // The selection is restored by matching object ids against the graphics that
+                    // were just reset.
+                    foreach (var graph in relGraphics.Where(graph => selIdsPerLayer[dataSource.ID].Contains((int)graph.Attributes[dataSource.FeatureLayer.LayerInfo.ObjectIdField])))
+                    {
+                        dataSource.SelectedFeatures.Add(graph);
+                        dataSource.RefreshSelectionSymbol(graph);
+                    }
+                }
+                OperationViewModel.Instance.UpdateDataSource(dataSource);
+            }
+            // A repaired layer takes precedence. Otherwise an edited source reports a refresh of
+            // its edits.
+            if (repaired)
+            {
+                Messenger.Default.Send(MessageFactory.CreateLayersRefreshedMessage(selIdsPerLayer, layerCount));
+                return repaired;
+            }
+            if (lastEditedDataSouce == null) return false;
+            Messenger.Default.Send(MessageFactory.CreateRefreshEditedItemMessage(lastEditedDataSouce, editGraphics));
+            return true;
+        }
+
+        [DebuggerStepThrough]
+        private async Task<bool> RepairBrokenFeatureLayerDataSources()
+        {
+            var mapGraphics = new Dictionary<DataSource, Graphic>();
+            foreach (var dataSource in ProvidedFeatureLayerDataSources.Where(source => source.FeatureLayer != null && source.FeatureLayer.Graphics.Any()))
+            {
+                // A clone of the first graphic per source is captured before repair, because
+                // repair replaces the layers.
+                mapGraphics[dataSource] = dataSource.FeatureLayer.Graphics.First().Clone() as Graphic;
+            }
+            if (!await Map.RepairAsync(fd => (fd is FeatureLayerDataSource) && ((fd as FeatureLayerDataSource).RemoveAndAddFeatureLayer()))) return false;
+            Messenger.Default.Send(MessageFactory.CreateLayersRefreshedMessage(mapGraphics));
+            return true;
+        }
+
+        public List<FeatureActionViewModel> FeatureActions { get; private set; }
+
+        public bool CanExecuteAction(FeatureActionViewModel featureAction)
+        {
+            var dataSource = FindFeatureActionTarget();
+            if(dataSource == null)
+                return false;
+            return featureAction.CanExecute(dataSource, new []{_featureActionGraphic});
+        }
+
+        public void ExecuteAction(FeatureActionViewModel featureAction)
+        {
+            var dataSource = FindFeatureActionTarget();
+            featureAction.Execute(dataSource, new[] {_featureActionGraphic});
+        }
+  
+        private void Widget_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyNameIs(() => MapWidget.FeatureActions))
+            {
+                FindFeatureActions();
+            }
+        }
+
+        private void FindFeatureActions()
+        {
+            FeatureActions = Util.FindFeatureActions(MapWidget.FeatureActions);
+        }
+
+        private DataSource FindFeatureActionTarget()
+        {
+            return DataSources.FirstOrDefault(dataSource => dataSource.FeatureLayer == _featureActionFeatureLayer);
+        }
+
+        public void SetPrintElement(UIElement element)
+        {
+            _printElement = element;
+        }
+
+        /// <summary>
+        /// With no print element, a black bitmap of the requested size is returned.
+        /// </summary>
+        public BitmapSource CaptureScreen(int width, int height)
+        {
+            if (_printElement == null)
+            {
+                // Worked example: width 100 gives (100 + 7) / 8 = 13 bytes per row, so height 50
+                // needs a 650-byte buffer. A zero-filled buffer renders solid black.
+                var stride = (width + 7) / 8; //stride = WidthOfPixel * sizeOfPixelInBytes (1 bit per pixel in BlackWhite PixelFormat, rounded up to whole bytes)
+                var pixels = new byte[height * stride];//initialise Pixels as black (0)
+                return BitmapSource.Create(width, height, 96, 96, PixelFormats.BlackWhite, BitmapPalettes.BlackAndWhite, pixels, stride);
+            }
+
+            var bmp = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Default);
+            var dv = new DrawingVisual();
+            using (var dc = dv.RenderOpen())
+            {
+                var vb = new VisualBrush(_printElement);
+                // The element is drawn through a VisualBrush stretched to the full target size.
+                dc.DrawRectangle(vb, null, new Rect(new Point(), new Size(width, height)));
+            }
+
+            bmp.Render(dv);
+            return bmp;
+        }
+
+        internal IList<int> FindPerLayerIntervals()
+        {
+            List<int> intervals = new List<int>();
+            
+            // Only leaf layers are checked. Group layers themselves are never scheduled.
+            foreach (var layer in GroupLayerBase.EnumerateLeaves(this.Map.Layers))
+            {
+                var webmapLayer = WebMap.FindLayer(layer.ID);
+                if (webmapLayer != null)
+                {
+                    if (webmapLayer.RefreshInterval != null)
+                    {
+                        // The interval is rounded to whole seconds, so 90.4 s becomes 90. Anything
+                        // under half a second rounds to 0 and the layer is left out.
+                        var refreshInterval = (int)Math.Round(webmapLayer.RefreshInterval.Value.TotalSeconds);
+                        if (refreshInterval != 0)
+                            intervals.Add(refreshInterval);
+                    }
+                }
+            }
+            return intervals;
+        }
+
+        internal void PreparePerLayerIntervals(int seconds)
+        {
+            // The helpers are rebuilt from scratch on each call. A dynamic feature data source can
+            // add a second helper for its layer.
+            IntervalHelpers = new List<IntervalHelper>();
+            
+            foreach (var layer in GroupLayerBase.EnumerateLeaves(this.Map.Layers))
+            {
+                var webmapLayer = WebMap.FindLayer(layer.ID);
+                if (webmapLayer != null 
+                    && webmapLayer.RefreshInterval != null)
+                {
+                    var refreshInterval = (int)Math.Round(webmapLayer.RefreshInterval.Value.TotalSeconds);
+                    if (refreshInterval != 0)
+                    {
+                        IntervalHelpers.Add(new IntervalHelper(seconds, layer, refreshInterval));
+                    }
+                }
+            }
+
+            foreach(var dataSource in ProvidedDynamicFeatureLayerDataSources)
+            {
+                if(dataSource.WebmapLayer != null
+                   && dataSource.WebmapLayer.RefreshInterval != null)
+                {
+                    var refreshInterval = (int)Math.Round(dataSource.WebmapLayer.RefreshInterval.Value.TotalSeconds);
+                    if (refreshInterval != 0)
+                    {
+                        IntervalHelpers.Add(new IntervalHelper(seconds, dataSource.FeatureLayer, refreshInterval));
+                    }
+                }
+            }
+        }
+
+        internal void RefreshLayersTimerTick()
+        {
+            if (IntervalHelpers == null)
+                return;
+            
+
+            foreach (var intervalHelper in IntervalHelpers)
+            {
+                // Each tick advances every helper. A helper that is due refreshes its layer and is
+                // then reset.
+                intervalHelper.OnSystemInterval();
+                if (intervalHelper.CanUpdate)
+                {
+                    if (intervalHelper.Layer is FeatureLayer)
+                    {
+                        var updatedDataSource = false;
+                        var featureLayer = intervalHelper.Layer as FeatureLayer;
+                        // A feature layer owned by a persisted data source is refreshed through
+                        // that source. Otherwise the layer updates itself.
+                        foreach (var dataSource in MapWidget.PersistedDataSources)
+                        {
+                            if (dataSource.FeatureLayer == featureLayer)
+                            {
+                                OperationViewModel.Instance.UpdateDataSource(dataSource);
+                                updatedDataSource = true;
+                            }
+                        }
+                        if (!updatedDataSource)
+                        {
+                            featureLayer.Update();
+                        }
+                    }
+                    else if (intervalHelper.Layer is TiledLayer)
+                    {
+                        (intervalHelper.Layer as TiledLayer).Refresh();
+                    }
+                    else if (intervalHelper.Layer is DynamicLayer)
+                    {
+                        (intervalHelper.Layer as DynamicLayer).Refresh();
+                    }
+                    else if (intervalHelper.Layer is GeoRssLayer)
+                    {
+                        (intervalHelper.Layer as GeoRssLayer).Update();
+                    }
+                    else if (intervalHelper.Layer is GraphicsLayer)
+                    {
+                        (intervalHelper.Layer as GraphicsLayer).Refresh();
+                    }
+                    intervalHelper.Reset();
+                }
+            }
+        }
+
+        internal void RefreshDynamicMapLayersTimerTick(IList<DataSource> datasources)
+        {
+            var layers = new List<DynamicLayer>();
+            foreach (var datasource in datasources)
+            {
+                if (datasource.AutoUpdate && datasource.WebmapLayer != null)
+                {
+                    var chosenDynamicLayer = Map.FindLayer(datasource.WebmapLayer.Id) as DynamicLayer;
+                    // Data sources sharing one dynamic layer cause only one refresh per tick.
+                    if (chosenDynamicLayer != null && !layers.Contains(chosenDynamicLayer))
+                    {
+                        layers.Add(chosenDynamicLayer);
+                    }
+                }
+            }
+
+            foreach (var layer in layers)
+            {
+                layer.Refresh();
+            }
+        }
+
+        internal void ClearPerLayerIntervals()
+        {
+            // Setting null makes RefreshLayersTimerTick return at once.
+            IntervalHelpers = null;
+        }
+    }
+}

@@ -1,0 +1,886 @@
+using System;
+using System.Windows;
+using System.Windows.Media;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Media.Effects;
+using System.Windows.Threading;
+using System.Linq;
+using ESRI.ArcGIS.Client;
+using ESRI.ArcGIS.Client.Symbols;
+using ESRI.ArcGIS.Client.Geometry;
+using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using ESRI.ArcGIS.AppCore.Infrastructure.Portal;
+using ESRI.ArcGIS.AppCore.InputHandlers;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.MapTools;
+using ESRI.ArcGIS.AppCore.Infrastructure.Webmap.WebmapHelper;
+using System.Collections.ObjectModel;
+using ESRI.ArcGIS.AppCore.Utilities;
+using System.Threading.Tasks;
+using ESRI.ArcGIS.Client.WebMap;
+using ESRI.ArcGIS.AppCore.Infrastructure.Framework.XamlExtensions;
+using ESRI.ArcGIS.AppCore.Infrastructure.Printing;
+using System.Xml.Linq;
+using ESRI.ArcGIS.AppCore.Infrastructure.Framework.Portal;
+using ESRI.ArcGIS.AppCore.Infrastructure.Webmap.Models;
+using ESRI.ArcGIS.AppCore.Widgets.Models;
+using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.CreateFeatureAction;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.DataSources;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.FeaturePopup;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.FindAction;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.InputHandlers;
+using ESRI.ArcGIS.AppCore.Widgets.Resources;
+using ESRI.ArcGIS.AppCore.Resources;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.EditFeatureAction;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.DataSources.FeatureSelection;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Template;
+using ESRI.ArcGIS.Client.Tasks;
+using ESRI.ArcGIS.Client.Toolkit;
+using ESRI.ArcGIS.Client.Toolkit.DataSources;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
+{
+  using Map = ESRI.ArcGIS.Client.Map;
+
+  internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
+  {
+    #region constants
+
+    const string FollowedFeatureFeedbacGraphicLayerId = "FollowedFeatureFeedback";
+    const string AcceleratedWebMapLayerId = "AcceleratedWebMap";
+
+    #endregion
+
+    #region data
+
+    private bool _mouseDown;
+    private Point _mouseDownPoint;
+    private bool _mouseMoved;
+
+    private int _drawProgress;
+
+    private bool _isUpdatingMap;
+    private List<Query> _queries;
+
+    private Query _findGraphicQuery;
+    private Query _selectionQuery;
+
+    private FeatureLayer _followedFeatureLayer;
+    private bool _isCenteringOnFollowedFeature;
+    private bool _mapExtentChangedRequestdByFollowedFeature;
+
+
+    private MapPoint _popupMapLocation;
+    private FeaturePopupResult _featurePopupResult;
+
+    private Graphic _featureActionGraphic;
+    private FeatureLayer _featureActionFeatureLayer;
+
+    private InputHandler _inputHandler;
+
+    private bool _ignoreSelectionChanged;
+
+    #endregion
+
+    #region public properties
+
+    public event EventHandler Repaired = delegate { };
+
+    #endregion
+
+    #region private properties
+
+    private Map _map;
+    private WebMap _webmap;
+    private Exception _error;
+    private FeaturePopupViewModel _featurePopup;
+    
+    private Dictionary<FeatureLayer, List<ZIndexHelper>> _zIndexLookup = new Dictionary<FeatureLayer, List<ZIndexHelper>>();
+    IScreen _toolbar;
+
+    private Graphic _followedFeature;
+    private Dictionary<FeatureLayer, DataSource> _allFeatureLayerDataSources = new Dictionary<FeatureLayer, DataSource>();
+    private Dictionary<String, FeaturePopupDataSource> _popupDataSources = new Dictionary<String, FeaturePopupDataSource>(StringComparer.InvariantCultureIgnoreCase);
+
+    private UIElement _printElement;
+
+    private bool _showDrawProgress = true;
+    private bool _showToolbar = true;
+    private bool _showStatusBar = true;
+
+    private ContextMenu _featureContextMenu;
+
+    private bool _onHoldGestureOccurred;
+
+    #endregion
+
+    public MapWidgetViewModel(MapWidget widget)
+    {
+      Initialize(widget);
+    }
+
+    void Initialize(MapWidget widget)
+    {
+      Widget = widget;
+
+      DefaultToolbar = new MapToolbarViewModel(this);
+      Toolbar = DefaultToolbar;
+
+      StatusBar = new MapStatusBarViewModel(this);
+
+      DataSources = new ObservableCollection<DataSource>();
+      if (MapWidget.PersistedDataSources == null)
+      {
+        MapWidget.PersistedDataSources = new List<DataSource>();
+      }
+
+      Widget.PropertyChanged += Widget_PropertyChanged;
+
+      _queries = new List<Query>();
+
+      FindFeatureActions();
+    }
+
+    public Map Map
+    {
+      get { return _map; }
+      private set
+      {
+        SetProperty(ref _map, value, "Map");
+
+        // Assigning null, as ApplyDialogSettings does to clear the map, makes these accesses
+        // throw. The empty catch lets the setter still complete after the property change has been
+        // raised.
+        try
+        {
+          _map.WrapAround = true;
+          _map.SnapToLevels = true;
+        }
+        catch (Exception)
+        {
+        }
+      }
+    }
+
+    public MapWidget MapWidget { get { return (MapWidget)Widget; } }
+
+    public WebMap WebMap
+    {
+      get { return _webmap; }
+      private set
+      {
+        if (SetProperty(ref _webmap, value, () => WebMap))
+        {
+          NotifyPropertyChanged(() => ApplicationProperties);
+        }
+      }
+    }
+
+    public ApplicationProperties ApplicationProperties
+    {
+      get { return ApplicationProperties.FromWebMap(WebMap); }
+    }
+
+    public override async void Activate()
+    {
+      // It is important that the WebMap has been built, otherwise many operations will not work as expected.
+      await WebmapHelper.WebMapBuilt(LayoutManager.Current.CurrentLayout.Dispatcher);
+
+      await Activate(LayoutManager.Current.CurrentLayout.Map, LayoutManager.Current.CurrentLayout.WebMap);
+    }
+
+    private async void ValidateBasemap()
+    {
+      // Runs only when no layer is flagged as basemap and the web map allows the basemap to be
+      // turned off.
+      if (this.Map.Layers.OfType<Layer>().All(l => !Document.GetIsBaseMap(l)) && WebmapHelper.MapSupportsTurningOffBasemap)
+      {
+        // User has no basemap selected.
+        // Wait until the stream is closed before clearing the basemap.
+        // Because the Webmap sets the Webmap.AccessedModifiedCreatedValidation in its Dispose member,
+        // and this check method is called during that Dispose and we don't want to Modify the state
+        // of that validation.
+        await LayoutManager.Current.CurrentLayout.WebMapStreamClosed(new Action(() =>
+             {
+               // if the user has explicitly turned off base map -- we don't want to try to pick 
+               // a base map for them
+               if (ApplicationProperties.TurnOffBasemap ?? false) return;
+
+               var layout = LayoutManager.Current.CurrentLayout;
+               // Restores the web map's own basemap layers, or passes null when the layout has no
+               // web map or no basemap.
+               this.MapWidget.ChangeBasemap(layout.WebMap == null || layout.WebMap.Basemap == null ? null : layout.WebMap.Basemap.Layers);
+             }));
+      }
+    }
+
+    /// <summary>
+    /// Returns early when the same map is already shown. Otherwise the layout-changed handler would
+    /// be subscribed again and every data source rebuilt.
+    /// </summary>
+    private async Task Activate(Map map, WebMap webmap)
+    {
+      if (map == this.Map)
+        return;
+
+      string hash = null;
+      if (LayoutManager.Current != null && LayoutManager.Current.CurrentLayout != null)
+        hash = LayoutManager.Current.CurrentLayout.WebmapIdHash;
+
+      UpdateMap(map, webmap, hash, null);
+
+      // Each later layout switch rebuilds the map from that layout. The id passed here is the web
+      // map id and item title joined by an underscore, not the layout hash used above.
+      ESRI.ArcGIS.AppCore.LayoutManager.Current.CurrentLayoutChanged += (s, e) =>
+      {
+        UpdateMap(e.CurrentLayout.Map, e.CurrentLayout.WebMap, e.CurrentLayout.Webmap.ID + "_" + e.CurrentLayout.Webmap.ItemTitle,
+                  (e.CurrentLayout.WebMapBuildError != null) ? e.CurrentLayout.WebMapBuildError.GetException() : null);
+      };
+
+      if (MapWidget != null)
+      {
+        MapWidget.MapTools = new List<MapTool>();
+        if (WebMap != null && WebMap.ApplicationProperties != null && WebMap.ApplicationProperties.Viewing != null)
+        {
+          foreach (var tool in WebMap.ApplicationProperties.Viewing.Tools)
+          {
+            FindFeatureActions();
+            // A configured tool matches a feature action by exact title or by case-insensitive
+            // image name. The Contains check keeps a tool that matches several keys from being
+            // added twice.
+            if (FeatureActions.Any(fa => (fa.Tool.Title == tool.Key || fa.Tool.Image.ToLower() == tool.Key.ToLower()) && !MapWidget.MapTools.Contains(fa.Tool)))
+            {
+              MapWidget.MapTools.Add(FeatureActions.First(fa => (fa.Tool.Title == tool.Key || fa.Tool.Image.ToLower() == tool.Key.ToLower())).Tool);
+            }
+          }
+        }
+
+        // Add-in tools are always appended after the web-map tools, even when the web map
+        // configures no tools.
+        MapWidget.MapTools.AddRange(MapWidget.AddinTools);
+      }
+
+      // Create DataSources for non-queryable feature layers
+      await CreateNonProvidedFeatureLayerDataSources();
+
+      // Data sources must exist before map tips are set, because each tip is bound to the data
+      // source found for its layer.
+      if (!_useAcceleratedDisplay)
+      {
+        SetMapTips(Layers);
+      }
+
+      UpdateFeatureLayerProperties(DataSources.OfType<FeatureLayerDataSource>());
+
+      // Linking needs the feature layer data sources created above to be in DataSources already,
+      // since parents are looked up by id.
+      LinkSelectionDataSourcesToParents(DataSources.OfType<FeatureLayerDataSource>());
+      LinkFilteredDataSourcesToParents(DataSources.OfType<FeatureLayerDataSource>());
+
+      ((CompositeDataSource)FeatureLayerDataSource).Reload();
+
+      ValidateBasemap();
+    }
+
+    async Task CreateNonProvidedFeatureLayerDataSources()
+    {
+      IDictionary<string, DataSource> providedSourceLookup = DataSources.ToDictionary(d => d.Id);
+      IDictionary<string, string> featureLayerSourceMapping = MapWidget.DataSourceMapping;
+
+      // the widget specifies datasources it provides. For any feature layers in the web map which do not 
+      // map to one of the provided widget datasources -- add our own here.
+      foreach (Layer layer in Layers)
+      {
+        if (MapWidget.MapId == null)
+          continue;
+
+        WebMapLayer webmapLayer = WebMap != null ? WebMap.OperationalLayers.FirstOrDefault(l => l.ID == layer.ID) : null;
+
+        // Only look for feature layers and NOT in infomaps
+        if (!layer.IsFeatureLayer() || Layer.GetIsInfoLayer(layer))
+          continue;
+
+        if (webmapLayer == null)
+        {
+          webmapLayer = new WebMapLayer() { ID = layer.ID, Title = layer.ID, LayerUrl = ((FeatureLayer)layer).ServiceUri };
+        }
+
+        // Layers that the widget's mapping already covers keep the widget's data source. Only
+        // unmapped layers get a new one.
+        if (featureLayerSourceMapping == null || !featureLayerSourceMapping.ContainsKey(webmapLayer.ID))
+        {
+          await CreateFeatureLayerDataSource(webmapLayer, (FeatureLayer)layer);
+        }
+      }
+    }
+
+    void SetMapTips(IEnumerable<Layer> layers)
+    {
+      if (Application.Current == null)
+        return;
+
+      foreach (var layer in layers.EnumerateLeaves().OfType<GraphicsLayer>())
+      {
+        var featureLayer = layer as FeatureLayer;
+        // Only layers with a service URL get a tip tied to a data source. All other graphics
+        // layers have their tip cleared.
+        if (featureLayer != null && !String.IsNullOrEmpty(featureLayer.Url))
+        {
+          FeatureLayerDataSource featureLayerDataSource = FindDataSource(featureLayer);
+          featureLayer.MapTip = new ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config.FeatureLayerMapTip(featureLayerDataSource, Map);
+        }
+        else
+        {
+          layer.MapTip = null;
+        }
+      }
+    }
+
+    /// <summary>
+    /// THIS IS REPLACES THE map full extent zoomTo command.
+    /// Have to do this so we can check if the full-extent is covered by filled resolution levels.
+    /// </summary>
+    public void ZoomTo(Envelope extent)
+    {
+      Layer baselayer = GetMapLayers(this.Map).FirstOrDefault(l => Document.GetIsBaseMap(l));
+      TiledLayer tiledBasemap = baselayer as TiledLayer;
+
+      // if it is a tiled map service map -- we have add "snap to levels" logic.
+      if (tiledBasemap == null || !this.Map.SnapToLevels)
+      {
+        this.Map.ZoomTo(extent);
+        return;
+      }
+
+      // Without a spatial reference the extent cannot be compared against level envelopes, which
+      // are built in the map's spatial reference.
+      if (extent.SpatialReference == null)
+      {
+        extent.SpatialReference = this.Map.SpatialReference;
+      }
+
+      var tileInfo = tiledBasemap.TileInfo;
+
+      // try to find "filled" levels that will cover this extent.
+      for (int i = tileInfo.Lods.Length - 1; i >= 0; i--)
+      {
+        Envelope lod = FindExtentFromResolution(this.Map, tileInfo.Lods[i].Resolution, extent.GetCenter());
+        if (Contains(lod, extent))
+        {
+          this.Map.ZoomTo(lod);
+          return;
+        }
+      }
+
+      //okay -- none of the predetermides LODs will cover this extent. 
+      // zoom to the extent and move on.
+      this.Map.ZoomTo(extent);
+    }
+
+    /// <summary>
+    /// The bounds are inclusive, so an extent whose edges touch the level's edges still counts as
+    /// covered.
+    /// </summary>
+    private static bool Contains(Envelope e, Envelope other)
+    {
+      return (e.XMin <= other.XMin && e.XMax >= other.XMax && e.YMin <= other.YMin && e.YMax >= other.YMax);
+    }
+    /// <summary>
+    /// Builds the envelope the current viewport would show at a given resolution, centred on a
+    /// point. The result depends on the map's actual size, so it is meaningless before layout gives
+    /// the map a non-zero width and height.
+    /// </summary>
+    private static Envelope FindExtentFromResolution(Map map, double resolution, MapPoint center)
+    {
+      double height = map.ActualHeight;
+      double width = map.ActualWidth;
+      double mapWidth = resolution;
+
+      // Resolution is map units per pixel, so half the pixel size times the resolution gives the
+      // half-span. For example, an 800 x 600 pixel map at resolution 2 gives an envelope 1600
+      // units wide and 1200 units high around the center.
+      double xmin = center.X - (((width / 2.0)) * mapWidth);
+      double ymin = center.Y - (((height / 2.0)) * mapWidth);
+      double xmax = center.X + (((width / 2.0)) * mapWidth);
+      double ymax = center.Y + (((height / 2.0)) * mapWidth);
+
+      var ret = new Envelope(xmin, ymin, xmax, ymax);
+      ret.SpatialReference = map.SpatialReference;
+      return ret;
+    }
+
+    internal LayerCollection Layers { get { return GetMapLayers(Map); } }
+    /// <summary>
+    /// Every layer lookup goes through the group layer that MoveWebMapIntoAcceleratedDisplayLayer
+    /// installs as the map's only top-level layer. The map must have passed through that method
+    /// before this is called.
+    /// </summary>
+    internal static LayerCollection GetMapLayers(Map map)
+    {
+      var webmap = (GroupLayerBase)map.Layers[AcceleratedWebMapLayerId];
+      return webmap.ChildLayers;
+    }
+
+    static void RemoveUnsupportedLayers(Map map)
+    {
+      // KML service is currently not supported by webmap widget
+      var layersToRemove = new List<Layer>();
+      // Layers are collected first and removed afterward, because removing from the collection
+      // while iterating it would invalidate the enumerator.
+      foreach (var layer in map.Layers)
+        if (layer as KmlLayer != null)
+          layersToRemove.Add(layer);
+
+      foreach (var layer in layersToRemove)
+        map.Layers.Remove(layer);
+    }
+
+    /// <summary>
+    /// Removes KML layers first so they are never moved into the group layer. All remaining layers
+    /// are then wrapped in a single group with the fixed id.
+    /// </summary>
+    internal static void MoveWebMapIntoAcceleratedDisplayLayer(WebmapResult result)
+    {
+      RemoveUnsupportedLayers(result.Map);
+
+      GroupLayerBase accLayer;
+
+      if (_useAcceleratedDisplay)
+      {
+        accLayer = new AcceleratedDisplayLayers() { ID = AcceleratedWebMapLayerId };
+      }
+      else
+      {
+        accLayer = new GroupLayer() { ID = AcceleratedWebMapLayerId };
+      }
+
+      // Layers are added to the group before the map's collection is cleared, while they can still
+      // be enumerated from it.
+      foreach (var layer in result.Map.Layers)
+      {
+        accLayer.ChildLayers.Add(layer);
+      }
+
+      result.Map.Layers.Clear();
+      result.Map.Layers.Add(accLayer);
+    }
+
+    public override void Deactivate()
+    {
+      // The list is copied first so the loop is unaffected if cancelling a query changes it.
+      foreach (var query in _queries.ToArray())
+        query.Cancel();
+
+      if (_findGraphicQuery != null)
+        _findGraphicQuery.Cancel();
+
+      if (_selectionQuery != null)
+        _selectionQuery.Cancel();
+
+      if (Map != null)
+      {
+        DetachFromMapEvents();
+      }
+
+      IntervalHelpers = null;
+
+      RemoveDataSources();
+
+      this.Toolbar = null;
+      MapWidget.MapTools = null;
+    }
+
+    public override bool IsDataSourceConsumer { get { return true; } }
+    public override string[] DataSourceIds { get { return DataSources.Select(dataSource => dataSource.Id).ToArray(); } }
+
+    public async override void DataSourceUpdated(DataSource dataSource)
+    {
+      await UpdateDataSource(dataSource, LayoutManager.Current.CurrentLayout.Dispatcher);
+    }
+
+    public override void DataSourceRemoved(DataSource dataSource)
+    {
+      RemoveDataSource(dataSource);
+    }
+
+    public override bool IsDataSourceProvider { get { return true; } }
+
+    public override bool CanConfigure
+    {
+      get { return true; }
+    }
+
+    public override bool Configure(ViewModel owner, IList<DataSource> dataSources)
+    {
+      var dialog = new MapDialogViewModel(this, ApplyDialogSettings);
+      return DialogManager.ShowDialog(dialog, owner) == true;
+    }
+    
+    public bool IsUpdatingMap
+    {
+      get { return _isUpdatingMap; }
+      private set { SetProperty(ref _isUpdatingMap, value, "IsUpdatingMap"); }
+    }
+
+    
+    async Task ApplyDialogSettings(MapDialogViewModel dialog)
+    {
+      CreateFeatureActionXElement(dialog.FeatureActions, MapWidget.FeatureActions);
+      CreateMapToolXElement(dialog.SelectedMapTools, MapWidget.MapTools);
+
+      MapWidget.FeatureActions = dialog.FeatureActions;
+      MapWidget.MapTools = dialog.SelectedMapTools;
+
+      Func<WebMap, string, string> changeWebMapBasemapAction = (webmap, basemap) =>
+        {
+          if (webmap != null && webmap.Service != null && webmap.Service.Basemaps != null && webmap.Service.Basemaps.Any())
+          {
+            var webmapBasemap = webmap.Basemap;
+            string webmapBasemapId = WebmapHelper.GetBasemapId(webmapBasemap);
+
+            return webmapBasemapId;
+          }
+          return null;
+        };
+
+      // The chosen basemap name is compared with the localized no-basemap label shown in the
+      // dialog.
+      if (dialog.SelectedBasemap == DialogResources.Resources.NoBasemap)
+      {
+        this.MapWidget.ChangeBasemap(null);
+      }
+      else
+      {
+        // When the web map's service lists basemaps, the web map's current basemap id takes
+        // precedence over the dialog's choice.
+        this.MapWidget.ChangeBasemap(changeWebMapBasemapAction(WebMap, dialog.SelectedBasemap) ?? dialog.SelectedBasemap);
+      }
+
+      // Choosing no basemap records an explicit opt-out so ValidateBasemap does not pick one.
+      // Choosing any basemap clears the flag to null rather than false.
+      if (dialog.SelectedBasemap == DialogResources.Resources.NoBasemap)
+      {
+        ApplicationProperties.TurnOffBasemap = true;
+      }
+      // If the user selects a basemap -- the property is cleared.
+      else
+      {
+        ApplicationProperties.TurnOffBasemap = null;
+      }
+
+      // sync up data sources (if any)
+      SelectedDataSources.Clear();
+      foreach (var ds in dialog.SelectedDataSourcees)
+      {
+        SelectedDataSources.Add(ds.DataSource);
+      }
+
+      // Rebuilding the map is skipped without a running application or while the web map is being
+      // changed elsewhere.
+      if (Application.Current == null || WebmapHelper.IsWebMapBeingMutated)
+        return;
+
+      try
+      {
+        // Create a unique Id for the map to differentiate it from other maps with the same WebMapId.
+        DateTime now = DateTime.Now;
+        string uid = string.Format("{0}_{1}-{2}-{3}-{4}-{5}-{6}-{7}", MapWidget.MapId, now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, now.Millisecond);
+
+
+        // Clear the current map
+        Map = null;
+        this.IsUpdatingMap = true;
+
+        await WebmapHelper.CreateWebmap(MapWidget.MapId, MapSettings(), uid)
+                             .ContinueWith(async t => {
+                                                        string hash = Application.Current != null ? await Application.Current.Dispatcher.InvokeAsync(
+                                                             () => LayoutManager.Current.CurrentLayout.WebmapIdHash) : null;
+
+                                                        UpdateMap(t.Result, null, hash, null);
+                                                      });
+      }
+      catch (Exception e)
+      {
+        UpdateMap(null, null, null, e);
+      }
+      finally
+      {
+        this.IsUpdatingMap = false;
+      }
+    }
+
+    private void UpdateMap(Map map, WebMap webmap, string webmapId, Exception error)
+    {
+      // Swapping to the same map would tear down and rebuild everything for no change, so it
+      // returns.
+      if (map == Map)
+        return;
+
+      // The popup, tools, data sources and queries all refer to the old map, so they are cleared
+      // before the new map is assigned.
+      FeaturePopupResult = null;
+
+      Toolbar.Deactivate();
+      MapWidget.FeatureActions = null;
+      RemoveDataSources();
+
+      _allFeatureLayerDataSources.Clear();
+      _popupDataSources.Clear();
+
+      foreach (var query in _queries.ToArray())
+        query.Cancel();
+
+      if (_selectionQuery != null)
+        _selectionQuery.Cancel();
+
+      if (Map != null)
+      {
+        DetachFromMapEvents();
+      }
+
+      // The new map is assigned before event attachment and layer setup, because both read the Map
+      // property.
+      Map = map;
+      WebMap = webmap;
+      Error = error;
+      MapWidget.MapId = webmapId;
+      AttachToMapEvents();
+      SetupDefaultFeatureLayerProperties(Layers);
+    }
+
+    public override string[] ReferencedItems
+    {
+      get
+      {
+        var ids = new List<string>();
+
+        if (!string.IsNullOrEmpty(MapWidget.MapId))
+          ids.Add(MapWidget.MapId);
+
+        if (WebMap == null)
+          return ids.ToArray();
+
+        foreach (var layer in WebMap.OperationalLayers)
+          if (!string.IsNullOrEmpty(layer.ItemId))
+            ids.Add(layer.ItemId);
+
+        return ids.ToArray();
+      }
+    }
+
+    public override object[] Extensions
+    {
+      get
+      {
+        var exts = new List<object>();
+
+        if (MapWidget.FeatureActions != null)
+        {
+          foreach (var fa in MapWidget.FeatureActions)
+          {
+            if (fa is CustomAction)
+              exts.Add(((CustomAction)fa).Adapter.Action);
+            else if (fa is AddinAction)
+              exts.Add(((AddinAction)fa).AddinId);
+            else
+              exts.Add(fa);
+          }
+        }
+
+        if (MapWidget.MapTools != null)
+        {
+          foreach (var mt in MapWidget.MapTools)
+          {
+            var customTool = mt as CustomTool;
+            // A custom tool with no adapter adds nothing to the result.
+            if (mt is CustomTool)
+            {
+              if (customTool.Adapter != null)
+                exts.Add(customTool.Adapter.Visual);
+            }
+            else if (mt is AddinTool)
+            {
+              exts.Add(((AddinTool)mt).AddinId);
+            }
+            else
+              exts.Add(mt);
+          }
+        }
+
+        // An empty result is returned as a fresh empty array rather than from the list.
+        if (exts.Count == 0)
+          return new object[0];
+
+        return exts.ToArray();
+      }
+    }
+
+    public FeaturePopupViewModel FeaturePopup
+    {
+      get { return _featurePopup; }
+      set
+      {
+        // The outgoing popup is deactivated before it is replaced, and the incoming one is
+        // activated only after the property change is raised.
+        if (_featurePopup != null)
+        {
+          _featurePopup.Deactivate();
+        }
+        SetProperty(ref _featurePopup, value, "FeaturePopup");
+        if (_featurePopup != null)
+        {
+          _featurePopup.Activate();
+        }
+      }
+    }
+
+    void SetupDefaultFeatureLayerProperties(IEnumerable<Layer> layers)
+    {
+      foreach (var layer in layers.OfType<FeatureLayer>())
+      {
+        layer.Mode = FeatureLayer.QueryMode.OnDemand;
+        // The offset allowed when simplifying geometry is tied to the map's resolution at attach
+        // time, and it is not updated as the map zooms.
+        layer.MaxAllowableOffset = Map.Resolution;
+        layer.MouseRightButtonDown += FeatureLayer_MouseRightButtonDown;
+        layer.MapTip = null;
+      }
+    }
+
+    void UpdateFeatureLayerProperties(IEnumerable<FeatureLayerDataSource> dataSources)
+    {
+      // Layers here switch to Snapshot mode, replacing the OnDemand mode set in
+      // SetupDefaultFeatureLayerProperties when the map was attached.
+      foreach (var featureLayer in dataSources.Where(d => d.FeatureLayer != null).Select(d => d.FeatureLayer))
+      {
+        AttachToFeatureLayer(featureLayer);
+        featureLayer.AutoSave = false;
+        featureLayer.DisableClientCaching = true;
+
+        featureLayer.ValidateEdits = false;
+        featureLayer.Mode = FeatureLayer.QueryMode.Snapshot;
+      }
+    }
+
+    void LinkSelectionDataSourcesToParents(IEnumerable<FeatureLayerDataSource> featureLayerDataSources)
+    {
+      if (!ProvidedSelectionDataSources.Any())
+        return;
+
+      // Every provided selection source's ParentDataSourceId must match the id of a feature layer
+      // data source. Otherwise the indexer throws KeyNotFoundException, and ToDictionary also
+      // throws if two sources share an id.
+      var lookup = featureLayerDataSources.ToDictionary(f => f.Id);
+      foreach (var selectionDataSource in ProvidedSelectionDataSources)
+      {
+        var parent = lookup[selectionDataSource.ParentDataSourceId];
+        selectionDataSource.ParentDataSource = parent;
+
+        if (selectionDataSource.FeatureLayer != null)
+          selectionDataSource.FeatureLayer.SelectionColor = AppResources.Dictionary["FeatureSelectionBrush"] as Brush;
+      }
+    }
+
+    void LinkFilteredDataSourcesToParents(IEnumerable<FeatureLayerDataSource> featureLayerDataSources)
+    {
+      if (!ProvidedFilteredDataSources.Any())
+        return;
+
+      // Same precondition as for selection sources: every parent id must be present and ids must
+      // be unique.
+      var lookup = featureLayerDataSources.ToDictionary(f => f.Id);
+      foreach (var filteredDataSource in ProvidedFilteredDataSources)
+      {
+        var parent = lookup[filteredDataSource.ParentDataSourceId];
+        filteredDataSource.ParentDataSource = parent;
+      }
+    }
+
+    /// <remarks>
+    /// This method is made public for unit testing purpose.
+    /// </remarks>
+    public async Task<FeatureLayerDataSource> CreateFeatureLayerDataSource(WebMapLayer webmapLayer, FeatureLayer featureLayer, bool autoUpdate = false)
+    {
+      var queryTask = new QueryTask(featureLayer.ServiceUri);
+      try
+      {
+        // Not sure why but the PopUpInfo.ShowGeometry can still be false while the 
+        // webmap.popupInfo.showAttachments is true.
+        IEnumerable<FeaturePopupAttachment> attachments = null;
+        // Attachments are built when the popup shows either geometry or attachments, because
+        // either flag can be set while the other is not.
+        if ((webmapLayer.PopUpInfo != null && webmapLayer.PopUpInfo.ShowGeometry) ||
+             (webmapLayer.PopUpInfo != null && webmapLayer.PopUpInfo.ShowAttachments))
+        {
+          // This query is deferred, so the media infos are read only when Attachments is
+          // enumerated.
+          attachments = from attachment in webmapLayer.PopUpInfo.MediaInfos
+                        where attachment.Item != null
+                        select new FeaturePopupAttachment()
+                        {
+                          AttachmentField = attachment.Item.AttachmentField,
+                          DisplayType = attachment.Item.DisplayType,
+                          Title = attachment.Item.Title,
+                          Caption = attachment.Item.Caption,
+                          HyperLink = attachment.Item.GetHyperLink()
+                        };
+        }
+
+        var featureContainer = new FeatureContainer(featureLayer) { HandlesSession = true, Id = webmapLayer.ID };
+        var datasource = new FeatureLayerDataSource
+        {
+          FeatureLayer = featureLayer,
+          FeatureContainer = featureContainer,
+          Title = webmapLayer.Title,
+          QueryTask = queryTask,
+          MaxRecords = 300,
+          AutoUpdate = autoUpdate,
+          PopupLayer = webmapLayer,
+          DataSourceUpdater = this,
+          PopupDataSources = _popupDataSources,
+          GridVisibleColumns = webmapLayer.PopUpInfo != null ? new List<string>(webmapLayer.PopUpInfo.GetVisibleFieldNames()) : null,
+          Attachments = attachments
+        };
+
+        // Create Filtered DataSource Using Webmap Layer Definition
+        // But don't create for DataSources that were already defined
+        // by the Widget
+        if ((MapWidget.PersistedDataSources == null 
+              || !MapWidget.PersistedDataSources.Any(d => d.Id == datasource.Id))
+            && webmapLayer.FeatureFilter != null 
+            && webmapLayer.FeatureFilter.FilterBlocks != null 
+            && webmapLayer.FeatureFilter.FilterBlocks.Count > 0)
+        {
+          FilteredFeatureLayerDataSource filteredFL = new FilteredFeatureLayerDataSource();
+          filteredFL.ParentDataSource = datasource;            
+          filteredFL.Filter = new RelationshipFilter(webmapLayer.FeatureFilter);
+          MapWidget.PersistedDataSources.Add(filteredFL);
+        }
+
+        // The popup key is the title and id joined by an underscore. The dictionary ignores case,
+        // so two layers whose keys differ only in case collide.
+        var configName = datasource.Title + "_" + datasource.Id;
+
+        datasource.CachedPopup = new FeaturePopupDataSource(MapWidget.PopupConfigMappings.LookupWebMapFeaturePopup(featureLayer.ServiceUri), configName, Map);
+        // Add throws on a duplicate key, as does the layer dictionary below. The exception is
+        // reported through NotifyError and the method returns null.
+        _popupDataSources.Add(configName, datasource.CachedPopup);
+
+        DataSources.Add(datasource);
+        _allFeatureLayerDataSources.Add(featureLayer, datasource);
+        return datasource;
+      }
+      catch (Exception exception)
+      {
+        NotifyError(exception, Widget.ID);
+      }
+
+      return null;
+    }
+
+  }
+}
