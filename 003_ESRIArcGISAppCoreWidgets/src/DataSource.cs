@@ -12,8 +12,6 @@ using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Infrastructure.Webmap;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
-using ESRI.ArcGIS.AppCore.Widgets.Utilities;
-using ESRI.ArcGIS.AppCore.Widgets.ViewModels;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
@@ -25,7 +23,6 @@ using FieldInfo = ESRI.ArcGIS.Client.WebMap.FieldInfo;
 using Map = ESRI.ArcGIS.Client.Map;
 using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
 using QueryTask = ESRI.ArcGIS.Client.Tasks.QueryTask;
-using Utilities = ESRI.ArcGIS.AppCore.Widgets.Utilities;
 
 
 namespace ESRI.ArcGIS.AppCore.Widgets

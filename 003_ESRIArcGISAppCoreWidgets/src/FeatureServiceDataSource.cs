@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.AppCore.Infrastructure;
-using ESRI.ArcGIS.AppCore.Infrastructure.BackgroundTask;
 using ESRI.ArcGIS.AppCore.Infrastructure.Helpers;
 using ESRI.ArcGIS.AppCore.ContentBrowser;
 using ESRI.ArcGIS.AppCore.Widgets;

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
-using ESRI.ArcGIS.AppCore.Widgets.UI.Geoform;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.AppCore.Infrastructure.Helpers;
 using QueryTask = ESRI.ArcGIS.Client.Tasks.QueryTask;

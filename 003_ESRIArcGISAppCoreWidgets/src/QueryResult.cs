@@ -1,4 +1,3 @@
-using ESRI.ArcGIS.AppCore.Networks.RiverModelNetwork;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Portal;

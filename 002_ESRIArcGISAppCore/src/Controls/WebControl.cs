@@ -23,7 +23,6 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 using ESRI.ArcGIS.AppCore.Resources.Localization;
 using ESRI.ArcGIS.Client;
-using ESRI.ArcGIS.Client.IdentityManager;
 using System.Security;
 
 namespace ESRI.ArcGIS.AppCore.Controls

@@ -1,4 +1,3 @@
-using ESRI.ArcGIS.AppCore.Commands;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;

@@ -16,7 +16,6 @@ using ESRI.ArcGIS.Client.Portal;
 using ESRI.ArcGIS.Client.Bing;
 using ESRI.ArcGIS.Client.Tasks;
 using System.Security.Authentication;
-using ESRI.ArcGIS.Client.IdentityManager;
 using ESRI.ArcGIS.Client.FeatureService;
 using ESRI.ArcGIS.Client.Toolkit;
 using System.Web.Script.Serialization;

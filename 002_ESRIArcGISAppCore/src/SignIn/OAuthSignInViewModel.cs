@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using ESRI.ArcGIS.Client;
-using ESRI.ArcGIS.Client.IdentityManager;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Resources.Localization;

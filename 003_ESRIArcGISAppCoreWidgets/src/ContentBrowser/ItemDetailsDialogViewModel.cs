@@ -1,5 +1,4 @@
 using System;
-using ESRI.ArcGIS.AppCore.Infrastructure.Client;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.Client.Portal;
 using ESRI.ArcGIS.AppCore.ContentBrowser;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.ContentBrowser;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.AppCore.Infrastructure.Portal;
 using ESRI.ArcGIS.AppCore.Resources;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
 using ESRI.ArcGIS.Client.Portal;

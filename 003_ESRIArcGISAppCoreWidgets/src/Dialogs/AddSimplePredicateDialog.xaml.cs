@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 using ESRI.ArcGIS.AppCore.Infrastructure.Helpers;
-using ESRI.ArcGIS.AppCore.Widgets.Converters;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.FeatureService;

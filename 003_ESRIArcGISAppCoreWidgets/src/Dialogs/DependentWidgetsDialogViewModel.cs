@@ -1,4 +1,3 @@
-using ESRI.ArcGIS.AppCore.Common;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
-using ESRI.ArcGIS.AppCore.Infrastructure.Extensions;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Infrastructure.Helpers;
 using ESRI.ArcGIS.AppCore.Widgets.Models;

@@ -1,4 +1,3 @@
-using ESRI.ArcGIS.AppCore.Common;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs

@@ -5,7 +5,6 @@ using System.Windows;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.AppCore.Widgets.Helpers;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.Client;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
-using ESRI.ArcGIS.AppCore.Infrastructure.Common.Commands;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Config;
 
@@ -10,7 +9,6 @@ using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Symbols;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
-using ESRI.ArcGIS.AppCore.Infrastructure.Common.Extensions;
 using ESRI.ArcGIS.AppCore.Mapping;
 using ESRI.ArcGIS.AppCore.Widgets.Resources;
 

@@ -3,7 +3,6 @@ using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
-using ESRI.ArcGIS.AppCore.Infrastructure.Common.Extensions;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions {
     /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
-using ESRI.ArcGIS.AppCore.Infrastructure.Common.Commands;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Config;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;

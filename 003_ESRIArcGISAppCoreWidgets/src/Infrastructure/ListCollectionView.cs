@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Data;
 
-using ESRI.ArcGIS.AppCore.Infrastructure.Common.Extensions;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Infrastructure {
     /// <summary>

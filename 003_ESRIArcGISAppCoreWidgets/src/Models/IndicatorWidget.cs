@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Runtime.Serialization;
 using System.Windows.Media;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
-using ESRI.ArcGIS.AppCore.Widgets.Controls;
 using Common = ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Models

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
-using ESRI.ArcGIS.AppCore.Infrastructure.Extensions;
 using ESRI.ArcGIS.AppCore.Widgets;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector;
 

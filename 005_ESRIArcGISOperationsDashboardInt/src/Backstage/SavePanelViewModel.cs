@@ -17,7 +17,6 @@ using ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 using ESRI.ArcGIS.Client.Portal;
-using ESRI.ArcGIS.OperationsDashboard.Internal.Operation;
 using ESRI.ArcGIS.OperationsDashboard.Internal.Resources.Localization;
 using Microsoft.Win32;
 

@@ -1,12 +1,10 @@
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.AppCore.Infrastructure.Commands;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.OperationsDashboard.Internal.Resources.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using ESRI.ArcGIS.AppCore.Widgets.Configuration.Primitives;
 using ESRI.ArcGIS.AppCore.Widgets;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using System.Windows.Controls.Primitives;

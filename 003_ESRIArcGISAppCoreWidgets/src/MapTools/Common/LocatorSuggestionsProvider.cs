@@ -5,7 +5,6 @@ using System.Linq;
 using Controls = ESRI.ArcGIS.AppCore.Controls;
 using System.Threading.Tasks;
 using System.Threading;
-using ESRI.ArcGIS.AppCore.Infrastructure.Utilities;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;

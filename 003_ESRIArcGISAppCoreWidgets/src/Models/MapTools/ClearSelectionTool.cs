@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using ESRI.ArcGIS.AppCore.Widgets.UserControls;
 using ESRI.ArcGIS.Client;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using ESRI.ArcGIS.AppCore.Widgets.UserControls;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.AppCore.Widgets.UserControls;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
 {

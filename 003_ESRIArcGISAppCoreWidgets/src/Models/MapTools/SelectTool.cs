@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using ESRI.ArcGIS.AppCore.Widgets.UserControls;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
 {

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ESRI.ArcGIS.AppCore.Configuration;
 using ESRI.ArcGIS.AppCore.Controls;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
@@ -21,7 +20,6 @@ using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
-using ESRI.ArcGIS.AppCore.Widgets.Widgets.Tool;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Tasks;
 

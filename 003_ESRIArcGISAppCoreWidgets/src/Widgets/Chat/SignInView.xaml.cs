@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Windows;
-using ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.ViewModels;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
 {

@@ -1,8 +1,6 @@
-using ESRI.ArcGIS.AppCore.Widgets.Infrastructure.AppCoreHelpers;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
-using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.AddInWrappers;
 using System.Windows;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common

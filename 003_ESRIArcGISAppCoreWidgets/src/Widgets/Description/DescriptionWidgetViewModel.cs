@@ -1,6 +1,4 @@
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.AppCore.Infrastructure.Resources;
-using ESRI.ArcGIS.AppCore.Infrastructure.Services;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Description.Config;
 using System.Collections.Generic;

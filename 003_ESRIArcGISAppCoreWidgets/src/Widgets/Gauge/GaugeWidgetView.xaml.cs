@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
-using ESRI.ArcGIS.AppCore.Widgets.Configuration;
 
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Gauge

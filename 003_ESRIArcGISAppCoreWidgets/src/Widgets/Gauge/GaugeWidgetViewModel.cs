@@ -6,13 +6,11 @@ using System.Windows;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
-using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.Config;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Gauge.Config;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.WebMap;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
 using ESRI.ArcGIS.AppCore.Infrastructure;
-using ESRI.ArcGIS.AppCore.Infrastructure.Utilities;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using ESRI.ArcGIS.AppCore.Infrastructure.Extensions;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 

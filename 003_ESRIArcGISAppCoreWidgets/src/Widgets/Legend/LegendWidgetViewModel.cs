@@ -4,7 +4,6 @@ using System.Linq;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using System;
-using ESRI.ArcGIS.AppCore.Infrastructure.TaskExecution;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 using System.Collections.Specialized;
 using System.ComponentModel;

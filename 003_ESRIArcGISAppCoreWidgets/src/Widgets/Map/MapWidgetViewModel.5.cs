@@ -15,7 +15,6 @@ using ESRI.ArcGIS.Client.Portal;
 using ESRI.ArcGIS.Client.Toolkit.DataSources;
 using System.Windows;
 using ESRI.ArcGIS.Client.Bing;
-using Point = ESRI.ArcGIS.Client.Geometry.Point;
 using Color = System.Windows.Media.Color;
 using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
 using System.Collections;

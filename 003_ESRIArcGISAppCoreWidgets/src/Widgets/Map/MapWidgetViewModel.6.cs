@@ -7,7 +7,6 @@ using System.Windows;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Infrastructure.Webmap;
-using ESRI.ArcGIS.AppCore.Infrastructure.Utilities;
 using ESRI.ArcGIS.Client;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
@@ -15,7 +14,6 @@ using ESRI.ArcGIS.Client.WebMap;
 using ESRI.ArcGIS.Client.Tasks;
 using ESRI.ArcGIS.Client.Symbols;
 using ESRI.ArcGIS.Client.Geometry;
-using ESRI.ArcGIS.AppCore.Infrastructure.Events;
 using ESRI.ArcGIS.Client.Toolkit;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map

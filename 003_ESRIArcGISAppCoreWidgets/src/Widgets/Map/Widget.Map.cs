@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.AppCore.Infrastructure;
-using ESRI.ArcGIS.AppCore.Infrastructure.MVVM;
 using ESRI.ArcGIS.AppCore.Infrastructure.Webmap;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map

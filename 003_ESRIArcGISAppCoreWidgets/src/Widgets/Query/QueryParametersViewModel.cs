@@ -7,7 +7,6 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Dialogs;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
-using ESRI.ArcGIS.AppCore.Widgets.State;
 using ESRI.ArcGIS.Client;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query

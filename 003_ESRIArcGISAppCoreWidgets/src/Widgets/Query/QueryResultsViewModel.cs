@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Controls;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.AppCore.Infrastructure.Controls.Custom;
 using ESRI.ArcGIS.AppCore.Mapping;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
 using ESRI.ArcGIS.AppCore.Widgets.FeatureActions;

@@ -6,7 +6,6 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Dialogs;
 using ESRI.ArcGIS.AppCore.Infrastructure.Helpers;
-using ESRI.ArcGIS.AppCore.Infrastructure.Configuration;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
-using ESRI.ArcGIS.AppCore.Infrastructure.Configuration;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Query.Config;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
@@ -14,7 +13,6 @@ using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Tasks;
 using ESRI.ArcGIS.AppCore.Controls;
-using ESRI.ArcGIS.AppCore.Infrastructure.Errors;
 using ESRI.ArcGIS.AppCore.Infrastructure.Helpers;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query

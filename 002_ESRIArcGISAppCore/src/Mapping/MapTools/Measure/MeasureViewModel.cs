@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 
-using ESRI.ArcGIS.AppCore.Infrastructure.Interfaces;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.InputHandlers;
 using ESRI.ArcGIS.Client.Toolkit;

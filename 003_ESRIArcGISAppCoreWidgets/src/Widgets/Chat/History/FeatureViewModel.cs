@@ -10,7 +10,6 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
-using ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Messaging;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
 using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;

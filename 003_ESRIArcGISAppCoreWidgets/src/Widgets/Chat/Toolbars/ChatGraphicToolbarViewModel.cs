@@ -1,6 +1,4 @@
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.AppCore.Input;
-using ESRI.ArcGIS.AppCore.Views;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Symbols;

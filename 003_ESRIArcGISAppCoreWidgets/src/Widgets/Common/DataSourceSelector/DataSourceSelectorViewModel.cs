@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
-using ESRI.ArcGIS.AppCore.Infrastructure.Extensions;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 using ESRI.ArcGIS.Client;

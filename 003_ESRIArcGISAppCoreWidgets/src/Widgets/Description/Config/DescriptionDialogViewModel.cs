@@ -3,7 +3,6 @@ using System.Configuration;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
-using ESRI.ArcGIS.AppCore.Widgets.Infrastructure.AppCoreHelpers;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Description.Config
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
-using ESRI.ArcGIS.AppCore.Infrastructure.Extensions;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;

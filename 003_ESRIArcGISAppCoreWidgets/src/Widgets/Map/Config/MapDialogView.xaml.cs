@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
-using ESRI.ArcGIS.AppCore.Widgets.Infrastructure.Behaviors;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
 {
