@@ -163,7 +163,7 @@ namespace LansaNix.Windows.Controls
         {
             if (Context == null)
             {
-                Context = LansaNix.DefaultViewContext;
+                Context = LansaNixLibrary.DefaultViewContext;
             }
 
             m_ViewListener = new DefaultViewListener(this);

@@ -357,7 +357,7 @@ namespace LansaNix.Windows.Forms {
         }
 
 
-        internal void FireViewCreated(View view) {
+        internal void FireViewCreated(LansaNix.View view) {
             if (ViewCreated != null) {
                 ViewCreated(view);
             }
@@ -533,7 +533,7 @@ namespace LansaNix.Windows.Forms {
         /// view's size is adopted, then the view is resized to the control, which is a no-op if the
         /// two already agree.
         /// </summary>
-        void BrowserViewControl_ViewCreated(LansaNix.Windows.Forms.View view) {
+        void BrowserViewControl_ViewCreated(LansaNix.View view) {
             if (ViewWidth != view.GetWidth() || ViewHeight != view.GetHeight()) {
                 ViewWidth = (int)view.GetWidth();
                 ViewHeight = (int)view.GetHeight();
@@ -629,7 +629,7 @@ namespace LansaNix.Windows.Forms {
 
             // Falls back to the global default context when none was assigned in the designer.
             if (Context == null) {
-                Context = LansaNix.DefaultViewContext;
+                Context = LansaNixLibrary.DefaultViewContext;
             }
             m_ViewListener = new DefaultViewListener(this);
 
