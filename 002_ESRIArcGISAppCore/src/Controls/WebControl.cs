@@ -23,6 +23,7 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 using ESRI.ArcGIS.AppCore.Resources.Localization;
 using ESRI.ArcGIS.Client;
+using static ESRI.ArcGIS.Client.IdentityManager;
 using System.Security;
 
 namespace ESRI.ArcGIS.AppCore.Controls

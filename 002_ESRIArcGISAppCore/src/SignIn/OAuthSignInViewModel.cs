@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using ESRI.ArcGIS.Client;
+using static ESRI.ArcGIS.Client.IdentityManager;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Resources.Localization;

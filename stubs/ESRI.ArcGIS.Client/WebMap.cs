@@ -1,0 +1,275 @@
+// Stand-in for the mapping runtime's web map reader: web map JSON is read into plain values; no map is built from a server.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using ESRI.ArcGIS.Client.Geometry;
+using ESRI.ArcGIS.Client.Portal;
+
+namespace ESRI.ArcGIS.Client.WebMap
+{
+    static class JsonRead
+    {
+        public static IDictionary<string, object> Parse(string json) => Geometry.Geometry.Json.DeserializeObject(json) as IDictionary<string, object>;
+        public static IDictionary<string, object> Obj(this IDictionary<string, object> d, string key) => d != null && d.TryGetValue(key, out var v) ? v as IDictionary<string, object> : null;
+        public static IEnumerable<IDictionary<string, object>> List(this IDictionary<string, object> d, string key) =>
+            d != null && d.TryGetValue(key, out var v) && v is IEnumerable e ? e.OfType<IDictionary<string, object>>() : Enumerable.Empty<IDictionary<string, object>>();
+        public static string Str(this IDictionary<string, object> d, string key) => d != null && d.TryGetValue(key, out var v) && v != null ? Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture) : null;
+        public static double Num(this IDictionary<string, object> d, string key) => d != null && d.TryGetValue(key, out var v) && v != null ? Convert.ToDouble(v) : 0;
+        public static bool? Bool(this IDictionary<string, object> d, string key) => d != null && d.TryGetValue(key, out var v) && v is bool b ? b : (bool?)null;
+    }
+
+    public class WebMap
+    {
+        IDictionary<string, object> _json;
+        public List<WebMapLayer> OperationalLayers { get; set; } = new List<WebMapLayer>();
+        public BaseMap BaseMap { get; set; } = new BaseMap();
+        public BaseMap Basemap => BaseMap;
+        public List<WebMapLayer> BaseMapLayers => BaseMap.Layers;
+        public List<Bookmark> Bookmarks { get; set; } = new List<Bookmark>();
+        public ApplicationPropertiesInfo ApplicationProperties { get; set; }
+        public WebMapServiceInfo Service { get; set; }
+        public LayerMapping MapOperationalLayers { get; } = new LayerMapping();
+
+        public object GetCustomProperty(string name) => _json != null && _json.TryGetValue(name, out var v) ? v : null;
+        public WebMapLayer FindLayer(string id) => OperationalLayers.Concat(BaseMap.Layers).FirstOrDefault(l => l.Id == id);
+        public WebMapLayer FindLayer(Layer layer) => layer == null ? null : MapOperationalLayers.Find(layer) ?? FindLayer(layer.ID);
+
+        public static WebMap FromJson(string json)
+        {
+            var d = JsonRead.Parse(json);
+            if (d == null) return null;
+            var baseMap = d.Obj("baseMap");
+            var viewing = d.Obj("applicationProperties").Obj("viewing");
+            return new WebMap
+            {
+                _json = d,
+                OperationalLayers = d.List("operationalLayers").Select(WebMapLayer.Read).ToList(),
+                BaseMap = new BaseMap { Title = baseMap.Str("title"), Layers = baseMap.List("baseMapLayers").Select(WebMapLayer.Read).ToList() },
+                Bookmarks = d.List("bookmarks").Select(b => new Bookmark { Name = b.Str("name"), Extent = Geometry.Geometry.FromDictionary(b.Obj("extent")) as Envelope }).ToList(),
+                ApplicationProperties = viewing == null ? null : new ApplicationPropertiesInfo { Viewing = new ViewingInfo { Tools = new Dictionary<string, object>(viewing) } },
+            };
+        }
+
+        public static void FromPortalItemAsync(ArcGISPortalItem item, Action<WebMap, Exception> callback) =>
+            callback(null, new InvalidOperationException("The portal has no data for item " + item?.Id));
+    }
+
+    public class LayerMapping
+    {
+        readonly List<KeyValuePair<WebMapLayer, Layer>> _pairs = new List<KeyValuePair<WebMapLayer, Layer>>();
+        public void Insert(WebMapLayer webMapLayer, Layer layer) => _pairs.Add(new KeyValuePair<WebMapLayer, Layer>(webMapLayer, layer));
+        internal WebMapLayer Find(Layer layer) => _pairs.FirstOrDefault(p => p.Value == layer).Key;
+    }
+
+    public class BaseMap
+    {
+        public string Title { get; set; }
+        public List<WebMapLayer> Layers { get; set; } = new List<WebMapLayer>();
+        public bool IsReference(Layer layer) => layer != null && Layers.Any(l => l.IsReference && l.Id == layer.ID);
+    }
+
+    public class WebMapServiceInfo
+    {
+        public List<BaseMap> Basemaps { get; set; } = new List<BaseMap>();
+    }
+
+    public class ApplicationPropertiesInfo
+    {
+        public ViewingInfo Viewing { get; set; }
+    }
+
+    public class ViewingInfo
+    {
+        public IDictionary<string, object> Tools { get; set; } = new Dictionary<string, object>();
+    }
+
+    public class WebMapLayer
+    {
+        public string Id { get; set; }
+        public string ID { get => Id; set => Id = value; }
+        public string Title { get; set; }
+        public string Url { get; set; }
+        public string LayerUrl { get => Url; set => Url = value; }
+        public string ItemId { get; set; }
+        public string LayerType { get; set; }
+        public bool IsReference { get; set; }
+        public bool ShowLegend { get; set; } = true;
+        public double MinimumScale { get; set; }
+        public double MaximumScale { get; set; }
+        public TimeSpan? RefreshInterval { get; set; }
+        public PopupInfo PopUpInfo { get; set; }
+        public LayerDefinition LayerDefinition { get; set; }
+        public FeatureFilter FeatureFilter { get; set; }
+        public List<WebMapSubLayer> SubLayers { get; set; }
+
+        public WebMapSubLayer GetSublayer(int id) => SubLayers?.FirstOrDefault(s => s.Id == id);
+        public Task<PopupInfo> GetPopupInfo(string layerId) => Task.FromResult(PopUpInfo);
+        public Task<PopupInfo> GetPopupInfo(string layerName, int sublayerId) => Task.FromResult(GetSublayer(sublayerId)?.PopupInfo ?? PopUpInfo);
+        public Task<PopupInfo> GetSublayerPopupInfo(int sublayerId) => Task.FromResult(GetSublayer(sublayerId)?.PopupInfo);
+
+        public static WebMapLayer FromJson(string json) { var d = JsonRead.Parse(json); return d == null ? null : Read(d); }
+        internal static WebMapLayer Read(IDictionary<string, object> d)
+        {
+            var filter = d.Obj("featureFilter");
+            var interval = d.Num("refreshInterval");
+            return new WebMapLayer
+            {
+                Id = d.Str("id"), Title = d.Str("title"), Url = d.Str("url"), ItemId = d.Str("itemId"), LayerType = d.Str("layerType"),
+                IsReference = d.Bool("isReference") ?? false, ShowLegend = d.Bool("showLegend") ?? true,
+                MinimumScale = d.Num("minScale"), MaximumScale = d.Num("maxScale"),
+                RefreshInterval = interval > 0 ? TimeSpan.FromMinutes(interval) : (TimeSpan?)null,
+                PopUpInfo = PopupInfo.Read(d.Obj("popupInfo")),
+                LayerDefinition = LayerDefinition.Read(d.Obj("layerDefinition")),
+                FeatureFilter = filter == null ? null : new FeatureFilter { FilterBlocks = filter.List("filterBlocks").ToList() },
+                SubLayers = d.ContainsKey("layers") ? d.List("layers").Select(s => new WebMapSubLayer
+                {
+                    Id = (int)s.Num("id"), LayerUrl = s.Str("layerUrl"), PopupInfo = PopupInfo.Read(s.Obj("popupInfo")), LayerDefinition = LayerDefinition.Read(s.Obj("layerDefinition"))
+                }).ToList() : null,
+            };
+        }
+    }
+
+    public class WebMapSubLayer
+    {
+        public int Id { get; set; }
+        public string LayerUrl { get; set; }
+        public PopupInfo PopupInfo { get; set; }
+        public LayerDefinition LayerDefinition { get; set; }
+    }
+
+    public class LayerDefinition
+    {
+        public string DefinitionExpression { get; set; }
+        public DrawingInfo DrawingInfo { get; set; }
+        internal static LayerDefinition Read(IDictionary<string, object> d)
+        {
+            var renderer = d.Obj("drawingInfo").Obj("renderer");
+            return d == null ? null : new LayerDefinition
+            {
+                DefinitionExpression = d.Str("definitionExpression"),
+                DrawingInfo = renderer == null ? null : new DrawingInfo { Renderer = new SimpleRenderer(renderer.Obj("symbol")) },
+            };
+        }
+    }
+
+    public class DrawingInfo
+    {
+        public IRenderer Renderer { get; set; }
+    }
+
+    public class SimpleRenderer : IRenderer
+    {
+        readonly IDictionary<string, object> _symbolJson;
+        Symbols.Symbol _symbol;
+        public SimpleRenderer(IDictionary<string, object> symbolJson) { _symbolJson = symbolJson; }
+        public Symbols.Symbol GetSymbol(Graphic graphic) =>
+            _symbol ?? (_symbol = _symbolJson == null ? null : Symbols.Symbol.FromJson(Geometry.Geometry.Json.Serialize(_symbolJson)));
+    }
+
+    public class FeatureFilter
+    {
+        public List<IDictionary<string, object>> FilterBlocks { get; set; } = new List<IDictionary<string, object>>();
+    }
+
+    public class PopupInfo
+    {
+        public string Title { get; set; }
+        public ObservableCollection<FieldInfo> FieldInfos { get; set; } = new ObservableCollection<FieldInfo>();
+        public bool ShowAttachments { get; set; }
+        public bool ShowGeometry { get; set; }
+        public List<MediaInfo> MediaInfos { get; set; } = new List<MediaInfo>();
+        public IEnumerable<string> GetVisibleFieldNames() => FieldInfos.Where(f => f.Visible).Select(f => f.FieldName);
+
+        internal static PopupInfo Read(IDictionary<string, object> d) => d == null ? null : new PopupInfo
+        {
+            Title = d.Str("title"),
+            ShowAttachments = d.Bool("showAttachments") ?? false,
+            FieldInfos = new ObservableCollection<FieldInfo>(d.List("fieldInfos").Select(f =>
+            {
+                var format = f.Obj("format");
+                return new FieldInfo
+                {
+                    FieldName = f.Str("fieldName"), Label = f.Str("label"), Visible = f.Bool("visible") ?? false, IsEditable = f.Bool("isEditable") ?? false,
+                    Format = format == null ? null : new FormatInfo { NumDecimalPlaces = (int)format.Num("places"), ShowDigitSeparator = format.Bool("digitSeparator"), DateFormat = format.Str("dateFormat") }
+                };
+            })),
+            MediaInfos = d.List("mediaInfos").Select(m => new MediaInfo
+            {
+                Item = new MediaItem { Title = m.Str("title"), Caption = m.Str("caption"), DisplayType = m.Str("type"), AttachmentField = m.Obj("value").Str("attachmentField"), LinkUrl = m.Obj("value").Str("linkURL") }
+            }).ToList(),
+        };
+    }
+
+    public class MediaInfo
+    {
+        public MediaItem Item { get; set; }
+    }
+
+    public class MediaItem
+    {
+        public string Title { get; set; }
+        public string Caption { get; set; }
+        public string DisplayType { get; set; }
+        public string AttachmentField { get; set; }
+        public string LinkUrl { get; set; }
+        public string GetHyperLink() => LinkUrl;
+    }
+
+    public class FieldInfo
+    {
+        public string FieldName { get; set; }
+        public string Label { get; set; }
+        public bool Visible { get; set; }
+        public bool IsEditable { get; set; }
+        public FormatInfo Format { get; set; }
+    }
+
+    public class FormatInfo
+    {
+        public string DateFormat { get; set; }
+        public int NumDecimalPlaces { get; set; }
+        public bool? ShowDigitSeparator { get; set; }
+    }
+
+    public class Bookmark
+    {
+        public string Name { get; set; }
+        public Envelope Extent { get; set; }
+    }
+
+    public class ItemInfo
+    {
+        public ArcGISPortalItem Item { get; set; }
+    }
+
+    public class GetMapCompletedEventArgs : EventArgs
+    {
+        public Map Map { get; set; }
+        public ItemInfo ItemInfo { get; set; }
+        public WebMap WebMap { get; set; }
+        public Exception Error { get; set; }
+        public object UserState { get; set; }
+    }
+
+    public class Document
+    {
+        public string ServerBaseUrl { get; set; }
+        public string BingToken { get; set; }
+        public event EventHandler<GetMapCompletedEventArgs> GetMapCompleted;
+        public void GetMapAsync(string itemId, object userToken) =>
+            GetMapCompleted?.Invoke(this, new GetMapCompletedEventArgs { Error = new InvalidOperationException("The portal has no data for item " + itemId), UserState = userToken });
+        public static bool GetIsBaseMap(Layer layer) => layer != null && layer.IsBasemap;
+    }
+
+    public class WebMapViewModel
+    {
+        public WebMap WebMap { get; private set; }
+        public ArcGISPortal Portal { get; private set; }
+        public static Task<WebMapViewModel> LoadAsync(WebMap webMap, ArcGISPortal portal, CancellationToken cancellationToken, object proxy, object credentials) =>
+            cancellationToken.IsCancellationRequested ? Task.FromCanceled<WebMapViewModel>(cancellationToken) : Task.FromResult(new WebMapViewModel { WebMap = webMap, Portal = portal });
+    }
+}
