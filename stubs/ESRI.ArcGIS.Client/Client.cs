@@ -68,7 +68,8 @@ namespace ESRI.ArcGIS.Client
         public double MinimumResolution { get; set; }
         public double MaximumResolution { get; set; } = double.PositiveInfinity;
         public bool IsBasemap { get; set; }
-        public Map Map { get; internal set; }
+        object _map;
+        public Map Map { get => (Map)_map; internal set => _map = value; }
         public bool IsInitialized { get; private set; }
         public Exception InitializationFailure { get; protected set; }
         public virtual Envelope FullExtent { get; set; }
@@ -374,6 +375,8 @@ namespace ESRI.ArcGIS.Client
             if (double.IsNaN(r) || mapPoint == null) return new Point(double.NaN, double.NaN);
             return new Point((mapPoint.X - _extent.XMin) / r, (_extent.YMax - mapPoint.Y) / r);
         }
+        public Toolkit.MapUnits GetMapUnits() =>
+            SpatialReference == null ? Toolkit.MapUnits.Undefined : SpatialReference.IsGeographic(SpatialReference) ? Toolkit.MapUnits.DecimalDegrees : Toolkit.MapUnits.Meters;
         public int GetWidthInMeters()
         {
             if (_extent == null) return 0;

@@ -16,6 +16,7 @@ namespace ESRI.ArcGIS.Client.Geometry
         public SpatialReference(string wkt) { WKT = wkt; }
         public int WKID { get; set; }
         public string WKT { get; set; }
+        public SpatialReference Clone() => new SpatialReference { WKID = WKID, WKT = WKT };
         public bool Equals(SpatialReference other) => other != null && (WKID != 0 ? WKID == other.WKID || IsWebMercator(WKID) && IsWebMercator(other.WKID) : WKT == other.WKT);
         internal static bool IsWebMercator(int wkid) => wkid == 102100 || wkid == 3857 || wkid == 102113;
         internal static bool IsGeographic(SpatialReference sr) => sr != null && (sr.WKID == 4326 || sr.WKID == 4269 || sr.WKID == 4267);

@@ -186,6 +186,7 @@ namespace ESRI.ArcGIS.Client.Portal
         public bool CanSharePublic { get; set; }
         public bool? CanShareBingPublic { get; set; }
         public string BasemapGalleryGroupQuery { get; set; }
+        public WebMap.BaseMap DefaultBaseMap { get; set; }
         public HelperServices HelperServices { get; set; }
         public Task<HelperServicesResult> GetHelperServicesTaskAsync() => Empty.Task(new HelperServicesResult());
         public void SearchFeaturedItemsAsync(SearchParameters parameters, Action<SearchResultInfo<ArcGISPortalItem>, Exception> callback) => Empty.Answer(callback, new SearchResultInfo<ArcGISPortalItem>());
@@ -202,6 +203,7 @@ namespace ESRI.ArcGIS.Client.Portal
         public string Url { get; set; }
         public string InfoUrl { get; set; }
         public string Owner { get; set; }
+        public double AvgRating { get; set; }
         public string FolderId { get; set; }
         public ArcGISPortalUser User { get; set; }
         public PortalAccess Access { get; set; }

@@ -266,7 +266,7 @@ namespace ESRI.ArcGIS.Client.Geometry
             lon = Math.Min(lon + 180, 359.999999); lat = Math.Min(lat + 90, 179.999999);
             int lonT = (int)(lon / 15), latT = (int)(lat / 15), lonD = (int)(lon % 15), latD = (int)(lat % 15);
             precision = Math.Max(0, Math.Min(5, precision));
-            string Minutes(double v) { double mins = (v - Math.Floor(v)) * 60; return precision < 2 ? "" : ((int)(mins * Math.Pow(10, precision - 2))).ToString("D" + precision, Inv); }
+            string Minutes(double v) { double mins = (v - Math.Floor(v)) * 60; return precision < 2 ? "" : ((int)Math.Floor(mins * Math.Pow(10, precision - 2) + 1e-6)).ToString("D" + precision, Inv); }
             string sp = addSpaces ? " " : "";
             string result = "" + Letters24[lonT] + "ABCDEFGHJKLM"[latT] + sp + Letters24[lonD] + Letters24[latD];
             return precision < 2 ? result : result + sp + Minutes(lon) + sp + Minutes(lat);
