@@ -37,7 +37,6 @@ namespace ESRI.ArcGIS.Client
         public bool Selected { get => _selected; set => Set(ref _selected, value); }
         public IDictionary<string, object> Attributes { get; } = new Dictionary<string, object>();
         public void Select() => Selected = true;
-        public void UnSelect() => Selected = false;
         public int GetZIndex() => _zIndex;
         public void SetZIndex(int value) => _zIndex = value;
         public void AnimatePosition(MapPoint position) { if (position != null) Geometry = position.Clone(); }
@@ -72,15 +71,13 @@ namespace ESRI.ArcGIS.Client
         public Map Map { get => (Map)_map; internal set => _map = value; }
         public bool IsInitialized { get; private set; }
         public Exception InitializationFailure { get; protected set; }
-        public virtual Envelope FullExtent { get; set; }
         public virtual SpatialReference SpatialReference { get; set; }
         public event EventHandler<EventArgs> Initialized;
-        public event EventHandler<EventArgs> InitializationFailed;
-        public virtual void Initialize()
+        public void Initialize()
         {
             if (IsInitialized) return;
             IsInitialized = true;
-            (InitializationFailure == null ? Initialized : InitializationFailed)?.Invoke(this, EventArgs.Empty);
+            if (InitializationFailure == null) Initialized?.Invoke(this, EventArgs.Empty);
         }
         public bool IsFeatureLayer() => this is FeatureLayer;
         public static bool GetIsInfoLayer(Layer layer) => false;
@@ -118,7 +115,6 @@ namespace ESRI.ArcGIS.Client
         public GraphicCollection Graphics { get; set; } = new GraphicCollection();
         public IRenderer Renderer { get; set; }
         public IEnumerable<Graphic> SelectedGraphics => Graphics.Where(g => g.Selected);
-        public int SelectionCount => SelectedGraphics.Count();
         public void ClearGraphics() => Graphics.Clear();
         public void ClearSelection() { foreach (var g in Graphics) g.Selected = false; }
         public void Refresh() { }
@@ -195,7 +191,6 @@ namespace ESRI.ArcGIS.Client
 
     public class Lod
     {
-        public int Level { get; set; }
         public double Resolution { get; set; }
         public double Scale { get; set; }
     }
@@ -272,7 +267,6 @@ namespace ESRI.ArcGIS.Client
         public FieldType Type { get; set; }
         public int Length { get; set; }
         public bool Editable { get; set; }
-        public bool Nullable { get; set; }
         public Domain Domain { get; set; }
         public string GetDisplayName() => string.IsNullOrEmpty(Alias) ? Name : Alias;
         public bool IsEditable() => Editable && Type != FieldType.OID && Type != FieldType.GlobalID;

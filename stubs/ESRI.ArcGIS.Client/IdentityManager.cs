@@ -93,23 +93,20 @@ namespace ESRI.ArcGIS.Client
             public string ClientId { get; set; }
         }
 
-        readonly List<Credential> _credentials = new List<Credential>();
-
         public static IdentityManager Current { get; } = new IdentityManager();
         public Action<CredentialRequestInfos, Action<Credential, Exception>, GenerateTokenOptions> ChallengeMethodEx { get; set; }
         public CredentialOptions RefreshCredentialOptions { get; set; }
         public GenerateTokenOptions GenerateTokenOptions { get; set; }
         public event EventHandler<OAuthChallengeEventArgs> OAuthChallenge;
 
-        public void AddCredential(Credential credential) { if (credential != null && !_credentials.Contains(credential)) _credentials.Add(credential); }
-        public void RemoveCredential(Credential credential) => _credentials.Remove(credential);
-        public Credential FindCredential(ServerInfo serverInfo) => serverInfo == null ? null : FindCredential(serverInfo.ServerUrl);
-        Credential FindCredential(string url) => _credentials.LastOrDefault(c => url != null && (c.ServerInfo?.ServerUrl ?? c.Url) is string s && url.StartsWith(s, StringComparison.OrdinalIgnoreCase));
-        public Credential FindChallenge(ServerInfo serverInfo) => FindCredential(serverInfo) ?? new Credential { ServerInfo = serverInfo, Url = serverInfo?.ServerUrl };
-        public string GetAuthenticationType(string url) => FindCredential(url)?.Credentials != null ? "Negotiate" : null;
+        // No credential is ever obtained here (no token service answers), so none is held.
+        public void RemoveCredential(Credential credential) { }
+        public Credential FindCredential(ServerInfo serverInfo) => null;
+        public Credential FindChallenge(ServerInfo serverInfo) => new Credential { ServerInfo = serverInfo, Url = serverInfo?.ServerUrl };
+        public string GetAuthenticationType(string url) => null;
         public Task<ServerInfo> GetServerInfoAsync(string url) => Task.FromResult(new ServerInfo(url, false) { TokenServiceUrl = url, OwningSystemUrl = url });
-        public Task<Credential> GetCredentialAsync(ServerInfo serverInfo, bool useOAuth, GenerateTokenOptions options = null) => Task.FromResult(FindCredential(serverInfo));
-        public Task<Credential> GetCredentialTaskAsync(CredentialRequestInfos infos, bool useOAuth, GenerateTokenOptions options) => Task.FromResult(FindCredential(infos?.Url));
+        public Task<Credential> GetCredentialAsync(ServerInfo serverInfo, bool useOAuth, GenerateTokenOptions options = null) => Task.FromResult<Credential>(null);
+        public Task<Credential> GetCredentialTaskAsync(CredentialRequestInfos infos, bool useOAuth, GenerateTokenOptions options) => Task.FromResult<Credential>(null);
         public Task<Credential> GenerateCredentialAsync(string userName, string password, string url, GenerateTokenOptions options) => Task.FromResult<Credential>(null);
         public Task<Credential> GenerateCredentialTaskAsync(string url, string userName, string password, GenerateTokenOptions options) => Task.FromResult<Credential>(null);
         public Task<OAuthResponse> GenerateCredentialWithOAuthAsync(OAuthClientInfo info) => Task.FromResult<OAuthResponse>(null);

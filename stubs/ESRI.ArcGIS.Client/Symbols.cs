@@ -34,11 +34,7 @@ namespace ESRI.ArcGIS.Client.Symbols
         }
     }
 
-    public class MarkerSymbol : Symbol
-    {
-        public double OffsetX { get; set; }
-        public double OffsetY { get; set; }
-    }
+    public class MarkerSymbol : Symbol { }
 
     public class SimpleMarkerSymbol : MarkerSymbol
     {
@@ -75,8 +71,6 @@ namespace ESRI.ArcGIS.Client.Symbols
         public Brush Foreground { get; set; }
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; }
-        public double OffsetX { get; set; }
-        public double OffsetY { get; set; }
     }
 
     public class PictureMarkerSymbol : MarkerSymbol

@@ -43,12 +43,7 @@ namespace ESRI.ArcGIS.Client.Tasks
         public StatisticType StatisticType { get; set; }
     }
 
-    public class RelationshipQuery
-    {
-        public int RelationshipId { get; set; }
-        public IEnumerable<int> ObjectIds { get; set; }
-        public OutFields OutFields { get; set; } = new OutFields();
-    }
+    public class RelationshipQuery { }
 
     public class OutFields : List<string> { }
 
@@ -74,8 +69,6 @@ namespace ESRI.ArcGIS.Client.Tasks
         public IList<Graphic> Features { get; set; } = new List<Graphic>();
         public GeometryType GeometryType { get; set; }
         public SpatialReference SpatialReference { get; set; }
-        public string ObjectIdFieldName { get; set; }
-        public string DisplayFieldName { get; set; }
         public List<Field> Fields { get; set; }
         public IEnumerator<Graphic> GetEnumerator() => Features.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
@@ -109,7 +102,6 @@ namespace ESRI.ArcGIS.Client.Tasks
         protected TaskBase(string url) { Url = url; }
         public string Url { get; set; }
         public string Token { get; set; }
-        public string ProxyURL { get; set; }
         public bool DisableClientCaching { get; set; }
         public IDictionary<string, string> CustomParameters { get; } = new Dictionary<string, string>();
         protected static Task<T> Answer<T>(T value, CancellationToken token) =>

@@ -95,7 +95,6 @@ namespace ESRI.ArcGIS.Client.WebMap
         public string Url { get; set; }
         public string LayerUrl { get => Url; set => Url = value; }
         public string ItemId { get; set; }
-        public string LayerType { get; set; }
         public bool IsReference { get; set; }
         public bool ShowLegend { get; set; } = true;
         public double MinimumScale { get; set; }
@@ -118,7 +117,7 @@ namespace ESRI.ArcGIS.Client.WebMap
             var interval = d.Num("refreshInterval");
             return new WebMapLayer
             {
-                Id = d.Str("id"), Title = d.Str("title"), Url = d.Str("url"), ItemId = d.Str("itemId"), LayerType = d.Str("layerType"),
+                Id = d.Str("id"), Title = d.Str("title"), Url = d.Str("url"), ItemId = d.Str("itemId"),
                 IsReference = d.Bool("isReference") ?? false, ShowLegend = d.Bool("showLegend") ?? true,
                 MinimumScale = d.Num("minScale"), MaximumScale = d.Num("maxScale"),
                 RefreshInterval = interval > 0 ? TimeSpan.FromMinutes(interval) : (TimeSpan?)null,
@@ -215,7 +214,7 @@ namespace ESRI.ArcGIS.Client.WebMap
         public string Caption { get; set; }
         public string DisplayType { get; set; }
         public string AttachmentField { get; set; }
-        public string LinkUrl { get; set; }
+        internal string LinkUrl { get; set; }
         public string GetHyperLink() => LinkUrl;
     }
 
