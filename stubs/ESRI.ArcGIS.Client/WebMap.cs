@@ -177,6 +177,7 @@ namespace ESRI.ArcGIS.Client.WebMap
     public class PopupInfo
     {
         public string Title { get; set; }
+        public string Description { get; set; }
         public ObservableCollection<FieldInfo> FieldInfos { get; set; } = new ObservableCollection<FieldInfo>();
         public bool ShowAttachments { get; set; }
         public bool ShowGeometry { get; set; }
@@ -186,6 +187,7 @@ namespace ESRI.ArcGIS.Client.WebMap
         internal static PopupInfo Read(IDictionary<string, object> d) => d == null ? null : new PopupInfo
         {
             Title = d.Str("title"),
+            Description = d.Str("description"),
             ShowAttachments = d.Bool("showAttachments") ?? false,
             FieldInfos = new ObservableCollection<FieldInfo>(d.List("fieldInfos").Select(f =>
             {
