@@ -158,10 +158,11 @@ namespace ESRI.ArcGIS.Client
         public Field FindField(string name) => LayerInfo?.Fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
         public Graphic FindGraphic(object graphicOrId)
         {
-            var oidField = LayerInfo?.ObjectIdField;
-            object id = graphicOrId is Graphic g ? (oidField != null && g.Attributes.TryGetValue(oidField, out var v) ? v : null) : graphicOrId;
             if (graphicOrId is Graphic same && Graphics.Contains(same)) return same;
-            return id == null ? null : Graphics.FirstOrDefault(x => x.Attributes.TryGetValue(oidField, out var o) && Equals(Convert.ToString(o), Convert.ToString(id)));
+            var oidField = LayerInfo?.ObjectIdField;
+            if (oidField == null) return null;
+            object id = graphicOrId is Graphic g ? (g.Attributes.TryGetValue(oidField, out var v) ? v : null) : graphicOrId;
+            return id == null ? null : Graphics.FirstOrDefault(x => x.Attributes.TryGetValue(oidField, out var o) && Convert.ToString(o) == Convert.ToString(id));
         }
         public Task<IList<Graphic>> FindGraphicsAsync(Geometry.Geometry geometry, CancellationToken cancellationToken)
         {

@@ -1,8 +1,7 @@
-// Stand-in for the mapping runtime's identity manager and web client: credentials are kept; no token service answers.
+// Stand-in for the mapping runtime's identity manager, licence check and web client: no token service answers; the web client makes plain HTTP requests.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Cache;
 using System.Security;
