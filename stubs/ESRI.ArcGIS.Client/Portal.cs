@@ -95,7 +95,7 @@ namespace ESRI.ArcGIS.Client.Portal
 
     public class PortalInitializeResult
     {
-        public static PortalInitializeResult Default { get; } = new PortalInitializeResult { Access = PortalAccess.SignIn };
+        public static PortalInitializeResult Default { get; } = new PortalInitializeResult();
         public PortalAccess Access { get; set; }
         public IdentityManager.Credential Credential { get; set; }
         public string HomeUrl { get; set; }
