@@ -7,6 +7,8 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ESRI.ArcGIS.AppCore")]
+
 namespace ESRI.ArcGIS.Client.Portal
 {
     public enum ItemType
@@ -58,7 +60,8 @@ namespace ESRI.ArcGIS.Client.Portal
     public enum PortalUnits { None, Metric, English }
     public enum UserRole { User, Publisher, Administrator, OrganizationPublisher = Publisher, OrganizationAdmin = Administrator }
 
-    public class Resources
+    // Reached from part 002 only: part 005 resolves its own Resources.Localization through the same using line.
+    internal class Resources
     {
         public static Resources Current { get; } = new Resources();
         public CultureInfo CurrentLocale { get; set; }
@@ -137,7 +140,7 @@ namespace ESRI.ArcGIS.Client.Portal
         public Dictionary<string, object> HelperServices { get; set; } = new Dictionary<string, object>();
     }
 
-    static class Empty
+    static class EmptyPortal
     {
         public static void Answer<T>(Action<T, Exception> callback, T value) => callback?.Invoke(value, null);
         public static Task<T> Task<T>(T value) => System.Threading.Tasks.Task.FromResult(value);
@@ -155,18 +158,18 @@ namespace ESRI.ArcGIS.Client.Portal
         {
             Url = url;
             ArcGISPortalInfo = new ArcGISPortalInfo { ArcGISPortal = this, PortalHostname = Uri.TryCreate(url, UriKind.Absolute, out var u) ? u.Host : "" };
-            return Empty.Task(new PortalInitializeResult { Access = PortalAccess.Anonymous });
+            return EmptyPortal.Task(new PortalInitializeResult { Access = PortalAccess.Anonymous });
         }
-        public void SearchItemsAsync(SearchParameters parameters, Action<SearchResultInfo<ArcGISPortalItem>, Exception> callback) => Empty.Answer(callback, new SearchResultInfo<ArcGISPortalItem>());
-        public void SearchGroupsAsync(SearchParameters parameters, Action<SearchResultInfo<ArcGISPortalGroup>, Exception> callback) => Empty.Answer(callback, new SearchResultInfo<ArcGISPortalGroup>());
-        public Task<PortalTaskResult<ArcGISPortalItem>> GetPortalItemTaskAsync(string itemId) => Empty.Task(new PortalTaskResult<ArcGISPortalItem>());
-        public Task<ArcGISPortalItem> GetArcGISPortalItemTaskAsync(string itemId) => Empty.Task<ArcGISPortalItem>(null);
-        public Task<PortalTaskResult<ArcGISPortalUser>> GetPortalUserTaskAsync(string userName) => Empty.Task(new PortalTaskResult<ArcGISPortalUser>());
-        public Task<PortalTaskResult<ArcGISPortalFolder>> CreateFolderTaskAsync(string folderName) => Empty.Task(new PortalTaskResult<ArcGISPortalFolder>());
-        public Task<bool> DeleteItemTaskAsync(ArcGISPortalItem item) => Empty.Task(false);
-        public Task<bool> DeleteFolderTaskAsync(string folderId) => Empty.Task(false);
+        public void SearchItemsAsync(SearchParameters parameters, Action<SearchResultInfo<ArcGISPortalItem>, Exception> callback) => EmptyPortal.Answer(callback, new SearchResultInfo<ArcGISPortalItem>());
+        public void SearchGroupsAsync(SearchParameters parameters, Action<SearchResultInfo<ArcGISPortalGroup>, Exception> callback) => EmptyPortal.Answer(callback, new SearchResultInfo<ArcGISPortalGroup>());
+        public Task<PortalTaskResult<ArcGISPortalItem>> GetPortalItemTaskAsync(string itemId) => EmptyPortal.Task(new PortalTaskResult<ArcGISPortalItem>());
+        public Task<ArcGISPortalItem> GetArcGISPortalItemTaskAsync(string itemId) => EmptyPortal.Task<ArcGISPortalItem>(null);
+        public Task<PortalTaskResult<ArcGISPortalUser>> GetPortalUserTaskAsync(string userName) => EmptyPortal.Task(new PortalTaskResult<ArcGISPortalUser>());
+        public Task<PortalTaskResult<ArcGISPortalFolder>> CreateFolderTaskAsync(string folderName) => EmptyPortal.Task(new PortalTaskResult<ArcGISPortalFolder>());
+        public Task<bool> DeleteItemTaskAsync(ArcGISPortalItem item) => EmptyPortal.Task(false);
+        public Task<bool> DeleteFolderTaskAsync(string folderId) => EmptyPortal.Task(false);
         public Task<PortalTaskResult<ArcGISPortalItem>> AddItemTaskAsync(ItemType type, string folderId, string content, string title, string tags, string snippet, string description,
-            Stream file, string fileName, MemoryStream thumbnail, string typeKeywords) => Empty.Task(new PortalTaskResult<ArcGISPortalItem>());
+            Stream file, string fileName, MemoryStream thumbnail, string typeKeywords) => EmptyPortal.Task(new PortalTaskResult<ArcGISPortalItem>());
     }
 
     public class ArcGISPortalInfo
@@ -188,8 +191,8 @@ namespace ESRI.ArcGIS.Client.Portal
         public string BasemapGalleryGroupQuery { get; set; }
         public WebMap.BaseMap DefaultBaseMap { get; set; }
         public HelperServices HelperServices { get; set; }
-        public Task<HelperServicesResult> GetHelperServicesTaskAsync() => Empty.Task(new HelperServicesResult());
-        public void SearchFeaturedItemsAsync(SearchParameters parameters, Action<SearchResultInfo<ArcGISPortalItem>, Exception> callback) => Empty.Answer(callback, new SearchResultInfo<ArcGISPortalItem>());
+        public Task<HelperServicesResult> GetHelperServicesTaskAsync() => EmptyPortal.Task(new HelperServicesResult());
+        public void SearchFeaturedItemsAsync(SearchParameters parameters, Action<SearchResultInfo<ArcGISPortalItem>, Exception> callback) => EmptyPortal.Answer(callback, new SearchResultInfo<ArcGISPortalItem>());
     }
 
     public class ArcGISPortalItem
@@ -215,15 +218,15 @@ namespace ESRI.ArcGIS.Client.Portal
         public IEnumerable<string> TypeKeywords { get; set; } = new List<string>();
         public Stream Thumbnail { get; set; }
         public string ThumbnailFilePath { get; set; }
-        public void InitializeAsync(string itemId, Action<ArcGISPortalItem, Exception> callback) => Empty.Answer<ArcGISPortalItem>(callback, null);
-        public void GetItemDataAsync(string outputFormat, Action<Stream, Exception> callback) => Empty.Answer<Stream>(callback, null);
-        public void GetCommentsAsync(Action<IEnumerable<ArcGISPortalComment>, Exception> callback) => Empty.Answer(callback, Enumerable.Empty<ArcGISPortalComment>());
-        public void GetSharingInfoAsync(Action<ArcGISPortalSharingInfo, Exception> callback) => Empty.Answer(callback, new ArcGISPortalSharingInfo());
-        public Task<bool> RemoveItemAsync() => Empty.Task(false);
-        public Task<bool> RemoveCommentAsync(string commentId) => Empty.Task(false);
-        public Task DeleteTaskAsync() => Empty.Task(false);
-        public Task<ShareResult> ShareTaskAsync(IEnumerable<string> groupIds) => Empty.Task(new ShareResult { NotSharedWith = groupIds?.ToList() });
-        public Task<ShareResult> UnshareTaskAsync(IEnumerable<string> groupIds) => Empty.Task(new ShareResult { NotUnsharedFrom = groupIds?.ToList() });
+        public void InitializeAsync(string itemId, Action<ArcGISPortalItem, Exception> callback) => EmptyPortal.Answer<ArcGISPortalItem>(callback, null);
+        public void GetItemDataAsync(string outputFormat, Action<Stream, Exception> callback) => EmptyPortal.Answer<Stream>(callback, null);
+        public void GetCommentsAsync(Action<IEnumerable<ArcGISPortalComment>, Exception> callback) => EmptyPortal.Answer(callback, Enumerable.Empty<ArcGISPortalComment>());
+        public void GetSharingInfoAsync(Action<ArcGISPortalSharingInfo, Exception> callback) => EmptyPortal.Answer(callback, new ArcGISPortalSharingInfo());
+        public Task<bool> RemoveItemAsync() => EmptyPortal.Task(false);
+        public Task<bool> RemoveCommentAsync(string commentId) => EmptyPortal.Task(false);
+        public Task DeleteTaskAsync() => EmptyPortal.Task(false);
+        public Task<ShareResult> ShareTaskAsync(IEnumerable<string> groupIds) => EmptyPortal.Task(new ShareResult { NotSharedWith = groupIds?.ToList() });
+        public Task<ShareResult> UnshareTaskAsync(IEnumerable<string> groupIds) => EmptyPortal.Task(new ShareResult { NotUnsharedFrom = groupIds?.ToList() });
     }
 
     public class ArcGISPortalUser
@@ -235,17 +238,17 @@ namespace ESRI.ArcGIS.Client.Portal
         public PortalUnits Units { get; set; }
         public string Culture { get; set; }
         public IEnumerable<ArcGISPortalFolder> Folders { get; set; } = new List<ArcGISPortalFolder>();
-        public void InitializeAsync(string userName, Action<ArcGISPortalUser, Exception> callback) => Empty.Answer<ArcGISPortalUser>(callback, null);
-        public void GetItemsAsync(Action<IEnumerable<ArcGISPortalItem>, Exception> callback) => Empty.Answer(callback, Enumerable.Empty<ArcGISPortalItem>());
-        public void GetFoldersAsync(Action<IEnumerable<ArcGISPortalFolder>, Exception> callback) => Empty.Answer(callback, Folders);
-        public void GetGroupsAsync(Action<IEnumerable<ArcGISPortalGroup>, Exception> callback) => Empty.Answer(callback, Enumerable.Empty<ArcGISPortalGroup>());
-        public void GetUserTagsAsync(Action<IEnumerable<ArcGISPortalUserTag>, Exception> callback) => Empty.Answer(callback, Enumerable.Empty<ArcGISPortalUserTag>());
-        public Task<bool> UpdateItemFileTaskAsync(string folderId, string itemId, ItemProperties properties, string content, string fileName, string thumbnailFilePath, MemoryStream thumbnail) => Empty.Task(false);
-        public Task<bool> UpdateItemContentTaskAsync(string itemId, string content, int width, int height, string extent, string typeKeywords, string tags, Stream thumbnail, string thumbnailFilePath, string text) => Empty.Task(false);
-        public Task<bool> ShareItemTaskAsync(string itemId, bool everyone, bool organization, string[] groupIds) => Empty.Task(false);
-        public Task<bool> ShareItemTaskAsync(string itemId, string groupId) => Empty.Task(false);
-        public Task<bool> UnshareItemTaskAsync(string itemId, string[] groupIds) => Empty.Task(false);
-        public Task<bool> UnshareItemTaskAsync(string itemId, string groupId) => Empty.Task(false);
+        public void InitializeAsync(string userName, Action<ArcGISPortalUser, Exception> callback) => EmptyPortal.Answer<ArcGISPortalUser>(callback, null);
+        public void GetItemsAsync(Action<IEnumerable<ArcGISPortalItem>, Exception> callback) => EmptyPortal.Answer(callback, Enumerable.Empty<ArcGISPortalItem>());
+        public void GetFoldersAsync(Action<IEnumerable<ArcGISPortalFolder>, Exception> callback) => EmptyPortal.Answer(callback, Folders);
+        public void GetGroupsAsync(Action<IEnumerable<ArcGISPortalGroup>, Exception> callback) => EmptyPortal.Answer(callback, Enumerable.Empty<ArcGISPortalGroup>());
+        public void GetUserTagsAsync(Action<IEnumerable<ArcGISPortalUserTag>, Exception> callback) => EmptyPortal.Answer(callback, Enumerable.Empty<ArcGISPortalUserTag>());
+        public Task<bool> UpdateItemFileTaskAsync(string folderId, string itemId, ItemProperties properties, string content, string fileName, string thumbnailFilePath, MemoryStream thumbnail) => EmptyPortal.Task(false);
+        public Task<bool> UpdateItemContentTaskAsync(string itemId, string content, int width, int height, string extent, string typeKeywords, string tags, Stream thumbnail, string thumbnailFilePath, string text) => EmptyPortal.Task(false);
+        public Task<bool> ShareItemTaskAsync(string itemId, bool everyone, bool organization, string[] groupIds) => EmptyPortal.Task(false);
+        public Task<bool> ShareItemTaskAsync(string itemId, string groupId) => EmptyPortal.Task(false);
+        public Task<bool> UnshareItemTaskAsync(string itemId, string[] groupIds) => EmptyPortal.Task(false);
+        public Task<bool> UnshareItemTaskAsync(string itemId, string groupId) => EmptyPortal.Task(false);
     }
 
     public class ArcGISPortalFolder
@@ -256,8 +259,8 @@ namespace ESRI.ArcGIS.Client.Portal
         public string Id { get; set; }
         public string Title { get; set; }
         public DateTime CreationDate { get; set; }
-        public void InitializeAsync(string folderId, Action<ArcGISPortalFolder, Exception> callback) => Empty.Answer<ArcGISPortalFolder>(callback, null);
-        public void GetItemsAsync(Action<IEnumerable<ArcGISPortalItem>, Exception> callback) => Empty.Answer(callback, Enumerable.Empty<ArcGISPortalItem>());
+        public void InitializeAsync(string folderId, Action<ArcGISPortalFolder, Exception> callback) => EmptyPortal.Answer<ArcGISPortalFolder>(callback, null);
+        public void GetItemsAsync(Action<IEnumerable<ArcGISPortalItem>, Exception> callback) => EmptyPortal.Answer(callback, Enumerable.Empty<ArcGISPortalItem>());
     }
 
     public class ArcGISPortalGroup
