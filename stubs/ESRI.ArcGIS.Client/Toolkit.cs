@@ -15,7 +15,6 @@ namespace ESRI.ArcGIS.Client.Toolkit.Primitives
 {
     public class LegendItemViewModel
     {
-        public string Label { get; set; }
         public object Tag { get; set; }
     }
 
