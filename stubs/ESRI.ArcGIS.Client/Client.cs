@@ -85,7 +85,6 @@ namespace ESRI.ArcGIS.Client
 
     public class LayerCollection : ObservableCollection<Layer>
     {
-        public Layer this[string id] => this.FirstOrDefault(l => l.ID == id);
         public IEnumerable<Layer> EnumerateLeaves() => GroupLayerBase.EnumerateLeaves(this);
         public event EventHandler LayersInitialized;
         protected override void InsertItem(int index, Layer item)
@@ -134,7 +133,7 @@ namespace ESRI.ArcGIS.Client
 
     public class FeatureLayer : GraphicsLayer
     {
-        public enum QueryMode { Snapshot, OnDemand, SelectionOnly }
+        public enum QueryMode { Snapshot, OnDemand }
         object _mapTip, _selectionColor;
         public string Url { get; set; }
         public string ServiceUri => Url;
@@ -261,7 +260,7 @@ namespace ESRI.ArcGIS.Client
 
     public class Field
     {
-        public enum FieldType { Unknown, SmallInteger, Integer, Single, Double, String, Date, OID, Geometry, Blob, Raster, GUID, GlobalID, XML }
+        public enum FieldType { Unknown, SmallInteger, Integer, Single, Double, String, Date, OID, GUID, GlobalID }
         public string Name { get; set; }
         public string FieldName => Name;
         public string Alias { get; set; }

@@ -55,7 +55,7 @@ namespace ESRI.ArcGIS.Client.Portal
 
     public enum QuerySortOrder { Ascending, Descending, asc = Ascending, Asc = Ascending, desc = Descending }
     public enum QuerySortField { Relevance, Title, Name, Created, Modified, ModificationDate, Date, Popularity, Rating, NumberOfComments, none = Relevance, title = Title, modified = Modified, numViews = Popularity, views = Popularity, avgRating = Rating, numComments = NumberOfComments }
-    public enum PortalMode { Online, MultiTenant, SingleTenant, PrivateArcGIS = SingleTenant }
+    public enum PortalMode { Online, MultiTenant, PrivateArcGIS }
     public enum PortalAccess { Public, Org, Shared, Private, Anonymous, ReadOnly, SignIn }
     public enum PortalUnits { None, Metric, English }
     public enum UserRole { User, Publisher, Administrator, OrganizationPublisher = Publisher, OrganizationAdmin = Administrator }

@@ -44,7 +44,7 @@ namespace ESRI.ArcGIS.Client.Projection
 namespace ESRI.ArcGIS.Client.Geometry
 {
     public enum UtmConversionMode { None, NorthSouthIndicators }
-    public enum MgrsConversionMode { Automatic, New180InZone01, New180InZone60, Old180InZone01, Old180InZone60 }
+    public enum MgrsConversionMode { Automatic, New180InZone01 }
     public enum GarsConversionMode { LowerLeft, Center }
 
     public static class Geodesic

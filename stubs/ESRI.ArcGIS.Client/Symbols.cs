@@ -38,7 +38,7 @@ namespace ESRI.ArcGIS.Client.Symbols
 
     public class SimpleMarkerSymbol : MarkerSymbol
     {
-        public enum SimpleMarkerStyle { Circle, Square, Diamond, Triangle, Cross, X }
+        public enum SimpleMarkerStyle { Circle }
         public Brush Color { get; set; }
         public double Size { get; set; }
         public SimpleMarkerStyle Style { get; set; }
@@ -50,11 +50,7 @@ namespace ESRI.ArcGIS.Client.Symbols
         public double Width { get; set; }
     }
 
-    public class SimpleLineSymbol : LineSymbol
-    {
-        public enum LineStyle { Solid, Dash, DashDot, DashDotDot, Dot, Null }
-        public LineStyle Style { get; set; }
-    }
+    public class SimpleLineSymbol : LineSymbol { }
 
     public class FillSymbol : Symbol
     {

@@ -10,8 +10,8 @@ namespace ESRI.ArcGIS.Client.Tasks
 {
     public enum GeometryType { Unknown, Point, MultiPoint, Polyline, Polygon, Envelope }
     public enum SortOrder { Ascending, Descending }
-    public enum SpatialRelationship { esriSpatialRelIntersects, esriSpatialRelContains, esriSpatialRelCrosses, esriSpatialRelEnvelopeIntersects, esriSpatialRelOverlaps, esriSpatialRelTouches, esriSpatialRelWithin }
-    public enum StatisticType { Count, Sum, Min, Max, Average, StandardDeviation, Variance }
+    public enum SpatialRelationship { esriSpatialRelIntersects }
+    public enum StatisticType { Count, Sum, Min, Max, Average, StandardDeviation }
 
     public class OrderByField
     {
