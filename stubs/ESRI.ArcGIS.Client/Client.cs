@@ -85,6 +85,7 @@ namespace ESRI.ArcGIS.Client
 
     public class LayerCollection : ObservableCollection<Layer>
     {
+        public Layer this[string id] => this.FirstOrDefault(l => l.ID == id);
         public IEnumerable<Layer> EnumerateLeaves() => GroupLayerBase.EnumerateLeaves(this);
         public event EventHandler LayersInitialized;
         protected override void InsertItem(int index, Layer item)
