@@ -1,0 +1,8 @@
+namespace ESRI.ArcGIS.AppCore.Infrastructure.Framework
+{
+    public interface IScreen
+    {
+        void Activate();
+        void Deactivate();
+    }
+}
