@@ -1,0 +1,9 @@
+namespace ESRI.ArcGIS.AppCore.Controls
+{
+    public enum TransitionType
+    {
+        None,
+        SlideLeft,
+        SlideRight
+    }
+}

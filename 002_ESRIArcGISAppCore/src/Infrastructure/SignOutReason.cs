@@ -1,0 +1,7 @@
+namespace ESRI.ArcGIS.AppCore.Infrastructure
+{
+    public enum SignOutReason
+    {
+        Default
+    }
+}

@@ -1,0 +1,10 @@
+namespace ESRI.ArcGIS.AppCore.Mapping.MapTools.Measure
+{
+    public enum MeasureType
+    {
+        None,
+        Point,
+        Distance,
+        Area
+    }
+}
