@@ -31,7 +31,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     /// Returns at once for data sources not offered for selection; the existing selection is
     /// cleared before the given ids are applied.
     /// </summary>
-    public async void SelectFeatures(FeatureSelectionDataSource dataSource, IEnumerable<int> objectIds)
+    public async void SelectGraphics(FeatureSelectionDataSource dataSource, IEnumerable<int> objectIds)
     {
       if (!ProvidedSelectionDataSources.Contains(dataSource))
         return;
