@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Tasks;
@@ -36,6 +37,16 @@ namespace ESRI.ArcGIS.AppCore.Widgets
     public override PopupInfo PopupInfo
     {
       get { return _popupInfo; }
+    }
+
+    public override Task<QueryResult> ExecuteQuery(Query query = null)
+    {
+      return ExecuteFeatureLayerQuery(null, query);
+    }
+
+    public override Task<QueryResult> ExecuteQueryStatistic(Statistic statistic, Query query)
+    {
+      return ExecuteFeatureLayerQueryStatistic(statistic, query);
     }
 
     #endregion DataSource

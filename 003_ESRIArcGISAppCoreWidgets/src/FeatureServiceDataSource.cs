@@ -77,7 +77,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                 return true;
         }
 
-        public override async Task<QueryResult> ExecuteQuery(ESRI.ArcGIS.AppCore.Widgets.Models.Query queryIn = null)
+        public override async Task<QueryResult> ExecuteQuery(Query queryIn = null)
         {
             var success = await this.Repair();
             if (!success)
@@ -99,7 +99,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
             return await ExecuteFeatureLayerQuery(null, queryIn, filter);
         }
         
-        public override async Task<QueryResult> ExecuteQueryStatistic(Statistic statistic, ESRI.ArcGIS.AppCore.Widgets.Models.Query queryIn)
+        public override async Task<QueryResult> ExecuteQueryStatistic(Statistic statistic, Query queryIn)
         {
             var success = await this.Repair();
             if (!success)
@@ -119,7 +119,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
             return await ExecuteFeatureLayerQueryStatistic(statistic, queryIn, filter);
         }
         
-        public override async Task<QueryResult> ExecuteQueryObjectIDs(int[] objectIDs, ESRI.ArcGIS.AppCore.Widgets.Models.Query queryIn)
+        public override async Task<QueryResult> ExecuteQueryObjectIDs(int[] objectIDs, Query queryIn)
         {
             // Unlike the other queries, no repair is attempted and the saved filter is not
             // applied. A broken source is still queried if it can self-repair.

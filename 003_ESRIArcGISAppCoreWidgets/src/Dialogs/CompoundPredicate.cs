@@ -9,6 +9,7 @@ using ESRI.ArcGIS.AppCore.Infrastructure;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
     /// <summary>
     /// A filter made of child predicates joined by connectors. Some two-child shapes get a single
     /// custom description instead of one per child.

@@ -18,6 +18,7 @@ using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.FeatureDetails
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
     /// <summary>
     /// View model for the feature details panel: holds one FeatureViewModel per returned feature
     /// and tracks which one is shown, its coordinates and the actions available for it.

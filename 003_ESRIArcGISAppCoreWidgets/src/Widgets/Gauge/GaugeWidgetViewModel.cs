@@ -16,6 +16,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Gauge
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
     internal class GaugeWidgetViewModel : WidgetViewModel
     {
         private string _displayName;

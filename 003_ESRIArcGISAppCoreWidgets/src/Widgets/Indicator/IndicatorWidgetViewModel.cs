@@ -14,6 +14,7 @@ using ESRI.ArcGIS.Client.WebMap;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
     /// <summary>
     /// Runs a statistic query on each data source update and maps the result to a colour and icon,
     /// with NoData set when there is nothing to show.

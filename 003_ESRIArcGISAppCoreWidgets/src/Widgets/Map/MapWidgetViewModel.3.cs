@@ -32,6 +32,7 @@ using System.Threading;
 using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
     internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
     {
         private async Task<IEnumerable<Graphic>> FindGraphics(DataSource datasource, Query query, CancellationToken cancellationToken)

@@ -29,6 +29,7 @@ using ESRI.ArcGIS.Client.Toolkit.DataSources;
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
   using Map = ESRI.ArcGIS.Client.Map;
+  using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
 
   internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
   {
