@@ -15,6 +15,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets
     [KnownType(typeof(DateQueryParameter))]
     internal abstract class QueryParameter
     {
+        // The json "type" names the kind of parameter.
+        [DataMember(Name = "type")]
+        private string Kind { get; set; }
+
+        protected QueryParameter(string kind)
+        {
+            Kind = kind;
+        }
+
         [DataMember(Name = "field")]
         public string Field { get; set; }
 
@@ -28,6 +37,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets
     [DataContract(Name = "inputParameter")]
     internal class InputQueryParameter : QueryParameter
     {
+        public InputQueryParameter()
+            : base("inputParameter")
+        {
+        }
+
         [DataMember(Name = "defaultValue")]
         public string DefaultValue { get; set; }
 
@@ -56,7 +70,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets
     [DataContract(Name = "dateParameter")]
     internal class DateQueryParameter : QueryParameter
     {
-        [DataMember(Name = "type")]
+        public DateQueryParameter()
+            : base("dateParameter")
+        {
+        }
+
+        [DataMember(Name = "relativeType")]
         public RelativeDateType Type { get; set; }
 
         [DataMember(Name = "relativeValue")]

@@ -413,7 +413,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             // For a fixed date, the default value is first read as a number in the invariant
             // culture and then converted. Any failure, for example a text date, falls back to the
             // general invariant-string conversion.
-            if (field.Type == Field.FieldType.Date && inputParameter.DateValueType == DateValueType.Fixed)
+            if (field.Type == Field.FieldType.Date && inputParameter.DateValueType == DateValueType.Absolute)
             {
                 // the local date must be converted to a numeric value based on the current time zone
                 // dates are stored as doubles in a fixed locale within the authoring file

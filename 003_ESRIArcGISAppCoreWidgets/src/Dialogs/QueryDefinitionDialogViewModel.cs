@@ -10,6 +10,7 @@ using ESRI.ArcGIS.Client;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
     internal class QueryDefinitionDialogViewModel : DialogViewModel
     {
         private bool _isBusy;

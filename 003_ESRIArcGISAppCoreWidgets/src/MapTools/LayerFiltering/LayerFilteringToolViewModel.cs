@@ -11,10 +11,10 @@ using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Portal;
-using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
     /// <summary>
     /// View model class for the <see cref="LayerFilteringTool"/> model class.
     /// </summary>

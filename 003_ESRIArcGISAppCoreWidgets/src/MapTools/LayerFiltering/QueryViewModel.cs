@@ -4,10 +4,10 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
 using ESRI.ArcGIS.Client;
-using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
     /// <summary>
     /// View model class of the <see cref="Query"/> model class.
     /// </summary>

@@ -131,7 +131,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
 			}
 			else if (paramValue.Predicate.Field.Type == Field.FieldType.Date)
 			{
-				if (paramValue.Predicate.DateValueType == DateValueType.Date)
+				if (paramValue.Predicate.DateValueType == DateValueType.Absolute)
 				{
 					DateTime date = DateTime.MinValue;
 					DateTime.TryParse(predValue, out date);

@@ -9,6 +9,7 @@ using System.Windows;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering.Config
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
     /// <summary>
     /// Filters reuse the query dialog but let the user pick a layer; switching layers with criteria
     /// present asks before the criteria are discarded.
