@@ -859,7 +859,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
    private void _webBrowser_CertificateError(string url, CertificateStatus status, 
      LansaNix.Certificate certificate, CertificateErrorResponse response)
     {
-        if (ScriptHandler != null && ScriptHandler.OnCertifiateValidationError(url, status))
+        if (ScriptHandler != null && ScriptHandler.OnCertifiateValidationError(url, (Infrastructure.Enums.CertificateError)status))
         {
             response.ContinueRequest();
             return;

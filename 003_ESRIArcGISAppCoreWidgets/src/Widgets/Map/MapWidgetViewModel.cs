@@ -427,7 +427,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     /// Removes KML layers first so they are never moved into the group layer. All remaining layers
     /// are then wrapped in a single group with the fixed id.
     /// </summary>
-    internal static void MoveWebMapIntoAcceleratedDisplayLayer(WebmapResult result)
+    internal static void MoveWebMapIntoAcceleratedDisplayLayer(WebmapHelper.WebmapResult result)
     {
       RemoveUnsupportedLayers(result.Map);
 
