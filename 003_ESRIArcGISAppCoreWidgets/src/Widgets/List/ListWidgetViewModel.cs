@@ -7,6 +7,8 @@ using ESRI.ArcGIS.Client;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
 {
+  using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
+
   /// <summary>
   /// Shows the features of one data source, ordered by the sort field and cut to the maximum count.
   /// </summary>

@@ -8,12 +8,18 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 	internal partial class MapWidgetView : UserControl
 	{
 		/// <summary>
-		/// Only loads the XAML layout; this class adds no behavior.
+		/// Loads the XAML layout; once loaded, the map widget loads its web map.
 		/// </summary>
 		public MapWidgetView()
 		{
 			// Required to initialize variables
 			InitializeComponent();
+			Loaded += (sender, e) =>
+			{
+				var viewModel = DataContext as MapWidgetViewModel;
+				if (viewModel != null)
+					viewModel.MapLoaded(sender, e);
+			};
         }
     }
 }

@@ -47,7 +47,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         /// <summary>
         /// Loads the web map only once; later Loaded events find Map already set and do nothing.
         /// </summary>
-        private async void MapLoaded(object sender, RoutedEventArgs e)
+        internal async void MapLoaded(object sender, RoutedEventArgs e)
         {
             if (Map == null)
             {

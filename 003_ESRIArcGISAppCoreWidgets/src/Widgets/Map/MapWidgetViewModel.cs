@@ -15,6 +15,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.Client.WebMap;
 using System.Xml.Linq;
+using ESRI.ArcGIS.AppCore.Infrastructure.Webmap;
 using ESRI.ArcGIS.AppCore.Infrastructure.Webmap.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;

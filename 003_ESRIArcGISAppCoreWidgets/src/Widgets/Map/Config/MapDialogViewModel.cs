@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector;
+using ESRI.ArcGIS.Client;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
+{
+    /// <summary>
+    /// Configuration dialog of the map widget: basemap, tools, feature actions, coordinate display
+    /// and the sublayers of the map's dynamic services offered as data sources. OK hands the
+    /// choices to the map through the apply callback.
+    /// </summary>
+    internal class MapDialogViewModel : DialogViewModel
+    {
+        private readonly MapWidgetViewModel _mapWidget;
+        private readonly Func<MapDialogViewModel, Task> _apply;
+        private string _selectedBasemap;
+
+        public MapDialogViewModel(MapWidgetViewModel mapWidget, Func<MapDialogViewModel, Task> apply)
+        {
+            _mapWidget = mapWidget;
+            _apply = apply;
+            var widget = mapWidget.MapWidget;
+            FeatureActions = widget.FeatureActions != null ? new List<FeatureAction>(widget.FeatureActions) : new List<FeatureAction>();
+            SelectedMapTools = widget.MapTools != null ? new List<MapTool>(widget.MapTools) : new List<MapTool>();
+            CoordinateDisplaySetting = new CoordinateDisplaySettingViewModel(this, widget.ShowCoordinates, widget.CoordinateNotation);
+            SelectedDataSourcees = mapWidget.DataSources.Select(d => new DataSourceViewModel(null, null, d, null)).ToList();
+            DynamicServices = mapWidget.Map == null ? new List<MapDynamicMapServiceViewModel>() :
+                mapWidget.Layers.OfType<ArcGISDynamicMapServiceLayer>().Select(l => new MapDynamicMapServiceViewModel(l, mapWidget)).ToList();
+        }
+
+        public string SelectedBasemap
+        {
+            get { return _selectedBasemap; }
+            set { SetProperty(ref _selectedBasemap, value, "SelectedBasemap"); }
+        }
+
+        public List<FeatureAction> FeatureActions { get; private set; }
+
+        public List<MapTool> SelectedMapTools { get; private set; }
+
+        public CoordinateDisplaySettingViewModel CoordinateDisplaySetting { get; private set; }
+
+        public IList<DataSourceViewModel> SelectedDataSourcees { get; private set; }
+
+        public IList<MapDynamicMapServiceViewModel> DynamicServices { get; private set; }
+
+        public override async void Ok()
+        {
+            _mapWidget.MapWidget.ShowCoordinates = CoordinateDisplaySetting.ShowCoordinates;
+            _mapWidget.MapWidget.CoordinateNotation = CoordinateDisplaySetting.CoordinateNotation;
+            await _apply(this);
+            base.Ok();
+        }
+    }
+
+    /// <summary>
+    /// A dynamic map service of the map; checking it offers its sublayers as data sources.
+    /// </summary>
+    internal class MapDynamicMapServiceViewModel : ViewModel
+    {
+        private bool _serviceChecked;
+
+        public MapDynamicMapServiceViewModel(ArcGISDynamicMapServiceLayer layer, MapWidgetViewModel mapWidget)
+        {
+            Name = layer.ID;
+            Layers = new List<TreeViewItemViewModel>();
+            if (layer.Layers == null)
+                return;
+            foreach (var info in layer.Layers)
+            {
+                var featureLayer = new FeatureLayer { Url = layer.Url + "/" + info.ID };
+                var dataSource = mapWidget.DataSources.FirstOrDefault(d => d.FeatureLayer != null && d.FeatureLayer.Url == featureLayer.Url);
+                Layers.Add(new MapFeatureLayerViewModel(null, featureLayer, Name, dataSource));
+            }
+        }
+
+        public string Name { get; private set; }
+
+        public bool ServiceChecked
+        {
+            get { return _serviceChecked; }
+            set { SetProperty(ref _serviceChecked, value, "ServiceChecked"); }
+        }
+
+        public IList<TreeViewItemViewModel> Layers { get; private set; }
+    }
+
+    /// <summary>
+    /// A sublayer of a dynamic map service; checked, it gets a data source, unchecked it loses it.
+    /// </summary>
+    internal class MapFeatureLayerViewModel : TreeViewItemViewModel
+    {
+        private bool _layerChecked;
+
+        public MapFeatureLayerViewModel(TreeViewItemViewModel parent, FeatureLayer featureLayer, string serviceName, DataSource dataSource)
+            : base(parent, false)
+        {
+            FeatureLayer = featureLayer;
+            ServiceName = serviceName;
+            DataSource = dataSource;
+            _layerChecked = dataSource != null;
+        }
+
+        public FeatureLayer FeatureLayer { get; private set; }
+
+        public FeatureLayerInfo LayerInfo
+        {
+            get { return FeatureLayer.LayerInfo; }
+        }
+
+        public string ServiceName { get; set; }
+
+        public DataSource DataSource { get; set; }
+
+        public bool LayerChecked
+        {
+            get { return _layerChecked; }
+            set { SetProperty(ref _layerChecked, value, "LayerChecked"); }
+        }
+
+        public IList<TreeViewItemViewModel> Sublayers
+        {
+            get { return Children; }
+        }
+    }
+}
