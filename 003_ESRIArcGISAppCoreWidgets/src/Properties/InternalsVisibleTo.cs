@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("OperationsDashboard")]
+[assembly: InternalsVisibleTo("ESRI.ArcGIS.OperationsDashboard")]
+[assembly: InternalsVisibleTo("Dashboard.Tests")]
