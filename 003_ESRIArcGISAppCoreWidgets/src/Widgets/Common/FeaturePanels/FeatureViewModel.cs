@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.Client;
@@ -7,13 +6,12 @@ using ESRI.ArcGIS.Client.WebMap;
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.FeaturePanels
 {
     /// <summary>
-    /// One feature shown by the feature details widget: its title, visible fields and media.
+    /// One feature shown in a details panel, with the media its popup describes.
     /// </summary>
     internal class FeatureViewModel : ViewModel
     {
         private Graphic _feature;
-        private string _title;
-        private IList<KeyValuePair<string, object>> _fields;
+        private DataSource _dataSource;
 
         public FeatureViewModel(Graphic feature, DataSource dataSource, PopupInfo popupInfo)
         {
@@ -21,54 +19,40 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.FeaturePanels
             UpdatePanels(feature, dataSource, popupInfo);
         }
 
-        public string FearureId { get; private set; }
-
         public Graphic Feature
         {
             get { return _feature; }
             private set { SetProperty(ref _feature, value, "Feature"); }
         }
 
-        public string Title
-        {
-            get { return _title; }
-            private set { SetProperty(ref _title, value, "Title"); }
-        }
+        public PopupInfo PopupInfo { get; private set; }
 
-        public IList<KeyValuePair<string, object>> Fields
+        /// <summary>
+        /// The object id of the feature, as text.
+        /// </summary>
+        public string FearureId
         {
-            get { return _fields; }
-            private set { SetProperty(ref _fields, value, "Fields"); }
+            get
+            {
+                object id;
+                return Feature.Attributes.TryGetValue(_dataSource.ObjectIdField, out id) && id != null ? id.ToString() : null;
+            }
         }
 
         public MediaViewModel Media { get; private set; }
 
         public void UpdatePanels(Graphic feature, DataSource dataSource, PopupInfo popupInfo)
         {
-            object id;
-            FearureId = feature.Attributes.TryGetValue(dataSource.ObjectIdField, out id) && id != null ? id.ToString() : null;
+            _dataSource = dataSource;
+            PopupInfo = popupInfo;
             Feature = feature;
-            Title = FillIn(popupInfo.Title, feature);
-            Fields = (popupInfo.FieldInfos ?? Enumerable.Empty<FieldInfo>())
-                .Where(f => f.Visible && feature.Attributes.ContainsKey(f.FieldName))
-                .Select(f => new KeyValuePair<string, object>(f.Label ?? f.FieldName, feature.Attributes[f.FieldName]))
-                .ToList();
-            Media.Count = popupInfo.MediaInfos != null ? popupInfo.MediaInfos.Count() : 0;
-        }
-
-        // "{NAME}" placeholders are replaced by the feature's attribute values.
-        internal static string FillIn(string text, Graphic feature)
-        {
-            if (string.IsNullOrEmpty(text))
-                return text;
-            foreach (var attribute in feature.Attributes)
-                text = text.Replace("{" + attribute.Key + "}", attribute.Value != null ? attribute.Value.ToString() : string.Empty);
-            return text;
+            Media.Count = popupInfo.MediaInfos == null ? 0 : popupInfo.MediaInfos.Count();
+            Media.ShowElement(Media.CurrentIndex);
         }
     }
 
     /// <summary>
-    /// The media elements of a feature's popup, shown one at a time.
+    /// Which of a feature's media elements is shown.
     /// </summary>
     internal class MediaViewModel : ViewModel
     {
@@ -82,7 +66,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.FeaturePanels
             private set { SetProperty(ref _currentIndex, value, "CurrentIndex"); }
         }
 
-        // An index past the last element shows the last one; with no media the index stays 0.
+        // An index past the last element shows the last one; with no media it stays 0.
         public void ShowElement(int index)
         {
             CurrentIndex = Count == 0 ? 0 : System.Math.Max(0, System.Math.Min(index, Count - 1));
