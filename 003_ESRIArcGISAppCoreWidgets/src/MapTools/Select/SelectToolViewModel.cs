@@ -34,12 +34,20 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.Select
                     MapWidget.InputHandler = new SketchCircle(Select);
                     break;
                 case SelectShapeTool.FreehandPolygon:
-                    MapWidget.InputHandler = new FreehandLineInputHandler(line => Select(new Polygon { Rings = line.Paths, SpatialReference = line.SpatialReference }));
+                    MapWidget.InputHandler = new FreehandLineInputHandler(line => Select(ToPolygon(line)));
                     break;
                 default:
                     MapWidget.InputHandler = new SketchRectangle(Select);
                     break;
             }
+        }
+
+        private static Polygon ToPolygon(Polyline line)
+        {
+            var polygon = new Polygon { SpatialReference = line.SpatialReference };
+            foreach (var path in line.Paths)
+                polygon.Rings.Add(path);
+            return polygon;
         }
 
         private async void Select(Geometry geometry)

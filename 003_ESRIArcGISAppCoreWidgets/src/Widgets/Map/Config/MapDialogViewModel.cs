@@ -7,6 +7,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector;
 using ESRI.ArcGIS.Client;
+using ESRI.ArcGIS.Client.FeatureService;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
 {
