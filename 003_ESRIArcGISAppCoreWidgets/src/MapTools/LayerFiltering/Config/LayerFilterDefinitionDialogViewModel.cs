@@ -58,7 +58,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering.Config
                 // instance is set again, and when no criteria exist yet.
                 if (!ReferenceEquals(_selectedFeatureLayer, value) && _selectedFeatureLayer != null && QueryDefinitionViewModel.HasCriteria)
                 {
-                    if (Infrastructure.Framework.DialogManager.ShowMessageBox(StringResources.QueryChangeLayerPrompt, StringResources.QueryChangeLayerCaption, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                    if (AppCore.Infrastructure.Framework.DialogManager.ShowMessageBox(StringResources.QueryChangeLayerPrompt, StringResources.QueryChangeLayerCaption, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
                         ResetQuery();
                     }
@@ -68,7 +68,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering.Config
                         // bound selector shows the rejected layer. Raising change notifications
                         // with null and then the old layer, on a later dispatch, makes the binding
                         // re-read the value and restore the earlier selection.
-                        Infrastructure.Common.Util.DelayedCallback(0, () =>
+                        Widgets.Common.Util.DelayedCallback(0, () =>
                             {
                                 var oldFeatureLayer = _selectedFeatureLayer;
                                 _selectedFeatureLayer = null;

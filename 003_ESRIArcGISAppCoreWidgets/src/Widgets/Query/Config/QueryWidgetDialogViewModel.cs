@@ -78,12 +78,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query.Config
         /// </summary>
         private bool ValidateQueryName(FeatureLayer sender, string name)
         {
-            return !String.IsNullOrEmpty(name) && Util.IsNameUnique(name, Queries, q => q.Name, true);
+            return !String.IsNullOrEmpty(name) && Common.Util.IsNameUnique(name, Queries, q => q.Name, true);
         }
 
         private string GenerateUniqueName(FeatureLayer sender, string baseName)
         {
-            return Util.GenerateUniqueName(baseName, Queries, q => q.Name, true);
+            return Common.Util.GenerateUniqueName(baseName, Queries, q => q.Name, true);
         }
 
         public bool CanAddQuery
