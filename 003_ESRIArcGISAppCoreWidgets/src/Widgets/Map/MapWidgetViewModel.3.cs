@@ -32,7 +32,7 @@ using System.Threading;
 using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
-    using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
+    using Query = ESRI.ArcGIS.Client.Tasks.Query;
     internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
     {
         private async Task<IEnumerable<Graphic>> FindGraphics(DataSource datasource, Query query, CancellationToken cancellationToken)
@@ -44,7 +44,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 FeatureSet featureSet = null;
                 if (query != null)
                 {
-                    featureSet = await datasource.ExecuteQueryAsync(query, cancellationToken);
+                    featureSet = await datasource.ExecuteQuery(query, cancellationToken);
                 }
 
                 if (featureSet != null && featureSet.Features != null)

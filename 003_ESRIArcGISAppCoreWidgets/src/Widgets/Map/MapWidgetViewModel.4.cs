@@ -174,26 +174,26 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         /// </summary>
         async void ValidateBasemap()
         {
-            if (Infrastructure.Portal.Instance == null || !string.IsNullOrEmpty(Infrastructure.Portal.Instance.ArcGISPortalInfo.BingKey)) return;
+            if (AppCore.Infrastructure.Portal.Instance == null || !string.IsNullOrEmpty(AppCore.Infrastructure.Portal.Instance.ArcGISPortalInfo.BingKey)) return;
             foreach (Layer l in Layers)
                 if (Document.GetIsBaseMap(l)) return;
-            string query = Infrastructure.Portal.Instance.ArcGISPortalInfo.BasemapGalleryGroupQuery;
+            string query = AppCore.Infrastructure.Portal.Instance.ArcGISPortalInfo.BasemapGalleryGroupQuery;
                 // Only the first matching basemap gallery group is used.
-                SearchResultInfo<ArcGISPortalGroup> results = await Infrastructure.Portal.Instance.SearchGroupsTaskAsync(query, 1, 1);
+                SearchResultInfo<ArcGISPortalGroup> results = await AppCore.Infrastructure.Portal.Instance.SearchGroupsTaskAsync(query, 1, 1);
 
             if (results != null && results.Results != null && results.Results.Count() != 0)
             {
                 string gQuery = string.Format("group:{0}", results.Results.First().Id);
                 // Searches at most 100 items of that group; a basemap beyond that page is not
                 // found.
-                SearchResultInfo<ArcGISPortalItem> groupResults = await Infrastructure.Portal.Instance.SearchItemsTaskAsync(gQuery, Infrastructure.QuerySortField.Relevance, QuerySortOrder.Ascending, 100, 1);
+                SearchResultInfo<ArcGISPortalItem> groupResults = await AppCore.Infrastructure.Portal.Instance.SearchItemsTaskAsync(gQuery, QuerySortField.Relevance, QuerySortOrder.Ascending, 100, 1);
 
                 if (groupResults.Results != null)
                 {
                     // Matches by item type and exact title, so SetBasemap may receive null when no
                     // item matches.
                     ArcGISPortalItem itm = groupResults.Results.FirstOrDefault(s =>
-                        s.Type == ItemType.WebMap && s.Title == Infrastructure.Portal.Instance.ArcGISPortalInfo.DefaultBaseMap.Title );
+                        s.Type == ItemType.WebMap && s.Title == AppCore.Infrastructure.Portal.Instance.ArcGISPortalInfo.DefaultBaseMap.Title );
                     SetBasemap(itm);
                 }
             }

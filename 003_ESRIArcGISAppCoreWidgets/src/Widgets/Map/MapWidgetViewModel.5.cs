@@ -25,6 +25,7 @@ using Microsoft.Win32;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
+  using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
   internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
   {
     /// <summary>

@@ -737,7 +737,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       }
       catch (Exception exception)
       {
-        NotifyError(exception, Widget.ID);
+        NotifyError(exception, Widget.Id);
       }
 
       return null;

@@ -7,6 +7,7 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Webmap;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
     internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
     {
         private async void ApplyBasemapChange(Client.Portal.ArcGISPortalItem basemap)
