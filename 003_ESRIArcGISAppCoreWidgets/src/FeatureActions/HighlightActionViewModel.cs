@@ -104,7 +104,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions {
             layer.Graphics.AddRange(graphics);
             // After 2000 ms the layer is cleared; this also removes a newer highlight added within
             // that window.
-            Util.DelayedCallback(2000, () => layer.Graphics.Clear());
+            Widgets.Common.Util.DelayedCallback(2000, () => layer.Graphics.Clear());
         }
 
         private Graphic HighLightGraphic(GraphicsLayer layer, Geometry geometry) {

@@ -1,3 +1,4 @@
+using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
