@@ -25,8 +25,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions
       if (layer == null)
         return false;
 
-      // Only line features can be followed; any other geometry type makes the action unavailable.
-      return layer.LayerInfo.GeometryType == GeometryType.Polyline;
+      // Only point features can be followed; any other geometry type makes the action unavailable.
+      return layer.LayerInfo.GeometryType == GeometryType.Point;
     }
 
     [SuppressMessage("", "CA1031")]
