@@ -36,7 +36,6 @@ namespace ESRI.ArcGIS.AppCore.ContentBrowser
         public string Url { get { return Item.Url; } }
         public ItemType Type { get { return Item.Type; } }
         public IEnumerable<string> TypeKeywords { get { return Item.TypeKeywords ?? Enumerable.Empty<string>(); } }
-        public double AvgRating { get { return Item.AvgRating; } }
 
         // Web operation views of the newer kind ("V2") can't be opened here.
         public bool IsSupportedLayout

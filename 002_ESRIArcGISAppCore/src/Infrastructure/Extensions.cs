@@ -5,6 +5,9 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
+using ESRI.ArcGIS.AppCore.Infrastructure.Common;
+using ESRI.ArcGIS.Client;
+using ESRI.ArcGIS.Client.Toolkit;
 
 namespace ESRI.ArcGIS.AppCore.Infrastructure
 {
@@ -32,6 +35,17 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             {
                 Marshal.ZeroFreeGlobalAllocUnicode(pointer);
             }
+        }
+
+        // Units of the map's coordinates, from its spatial reference.
+        public static MapUnits GetMapUnits(this Map map)
+        {
+            var spatialReference = map.SpatialReference;
+            if (spatialReference == null)
+                return MapUnits.Undefined;
+            if (spatialReference.WKID == WKIDs.Geographic || spatialReference.WKID == 0 && spatialReference.WKT != null && spatialReference.WKT.StartsWith("GEOGCS"))
+                return MapUnits.DecimalDegrees;
+            return spatialReference.WKT != null && spatialReference.WKT.Contains("UNIT[\"Foot") ? MapUnits.Feet : MapUnits.Meters;
         }
 
         // The url without its token parameter.

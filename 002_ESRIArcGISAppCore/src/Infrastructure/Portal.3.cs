@@ -185,7 +185,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
 		}
 
 		// Result of initializing the portal
-		private class PortalInitializeResult
+		private class PortalConnectResult
 		{
 			public ArcGISPortal Portal { get; set; }
 			public Exception Exception { get; set; }

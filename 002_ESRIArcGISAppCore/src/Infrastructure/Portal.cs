@@ -938,14 +938,13 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             catch (Exception e)
             {
                 // On failure the instance is cleared, which raises InstanceChanged, and the result
-                // is Default. Callers elsewhere in this class compare against Default as their
-                // success test, so a failure here is read as success by them.
+                // is null, so the callers' test against Default reads it as a failure.
                 Instance = null;
                 Debug.WriteLine("<{0}> {1}", Assembly.GetExecutingAssembly().GetName(), String.Format("SignIn( OnwingSystemUrl: {0} )", credential.ServerInfo.OwningSystemUrl));
                 String title = String.Format(Properties.Resources.LogInExceptionCaption, credential.ServerInfo.OwningSystemUrl);
                 MessageBox.Show(String.Format("{0} : {1}", title, e.Message), title, MessageBoxButton.OK, MessageBoxImage.Error);
 
-                return PortalInitializeResult.Default;
+                return null;
             }
         }
 
@@ -1008,7 +1007,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 String title = String.Format(Properties.Resources.LogInExceptionCaption, url);
                 MessageBox.Show(String.Format("{0} : {1}", title, e.Message), title, MessageBoxButton.OK, MessageBoxImage.Error);
 
-                return PortalInitializeResult.Default;
+                return null;
             }
         }
 
@@ -1237,7 +1236,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 CurrentCredential = null;
                 var signedOut = SignedOut;
                 if (signedOut != null)
-                    signedOut(null, new SignedOutEventArgs(Url, reason));
+                    signedOut(null, new SignedOutEventArgs(reason));
             }
         }
 

@@ -7,6 +7,7 @@ using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Symbols;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Mapping;
+using PointCollection = ESRI.ArcGIS.Client.Geometry.PointCollection;
 
 namespace ESRI.ArcGIS.AppCore.InputHandlers
 {

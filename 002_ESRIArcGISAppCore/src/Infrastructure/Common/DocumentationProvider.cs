@@ -155,7 +155,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                         _itemsBeingLoaded = new List<PortalItemViewModel>();
                         foreach (var id in ItemIds)
                         {
-                            _itemsBeingLoaded.Add(new PortalItemViewModel(new ArcGISPortalItem(Portal.Portal.Instance)
+                            _itemsBeingLoaded.Add(new PortalItemViewModel(new ArcGISPortalItem(Portal.Instance)
                             {
                                 Id = id
                             }));

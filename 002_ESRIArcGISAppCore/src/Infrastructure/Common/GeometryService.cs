@@ -84,13 +84,13 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
             return result;
         }
 
-        private static bool IsWebMercator(int wkid)
+        internal static bool IsWebMercator(int wkid)
         {
             return wkid == WKIDs.WebMercatorAuxiliarySphere || wkid == WKIDs.WebMercator || wkid == WKIDs.EpsgWebMercator || wkid == WKIDs.GoogleWebMercator;
         }
 
         // Longitude and latitude in degrees.
-        private static double[] ToGeographic(double x, double y, int wkid)
+        internal static double[] ToGeographic(double x, double y, int wkid)
         {
             if (wkid == WKIDs.Geographic)
                 return new[] { x, y };
@@ -120,11 +120,6 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
         internal static double GeodesicLength(IEnumerable<PointCollection> paths)
         {
             return paths.Sum(path => path.Zip(path.Skip(1), (p, q) => Distance(p.Y, p.X, q.Y, q.X)).Sum());
-        }
-
-        internal static double[] ToGeographic(MapPoint point)
-        {
-            return ToGeographic(point.X, point.Y, point.SpatialReference == null ? WKIDs.Geographic : point.SpatialReference.WKID);
         }
 
         private static double Distance(double lat1, double lon1, double lat2, double lon2)

@@ -9,6 +9,8 @@ using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Projection;
 using ESRI.ArcGIS.Client.Symbols;
 using System.Windows.Media;
+using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
+using PointCollection = ESRI.ArcGIS.Client.Geometry.PointCollection;
 
 namespace ESRI.ArcGIS.AppCore.Mapping.MapTools.Measure
 {
