@@ -37,7 +37,6 @@ namespace ESRI.ArcGIS.Client
         public bool Selected { get => _selected; set => Set(ref _selected, value); }
         public IDictionary<string, object> Attributes { get; } = new Dictionary<string, object>();
         public void Select() => Selected = true;
-        public void UnSelect() => Selected = false;
         public int GetZIndex() => _zIndex;
         public void SetZIndex(int value) => _zIndex = value;
         public void AnimatePosition(MapPoint position) { if (position != null) Geometry = position.Clone(); }
@@ -68,18 +67,17 @@ namespace ESRI.ArcGIS.Client
         public double MinimumResolution { get; set; }
         public double MaximumResolution { get; set; } = double.PositiveInfinity;
         public bool IsBasemap { get; set; }
-        public Map Map { get; internal set; }
+        object _map;
+        public Map Map { get => (Map)_map; internal set => _map = value; }
         public bool IsInitialized { get; private set; }
         public Exception InitializationFailure { get; protected set; }
-        public virtual Envelope FullExtent { get; set; }
         public virtual SpatialReference SpatialReference { get; set; }
         public event EventHandler<EventArgs> Initialized;
-        public event EventHandler<EventArgs> InitializationFailed;
-        public virtual void Initialize()
+        public void Initialize()
         {
             if (IsInitialized) return;
             IsInitialized = true;
-            (InitializationFailure == null ? Initialized : InitializationFailed)?.Invoke(this, EventArgs.Empty);
+            if (InitializationFailure == null) Initialized?.Invoke(this, EventArgs.Empty);
         }
         public bool IsFeatureLayer() => this is FeatureLayer;
         public static bool GetIsInfoLayer(Layer layer) => false;
@@ -117,7 +115,6 @@ namespace ESRI.ArcGIS.Client
         public GraphicCollection Graphics { get; set; } = new GraphicCollection();
         public IRenderer Renderer { get; set; }
         public IEnumerable<Graphic> SelectedGraphics => Graphics.Where(g => g.Selected);
-        public int SelectionCount => SelectedGraphics.Count();
         public void ClearGraphics() => Graphics.Clear();
         public void ClearSelection() { foreach (var g in Graphics) g.Selected = false; }
         public void Refresh() { }
@@ -161,10 +158,11 @@ namespace ESRI.ArcGIS.Client
         public Field FindField(string name) => LayerInfo?.Fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
         public Graphic FindGraphic(object graphicOrId)
         {
-            var oidField = LayerInfo?.ObjectIdField;
-            object id = graphicOrId is Graphic g ? (oidField != null && g.Attributes.TryGetValue(oidField, out var v) ? v : null) : graphicOrId;
             if (graphicOrId is Graphic same && Graphics.Contains(same)) return same;
-            return id == null ? null : Graphics.FirstOrDefault(x => x.Attributes.TryGetValue(oidField, out var o) && Equals(Convert.ToString(o), Convert.ToString(id)));
+            var oidField = LayerInfo?.ObjectIdField;
+            if (oidField == null) return null;
+            object id = graphicOrId is Graphic g ? (g.Attributes.TryGetValue(oidField, out var v) ? v : null) : graphicOrId;
+            return id == null ? null : Graphics.FirstOrDefault(x => x.Attributes.TryGetValue(oidField, out var o) && Convert.ToString(o) == Convert.ToString(id));
         }
         public Task<IList<Graphic>> FindGraphicsAsync(Geometry.Geometry geometry, CancellationToken cancellationToken)
         {
@@ -194,7 +192,6 @@ namespace ESRI.ArcGIS.Client
 
     public class Lod
     {
-        public int Level { get; set; }
         public double Resolution { get; set; }
         public double Scale { get; set; }
     }
@@ -271,7 +268,6 @@ namespace ESRI.ArcGIS.Client
         public FieldType Type { get; set; }
         public int Length { get; set; }
         public bool Editable { get; set; }
-        public bool Nullable { get; set; }
         public Domain Domain { get; set; }
         public string GetDisplayName() => string.IsNullOrEmpty(Alias) ? Name : Alias;
         public bool IsEditable() => Editable && Type != FieldType.OID && Type != FieldType.GlobalID;
@@ -374,6 +370,8 @@ namespace ESRI.ArcGIS.Client
             if (double.IsNaN(r) || mapPoint == null) return new Point(double.NaN, double.NaN);
             return new Point((mapPoint.X - _extent.XMin) / r, (_extent.YMax - mapPoint.Y) / r);
         }
+        public Toolkit.MapUnits GetMapUnits() =>
+            SpatialReference == null ? Toolkit.MapUnits.Undefined : SpatialReference.IsGeographic(SpatialReference) ? Toolkit.MapUnits.DecimalDegrees : Toolkit.MapUnits.Meters;
         public int GetWidthInMeters()
         {
             if (_extent == null) return 0;

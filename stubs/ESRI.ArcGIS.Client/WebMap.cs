@@ -95,7 +95,6 @@ namespace ESRI.ArcGIS.Client.WebMap
         public string Url { get; set; }
         public string LayerUrl { get => Url; set => Url = value; }
         public string ItemId { get; set; }
-        public string LayerType { get; set; }
         public bool IsReference { get; set; }
         public bool ShowLegend { get; set; } = true;
         public double MinimumScale { get; set; }
@@ -118,7 +117,7 @@ namespace ESRI.ArcGIS.Client.WebMap
             var interval = d.Num("refreshInterval");
             return new WebMapLayer
             {
-                Id = d.Str("id"), Title = d.Str("title"), Url = d.Str("url"), ItemId = d.Str("itemId"), LayerType = d.Str("layerType"),
+                Id = d.Str("id"), Title = d.Str("title"), Url = d.Str("url"), ItemId = d.Str("itemId"),
                 IsReference = d.Bool("isReference") ?? false, ShowLegend = d.Bool("showLegend") ?? true,
                 MinimumScale = d.Num("minScale"), MaximumScale = d.Num("maxScale"),
                 RefreshInterval = interval > 0 ? TimeSpan.FromMinutes(interval) : (TimeSpan?)null,
@@ -178,6 +177,7 @@ namespace ESRI.ArcGIS.Client.WebMap
     public class PopupInfo
     {
         public string Title { get; set; }
+        public string Description { get; set; }
         public ObservableCollection<FieldInfo> FieldInfos { get; set; } = new ObservableCollection<FieldInfo>();
         public bool ShowAttachments { get; set; }
         public bool ShowGeometry { get; set; }
@@ -187,6 +187,7 @@ namespace ESRI.ArcGIS.Client.WebMap
         internal static PopupInfo Read(IDictionary<string, object> d) => d == null ? null : new PopupInfo
         {
             Title = d.Str("title"),
+            Description = d.Str("description"),
             ShowAttachments = d.Bool("showAttachments") ?? false,
             FieldInfos = new ObservableCollection<FieldInfo>(d.List("fieldInfos").Select(f =>
             {
@@ -215,7 +216,7 @@ namespace ESRI.ArcGIS.Client.WebMap
         public string Caption { get; set; }
         public string DisplayType { get; set; }
         public string AttachmentField { get; set; }
-        public string LinkUrl { get; set; }
+        internal string LinkUrl { get; set; }
         public string GetHyperLink() => LinkUrl;
     }
 
