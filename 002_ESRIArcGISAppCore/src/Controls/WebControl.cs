@@ -119,8 +119,8 @@ namespace ESRI.ArcGIS.AppCore.Controls
       ShowInsertImageProperty = DependencyProperty.Register("ShowInsertImage", typeof(bool), typeof(WebControl), new PropertyMetadata(true));
       FontColorProperty = DependencyProperty.Register("FontColor", typeof(System.Windows.Media.Color), typeof(WebControl), new PropertyMetadata(System.Windows.Media.Colors.Black, OnFontColorChanged));
 
-      LansaNix.LicenseKey = COHERENT_KEY;
-      LansaNix.HostDirectory = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+      LansaNixLibrary.LicenseKey = COHERENT_KEY;
+      LansaNixLibrary.HostDirectory = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
     }
 
     public WebControl()

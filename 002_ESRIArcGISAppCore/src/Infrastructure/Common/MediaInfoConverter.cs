@@ -5,7 +5,7 @@ using ESRI.ArcGIS.Client.WebMap;
 namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
 {
     // A popup's media entry in web map form: title, caption, type, and a value holding the
-    // attachment field and link.
+    // attachment field and link (the runtime's media item takes no link from outside).
     internal class MediaInfoConverter : JsonTypeConverter
     {
         public override bool CanConvert(Type type)
@@ -28,8 +28,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                     Title = Text(media, "title"),
                     Caption = Text(media, "caption"),
                     DisplayType = Text(media, "type"),
-                    AttachmentField = Text(values, "attachmentField"),
-                    LinkUrl = Text(values, "linkURL")
+                    AttachmentField = Text(values, "attachmentField")
                 }
             };
         }
@@ -42,7 +41,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                 { "title", item.Title },
                 { "caption", item.Caption },
                 { "type", item.DisplayType },
-                { "value", new Dictionary<string, object> { { "attachmentField", item.AttachmentField }, { "linkURL", item.LinkUrl } } }
+                { "value", new Dictionary<string, object> { { "attachmentField", item.AttachmentField }, { "linkURL", item.GetHyperLink() } } }
             };
         }
 
