@@ -134,7 +134,7 @@ namespace ESRI.ArcGIS.Client
 
     public class FeatureLayer : GraphicsLayer
     {
-        public enum QueryMode { Snapshot, OnDemand, SelectionOnly }
+        public enum QueryMode { Snapshot, OnDemand }
         object _mapTip, _selectionColor;
         public string Url { get; set; }
         public string ServiceUri => Url;
@@ -261,7 +261,7 @@ namespace ESRI.ArcGIS.Client
 
     public class Field
     {
-        public enum FieldType { Unknown, SmallInteger, Integer, Single, Double, String, Date, OID, Geometry, Blob, Raster, GUID, GlobalID, XML }
+        public enum FieldType { Unknown, SmallInteger, Integer, Single, Double, String, Date, OID, GUID, GlobalID }
         public string Name { get; set; }
         public string FieldName => Name;
         public string Alias { get; set; }
