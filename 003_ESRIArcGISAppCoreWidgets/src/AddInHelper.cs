@@ -49,7 +49,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                 }
 
                 //Download and install from AGO
-                var portalAddinItem = await Infrastructure.Portal.GetItem(id.ToLower());
+                var portalAddinItem = await AppCore.Infrastructure.Portal.GetItem(id.ToLower());
                 if (portalAddinItem == null)
                     return true;
 
@@ -58,7 +58,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                     string tempFilePath = Path.GetTempFileName();
                     tempFilePath = tempFilePath.Remove(tempFilePath.Length - 4, 4);
                     tempFilePath = tempFilePath + ".zip";
-                    bool downloaded = await Infrastructure.Portal.DownloadItem(id.ToLower(), tempFilePath);
+                    bool downloaded = await AppCore.Infrastructure.Portal.DownloadItem(id.ToLower(), tempFilePath);
                     if (downloaded)
                     {
                         if (!Install(tempFilePath, id, load))
@@ -178,7 +178,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
             foreach (string directory in directories)
             {
                 var dir = new DirectoryInfo(directory);
-                var addinItem = await Infrastructure.Portal.GetItem(dir.Name.ToLower());
+                var addinItem = await AppCore.Infrastructure.Portal.GetItem(dir.Name.ToLower());
 
                 if (addinItem == null)
                 {

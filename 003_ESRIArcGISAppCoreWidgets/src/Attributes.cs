@@ -212,7 +212,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
             if (query == null || string.IsNullOrEmpty(query.SortField) || Data == null)
                 return new QueryResult { Features = Data };
 
-            var features = query.SortOrder == Query.Order.Ascending
+            var features = query.SortOrder == SortOrder.Ascending
                 ? Data.OrderBy(feature => ((IDictionary<string, Object>) feature.Attributes)[query.SortField])
                 : Data.OrderByDescending(feature => ((IDictionary<string, Object>) feature.Attributes)[query.SortField]);
 

@@ -119,7 +119,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
             {
                 // Sorting reads the attribute straight from each graphic's Attributes dictionary,
                 // so every selected feature is expected to carry SortField.
-                var sortedFeatures = (query.SortOrder == System.ComponentModel.ListSortDirection.Ascending) ?
+                var sortedFeatures = (query.SortOrder == SortOrder.Ascending) ?
                     selectedFeatures.OrderBy(feature => feature.Attributes[query.SortField]) :
                     selectedFeatures.OrderByDescending(feature => feature.Attributes[query.SortField]);
 

@@ -34,7 +34,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
         public string ParentDataSourceId { get; set; }
 
         [DataMember(Name = "filter")]
-        public Query Filter { get; set; }
+        public Models.Query Filter { get; set; }
 
         /// <summary>
         /// Auto update always follows the parent, and assigned values are ignored.

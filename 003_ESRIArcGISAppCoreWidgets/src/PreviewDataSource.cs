@@ -55,7 +55,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
 
       // Any direction other than Ascending sorts descending. Features missing the sort field make
       // the attribute lookup throw.
-      if (query.SortOrder == ListSortDirection.Ascending)
+      if (query.SortOrder == SortOrder.Ascending)
       {
         sortedEnumerable = Data.OrderBy(feature =>
           feature.Attributes[query.SortField]);

@@ -57,7 +57,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
       if (this.SpatialFilter is Envelope && geometry is Envelope)
         return (this.SpatialFilter as Envelope).Intersection(geometry as Envelope);
 
-      var result = await GeometryService.Intersect(this.SpatialFilter, geometry);
+      var result = await AppCore.Infrastructure.Common.GeometryService.Intersect(this.SpatialFilter, geometry);
       return result;
     }
 

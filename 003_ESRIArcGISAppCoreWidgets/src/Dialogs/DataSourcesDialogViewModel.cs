@@ -197,7 +197,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
 
         private bool PromptToRemoveDataSource(DataSource dataSource)
         {
-            IList<WidgetViewModel> dependentWidgets = Util.GetDependentWidgets(dataSource, _operationViewModel.Widgets);
+            IList<Widgets.WidgetViewModel> dependentWidgets = Util.GetDependentWidgets(dataSource, _operationViewModel.Widgets);
             // With no dependent widgets the source is removed without any prompt. Otherwise the
             // dependent widgets dialog must return true.
             if (dependentWidgets.Count < 1)

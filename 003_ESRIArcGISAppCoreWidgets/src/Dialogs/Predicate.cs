@@ -420,7 +420,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
                 try
                 {
                     double value = Double.Parse(inputParameter.DefaultValue, CultureInfo.InvariantCulture);
-                    simplePredicate.Value = value.Convert().ToString(CultureInfo.InvariantCulture);
+                    simplePredicate.Value = DateTimeFormatConverter.Convert(value).ToString(CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {

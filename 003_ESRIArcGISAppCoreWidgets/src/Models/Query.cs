@@ -40,9 +40,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
             set { SetProperty(ref _parameters, value, "Parameters"); }
         }
 
+        /// <summary>
+        /// Whether the query is limited to the current extent of the map.
+        /// </summary>
+        [DataMember(Name = "useCurrentExtent")]
+        public bool UseCurrentExtent { get; set; }
+
         internal Query Clone()
         {
-            return new Query { Name = Name, WhereClause = WhereClause, Parameters = Parameters != null ? new List<QueryParameter>(Parameters) : null };
+            return new Query { Name = Name, WhereClause = WhereClause, Parameters = Parameters != null ? new List<QueryParameter>(Parameters) : null, UseCurrentExtent = UseCurrentExtent };
         }
     }
 }

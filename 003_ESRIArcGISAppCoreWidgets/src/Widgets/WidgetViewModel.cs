@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets
@@ -46,6 +47,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets
             set { Widget.Caption = value; }
         }
 
+        public string ImagePath { get { return Widget.GetImagePath(); } }
+
         public bool IsPreview { get; set; }
 
         public bool IsQuerying { get; protected set; }
@@ -70,6 +73,18 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets
         public virtual bool IsDataSourceConsumer { get { return false; } }
 
         public virtual string[] DataSourceIds { get { return new string[0]; } }
+
+        /// <summary>
+        /// Whether the widget has been given the data sources it consumes.
+        /// </summary>
+        public bool AreDataSourcesDefined
+        {
+            get
+            {
+                var ids = DataSourceIds;
+                return ids != null && ids.Length > 0;
+            }
+        }
 
         public bool ConsumesDataSource(string dataSourceId)
         {

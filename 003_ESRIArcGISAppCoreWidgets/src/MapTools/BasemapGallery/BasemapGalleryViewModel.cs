@@ -110,7 +110,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.BasemapGallery
 
             string itemsQuery = string.Format("group:{0}", groupsResult.Results.First().Id);
 
-            SearchResultInfo<ArcGISPortalItem> result = await ESRI.ArcGIS.AppCore.Infrastructure.Portal.SearchItemsTaskAsync(Infrastructure.Portal.Instance,
+            SearchResultInfo<ArcGISPortalItem> result = await ESRI.ArcGIS.AppCore.Infrastructure.Portal.SearchItemsTaskAsync(AppCore.Infrastructure.Portal.Instance,
                 itemsQuery, QuerySortField.Title, QuerySortOrder.asc, 100, 1);
 
             if (result.Results != null)

@@ -29,6 +29,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
 {
+    using Query = ESRI.ArcGIS.Client.Tasks.Query;
     internal class PlaceFinderViewModel : MapToolViewModel
     {
         private const int MaxSearchResults = 12;

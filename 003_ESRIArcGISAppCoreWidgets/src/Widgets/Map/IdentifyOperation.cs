@@ -7,6 +7,7 @@ using ESRI.ArcGIS.Client.Tasks;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
+    using Query = ESRI.ArcGIS.Client.Tasks.Query;
     class IdentifyOperation
     {
         private QueryTask _currentQuery;

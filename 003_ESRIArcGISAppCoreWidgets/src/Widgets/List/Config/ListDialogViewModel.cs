@@ -377,7 +377,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List.Config
 
     public ListSelectionMode[] SelectionModes
     {
-      get { return new[] { ListSelectionMode.None, ListSelectionMode.Multiple }; }
+      get { return new[] { ListSelectionMode.Single, ListSelectionMode.Multiple }; }
     }
 
     public ObservableCollection<FeatureActionListItemViewModel> DoubleClickFeatureActions { get; private set; }
