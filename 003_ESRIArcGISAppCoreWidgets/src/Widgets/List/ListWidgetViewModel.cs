@@ -14,7 +14,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
   /// </summary>
   internal class ListWidgetViewModel : WidgetViewModel
   {
-    private IList<Graphic> _features = new List<Graphic>();
+    private IList<ListItemViewModel> _items = new List<ListItemViewModel>();
     private Query _query;
 
     public ListWidgetViewModel(ListWidget widget)
@@ -27,10 +27,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
       get { return (ListWidget)Widget; }
     }
 
-    public IList<Graphic> Features
+    public IList<ListItemViewModel> Items
     {
-      get { return _features; }
-      private set { SetProperty(ref _features, value, "Features"); }
+      get { return _items; }
+      private set { SetProperty(ref _items, value, "Items"); }
     }
 
     public override bool CanConfigure
@@ -83,13 +83,38 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
         return;
       _query = null;
       var features = result.Features ?? new List<Graphic>();
-      Features = (ListWidget.MaxCount > 0 ? features.Take(ListWidget.MaxCount) : features).ToList();
+      Items = (ListWidget.MaxCount > 0 ? features.Take(ListWidget.MaxCount) : features)
+        .Select(f => new ListItemViewModel(f, FillIn(ListWidget.ItemTitle, f), GetDescription(f))).ToList();
+    }
+
+    private string GetDescription(Graphic feature)
+    {
+      switch (ListWidget.ItemDescriptionType)
+      {
+        case ListItemDescriptionType.SingleField:
+          object value;
+          return ListWidget.ItemDescriptionField != null && feature.Attributes.TryGetValue(ListWidget.ItemDescriptionField, out value) && value != null ? value.ToString() : null;
+        case ListItemDescriptionType.Custom:
+          return FillIn(ListWidget.ItemDescription, feature);
+        default:
+          return null;
+      }
+    }
+
+    // "{NAME}" placeholders take the feature's attribute values, e.g. "{NAME} ({POP})" gives "Oslo (700000)".
+    internal static string FillIn(string text, Graphic feature)
+    {
+      if (string.IsNullOrEmpty(text))
+        return text;
+      foreach (var attribute in feature.Attributes)
+        text = text.Replace("{" + attribute.Key + "}", attribute.Value != null ? attribute.Value.ToString() : string.Empty);
+      return text;
     }
 
     public override void DataSourceRemoved(DataSource dataSource)
     {
       ListWidget.DataSourceId = null;
-      Features = new List<Graphic>();
+      Items = new List<ListItemViewModel>();
       base.DataSourceRemoved(dataSource);
     }
 
@@ -100,5 +125,21 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
         _query.Cancel();
       _query = null;
     }
+  }
+
+  internal class ListItemViewModel
+  {
+    public ListItemViewModel(Graphic feature, string title, string description)
+    {
+      Feature = feature;
+      Title = title;
+      Description = description;
+    }
+
+    public Graphic Feature { get; private set; }
+
+    public string Title { get; private set; }
+
+    public string Description { get; private set; }
   }
 }

@@ -1,0 +1,10 @@
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
+{
+    internal partial class ListWidgetView
+    {
+        public ListWidgetView()
+        {
+            InitializeComponent();
+        }
+    }
+}
