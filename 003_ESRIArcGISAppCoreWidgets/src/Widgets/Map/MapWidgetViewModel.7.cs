@@ -1,0 +1,80 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using ESRI.ArcGIS.Client;
+using ESRI.ArcGIS.Client.Geometry;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
+{
+    internal partial class MapWidgetViewModel
+    {
+        private bool _isBusy;
+        private bool _isRefreshing;
+        private string _mapName;
+
+        /// <summary>
+        /// Raised when a repair of the web map changed what ShowWarning reports.
+        /// </summary>
+        public event EventHandler ShowWarningChanged = delegate { };
+
+        public bool ShowWarning
+        {
+            get { return IsBroken; }
+        }
+
+        public bool IsBusy
+        {
+            get { return _isBusy; }
+            private set { SetProperty(ref _isBusy, value, "IsBusy"); }
+        }
+
+        public bool IsRefreshing
+        {
+            get { return _isRefreshing; }
+            private set { SetProperty(ref _isRefreshing, value, "IsRefreshing"); }
+        }
+
+        public string MapName
+        {
+            get { return _mapName; }
+            private set { SetProperty(ref _mapName, value, "MapName"); }
+        }
+
+        public ObservableCollection<DataSource> SelectedDataSources { get; } = new ObservableCollection<DataSource>();
+
+        private void NotifyError(Exception exception, string widgetId)
+        {
+            exception.Log();
+            Error = exception;
+        }
+
+        /// <summary>
+        /// Opens the feature action menu for the first feature found at the point, searching the
+        /// map's feature layers from the top.
+        /// </summary>
+        private Task GetFeatureByContextmenu(MapPoint mapPoint, Point screenPosition)
+        {
+            foreach (var layer in Layers.OfType<FeatureLayer>().Reverse().Where(l => l.Visible))
+            {
+                var feature = FindGraphics(layer, mapPoint).FirstOrDefault(g => g != null);
+                if (feature != null)
+                {
+                    ShowFeatureLayerContextMenu(layer, feature, screenPosition);
+                    break;
+                }
+            }
+            return Task.FromResult(0);
+        }
+    }
+
+    internal static class ExceptionExtensions
+    {
+        public static void Log(this Exception exception)
+        {
+            Trace.TraceError(exception.ToString());
+        }
+    }
+}
