@@ -14,6 +14,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         private bool _isBusy;
         private bool _isRefreshing;
         private string _mapName;
+        private MapPopupHelper _mapPopupHelper;
+
+        private MapPopupHelper MapPopupHelper
+        {
+            get { return _mapPopupHelper ?? (_mapPopupHelper = new MapPopupHelper(this)); }
+        }
 
         /// <summary>
         /// Raised when a repair of the web map changed what ShowWarning reports.
