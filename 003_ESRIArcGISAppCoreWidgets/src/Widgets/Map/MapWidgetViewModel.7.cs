@@ -51,6 +51,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
         public ObservableCollection<DataSource> SelectedDataSources { get; } = new ObservableCollection<DataSource>();
 
+        // The name of the service's sublayer with that id, or null.
+        private static string GetSubLayerName(Geoprocessing.WebServiceInfo info, int sublayerId)
+        {
+            var layer = info == null ? null : info.Layers.FirstOrDefault(l => l.Id == sublayerId);
+            return layer != null ? layer.Name : null;
+        }
+
         private void NotifyError(Exception exception, string widgetId)
         {
             exception.Log();
