@@ -200,7 +200,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             if (graphic == null)
                 return false;
 
-            UpdateMapPoint(feature);
+            UpdateMapPoint(feature, graphic.Geometry as MapPoint);
             PanToFollowedFeature();
             return true;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
@@ -56,6 +57,18 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         {
             var layer = info == null ? null : info.Layers.FirstOrDefault(l => l.Id == sublayerId);
             return layer != null ? layer.Name : null;
+        }
+
+        private void AddDataSource(IEnumerable<DataSource> dataSources)
+        {
+            foreach (var dataSource in dataSources)
+                AddDataSource(dataSource);
+        }
+
+        private void RemoveDataSource(IEnumerable<DataSource> dataSources)
+        {
+            foreach (var dataSource in dataSources.ToList())
+                RemoveDataSource(dataSource);
         }
 
         private void NotifyError(Exception exception, string widgetId)
