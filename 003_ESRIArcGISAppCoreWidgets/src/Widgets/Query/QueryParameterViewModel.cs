@@ -1,6 +1,7 @@
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
 {
     using AppCore.Infrastructure;
+    using AppCore.Infrastructure.Framework;
     using AppCore.Widgets.Dialogs;
     using AppCore.Widgets.Models;
     using ESRI.ArcGIS.Client;

@@ -41,7 +41,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
                 param.Predicate.PropertyChanged += Predicate_PropertyChanged;
                 if (_query.InputParameterValues.Count > i + 1 &&
                     param.Predicate.Field.Type == Field.FieldType.Date &&
-                    param.Parameter.DateValueType == QueryInputParameter.DateValueTypes.Date)
+                    param.Parameter.DateValueType == DateValueType.Absolute)
                 {
                     // The value has no time part, so it is a start-of-day value.
                     if (param.Predicate.FieldOperator == ExpressionOperator.GreaterThanOrEqual &&
@@ -49,7 +49,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
                     {
                         var nextParam = _query.InputParameterValues[i + 1];
                         if (nextParam.Predicate.Field.Type == Field.FieldType.Date &&
-                            nextParam.Parameter.DateValueType == QueryInputParameter.DateValueTypes.Date &&
+                            nextParam.Parameter.DateValueType == DateValueType.Absolute &&
                             nextParam.Predicate.FieldOperator == ExpressionOperator.LessThanOrEqual)
                         {
                             // The to value falls on the same day as the from value, so the range
@@ -124,11 +124,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
                 QueryParameterViewModel param = Parameters[i];
                 if (Parameters.Count > i + 1 &&
                     param.Predicate.Field.Type == Field.FieldType.Date &&
-                    param.Parameter.DateValueType == QueryInputParameter.DateValueTypes.Date)
+                    param.Parameter.DateValueType == DateValueType.Absolute)
                 {
                     var nextParam = Parameters[i + 1];
                     if (nextParam.Predicate.Field.Type == Field.FieldType.Date &&
-                        nextParam.Parameter.DateValueType == QueryInputParameter.DateValueTypes.Date &&
+                        nextParam.Parameter.DateValueType == DateValueType.Absolute &&
                         nextParam.IsHidden)
                     {
                         if (param.DateValue.Date.Subtract(param.DateValue) == TimeSpan.Zero)
