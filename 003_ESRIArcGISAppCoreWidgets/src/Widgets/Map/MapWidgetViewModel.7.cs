@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Threading;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 
@@ -69,6 +71,31 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         {
             foreach (var dataSource in dataSources.ToList())
                 RemoveDataSource(dataSource);
+        }
+
+        // The map's feature layers that come from the same service as the given layer.
+        private IList<Layer> GetServiceLayers(FeatureLayer featureLayer)
+        {
+            var serviceUrl = FeatureService.GetServerUrl(featureLayer.Url);
+            return Layers.OfType<FeatureLayer>()
+                .Where(l => !string.IsNullOrEmpty(l.Url) && string.Equals(FeatureService.GetServerUrl(l.Url), serviceUrl, StringComparison.OrdinalIgnoreCase))
+                .Cast<Layer>().ToList();
+        }
+
+        // The persisted data sources are part of the widget, so the view is marked as changed.
+        private void PersistDataSources()
+        {
+            if (OperationViewModel.Instance != null)
+                OperationViewModel.Instance.Modified = true;
+        }
+
+        // A map data source's update refreshes its feature layer on the map's dispatcher.
+        private async Task UpdateDataSource(DataSource dataSource, Dispatcher dispatcher)
+        {
+            var featureLayerDataSource = dataSource as FeatureLayerDataSource;
+            if (featureLayerDataSource == null || Map == null)
+                return;
+            await dispatcher.InvokeAsync(() => RefreshFeatureLayer(featureLayerDataSource));
         }
 
         private void NotifyError(Exception exception, string widgetId)
