@@ -32,6 +32,7 @@ using System.Threading;
 using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
+    using Query = ESRI.ArcGIS.Client.Tasks.Query;
     internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
     {
         private async Task<IEnumerable<Graphic>> FindGraphics(DataSource datasource, Query query, CancellationToken cancellationToken)
@@ -43,7 +44,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 FeatureSet featureSet = null;
                 if (query != null)
                 {
-                    featureSet = await datasource.ExecuteQueryAsync(query, cancellationToken);
+                    featureSet = await datasource.ExecuteQuery(query, cancellationToken);
                 }
 
                 if (featureSet != null && featureSet.Features != null)
@@ -178,63 +179,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             IsRefreshing = false;
         }
 
-        [DebuggerStepThrough]
-        private async void RefreshSelectedGraphicsOutsideOfMapExtent(FeatureLayerDataSource dataSource, IList<Graphic> nonRefreshedSelectedGraphics)
-        {
-            foreach (Graphic selectedGraphic in nonRefreshedSelectedGraphics)
-            {
-                UpdateMapPoint(selectedGraphic);
-
-                var graphic = await FindGraphic(dataSource.FeatureLayer, selectedGraphic);
-                // The matched graphic is removed from the layer and the selection, then given its
-                // selection symbol again.
-                dataSource.FeatureLayer.Graphics.Remove(graphic);
-                
-                // The flag silences the selection-changed handling while this code changes the
-                // selection. It must be reset after every graphic.
-                _ignoreSelectionChanged = true;
-
-                dataSource.SelectedFeatures.Remove(graphic);
-                if (graphic != null)
-                {
-                    dataSource.RefreshSelectionSymbol(graphic);
-                }
-
-                _ignoreSelectionChanged = false;
-            }
-        }
-
-        [DebuggerStepThrough]
-        private async Task<IList<Graphic>> RefreshGraphicsForMapExtent(FeatureLayerDataSource dataSource)
-        {
-            // Feature collection layers are not queried here; they yield an empty list.
-            if (dataSource.FeatureLayer is FeatureCollectionLayer)
-            {
-                return new List<Graphic>();
-            }
-
-            var query = OperationViewModel.Instance.CreateQuery(dataSource);
-
-            var parentMapService = GetParentDynamicMapServiceDataSource(dataSource);
-            // A feature layer under a dynamic map service is refreshed through that service, and
-            // its current graphics are returned.
-            if (parentMapService != null)
-            {
-                await parentMapService.RefreshAsync();
-                return dataSource.FeatureLayer.Graphics;
-            }
-
-            // Without a query built for the data source, its default query is run.
-            if (query == null)
-            {
-                return await dataSource.ExecuteQueryAsync();
-            }
-            
-
-            var featureSet = await dataSource.ExecuteQueryAsync(query);
-            return featureSet == null ? new List<Graphic>() : featureSet.Features;
-        }
-
         private bool SkipFollowedFeature(FeatureLayer featureLayer, Graphic newGraphic)
         {
             var feature = FollowedFeature;
@@ -256,33 +200,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             if (graphic == null)
                 return false;
 
-            UpdateMapPoint(feature);
+            UpdateMapPoint(feature, graphic.Geometry as MapPoint);
             PanToFollowedFeature();
-            return true;
-        }
-
-        private async Task<bool> RefreshFollowedFeature(FeatureLayerDataSource dataSource)
-        {
-            var feature = FollowedFeature;
-            // This returns false when there is no layer, no graphics or no followed feature.
-            if (dataSource.FeatureLayer == null || !dataSource.FeatureLayer.Graphics.Any() || feature == null)
-                return false;
-            var slayer = dataSource.FeatureLayer;
-            var objectIdFieldName = slayer.LayerInfo.ObjectIdField;
-            var graphic = slayer.Graphics.FirstOrDefault(g => (int)g.Attributes[objectIdFieldName] == (int)feature.Attributes[objectIdFieldName]);
-            if (graphic == null)
-                return false;
-            // The graphic found in the layer is moved to the followed feature's position.
-            UpdateMapPoint(graphic, (MapPoint)feature.Geometry);
-            if (IsCenteringOnFollowedFeature)
-            {
-                // A pan happens only when centring is on and the map is not already centred, which
-                // avoids a pan on every refresh.
-                if (!IsFollowedFeatureCenteredOnMap)
-                {
-                    PanToFollowedFeature();
-                }
-            }
             return true;
         }
 
@@ -337,51 +256,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 retVal = result.FeatureSet.Features.FirstOrDefault();
             }
             return retVal;
-        }
-
-        [DebuggerStepThrough]
-        public async void SelectGraphics(FeatureSelectionDataSource dataSource, IEnumerable<int> objectIds)
-        {
-            // Nothing is done without a feature layer. An empty layer is updated first so that
-            // graphics can be found.
-            if (dataSource.FeatureLayer == null) return;
-            if (dataSource.FeatureLayer.Graphics.Count == 0)
-                dataSource.FeatureLayer.Update();
-
-            // The data source's own id field wins. The layer's object-id field is the fallback.
-            var idField = dataSource.IdField ?? dataSource.FeatureLayer.LayerInfo.ObjectIdField;
-
-            _ignoreSelectionChanged = true;
-
-            var colGraphics = dataSource.FeatureLayer.Graphics;
-            var filteredGraphics = colGraphics.Where(graphic =>
-            {
-                // Graphics lacking the id attribute are skipped rather than throwing.
-                if (!graphic.Attributes.ContainsKey(idField))
-                    return false;
-
-                return objectIds.Contains((int)graphic.Attributes[idField]);
-            }).ToList();
-            // The selection is replaced only when at least one id matched. An empty match leaves
-            // the current selection untouched.
-            if (filteredGraphics.Any())
-            {
-                dataSource.SelectedFeatures.Clear();
-                foreach (var item in filteredGraphics)
-                {
-                    dataSource.SelectedFeatures.Add(item);
-                }
-            }
-
-            _ignoreSelectionChanged = false;
-
-            // Only the data source with this name triggers a full operation update after
-            // selection.
-            if (MapWidget.DataSourceName == Map_Constants.FLAG_UPDATE_SUMMARY_DATASOURCE)
-            {
-                OperationViewModel.Instance.Update();
-            }
-
         }
 
         public MapToolbarViewModel DefaultToolbar { get; private set; }
@@ -443,103 +317,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 }
                 _ignoreSelectionChanged = false;
                 OperationViewModel.Instance.UpdateDataSource(dataSource);
-            }
-        }
-
-        [DebuggerStepThrough]
-        public async Task SelectGraphics(Geometry geometry, CancellationToken cancellationToken, bool clearSelection = true)
-        {
-            foreach (var dataSource in DataSources)
-            {
-                await SelectGraphics(dataSource, geometry, cancellationToken);
-            }
-        }
-
-        [DebuggerStepThrough]
-        public async Task SelectGraphics(DataSource dataSource, Geometry geometry, CancellationToken cancellationToken, bool clearSelection = true)
-        {
-            if (MapWidget == null || MapWidget.WebApplication == null)
-                return;
-            // While the tab is active and another item is selected, the existing selection is
-            // kept.
-            if (TabActive && SelectedItem != dataSource)
-            {
-                clearSelection = false;
-            }
-            // A data source without a feature layer is initialised and queried first. Otherwise it
-            // goes straight to the query-based selection.
-            if (dataSource.FeatureLayer == null)
-            {
-                try
-                {
-                    dataSource.Initialize(MapWidget, ProxyURL);
-                    dataSource.SelectionGeometry = geometry;
-                    var geometryType = GeometryUtility.GetGeometryType(geometry);
-                    await dataSource.QuerySource(geometryType);
-
-                    if (dataSource.FeatureLayer != null)
-                    {
-                        // Every initialised source gets a locator entry. A null locator is
-                        // replaced by the source's id as text.
-                        if (!EditedLocators.ContainsKey(dataSource.ID.ToString()))
-                            EditedLocators.Add(dataSource.ID.ToString(), dataSource.Locator);
-                        else
-                            EditedLocators[dataSource.ID.ToString()] = dataSource.Locator;
-                        if (EditedLocators[dataSource.ID.ToString()] == null)
-                            EditedLocators[dataSource.ID.ToString()] = dataSource.ID.ToString();
-
-                        var dialogWindow = WindowManager.DialogWindows.FirstOrDefault(dw => dw is PopupWindow) as PopupWindow;
-                        if (dialogWindow != null && dialogWindow.DataContext is QueryViewModel)
-                        {
-                            if (GeometryUtility.GetGeometryType(geometry) != GeometryType.Unknown)
-                            {
-                                Log.MemoryUsage("before selection");
-                                SelectGraphics(dataSource, null as Query, cancellationToken);
-                                Log.MemoryUsage("after selection");
-                            }
-                        }
-                    }
-
-                    try
-                    {
-                        dataSource.FeatureLayer.PropertyChanged += FeatureLayer_PropertyChanged;
-                    }
-                    catch (Exception e)
-                    {
-                        Utility.ManageExceptions(e);
-                    }
-                    // Because clearSelection was forced to false above, this branch also runs for
-                    // sources other than the selected item while the tab is active.
-                    if (clearSelection == false || SelectedItem == dataSource)
-                    {
-                        var layer = dataSource.FeatureLayer;
-                        _ignoreSelectionChanged = true;
-                        layer.ClearSelection();
-                        _ignoreSelectionChanged = false;
-                        SelectionGeometry = geometry;
-
-                        var map = GetWebMap(layer.Map);
-                        // The feature-based selection runs only when a persisted data source
-                        // belongs to this layer's web map and is a FeatureSelectionDataSource.
-                        var item = MapWidget.PersistedDataSources.FirstOrDefault(ds => null != map && map.OperationalLayers.Contains(ds.WebmapLayer));
-                        if (item is FeatureSelectionDataSource)
-                        {
-                            dataSource.SelectedFeatures.Clear();
-                            await SelectGraphics(dataSource, new Query { Geometry = geometry }, cancellationToken);
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    // On failure the operation result is reset to an empty list before the
-                    // exception is handled.
-                    OperationViewModel.Instance.Result = new List<DataProvider>();
-                    Utility.ManageExceptions(ex);
-                }
-            }
-            else
-            {
-                await SelectGraphics(dataSource, new Query { Geometry = geometry }, cancellationToken);
             }
         }
 
@@ -736,103 +513,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 // The busy state is cleared even when a repair throws.
                 IsBusy = false;
             }
-        }
-
-        [DebuggerStepThrough]
-        private async Task<bool> RepairUnitializedFeatureLayerDataSources()
-        {
-            var repaired = false;
-            // This returns early when every source is initialised and none needs a refresh.
-            if (DataSources.All(s => !s.HasToBeRefreshed && (s.FeatureLayer == null || s.FeatureLayer.IsInitialized))) return false;
-            var selIdsPerLayer = new Dictionary<int, List<int>>();
-            var layerCount = 0;
-            DataSource lastEditedDataSouce = null;
-            var editGraphics = new List<Graphic>();
-            foreach (var dataSource in DataSources.Where(s => s.FeatureLayer != null))
-            {
-                layerCount++;
-                if (dataSource.IsEdited)
-                {
-                    lastEditedDataSouce = dataSource;
-                    if (!editGraphics.Contains(dataSource.Graphic))
-                        editGraphics.Add(dataSource.Graphic);
-                }
-
-                // Sources needing a refresh, or lacking a template picker, are reset and queried
-                // again. They skip the selection restore below.
-                if (dataSource.HasToBeRefreshed || dataSource.TemplatePicker == null)
-                {
-                    dataSource.Reset();
-                    dataSource.QuerySource(GeometryType.Envelope);
-                    repaired = true;
-                    continue;
-                }
-
-                var selIds = new List<int>();
-                var relGraphics = new List<Graphic>();
-                if (dataSource.ResetFeatures(relGraphics))
-                {
-                    // The related graphics become the selection before the layer is cleared and
-                    // initialised again.
-                    dataSource.SelectedFeatures = new ObservableCollection<Graphic>(relGraphics);
-                    dataSource.FeatureLayer.ClearGraphics();
-                    dataSource.FeatureLayer.Graphics.Clear();
-                    dataSource.FeatureLayer.Initialize();
-                    repaired = true;
-                    dataSource.Reset();
-                }
-                else
-                {
-                    dataSource.ResetFeatures(relGraphics, true);
-                    foreach (var graph in relGraphics)
-                    {
-                        // The id is read under the field alias when one exists, otherwise under
-                        // the object-id field name.
-                        selIds.Add((int)graph.Attributes[dataSource.FieldAliases.ContainsKey(dataSource.FeatureLayer.LayerInfo.ObjectIdField) ? dataSource.FieldAliases[dataSource.FeatureLayer.LayerInfo.ObjectIdField] : dataSource.FeatureLayer.LayerInfo.ObjectIdField]);
-                    }
-                    if (selIds.Any())
-                    {
-                        selIdsPerLayer.Add(dataSource.ID, selIds);
-                    }
-                }
-                dataSource.ResetFeatures(relGraphics);
-                if (selIdsPerLayer.ContainsKey(dataSource.ID))
-                {
-                    // The selection is restored by matching object ids against the graphics that
-                    // were just reset.
-                    foreach (var graph in relGraphics.Where(graph => selIdsPerLayer[dataSource.ID].Contains((int)graph.Attributes[dataSource.FeatureLayer.LayerInfo.ObjectIdField])))
-                    {
-                        dataSource.SelectedFeatures.Add(graph);
-                        dataSource.RefreshSelectionSymbol(graph);
-                    }
-                }
-                OperationViewModel.Instance.UpdateDataSource(dataSource);
-            }
-            // A repaired layer takes precedence. Otherwise an edited source reports a refresh of
-            // its edits.
-            if (repaired)
-            {
-                Messenger.Default.Send(MessageFactory.CreateLayersRefreshedMessage(selIdsPerLayer, layerCount));
-                return repaired;
-            }
-            if (lastEditedDataSouce == null) return false;
-            Messenger.Default.Send(MessageFactory.CreateRefreshEditedItemMessage(lastEditedDataSouce, editGraphics));
-            return true;
-        }
-
-        [DebuggerStepThrough]
-        private async Task<bool> RepairBrokenFeatureLayerDataSources()
-        {
-            var mapGraphics = new Dictionary<DataSource, Graphic>();
-            foreach (var dataSource in ProvidedFeatureLayerDataSources.Where(source => source.FeatureLayer != null && source.FeatureLayer.Graphics.Any()))
-            {
-                // A clone of the first graphic per source is captured before repair, because
-                // repair replaces the layers.
-                mapGraphics[dataSource] = dataSource.FeatureLayer.Graphics.First().Clone() as Graphic;
-            }
-            if (!await Map.RepairAsync(fd => (fd is FeatureLayerDataSource) && ((fd as FeatureLayerDataSource).RemoveAndAddFeatureLayer()))) return false;
-            Messenger.Default.Send(MessageFactory.CreateLayersRefreshedMessage(mapGraphics));
-            return true;
         }
 
         public List<FeatureActionViewModel> FeatureActions { get; private set; }

@@ -25,13 +25,14 @@ using Microsoft.Win32;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
+  using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
   internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
   {
     /// <summary>
     /// Returns at once for data sources not offered for selection; the existing selection is
     /// cleared before the given ids are applied.
     /// </summary>
-    public async void SelectFeatures(FeatureSelectionDataSource dataSource, IEnumerable<int> objectIds)
+    public async void SelectGraphics(FeatureSelectionDataSource dataSource, IEnumerable<int> objectIds)
     {
       if (!ProvidedSelectionDataSources.Contains(dataSource))
         return;

@@ -9,6 +9,7 @@ using System.Windows;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering.Config
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
     /// <summary>
     /// Filters reuse the query dialog but let the user pick a layer; switching layers with criteria
     /// present asks before the criteria are discarded.
@@ -57,7 +58,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering.Config
                 // instance is set again, and when no criteria exist yet.
                 if (!ReferenceEquals(_selectedFeatureLayer, value) && _selectedFeatureLayer != null && QueryDefinitionViewModel.HasCriteria)
                 {
-                    if (Infrastructure.Framework.DialogManager.ShowMessageBox(StringResources.QueryChangeLayerPrompt, StringResources.QueryChangeLayerCaption, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                    if (AppCore.Infrastructure.Framework.DialogManager.ShowMessageBox(StringResources.QueryChangeLayerPrompt, StringResources.QueryChangeLayerCaption, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
                         ResetQuery();
                     }
@@ -67,7 +68,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering.Config
                         // bound selector shows the rejected layer. Raising change notifications
                         // with null and then the old layer, on a later dispatch, makes the binding
                         // re-read the value and restore the earlier selection.
-                        Infrastructure.Common.Util.DelayedCallback(0, () =>
+                        Widgets.Common.Util.DelayedCallback(0, () =>
                             {
                                 var oldFeatureLayer = _selectedFeatureLayer;
                                 _selectedFeatureLayer = null;
