@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace ESRI.ArcGIS.AppCore.Resources
 {
-    public static class ResourceData
+    internal static class ResourceData
     {
         private static ResourceDictionary _dictionary;
 
