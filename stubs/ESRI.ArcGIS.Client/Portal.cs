@@ -7,8 +7,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ESRI.ArcGIS.AppCore")]
-
 namespace ESRI.ArcGIS.Client.Portal
 {
     public enum ItemType
@@ -59,13 +57,6 @@ namespace ESRI.ArcGIS.Client.Portal
     public enum PortalAccess { Public, Org, Shared, Private, Anonymous, ReadOnly, SignIn }
     public enum PortalUnits { None, Metric, English }
     public enum UserRole { User, Publisher, Administrator, OrganizationPublisher = Publisher, OrganizationAdmin = Administrator }
-
-    // Reached from part 002 only: part 005 resolves its own Resources.Localization through the same using line.
-    internal class Resources
-    {
-        public static Resources Current { get; } = new Resources();
-        public CultureInfo CurrentLocale { get; set; }
-    }
 
     public class ArcGISPortalException : Exception
     {
@@ -274,4 +265,13 @@ namespace ESRI.ArcGIS.Client.Portal
     public class ArcGISPortalComment { public string Id { get; set; } }
     public class ArcGISPortalSharingInfo { public IEnumerable<string> GroupIds { get; set; } = new List<string>(); }
     public class ArcGISPortalUserTag { public string Tag { get; set; } public int Count { get; set; } }
+}
+
+// A namespace, not a class: a using line for ESRI.ArcGIS.Client.Portal then leaves the parts' own Resources.Localization alone.
+namespace ESRI.ArcGIS.Client.Portal.Resources
+{
+    public static class Current
+    {
+        public static System.Globalization.CultureInfo CurrentLocale { get; set; }
+    }
 }
