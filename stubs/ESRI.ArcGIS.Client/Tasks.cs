@@ -86,7 +86,7 @@ namespace ESRI.ArcGIS.Client.Tasks
         }
     }
 
-    public class QueryResult
+    public class QueryTaskResult
     {
         public FeatureSet FeatureSet { get; set; } = new FeatureSet();
     }
@@ -113,7 +113,7 @@ namespace ESRI.ArcGIS.Client.Tasks
         public QueryTask() { }
         public QueryTask(string url) : base(url) { }
         public Query CreateValidDefaultQuery() => new Query { Where = "1=1", ReturnGeometry = true, OutFields = { "*" } };
-        public Task<QueryResult> ExecuteTaskAsync(Query query, CancellationToken cancellationToken = default(CancellationToken)) => Answer(new QueryResult(), cancellationToken);
+        public Task<QueryTaskResult> ExecuteTaskAsync(Query query, CancellationToken cancellationToken = default(CancellationToken)) => Answer(new QueryTaskResult(), cancellationToken);
         public Task<CountResult> ExecuteCountTaskAsync(Query query, CancellationToken cancellationToken = default(CancellationToken)) => Answer(new CountResult(), cancellationToken);
         public void CancelAsync() { }
     }
