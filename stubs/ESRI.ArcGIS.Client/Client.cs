@@ -86,7 +86,6 @@ namespace ESRI.ArcGIS.Client
     public class LayerCollection : ObservableCollection<Layer>
     {
         public Layer this[string id] => this.FirstOrDefault(l => l.ID == id);
-        public IEnumerable<Layer> EnumerateLeaves() => GroupLayerBase.EnumerateLeaves(this);
         public event EventHandler LayersInitialized;
         protected override void InsertItem(int index, Layer item)
         {
@@ -100,6 +99,11 @@ namespace ESRI.ArcGIS.Client
         public LayerCollection ChildLayers { get; set; } = new LayerCollection();
         public static IEnumerable<Layer> EnumerateLeaves(IEnumerable<Layer> layers) =>
             layers.SelectMany(l => l is GroupLayerBase g ? EnumerateLeaves(g.ChildLayers) : new[] { l });
+    }
+
+    public static class LayerExtensions
+    {
+        public static IEnumerable<Layer> EnumerateLeaves(this IEnumerable<Layer> layers) => GroupLayerBase.EnumerateLeaves(layers);
     }
 
     public class GroupLayer : GroupLayerBase { }
