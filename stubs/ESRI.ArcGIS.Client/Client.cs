@@ -118,6 +118,8 @@ namespace ESRI.ArcGIS.Client
     {
         public GraphicCollection Graphics { get; set; } = new GraphicCollection();
         public IRenderer Renderer { get; set; }
+        object _mapTip;
+        public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public IEnumerable<Graphic> SelectedGraphics => Graphics.Where(g => g.Selected);
         public void ClearGraphics() => Graphics.Clear();
         public void ClearSelection() { foreach (var g in Graphics) g.Selected = false; }
@@ -139,7 +141,7 @@ namespace ESRI.ArcGIS.Client
     public class FeatureLayer : GraphicsLayer
     {
         public enum QueryMode { Snapshot, OnDemand }
-        object _mapTip, _selectionColor;
+        object _selectionColor;
         public string Url { get; set; }
         public string ServiceUri => Url;
         public string Where { get; set; }
@@ -149,7 +151,6 @@ namespace ESRI.ArcGIS.Client
         public bool AutoSave { get; set; } = true;
         public bool DisableClientCaching { get; set; }
         public bool ValidateEdits { get; set; } = true;
-        public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public System.Windows.Media.Brush SelectionColor { get => (System.Windows.Media.Brush)_selectionColor; set => _selectionColor = value; }
         public FeatureLayerInfo LayerInfo { get; set; }
         public void Update() { }
