@@ -243,9 +243,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator
             var fieldName = (IndicatorWidget.Statistic == Statistic.Count ? "Count" : IndicatorWidget.Field);
             var value = Convert.ToDouble(feature.Attributes[fieldName]);
 
-            // Any target type other than Ranged or Variable compares against 0.
+            // Any target type other than Fixed or Variable compares against 0.
             var target1 = 0.0;
-            if (IndicatorWidget.TargetType1 == TargetValueType.Ranged)
+            if (IndicatorWidget.TargetType1 == TargetValueType.Fixed)
                 target1 = IndicatorWidget.TargetValue1;
             else if (IndicatorWidget.TargetType1 == TargetValueType.Variable)
                 target1 = Convert.ToDouble(feature.Attributes[IndicatorWidget.TargetField1]);
@@ -282,13 +282,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator
             var value = Convert.ToDouble(feature.Attributes[fieldName]);
 
             var target1 = 0.0;
-            if (IndicatorWidget.TargetType1 == TargetValueType.Ranged)
+            if (IndicatorWidget.TargetType1 == TargetValueType.Fixed)
                 target1 = IndicatorWidget.TargetValue1;
             else if (IndicatorWidget.TargetType1 == TargetValueType.Variable)
                 target1 = Convert.ToDouble(feature.Attributes[IndicatorWidget.TargetField1]);
 
             var target2 = 0.0;
-            if (IndicatorWidget.TargetType2 == TargetValueType.Ranged)
+            if (IndicatorWidget.TargetType2 == TargetValueType.Fixed)
                 target2 = IndicatorWidget.TargetValue2;
             else if (IndicatorWidget.TargetType2 == TargetValueType.Variable)
                 target2 = Convert.ToDouble(feature.Attributes[IndicatorWidget.TargetField2]);

@@ -67,7 +67,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator.Config
       _initialValue = initialValue;
       TargetValue1String = "0";
       TargetValue2String = "0";
-      IndicatorTypes = new[] { IndicatorType.Indicator, IndicatorType.ThreeState };
+      IndicatorTypes = new[] { IndicatorType.TwoState, IndicatorType.ThreeState };
       Icons = new[]
                 {
                     new Models.IndicatorIcon {Icon = IndicatorIconType.Check},
@@ -205,7 +205,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator.Config
 
         // Each target type needs only its own input to be usable. Variable needs a chosen field,
         // and Fixed needs a number that parses.
-        if (IndicatorType == IndicatorType.Indicator)
+        if (IndicatorType == IndicatorType.TwoState)
         {
           if (TargetType1 == TargetValueType.Variable)
           {
@@ -308,7 +308,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator.Config
         if (!SetProperty(ref _indicatorType, value))
           return;
 
-        if (_indicatorType == IndicatorType.Indicator)
+        if (_indicatorType == IndicatorType.TwoState)
         {
           Color1 = System.Windows.Media.Colors.Green;
           Color2 = System.Windows.Media.Colors.Red;
@@ -472,7 +472,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator.Config
         // Picking an icon closes the drop-down that belongs to this slot. Slot 1 is the acceptable
         // state for Indicator and the below state for ThreeState.
         SetProperty(ref _icon1, value);
-        if (IndicatorType == IndicatorType.Indicator)
+        if (IndicatorType == IndicatorType.TwoState)
           IsAcceptableIconsOpen = false;
         else if (IndicatorType == IndicatorType.ThreeState)
           IsBelowIconsOpen = false;
@@ -534,7 +534,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator.Config
       {
         // Slot 2 is the unacceptable state for Indicator and the between state for ThreeState.
         SetProperty(ref _icon2, value);
-        if (IndicatorType == IndicatorType.Indicator)
+        if (IndicatorType == IndicatorType.TwoState)
           IsUnacceptableIconsOpen = false;
         else if (IndicatorType == IndicatorType.ThreeState)
           IsBetweenIconsOpen = false;
