@@ -8,5 +8,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     [DataContract]
     class BasemapGalleryTool : MapTool
     {
+        public BasemapGalleryTool()
+        {
+            Type = MapToolType.BasemapGalleryTool;
+        }
     }
 }

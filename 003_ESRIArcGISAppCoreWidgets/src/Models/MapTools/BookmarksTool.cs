@@ -8,5 +8,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     [DataContract]
     class BookmarksTool : MapTool
     {
+        public BookmarksTool()
+        {
+            Type = MapToolType.BookmarksTool;
+        }
     }
 }

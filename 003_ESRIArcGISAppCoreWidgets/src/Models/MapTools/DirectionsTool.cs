@@ -8,5 +8,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     [DataContract]
     class DirectionsTool : MapTool
     {
+        public DirectionsTool()
+        {
+            Type = MapToolType.DirectionsTool;
+        }
     }
 }

@@ -27,6 +27,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
         public LayerFilteringTool()
             : base()
         {
+            Type = MapToolType.LayerFilteringTool;
         }
     }
 }

@@ -19,6 +19,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
         public LinkExtentsTool()
             : base()
         {
+            Type = MapToolType.LinkExtentsTool;
             LevelOfDetailOffset = 1;
             ScaleFactor = 1.0;
         }

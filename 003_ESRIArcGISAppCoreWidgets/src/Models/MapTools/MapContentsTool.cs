@@ -26,6 +26,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
         public MapContentsTool()
             : base()
         {
+            Type = MapToolType.MapContentsTool;
         }
     }
 }

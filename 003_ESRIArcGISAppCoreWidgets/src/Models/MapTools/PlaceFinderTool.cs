@@ -8,5 +8,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     [DataContract]
     class PlaceFinderTool : MapTool
     {
+        public PlaceFinderTool()
+        {
+            Type = MapToolType.PlaceFinderTool;
+        }
     }
 }

@@ -11,6 +11,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
         public SelectTool()
             : base()
         {
+            Type = MapToolType.SelectTool;
         }
     }
 }
