@@ -13,12 +13,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets
         public WidgetContainerViewModel(WidgetViewModel widget, OperationViewModel operationView)
         {
             Widget = widget;
-            OperationView = operationView;
         }
 
         public WidgetViewModel Widget { get; private set; }
-
-        public OperationViewModel OperationView { get; private set; }
 
         public bool IsAlertIndicatorVisible
         {
