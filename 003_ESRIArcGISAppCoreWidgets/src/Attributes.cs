@@ -19,6 +19,36 @@ namespace ESRI.ArcGIS.AppCore.Widgets
             Type = DataSourceType.DynamicMapServiceLayer;
         }
 
+        // A sublayer source of the map widget's dynamic service, kept under the given id.
+        internal DynamicMapServiceDataSource(string name, FeatureLayer featureLayer, WebMapLayer webmapLayer, Widgets.Map.MapWidgetViewModel mapWidget, string id)
+            : this()
+        {
+            Name = name;
+            FeatureLayer = featureLayer;
+            WebmapLayer = webmapLayer;
+            MapId = mapWidget.Widget.Id;
+            Id = id;
+        }
+
+        // The map's layers of the same service.
+        internal IList<Layer> Layers { get; set; }
+
+        internal void AddGroups(List<string> groups)
+        {
+            if (groups == null)
+                return;
+            if (Groups == null)
+                Groups = new List<string>();
+            Groups.AddRange(groups);
+        }
+
+        // A sublayer whose layer has no service description yet takes its parent layer's.
+        internal void PopulateSubLayer(FeatureLayer parentLayer)
+        {
+            if (FeatureLayer != null && FeatureLayer.LayerInfo == null && parentLayer != null)
+                FeatureLayer.LayerInfo = parentLayer.LayerInfo;
+        }
+
         /// <summary>
         /// Sublayer id in the DynamicMapService
         /// </summary>

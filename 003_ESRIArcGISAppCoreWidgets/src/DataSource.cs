@@ -171,7 +171,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
       // Like IsBroken, the layer resolves through the parent, and the setter is a no-op while a
       // parent exists.
       get { return ParentDataSource == null ? _featureLayer : ParentDataSource.FeatureLayer; }
-      protected set
+      protected internal set
       {
         if (ParentDataSource != null)
           return;
@@ -216,6 +216,22 @@ namespace ESRI.ArcGIS.AppCore.Widgets
     #region Query
 
     public abstract Task<QueryResult> ExecuteQuery(Query query = null);
+
+    // Loads the layer's service description when it has none yet, then has the operation view
+    // pass the source on to its consumers.
+    public virtual async Task RefreshAsync()
+    {
+      if (FeatureLayer != null && !FeatureLayer.IsInitialized)
+        await FeatureLayer.InitializeLayer(false);
+      if (OperationViewModel.Instance != null)
+        OperationViewModel.Instance.UpdateDataSource(this);
+    }
+
+    // The source with that id among the given ones, or null.
+    public static DataSource FindInDataSources(IEnumerable<DataSource> dataSources, string id)
+    {
+      return dataSources == null ? null : dataSources.FirstOrDefault(d => d.Id == id);
+    }
 
 
     public abstract Task<QueryResult> ExecuteQueryStatistic(Statistic statistic, Query query);

@@ -48,6 +48,36 @@ namespace ESRI.ArcGIS.AppCore.Widgets
         [DataMember(Name = "mapId")]
         public string MapId { get; set; }
 
+        // The title of the web map layer is the source's name.
+        public string Title
+        {
+            get { return Name; }
+            set { Name = value; }
+        }
+
+        // The web map layer whose popup the source shows.
+        public WebMapLayer PopupLayer
+        {
+            get { return WebmapLayer; }
+            set { WebmapLayer = value; }
+        }
+
+        internal FeatureContainer FeatureContainer { get; set; }
+
+        internal ESRI.ArcGIS.Client.Tasks.QueryTask QueryTask { get; set; }
+
+        internal int MaxRecords { get; set; }
+
+        internal Widgets.Map.MapWidgetViewModel DataSourceUpdater { get; set; }
+
+        internal IDictionary<string, FeaturePopupDataSource> PopupDataSources { get; set; }
+
+        internal List<string> GridVisibleColumns { get; set; }
+
+        internal IEnumerable<Widgets.Map.FeaturePopupAttachment> Attachments { get; set; }
+
+        internal FeaturePopupDataSource CachedPopup { get; set; }
+
         #endregion
 
         #region Public Members

@@ -62,6 +62,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets
 
         public abstract WidgetViewModel FindWidget(string id);
 
+        // A change made to the view, such as a data source added to it, leaves the view modified.
+        public void AddOperation(AddDataSourceOperation operation)
+        {
+            Modified = true;
+        }
+
         /// <summary>
         /// Flags the container of the widget so that its view draws the user's attention to it.
         /// </summary>
@@ -71,5 +77,18 @@ namespace ESRI.ArcGIS.AppCore.Widgets
             if (container != null)
                 container.IsAlertIndicatorVisible = true;
         }
+    }
+
+    /// <summary>
+    /// The adding of a data source to the operation view.
+    /// </summary>
+    internal class AddDataSourceOperation
+    {
+        public AddDataSourceOperation(DataSource dataSource)
+        {
+            DataSource = dataSource;
+        }
+
+        public DataSource DataSource { get; private set; }
     }
 }

@@ -86,13 +86,17 @@ namespace ESRI.ArcGIS.Client
     public class LayerCollection : ObservableCollection<Layer>
     {
         public Layer this[string id] => this.FirstOrDefault(l => l.ID == id);
-        public IEnumerable<Layer> EnumerateLeaves() => GroupLayerBase.EnumerateLeaves(this);
         public event EventHandler LayersInitialized;
         protected override void InsertItem(int index, Layer item)
         {
             base.InsertItem(index, item);
             item.Initialized += (s, e) => { if (this.All(l => l.IsInitialized)) LayersInitialized?.Invoke(this, EventArgs.Empty); };
         }
+    }
+
+    public static class LayerExtensions
+    {
+        public static IEnumerable<Layer> EnumerateLeaves(this IEnumerable<Layer> layers) => GroupLayerBase.EnumerateLeaves(layers);
     }
 
     public abstract class GroupLayerBase : Layer
@@ -112,6 +116,8 @@ namespace ESRI.ArcGIS.Client
 
     public class GraphicsLayer : Layer
     {
+        object _mapTip;
+        public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public GraphicCollection Graphics { get; set; } = new GraphicCollection();
         public IRenderer Renderer { get; set; }
         public IEnumerable<Graphic> SelectedGraphics => Graphics.Where(g => g.Selected);
@@ -135,7 +141,7 @@ namespace ESRI.ArcGIS.Client
     public class FeatureLayer : GraphicsLayer
     {
         public enum QueryMode { Snapshot, OnDemand }
-        object _mapTip, _selectionColor;
+        object _selectionColor;
         public string Url { get; set; }
         public string ServiceUri => Url;
         public string Where { get; set; }
@@ -145,7 +151,6 @@ namespace ESRI.ArcGIS.Client
         public bool AutoSave { get; set; } = true;
         public bool DisableClientCaching { get; set; }
         public bool ValidateEdits { get; set; } = true;
-        public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public System.Windows.Media.Brush SelectionColor { get => (System.Windows.Media.Brush)_selectionColor; set => _selectionColor = value; }
         public FeatureLayerInfo LayerInfo { get; set; }
         public void Update() { }

@@ -37,7 +37,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions
         var mapViewModel = MapWidgetViewModel.Find(dataSource);
         if (mapViewModel != null)
         {
-          var started = await mapViewModel.StartFollowingFeature(dataSource, features[0]);
+          var started = await mapViewModel.FollowFeature(dataSource, features[0]);
           // The toolbar changes only once following has actually started, so a failed start leaves
           // the current toolbar in place.
           if (started)

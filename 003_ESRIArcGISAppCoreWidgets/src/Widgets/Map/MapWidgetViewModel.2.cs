@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using ESRI.ArcGIS.AppCore.Infrastructure;
+using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
@@ -141,28 +142,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 			return dynamicMapServiceDataSource;
 		}
 
-		private async Task UpdateDataSource(Config.MapFeatureLayerViewModel layerViewModel, List<DataSource> dataSourcesToAdd, List<DataSource> dataSourcesToRemove)
-		{
-			if (layerViewModel != null)
-			{
-				if (layerViewModel.LayerChecked && layerViewModel.DataSource == null)
-				{
-					List<string> layerGroups = (from g in Groups where g.DataSource != null select g.DataSource.Id).ToList();
-					// The new source is associated with every group that has a data source. When
-					// there are no such groups, null is passed so that no empty group list is
-					// attached.
-					layerViewModel.DataSource = await CreateDynamicFeatureLayerDataSource(null, layerViewModel.FeatureLayer, layerViewModel.ServiceName, layerViewModel.LayerInfo.Id, layerViewModel.LayerInfo.Name, groups: (layerGroups.Count > 0) ? layerGroups : null);
-					dataSourcesToAdd.Add(layerViewModel.DataSource);
-				}
-				else if (!layerViewModel.LayerChecked && layerViewModel.DataSource != null)
-				{
-					RemoveDataSource(layerViewModel.DataSource);
-					dataSourcesToRemove.Add(layerViewModel.DataSource);
-					layerViewModel.DataSource = null;
-				}
-			}
-		}
-
 		/// <summary>
 		/// Recurses into Sublayers, so every checked layer at any depth gets a source, and every
 		/// unchecked one loses its source. New and removed sources are collected into the two lists
@@ -231,8 +210,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 					 }
 					 // Automatic refresh is turned off before the source is added, because each
 					 // source is refreshed explicitly further down in this method.
-					 dS.AutoRefresh = false;
-					 dS.PropertyChanged += handleChecked_PropertyChanged;
+					 dS.AutoUpdate = false;
+					 dS.PropertyChanged += dynamicMapServiceDataSource_PropertyChanged;
 					 // When the Symbology or Statistics helpers already provide a source with the
 					 // same Id, that instance is registered instead, so that only one object per
 					 // Id is tracked.

@@ -85,29 +85,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             return layerToParent;
         }
 
-        public async void SetBasemap(ArcGISPortalItem basemap)
-        {
-            // The old basemap entries are cleared from both the web map and the map before the new
-            // item loads, so the layers fetched below are only the new basemap's.
-            WebMap.BaseMapLayers.Clear();
-            foreach (var item in Map.Layers.Where(l => l.IsBasemap).ToList())
-            {
-                Map.Layers.Remove(item);
-            }
-
-            await this.LoadItemAsync(basemap);
-            var layers = await WebMapUtil.GetLayersAsync(WebMap.BaseMapLayers, MapWidget.WebApplication.Credentials != null ? MapWidget.WebApplication.Credentials.Token : null);
-            var referenceIndex = GetReferenceIndex(Map.Layers);
-            // Every layer is inserted at the same index, so inserting in reverse leaves them in
-            // the same order as WebMap.BaseMapLayers.
-            foreach (var layer in layers.Reverse())
-            {
-                Map.Layers.Insert(referenceIndex, layer);
-                layer.IsBasemap = true;
-            }
-            RefreshBasemapSpatialReference();
-        }
-
         private int GetReferenceIndex(IList<Layer> layers)
         {
             // This scans from the top of the list down. It returns the index just after the
@@ -117,66 +94,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 if (WebMap.OperationalLayers.Any(layer => layer.Id.Equals(layers[i].ID)))
                     return i + 1;
             return 0;
-        }
-
-        private async void RefreshDynamicLayer(FeatureLayerDataSource dataSource)
-        {
-            //after refreshing a dynamic layer, Graphics object instance may change.
-            //here we need to refresh associated object with the new Graphics
-
-            var selectedGraphics = dataSource.SelectedFeatures.ToList();
-            var refreshedSelectedGraphics = new List<Graphic>();
-            if (selectedGraphics.Any())
-            {
-                RefreshSelectedGraphicsOutsideOfMapExtent(dataSource, selectedGraphics);
-
-                refreshedSelectedGraphics = (await FindGraphics(selectedGraphics)).ToList();
-                // The selection is rebuilt only when matching graphics were found and the widget
-                // allows it. Otherwise the old selection stays.
-                if (refreshedSelectedGraphics.Any() && MapWidget.RefreshSelection)
-                {
-                    dataSource.SelectedFeatures.Clear();
-                    foreach (var item in refreshedSelectedGraphics)
-                    {
-                        dataSource.SelectedFeatures.Add(item);
-                    }
-                }
-            }
-
-            var selectedObjectIds = new List<long>();
-            // The ids are assigned only if the whole projection succeeds. Otherwise the list keeps
-            // its empty initial value.
-            Utility.SafeExecute(() => selectedObjectIds = selectedGraphics.Select(g => Convert.ToInt64(g.Attributes[dataSource.FeatureLayer.LayerInfo.ObjectIdField])).ToList());
-            // Ids from both the old and the refreshed graphics are collected, so an id may appear
-            // twice.
-            selectedObjectIds.AddRange(refreshedSelectedGraphics.Select(g => Convert.ToInt64(g.Attributes[dataSource.FeatureLayer.LayerInfo.ObjectIdField])).ToList());
-
-            var filteredFeatures = await RefreshGraphicsForMapExtent(dataSource);
-            // When the refreshed features disagree on their object-id field, the data source is
-            // reset and the collected ids are passed on so the selection can be restored.
-            if(!HaveTheSameOIDFields(filteredFeatures))
-            {
-                if(!await dataSource.RefreshAndResetOIDFieldAsync(selectedObjectIds))
-                {
-                    Messenger.Default.Send(MessageFactory.CreateFeatureLayerToolTipMessage(dataSource, Properties.Resources.FailedTorefreshAfterCannotRetrieveOIDMessage));
-                }
-            }
-
-            // If the newest graphic is the followed feature and centring is on, the method returns
-            // before the layer is updated.
-            if (SkipFollowedFeature(dataSource.FeatureLayer, dataSource.FeatureLayer.Graphics.LastOrDefault()))
-            {
-                return;
-            }
-            dataSource.FeatureLayer.Update();
-
-            // The "no data" message is sent only when the followed feature could not be refreshed
-            // and the layer holds no graphics.
-            if(!await RefreshFollowedFeature(dataSource) && !dataSource.FeatureLayer.Graphics.Any())
-            {
-                Messenger.Default.Send(MessageFactory.CreateFeatureLayerToolTipMessage(dataSource, Properties.Resources.FeatureLayerRetriveNoDataMessage));
-            }
-            IsRefreshing = false;
         }
 
         private bool SkipFollowedFeature(FeatureLayer featureLayer, Graphic newGraphic)
@@ -379,56 +296,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             return null;
         }
 
-        [DebuggerStepThrough]
-        internal async Task<bool> StartFollowingFeature(DataSource dataSource, Graphic feature)
-        {
-            // The feature and the centring flag are set before navigating. FollowedFeatureLayer is
-            // set last, so until then SkipFollowedFeature does not match this layer.
-            FollowedFeature = feature;
-            IsCenteringOnFollowedFeature = true;
-            // A query toolbar is dropped, which restores the default toolbar.
-            if (Toolbar is QueryViewModel)
-            {
-                Toolbar = null;
-            }
-
-            IScreen screen;
-            // The navigation stack gets no shutdown callback when navigating to the map succeeds.
-            if (await NavigateTo(NavigateTarget.Map))
-            {
-                screen = new MapNavigationStackViewModel(MapWidget, null);
-            }
-            else
-            {
-                screen = new MapNavigationStackViewModel(MapWidget, ShutDown);
-            }
-            // A preferred view extent wins. Without one, the map only pans to the feature.
-            var extent = await DataPointLoader.GetFollowMapViewExtentAsync(FollowedFeature.Geometry);
-            if (extent != null)
-            {
-                Map.ZoomTo(extent);
-            }
-            else
-            {
-                PanToFollowedFeature();
-            }
-            screen.Activate();
-
-            // The feature is added to the feedback layer once, and the layer to the map once.
-            if (!FollowedFeatureFeedbackGraphicLayer.Graphics.Contains(FollowedFeature))
-            {
-                FollowedFeatureFeedbackGraphicLayer.Graphics.Add(FollowedFeature);
-                if (!Map.Layers.Contains(FollowedFeatureFeedbackGraphicLayer))
-                {
-                    Map.Layers.Add(FollowedFeatureFeedbackGraphicLayer);
-                }
-            }
-            FollowedFeature.Select();
-            FollowedFeatureLayer = dataSource.FeatureLayer;
-
-            return true;
-        }
-
         internal void StopFollowingFeature()
         {
             // This is a no-op when nothing is followed, so it can be called repeatedly.
@@ -492,27 +359,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             get { return ProvidedFeatureLayerDataSources.Any(d => d.IsBroken && d.WebmapLayer != null); }
         }
 
-        [DebuggerStepThrough]
-        public async void Repair()
+        public void Repair()
         {
-            try
-            {
-                WindowManager.BusyContent = Properties.Resources.RepairWebMap;
-                IsBusy = true;
-                // Both repairs are awaited in turn. The notice appears only when neither found
-                // anything to repair.
-                var unitializedExist = await RepairUnitializedFeatureLayerDataSources();
-                var brokenExist = await RepairBrokenFeatureLayerDataSources();
-                if (!unitializedExist & !brokenExist)
-                {
-                    Messenger.Default.Send(new GeneralNotificationMessage { Title = Properties.Resources.RepairWebMap, Message = Properties.Resources.ResolveLayerProblemsNotRepairable });
-                }
-            }
-            finally
-            {
-                // The busy state is cleared even when a repair throws.
-                IsBusy = false;
-            }
+            BrokenWebmapDetectAndRepair();
         }
 
         public List<FeatureActionViewModel> FeatureActions { get; private set; }

@@ -164,7 +164,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 if (webMapLayer == null)
                     continue;
                 FeatureLayerDataSource ds = await CreateFeatureLayerDataSource(webMapLayer, layer, false);
-                _allFeatureLayerDataSources.Add(layer, ds);
+                _allFeatureLayerDataSources[layer] = ds;
             }
         }
 

@@ -108,6 +108,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         /// Opens the feature action menu for the first feature found at the point, searching the
         /// map's feature layers from the top.
         /// </summary>
+        // A dynamic service source that gets a new layer is found on the map by that layer.
+        private void dynamicMapServiceDataSource_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var dataSource = (DataSource)sender;
+            if (e.PropertyName == "FeatureLayer" && dataSource.FeatureLayer != null)
+                _allFeatureLayerDataSources[dataSource.FeatureLayer] = dataSource;
+        }
+
         private Task GetFeatureByContextmenu(MapPoint mapPoint, Point screenPosition)
         {
             foreach (var layer in Layers.OfType<FeatureLayer>().Reverse().Where(l => l.Visible))
@@ -128,6 +136,19 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         public static void Log(this Exception exception)
         {
             Trace.TraceError(exception.ToString());
+        }
+
+        // A task left running on its own has its failure logged.
+        public static async void CheckErrors(this Task task)
+        {
+            try
+            {
+                await task;
+            }
+            catch (Exception exception)
+            {
+                exception.Log();
+            }
         }
     }
 }

@@ -138,7 +138,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       {
         SetProperty(ref _map, value, "Map");
 
-        // Assigning null, as ApplyDialogSettings does to clear the map, makes these accesses
+        // Assigning null makes these accesses
         // throw. The empty catch lets the setter still complete after the property change has been
         // raised.
         try
@@ -169,14 +169,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     public ApplicationProperties ApplicationProperties
     {
       get { return ApplicationProperties.FromWebMap(WebMap); }
-    }
-
-    public override async void Activate()
-    {
-      // It is important that the WebMap has been built, otherwise many operations will not work as expected.
-      await WebmapHelper.WebMapBuilt(LayoutManager.Current.CurrentLayout.Dispatcher);
-
-      await Activate(LayoutManager.Current.CurrentLayout.Map, LayoutManager.Current.CurrentLayout.WebMap);
     }
 
     void SetMapTips(IEnumerable<Layer> layers)
@@ -360,7 +352,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
     public async override void DataSourceUpdated(DataSource dataSource)
     {
-      await UpdateDataSource(dataSource, LayoutManager.Current.CurrentLayout.Dispatcher);
+      await UpdateDataSource(dataSource, Application.Current.Dispatcher);
     }
 
     public override void DataSourceRemoved(DataSource dataSource)
@@ -377,7 +369,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
     public override bool Configure(ViewModel owner, IList<DataSource> dataSources)
     {
-      var dialog = new MapDialogViewModel(this, ApplyDialogSettings);
+      var dialog = new MapDialogViewModel(this, UpdateDataSources);
       return DialogManager.ShowDialog(dialog, owner) == true;
     }
     
@@ -388,92 +380,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     }
 
     
-    async Task ApplyDialogSettings(MapDialogViewModel dialog)
-    {
-      CreateFeatureActionXElement(dialog.FeatureActions, MapWidget.FeatureActions);
-      CreateMapToolXElement(dialog.SelectedMapTools, MapWidget.MapTools);
-
-      MapWidget.FeatureActions = dialog.FeatureActions;
-      MapWidget.MapTools = dialog.SelectedMapTools;
-
-      Func<WebMap, string, string> changeWebMapBasemapAction = (webmap, basemap) =>
-        {
-          if (webmap != null && webmap.Service != null && webmap.Service.Basemaps != null && webmap.Service.Basemaps.Any())
-          {
-            var webmapBasemap = webmap.Basemap;
-            string webmapBasemapId = WebmapHelper.GetBasemapId(webmapBasemap);
-
-            return webmapBasemapId;
-          }
-          return null;
-        };
-
-      // The chosen basemap name is compared with the localized no-basemap label shown in the
-      // dialog.
-      if (dialog.SelectedBasemap == DialogResources.Resources.NoBasemap)
-      {
-        this.MapWidget.ChangeBasemap(null);
-      }
-      else
-      {
-        // When the web map's service lists basemaps, the web map's current basemap id takes
-        // precedence over the dialog's choice.
-        this.MapWidget.ChangeBasemap(changeWebMapBasemapAction(WebMap, dialog.SelectedBasemap) ?? dialog.SelectedBasemap);
-      }
-
-      // Choosing no basemap records an explicit opt-out so ValidateBasemap does not pick one.
-      // Choosing any basemap clears the flag to null rather than false.
-      if (dialog.SelectedBasemap == DialogResources.Resources.NoBasemap)
-      {
-        ApplicationProperties.TurnOffBasemap = true;
-      }
-      // If the user selects a basemap -- the property is cleared.
-      else
-      {
-        ApplicationProperties.TurnOffBasemap = null;
-      }
-
-      // sync up data sources (if any)
-      SelectedDataSources.Clear();
-      foreach (var ds in dialog.SelectedDataSourcees)
-      {
-        SelectedDataSources.Add(ds.DataSource);
-      }
-
-      // Rebuilding the map is skipped without a running application or while the web map is being
-      // changed elsewhere.
-      if (Application.Current == null || WebmapHelper.IsWebMapBeingMutated)
-        return;
-
-      try
-      {
-        // Create a unique Id for the map to differentiate it from other maps with the same WebMapId.
-        DateTime now = DateTime.Now;
-        string uid = string.Format("{0}_{1}-{2}-{3}-{4}-{5}-{6}-{7}", MapWidget.MapId, now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, now.Millisecond);
-
-
-        // Clear the current map
-        Map = null;
-        this.IsUpdatingMap = true;
-
-        await WebmapHelper.CreateWebmap(MapWidget.MapId, MapSettings(), uid)
-                             .ContinueWith(async t => {
-                                                        string hash = Application.Current != null ? await Application.Current.Dispatcher.InvokeAsync(
-                                                             () => LayoutManager.Current.CurrentLayout.WebmapIdHash) : null;
-
-                                                        UpdateMap(t.Result, null, hash, null);
-                                                      });
-      }
-      catch (Exception e)
-      {
-        UpdateMap(null, null, null, e);
-      }
-      finally
-      {
-        this.IsUpdatingMap = false;
-      }
-    }
-
     private void UpdateMap(Map map, WebMap webmap, string webmapId, Exception error)
     {
       // Swapping to the same map would tear down and rebuild everything for no change, so it
@@ -726,7 +632,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         // so two layers whose keys differ only in case collide.
         var configName = datasource.Title + "_" + datasource.Id;
 
-        datasource.CachedPopup = new FeaturePopupDataSource(MapWidget.PopupConfigMappings.LookupWebMapFeaturePopup(featureLayer.ServiceUri), configName, Map);
+        datasource.CachedPopup = new FeaturePopupDataSource(webmapLayer.PopUpInfo, featureLayer.LayerInfo.Fields, featureLayer);
         // Add throws on a duplicate key, as does the layer dictionary below. The exception is
         // reported through NotifyError and the method returns null.
         _popupDataSources.Add(configName, datasource.CachedPopup);

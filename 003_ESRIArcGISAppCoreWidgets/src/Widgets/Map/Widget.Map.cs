@@ -10,7 +10,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
     internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
     {
-        private async void ApplyBasemapChange(Client.Portal.ArcGISPortalItem basemap)
+        internal async void SetBasemap(Client.Portal.ArcGISPortalItem basemap)
         {
             WebmapHelper.WebmapResult r = await WebmapHelper.GetWebmap(basemap);
             if (r.Map != null)

@@ -55,6 +55,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
         {
             _mapWidget.MapWidget.ShowCoordinates = CoordinateDisplaySetting.ShowCoordinates;
             _mapWidget.MapWidget.CoordinateNotation = CoordinateDisplaySetting.CoordinateNotation;
+            _mapWidget.MapWidget.FeatureActions = FeatureActions;
+            _mapWidget.MapWidget.MapTools = SelectedMapTools;
             await _apply(this);
             base.Ok();
         }
