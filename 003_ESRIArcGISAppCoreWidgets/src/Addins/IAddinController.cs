@@ -18,7 +18,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
     /// <summary>
     /// The messaging contract between the host and web add-ins.
     /// </summary>
-    public interface IAddinScriptHandler : ESRI.ArcGIS.AppCore.Controls.IScriptHandler
+    public interface IAddinScriptHandler : ESRI.ArcGIS.AppCore.Controls.IScriptHandler, ESRI.ArcGIS.AppCore.Infrastructure.Framework.IScreen
     {
         bool isNative();
 

@@ -27,7 +27,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions
 
         public override bool CanExecute(DataSource dataSource, IList<Graphic> features)
         {
-            if (features.Count != 1 || string.IsNullOrEmpty(DirectionsTool.DefaultUrl))
+            if (features.Count != 1 || string.IsNullOrEmpty(Portal.RouteServiceUrl))
             {
                 return false;
             }

@@ -3,10 +3,12 @@ using System.Runtime.Serialization;
 namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
 {
     /// <summary>
-    /// Directions tool; it has no settings of its own to save.
+    /// Directions tool; it saves the units its distances are given in.
     /// </summary>
     [DataContract]
     class DirectionsTool : MapTool
     {
+        [DataMember(Name = "distanceUnits")]
+        public DistanceUnits DistanceUnits { get; set; }
     }
 }

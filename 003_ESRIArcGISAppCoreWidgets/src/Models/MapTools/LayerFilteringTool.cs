@@ -28,5 +28,32 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
             : base()
         {
         }
+
+        private QueryCollection[] _queryCollections;
+
+        // The queries offered for each filtered layer; replacing them raises a change notification.
+        [DataMember(Name = "queryCollections")]
+        public QueryCollection[] QueryCollections
+        {
+            get { return _queryCollections; }
+            set
+            {
+                _queryCollections = value;
+                OnPropertyChanged("QueryCollections");
+            }
+        }
+    }
+
+    /// <summary>
+    /// The queries a layer of the map can be filtered by.
+    /// </summary>
+    [DataContract]
+    class QueryCollection
+    {
+        [DataMember(Name = "layerId")]
+        public string LayerId { get; set; }
+
+        [DataMember(Name = "queries")]
+        public Query[] Queries { get; set; }
     }
 }

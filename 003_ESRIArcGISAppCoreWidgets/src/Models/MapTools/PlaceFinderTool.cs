@@ -1,12 +1,16 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using ESRI.ArcGIS.AppCore.Infrastructure.Webmap.Models;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
 {
     /// <summary>
-    /// Place finder tool, with no settings beyond its base type.
+    /// Place finder tool; it saves the coordinate notations it searches besides the locators.
     /// </summary>
     [DataContract]
     class PlaceFinderTool : MapTool
     {
+        [DataMember(Name = "coordinateNotations")]
+        public List<CoordinateNotationType> CoordinateNotations { get; set; }
     }
 }
