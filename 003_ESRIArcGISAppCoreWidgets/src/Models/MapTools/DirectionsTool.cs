@@ -8,6 +8,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     [DataContract]
     class DirectionsTool : MapTool
     {
+        public DirectionsTool()
+        {
+            Type = MapToolType.DirectionsTool;
+        }
+
         [DataMember(Name = "distanceUnits")]
         public DistanceUnits DistanceUnits { get; set; }
     }

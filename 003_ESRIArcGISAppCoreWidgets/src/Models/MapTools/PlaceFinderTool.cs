@@ -10,6 +10,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     [DataContract]
     class PlaceFinderTool : MapTool
     {
+        public PlaceFinderTool()
+        {
+            Type = MapToolType.PlaceFinderTool;
+        }
+
         [DataMember(Name = "coordinateNotations")]
         public List<CoordinateNotationType> CoordinateNotations { get; set; }
     }

@@ -243,7 +243,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator
             var fieldName = (IndicatorWidget.Statistic == Statistic.Count ? "Count" : IndicatorWidget.Field);
             var value = Convert.ToDouble(feature.Attributes[fieldName]);
 
-            // A fixed target is the configured value, a variable one the feature's field value.
+            // Any target type other than Fixed or Variable compares against 0.
             var target1 = 0.0;
             if (IndicatorWidget.TargetType1 == TargetValueType.Fixed)
                 target1 = IndicatorWidget.TargetValue1;
