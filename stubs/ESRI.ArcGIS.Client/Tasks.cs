@@ -57,7 +57,7 @@ namespace ESRI.ArcGIS.Client.Tasks
         public bool ReturnGeometry { get; set; }
         public double MaxAllowableOffset { get; set; }
         public SpatialReference OutSpatialReference { get; set; }
-        public IEnumerable<int> ObjectIDs { get; set; }
+        public int[] ObjectIDs { get; set; }
         public List<OrderByField> OrderByFields { get; } = new List<OrderByField>();
         public List<OutStatistic> OutStatistics { get; } = new List<OutStatistic>();
     }
