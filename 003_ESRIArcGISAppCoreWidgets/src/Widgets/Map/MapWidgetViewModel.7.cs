@@ -24,10 +24,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             get { return _mapPopupHelper ?? (_mapPopupHelper = new MapPopupHelper(this)); }
         }
 
-        /// <summary>
-        /// Raised when a repair of the web map changed what ShowWarning reports.
-        /// </summary>
-        public event EventHandler ShowWarningChanged = delegate { };
+        // A repair that changed what ShowWarning reports tells the map's listeners through Repaired.
+        private EventHandler ShowWarningChanged
+        {
+            get { return Repaired; }
+        }
 
         public bool ShowWarning
         {
