@@ -106,6 +106,11 @@ namespace ESRI.ArcGIS.Client
             layers.SelectMany(l => l is GroupLayerBase g ? EnumerateLeaves(g.ChildLayers) : new[] { l });
     }
 
+    public static class LayerExtensions
+    {
+        public static IEnumerable<Layer> EnumerateLeaves(this IEnumerable<Layer> layers) => GroupLayerBase.EnumerateLeaves(layers);
+    }
+
     public class GroupLayer : GroupLayerBase { }
     public class AcceleratedDisplayLayers : GroupLayerBase { }
 
@@ -120,6 +125,8 @@ namespace ESRI.ArcGIS.Client
         public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public GraphicCollection Graphics { get; set; } = new GraphicCollection();
         public IRenderer Renderer { get; set; }
+        object _mapTip;
+        public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public IEnumerable<Graphic> SelectedGraphics => Graphics.Where(g => g.Selected);
         public void ClearGraphics() => Graphics.Clear();
         public void ClearSelection() { foreach (var g in Graphics) g.Selected = false; }
