@@ -94,11 +94,6 @@ namespace ESRI.ArcGIS.Client
         }
     }
 
-    public static class LayerExtensions
-    {
-        public static IEnumerable<Layer> EnumerateLeaves(this IEnumerable<Layer> layers) => GroupLayerBase.EnumerateLeaves(layers);
-    }
-
     public abstract class GroupLayerBase : Layer
     {
         public LayerCollection ChildLayers { get; set; } = new LayerCollection();
@@ -121,8 +116,6 @@ namespace ESRI.ArcGIS.Client
 
     public class GraphicsLayer : Layer
     {
-        object _mapTip;
-        public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public GraphicCollection Graphics { get; set; } = new GraphicCollection();
         public IRenderer Renderer { get; set; }
         object _mapTip;
