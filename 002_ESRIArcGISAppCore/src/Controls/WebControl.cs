@@ -23,6 +23,7 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 using ESRI.ArcGIS.AppCore.Resources.Localization;
 using ESRI.ArcGIS.Client;
+using static ESRI.ArcGIS.Client.IdentityManager;
 using System.Security;
 
 namespace ESRI.ArcGIS.AppCore.Controls
@@ -118,8 +119,8 @@ namespace ESRI.ArcGIS.AppCore.Controls
       ShowInsertImageProperty = DependencyProperty.Register("ShowInsertImage", typeof(bool), typeof(WebControl), new PropertyMetadata(true));
       FontColorProperty = DependencyProperty.Register("FontColor", typeof(System.Windows.Media.Color), typeof(WebControl), new PropertyMetadata(System.Windows.Media.Colors.Black, OnFontColorChanged));
 
-      LansaNix.LicenseKey = COHERENT_KEY;
-      LansaNix.HostDirectory = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+      LansaNixLibrary.LicenseKey = COHERENT_KEY;
+      LansaNixLibrary.HostDirectory = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
     }
 
     public WebControl()
@@ -859,7 +860,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
    private void _webBrowser_CertificateError(string url, CertificateStatus status, 
      LansaNix.Certificate certificate, CertificateErrorResponse response)
     {
-        if (ScriptHandler != null && ScriptHandler.OnCertifiateValidationError(url, status))
+        if (ScriptHandler != null && ScriptHandler.OnCertifiateValidationError(url, (Infrastructure.Enums.CertificateError)status))
         {
             response.ContinueRequest();
             return;

@@ -413,14 +413,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             // For a fixed date, the default value is first read as a number in the invariant
             // culture and then converted. Any failure, for example a text date, falls back to the
             // general invariant-string conversion.
-            if (field.Type == Field.FieldType.Date && inputParameter.DateValueType == DateValueType.Fixed)
+            if (field.Type == Field.FieldType.Date && inputParameter.DateValueType == DateValueType.Absolute)
             {
                 // the local date must be converted to a numeric value based on the current time zone
                 // dates are stored as doubles in a fixed locale within the authoring file
                 try
                 {
                     double value = Double.Parse(inputParameter.DefaultValue, CultureInfo.InvariantCulture);
-                    simplePredicate.Value = value.Convert().ToString(CultureInfo.InvariantCulture);
+                    simplePredicate.Value = DateTimeFormatConverter.Convert(value).ToString(CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {

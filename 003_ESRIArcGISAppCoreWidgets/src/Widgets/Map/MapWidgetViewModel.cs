@@ -15,6 +15,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.Client.WebMap;
 using System.Xml.Linq;
+using ESRI.ArcGIS.AppCore.Infrastructure.Webmap;
 using ESRI.ArcGIS.AppCore.Infrastructure.Webmap.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
@@ -29,6 +30,7 @@ using ESRI.ArcGIS.Client.Toolkit.DataSources;
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
   using Map = ESRI.ArcGIS.Client.Map;
+  using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
 
   internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
   {
@@ -177,131 +179,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       await Activate(LayoutManager.Current.CurrentLayout.Map, LayoutManager.Current.CurrentLayout.WebMap);
     }
 
-    private async void ValidateBasemap()
-    {
-      // Runs only when no layer is flagged as basemap and the web map allows the basemap to be
-      // turned off.
-      if (this.Map.Layers.OfType<Layer>().All(l => !Document.GetIsBaseMap(l)) && WebmapHelper.MapSupportsTurningOffBasemap)
-      {
-        // User has no basemap selected.
-        // Wait until the stream is closed before clearing the basemap.
-        // Because the Webmap sets the Webmap.AccessedModifiedCreatedValidation in its Dispose member,
-        // and this check method is called during that Dispose and we don't want to Modify the state
-        // of that validation.
-        await LayoutManager.Current.CurrentLayout.WebMapStreamClosed(new Action(() =>
-             {
-               // if the user has explicitly turned off base map -- we don't want to try to pick 
-               // a base map for them
-               if (ApplicationProperties.TurnOffBasemap ?? false) return;
-
-               var layout = LayoutManager.Current.CurrentLayout;
-               // Restores the web map's own basemap layers, or passes null when the layout has no
-               // web map or no basemap.
-               this.MapWidget.ChangeBasemap(layout.WebMap == null || layout.WebMap.Basemap == null ? null : layout.WebMap.Basemap.Layers);
-             }));
-      }
-    }
-
-    /// <summary>
-    /// Returns early when the same map is already shown. Otherwise the layout-changed handler would
-    /// be subscribed again and every data source rebuilt.
-    /// </summary>
-    private async Task Activate(Map map, WebMap webmap)
-    {
-      if (map == this.Map)
-        return;
-
-      string hash = null;
-      if (LayoutManager.Current != null && LayoutManager.Current.CurrentLayout != null)
-        hash = LayoutManager.Current.CurrentLayout.WebmapIdHash;
-
-      UpdateMap(map, webmap, hash, null);
-
-      // Each later layout switch rebuilds the map from that layout. The id passed here is the web
-      // map id and item title joined by an underscore, not the layout hash used above.
-      ESRI.ArcGIS.AppCore.LayoutManager.Current.CurrentLayoutChanged += (s, e) =>
-      {
-        UpdateMap(e.CurrentLayout.Map, e.CurrentLayout.WebMap, e.CurrentLayout.Webmap.ID + "_" + e.CurrentLayout.Webmap.ItemTitle,
-                  (e.CurrentLayout.WebMapBuildError != null) ? e.CurrentLayout.WebMapBuildError.GetException() : null);
-      };
-
-      if (MapWidget != null)
-      {
-        MapWidget.MapTools = new List<MapTool>();
-        if (WebMap != null && WebMap.ApplicationProperties != null && WebMap.ApplicationProperties.Viewing != null)
-        {
-          foreach (var tool in WebMap.ApplicationProperties.Viewing.Tools)
-          {
-            FindFeatureActions();
-            // A configured tool matches a feature action by exact title or by case-insensitive
-            // image name. The Contains check keeps a tool that matches several keys from being
-            // added twice.
-            if (FeatureActions.Any(fa => (fa.Tool.Title == tool.Key || fa.Tool.Image.ToLower() == tool.Key.ToLower()) && !MapWidget.MapTools.Contains(fa.Tool)))
-            {
-              MapWidget.MapTools.Add(FeatureActions.First(fa => (fa.Tool.Title == tool.Key || fa.Tool.Image.ToLower() == tool.Key.ToLower())).Tool);
-            }
-          }
-        }
-
-        // Add-in tools are always appended after the web-map tools, even when the web map
-        // configures no tools.
-        MapWidget.MapTools.AddRange(MapWidget.AddinTools);
-      }
-
-      // Create DataSources for non-queryable feature layers
-      await CreateNonProvidedFeatureLayerDataSources();
-
-      // Data sources must exist before map tips are set, because each tip is bound to the data
-      // source found for its layer.
-      if (!_useAcceleratedDisplay)
-      {
-        SetMapTips(Layers);
-      }
-
-      UpdateFeatureLayerProperties(DataSources.OfType<FeatureLayerDataSource>());
-
-      // Linking needs the feature layer data sources created above to be in DataSources already,
-      // since parents are looked up by id.
-      LinkSelectionDataSourcesToParents(DataSources.OfType<FeatureLayerDataSource>());
-      LinkFilteredDataSourcesToParents(DataSources.OfType<FeatureLayerDataSource>());
-
-      ((CompositeDataSource)FeatureLayerDataSource).Reload();
-
-      ValidateBasemap();
-    }
-
-    async Task CreateNonProvidedFeatureLayerDataSources()
-    {
-      IDictionary<string, DataSource> providedSourceLookup = DataSources.ToDictionary(d => d.Id);
-      IDictionary<string, string> featureLayerSourceMapping = MapWidget.DataSourceMapping;
-
-      // the widget specifies datasources it provides. For any feature layers in the web map which do not 
-      // map to one of the provided widget datasources -- add our own here.
-      foreach (Layer layer in Layers)
-      {
-        if (MapWidget.MapId == null)
-          continue;
-
-        WebMapLayer webmapLayer = WebMap != null ? WebMap.OperationalLayers.FirstOrDefault(l => l.ID == layer.ID) : null;
-
-        // Only look for feature layers and NOT in infomaps
-        if (!layer.IsFeatureLayer() || Layer.GetIsInfoLayer(layer))
-          continue;
-
-        if (webmapLayer == null)
-        {
-          webmapLayer = new WebMapLayer() { ID = layer.ID, Title = layer.ID, LayerUrl = ((FeatureLayer)layer).ServiceUri };
-        }
-
-        // Layers that the widget's mapping already covers keep the widget's data source. Only
-        // unmapped layers get a new one.
-        if (featureLayerSourceMapping == null || !featureLayerSourceMapping.ContainsKey(webmapLayer.ID))
-        {
-          await CreateFeatureLayerDataSource(webmapLayer, (FeatureLayer)layer);
-        }
-      }
-    }
-
     void SetMapTips(IEnumerable<Layer> layers)
     {
       if (Application.Current == null)
@@ -427,7 +304,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     /// Removes KML layers first so they are never moved into the group layer. All remaining layers
     /// are then wrapped in a single group with the fixed id.
     /// </summary>
-    internal static void MoveWebMapIntoAcceleratedDisplayLayer(WebmapResult result)
+    internal static void MoveWebMapIntoAcceleratedDisplayLayer(WebmapHelper.WebmapResult result)
     {
       RemoveUnsupportedLayers(result.Map);
 
@@ -860,7 +737,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       }
       catch (Exception exception)
       {
-        NotifyError(exception, Widget.ID);
+        NotifyError(exception, Widget.Id);
       }
 
       return null;

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using ESRI.ArcGIS.Client;
+using ESRI.ArcGIS.Client.Geometry;
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
+{
+    internal partial class MapWidgetViewModel
+    {
+        private bool _isBusy;
+        private bool _isRefreshing;
+        private string _mapName;
+        private MapPopupHelper _mapPopupHelper;
+
+        private MapPopupHelper MapPopupHelper
+        {
+            get { return _mapPopupHelper ?? (_mapPopupHelper = new MapPopupHelper(this)); }
+        }
+
+        /// <summary>
+        /// Raised when a repair of the web map changed what ShowWarning reports.
+        /// </summary>
+        public event EventHandler ShowWarningChanged = delegate { };
+
+        public bool ShowWarning
+        {
+            get { return IsBroken; }
+        }
+
+        public bool IsBusy
+        {
+            get { return _isBusy; }
+            private set { SetProperty(ref _isBusy, value, "IsBusy"); }
+        }
+
+        public bool IsRefreshing
+        {
+            get { return _isRefreshing; }
+            private set { SetProperty(ref _isRefreshing, value, "IsRefreshing"); }
+        }
+
+        public string MapName
+        {
+            get { return _mapName; }
+            private set { SetProperty(ref _mapName, value, "MapName"); }
+        }
+
+        public ObservableCollection<DataSource> SelectedDataSources { get; } = new ObservableCollection<DataSource>();
+
+        // The name of the service's sublayer with that id, or null.
+        private static string GetSubLayerName(Geoprocessing.WebServiceInfo info, int sublayerId)
+        {
+            var layer = info == null ? null : info.Layers.FirstOrDefault(l => l.Id == sublayerId);
+            return layer != null ? layer.Name : null;
+        }
+
+        private void AddDataSource(IEnumerable<DataSource> dataSources)
+        {
+            foreach (var dataSource in dataSources)
+                AddDataSource(dataSource);
+        }
+
+        private void RemoveDataSource(IEnumerable<DataSource> dataSources)
+        {
+            foreach (var dataSource in dataSources.ToList())
+                RemoveDataSource(dataSource);
+        }
+
+        // The map's feature layers that come from the same service as the given layer.
+        private IList<Layer> GetServiceLayers(FeatureLayer featureLayer)
+        {
+            var serviceUrl = FeatureService.GetServerUrl(featureLayer.Url);
+            return Layers.OfType<FeatureLayer>()
+                .Where(l => !string.IsNullOrEmpty(l.Url) && string.Equals(FeatureService.GetServerUrl(l.Url), serviceUrl, StringComparison.OrdinalIgnoreCase))
+                .Cast<Layer>().ToList();
+        }
+
+        // The persisted data sources are part of the widget, so the view is marked as changed.
+        private void PersistDataSources()
+        {
+            if (OperationViewModel.Instance != null)
+                OperationViewModel.Instance.Modified = true;
+        }
+
+        // A map data source's update refreshes its feature layer on the map's dispatcher.
+        private async Task UpdateDataSource(DataSource dataSource, Dispatcher dispatcher)
+        {
+            var featureLayerDataSource = dataSource as FeatureLayerDataSource;
+            if (featureLayerDataSource == null || Map == null)
+                return;
+            await dispatcher.InvokeAsync(() => RefreshFeatureLayer(featureLayerDataSource));
+        }
+
+        private void NotifyError(Exception exception, string widgetId)
+        {
+            exception.Log();
+            Error = exception;
+        }
+
+        /// <summary>
+        /// Opens the feature action menu for the first feature found at the point, searching the
+        /// map's feature layers from the top.
+        /// </summary>
+        private Task GetFeatureByContextmenu(MapPoint mapPoint, Point screenPosition)
+        {
+            foreach (var layer in Layers.OfType<FeatureLayer>().Reverse().Where(l => l.Visible))
+            {
+                var feature = FindGraphics(layer, mapPoint).FirstOrDefault(g => g != null);
+                if (feature != null)
+                {
+                    ShowFeatureLayerContextMenu(layer, feature, screenPosition);
+                    break;
+                }
+            }
+            return Task.FromResult(0);
+        }
+    }
+
+    internal static class ExceptionExtensions
+    {
+        public static void Log(this Exception exception)
+        {
+            Trace.TraceError(exception.ToString());
+        }
+    }
+}
