@@ -3,6 +3,7 @@ using System.Windows.Media;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Toolbars;
 using ESRI.ArcGIS.Client.Geometry;
+using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
 {

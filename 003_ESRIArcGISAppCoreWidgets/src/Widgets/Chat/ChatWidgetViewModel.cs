@@ -26,7 +26,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
     internal class ChatWidgetViewModel : WidgetViewModel
     {
         private Models.ChatWidget _chatWidget;
-        private Infrastructure.Framework.ViewModel _activeScreen;
+        private AppCore.Infrastructure.Framework.ViewModel _activeScreen;
         private UserSession _userSession;
         private string[] _conversations;
         private string _activeConversation;
@@ -60,7 +60,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
 
         public FeatureActionViewModel ClickFeatureAction { get; private set; }
 
-        public Infrastructure.Framework.ViewModel ActiveScreen
+        public AppCore.Infrastructure.Framework.ViewModel ActiveScreen
         {
             get { return _activeScreen; }
             // The outgoing screen is deactivated before the field changes and the incoming one is
@@ -182,7 +182,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         /// Returns false and leaves the model untouched when the dialog is not accepted. On
         /// acceptance the caption goes to both the model and this view model.
         /// </summary>
-        public override bool Configure(Infrastructure.Framework.ViewModel owner, IList<DataSource> dataSources)
+        public override bool Configure(AppCore.Infrastructure.Framework.ViewModel owner, IList<DataSource> dataSources)
         {
             var dialog = new Config.ChatDialogViewModel(this);
             

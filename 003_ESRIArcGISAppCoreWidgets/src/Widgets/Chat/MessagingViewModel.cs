@@ -274,7 +274,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
             if (message.Type == MessageType.chat || message.Type == MessageType.groupchat)
             {
                 if (message.Chatstate == Chatstate.Composing && !fromMe)
-                    StatusMessage = string.Format(Resources.Localization.StringResources.WritingMessageFormat, Infrastructure.Common.Util.ToTitleCase(user));
+                    StatusMessage = string.Format(Resources.Localization.StringResources.WritingMessageFormat, AppCore.Infrastructure.Common.Util.ToTitleCase(user));
             }
 
             if (message.Type == MessageType.chat || message.Type == MessageType.groupchat)

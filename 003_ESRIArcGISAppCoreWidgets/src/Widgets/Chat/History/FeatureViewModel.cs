@@ -17,6 +17,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
     /// <summary>
     /// Chat history entry for a shared map feature. It resolves the feature by layer URL and object
     /// id against whichever map the messaging view model currently has.
@@ -71,7 +72,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
 
         void FindFeatureActions()
         {
-            FeatureActions = Widget.ChatWidget.FeatureActions.FindFeatureActions().OfType<ChatFeatureActionViewModel>().ToList();
+            FeatureActions = Util.FindFeatureActions(Widget.ChatWidget.FeatureActions).OfType<ChatFeatureActionViewModel>().ToList();
         }
 
         void Messaging_PropertyChanged(object sender, PropertyChangedEventArgs e)

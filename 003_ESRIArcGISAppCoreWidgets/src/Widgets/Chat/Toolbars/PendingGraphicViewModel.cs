@@ -2,6 +2,7 @@ using System.Windows.Media;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
+using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
 using ESRI.ArcGIS.Client.Symbols;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Toolbars
