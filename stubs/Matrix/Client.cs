@@ -16,7 +16,6 @@ namespace Matrix.Xmpp.Client
         public string Username { get; set; }
         public string Password { get; set; }
         public string XmppDomain { get; set; }
-        public string Hostname { get; set; }
         public int Port { get; set; } = 5222;
         public IqFilter IqFilter { get; }
 
