@@ -1,6 +1,7 @@
 using System.Xml.Linq;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.ChatRoom;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History;
 using Matrix;
 using Matrix.Xmpp;
 using Matrix.Xmpp.Client;
@@ -62,6 +63,16 @@ namespace Dashboard.Tests
             Assert.Equal(ContactPresence.DoNotDisturb, new Occupant(client, jid, new Presence { Show = Show.dnd }, false).Presence);
             Assert.Equal(ContactPresence.Available, new Occupant(client, jid, new Presence(), false).Presence);
             Assert.Equal(ContactPresence.Unavailable, new Occupant(client, jid, null, false).Presence);
+        }
+
+        [Fact]
+        public void FormattedTextIsShownInPlaceOfThePlainBody()
+        {
+            var sent = new Message { Body = "Hi there" };
+            sent.Add(XElement.Parse("<html xmlns='http://jabber.org/protocol/xhtml-im'><body xmlns='http://www.w3.org/1999/xhtml'><DIV>Hi <B>there</B></DIV></body></html>"));
+
+            Assert.Contains("Hi <B>there</B></DIV>", new TextViewModel(Received(sent)).Message);
+            Assert.Equal("Hi there", new TextViewModel(new Message { Body = "Hi there" }).Message);
         }
     }
 }
