@@ -1,13 +1,9 @@
-using System.Windows.Controls;
+using System.Windows.Controls.DataVisualization.Charting;
 
 namespace ESRI.ArcGIS.AppCore.Controls.LabeledPieChart
 {
-    // A pie chart that labels its slices; its look comes from its style in the theme.
-    public class LabeledPieChart : Control
+    // A chart of pie series that labels its slices.
+    public class LabeledPieChart : Chart
     {
-        public LabeledPieChart()
-        {
-            DefaultStyleKey = typeof(LabeledPieChart);
-        }
     }
 }
