@@ -26,10 +26,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common
             _validator = validator;
         }
 
+        // Setting Value is the same as typing its text.
         public T Value
         {
             get { return _value; }
-            private set { SetProperty(ref _value, value, "Value"); }
+            set { ValueString = Format(value); }
         }
 
         public string ValueString
@@ -42,7 +43,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common
                 _parseError = Parse(value, out parsed);
                 if (_parseError == null)
                 {
-                    Value = parsed;
+                    SetProperty(ref _value, parsed, "Value");
                     if (_validator != null)
                         _validator();
                 }

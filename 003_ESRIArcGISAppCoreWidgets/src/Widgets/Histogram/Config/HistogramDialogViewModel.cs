@@ -34,7 +34,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Histogram.Config
     {
       AxisValueTypes = new[] { BarChartAxisValueType.Computed, BarChartAxisValueType.Explicit };
       HistogramWidgetViewModel previewViewModel = new HistogramWidgetViewModel(widget.Clone()) { IsPreview = true };
-      var selector = new DataSourceSelector.DataSourceSelectorViewModel(dataSources, null);
+      var selector = new Common.DataSourceSelector.DataSourceSelectorViewModel(dataSources, null);
       Initialize(selector, widget.DataSourceId, previewViewModel);
     }
 
