@@ -15,6 +15,8 @@ using ESRI.ArcGIS.AppCore.Widgets.FeatureActions;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart
 {
+    using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
+
     /// <summary>
     /// Pie chart widget view model 
     /// </summary>
