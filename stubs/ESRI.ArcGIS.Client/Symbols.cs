@@ -34,15 +34,11 @@ namespace ESRI.ArcGIS.Client.Symbols
         }
     }
 
-    public class MarkerSymbol : Symbol
-    {
-        public double OffsetX { get; set; }
-        public double OffsetY { get; set; }
-    }
+    public class MarkerSymbol : Symbol { }
 
     public class SimpleMarkerSymbol : MarkerSymbol
     {
-        public enum SimpleMarkerStyle { Circle, Square, Diamond, Triangle, Cross, X }
+        public enum SimpleMarkerStyle { Circle }
         public Brush Color { get; set; }
         public double Size { get; set; }
         public SimpleMarkerStyle Style { get; set; }
@@ -54,11 +50,7 @@ namespace ESRI.ArcGIS.Client.Symbols
         public double Width { get; set; }
     }
 
-    public class SimpleLineSymbol : LineSymbol
-    {
-        public enum LineStyle { Solid, Dash, DashDot, DashDotDot, Dot, Null }
-        public LineStyle Style { get; set; }
-    }
+    public class SimpleLineSymbol : LineSymbol { }
 
     public class FillSymbol : Symbol
     {
@@ -75,8 +67,6 @@ namespace ESRI.ArcGIS.Client.Symbols
         public Brush Foreground { get; set; }
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; }
-        public double OffsetX { get; set; }
-        public double OffsetY { get; set; }
     }
 
     public class PictureMarkerSymbol : MarkerSymbol
