@@ -163,8 +163,7 @@ namespace ESRI.ArcGIS.OperationsDashboard
             }
         }
         /// <summary>
-        /// Min, Max and StdDev map to members with different names in the internal enum; Sum and
-        /// any undefined value map to Sum.
+        /// Sum and any undefined value map to Sum.
         /// </summary>
         private ESRI.ArcGIS.AppCore.Widgets.Statistic ClientToInternal(ESRI.ArcGIS.OperationsDashboard.Statistic statistic)
         {
@@ -177,13 +176,13 @@ namespace ESRI.ArcGIS.OperationsDashboard
                     return ESRI.ArcGIS.AppCore.Widgets.Statistic.Average;
 
                 case Statistic.Min:
-                    return ESRI.ArcGIS.AppCore.Widgets.Statistic.Minimum;
+                    return ESRI.ArcGIS.AppCore.Widgets.Statistic.Min;
 
                 case Statistic.Max:
-                    return ESRI.ArcGIS.AppCore.Widgets.Statistic.Maximum;
+                    return ESRI.ArcGIS.AppCore.Widgets.Statistic.Max;
 
                 case Statistic.StdDev:
-                    return ESRI.ArcGIS.AppCore.Widgets.Statistic.StDev;
+                    return ESRI.ArcGIS.AppCore.Widgets.Statistic.StdDev;
 
                 case Statistic.Sum:
                 default:

@@ -134,7 +134,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                 data.TabletLayout = this.CreateTabletLayout(excludedWidgets);
             else
                 data.Layout = this.CreateDesktopLayout();
-            await item.UpdateContent(data.SaveObject(), null, null);
+            await item.UpdateContent(WebUtil.SaveObject(data), null, null);
         }
 
         /// <summary>
@@ -181,8 +181,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
 
         /// <summary>
         /// Panel order is list widgets first, then detail, histogram and legend widgets, then the
-        /// rest grouped by three. Example: 1 list, 2 dependents and 6 others give Full, Quart,
-        /// Quart, Triple, Half.
+        /// rest grouped by three. Example: 1 list, 2 dependents and 6 others give FullPage,
+        /// TwoThirdsTop, TwoThirdsTop, Thirds, FullPage.
         /// </summary>
         private TabletLayout CreateTabletLayout(List<WidgetViewModel> excludedWidgets)
         {
@@ -204,7 +204,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                 {
                     panels.Add(new Panel()
                     {
-                        LayoutType = PanelType.Full,
+                        LayoutType = PanelType.FullPage,
                         WidgetIds = new string[] { w.Id }
                     });
                 }
@@ -227,7 +227,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                 {
                     panel = new Panel()
                     {
-                        LayoutType = PanelType.Quart,
+                        LayoutType = PanelType.TwoThirdsTop,
                         WidgetIds = new string[] { w.Id, unassociated_widgets[0].Id }
                     };
                     unassociated_widgets.RemoveAt(0);
@@ -236,7 +236,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                 {
                     panel = new Panel()
                     {
-                        LayoutType = PanelType.Full,
+                        LayoutType = PanelType.FullPage,
                         WidgetIds = new string[] { w.Id }
                     };
                 }
@@ -249,7 +249,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             {
                 var panel = new Panel()
                 {
-                    LayoutType = PanelType.Triple,
+                    LayoutType = PanelType.Thirds,
                     WidgetIds = new string[] { unassociated_widgets[0].Id, unassociated_widgets[1].Id, unassociated_widgets[2].Id }
                 };
                 panels.Add(panel);
@@ -260,7 +260,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             {
                 var panel = new Panel()
                 {
-                    LayoutType = PanelType.Half,
+                    LayoutType = PanelType.Halves,
                     WidgetIds = new string[] { unassociated_widgets[0].Id, unassociated_widgets[1].Id }
                 };
                 panels.Add(panel);
@@ -269,7 +269,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             {
                 var panel = new Panel()
                 {
-                    LayoutType = PanelType.Full,
+                    LayoutType = PanelType.FullPage,
                     WidgetIds = new string[] { unassociated_widgets[0].Id }
                 };
                 panels.Add(panel);

@@ -1342,7 +1342,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
        
         private IList<WidgetViewModel> GetDependentWidgets(WidgetViewModel widget)
         {
-            var result = Util.GetDependentWidgets(widget, Widgets);
+            var result = ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.Util.GetDependentWidgets(widget, Widgets);
             // Map widgets also count widgets whose MapConsumer matches their id as dependents.
             if (widget is MapWidgetViewModel)
             {

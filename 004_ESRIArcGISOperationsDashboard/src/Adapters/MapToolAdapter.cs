@@ -1,0 +1,46 @@
+using System.Windows;
+using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
+
+namespace ESRI.ArcGIS.OperationsDashboard.Adapters
+{
+    /// <summary>
+    /// Lets the host put an add-in IMapTool on a map widget's toolbar.
+    /// </summary>
+    class MapToolAdapter : AppCore.Widgets.IMapToolAdapter
+    {
+        private readonly IMapTool _tool;
+
+        public MapToolAdapter(IMapTool tool)
+        {
+            _tool = tool;
+        }
+
+        public FrameworkElement Visual
+        {
+            get { return _tool as FrameworkElement; }
+        }
+
+        public MapWidgetViewModel MapWidget { get; set; }
+
+        public void Activate()
+        {
+            _tool.OnActivated();
+        }
+
+        public void Deactivate()
+        {
+            _tool.OnDeactivated();
+        }
+
+        public bool CanConfigure
+        {
+            get { return _tool.CanConfigure; }
+        }
+
+        public bool Configure(ViewModel owner)
+        {
+            return _tool.Configure(FacadeFactory.FindWindow(owner));
+        }
+    }
+}

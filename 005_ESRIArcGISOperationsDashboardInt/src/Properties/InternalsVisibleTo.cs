@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("ESRI.ArcGIS.OperationsDashboard")]
+[assembly: InternalsVisibleTo("Dashboard.Tests")]
