@@ -125,7 +125,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             // Manual, whatever was configured.
             if (Portal.Instance.ArcGISPortalInfo.PortalMode == PortalMode.MultiTenant && Portal.CurrentVersion == new Version(2, 2))
             {
-                data.IntervalType = IntervalType.Manual;
+                data.IntervalType = IntervalType.Single;
             }
 
             // Only one of the two layouts is written, chosen by the same flag that picked the type

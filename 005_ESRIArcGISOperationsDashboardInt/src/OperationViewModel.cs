@@ -74,10 +74,10 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             // Defaults to a 30-second System refresh. A multi-tenant portal at version 2.2
             // switches the default to Manual.
             Interval = 30;
-            IntervalType = IntervalType.System;
+            IntervalType = IntervalType.PerLayer;
             if (Portal.Instance.ArcGISPortalInfo.PortalMode == PortalMode.MultiTenant && ESRI.ArcGIS.AppCore.Infrastructure.Portal.CurrentVersion == new Version(2, 2))
             {
-                IntervalType = IntervalType.Manual;
+                IntervalType = IntervalType.Single;
             }
            
             MenuBar = new MenuBarViewModel(this);
@@ -677,7 +677,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         /// </summary>
         private void TimerTick(object sender, EventArgs e)
         {
-            if (IntervalType == IntervalType.Manual)
+            if (IntervalType == IntervalType.Single)
             {
                 RepairDataSources();
                 UpdateDataSources();
@@ -850,7 +850,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         private void WidgetContainers_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             Modified = true;
-            if (IsInitialized && IntervalType == IntervalType.System)
+            if (IsInitialized && IntervalType == IntervalType.PerLayer)
             {
                 WidgetContainerViewModel widgetContainer = null;
                 if (e.Action == NotifyCollectionChangedAction.Add)
@@ -1214,7 +1214,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             _timer.Stop();
             _timer.Tick -= TimerTick;
             // Per-layer intervals are prepared only in System mode, so only that mode clears them.
-            if (IntervalType != IntervalType.System)
+            if (IntervalType != IntervalType.PerLayer)
             {
                 return;
             }
@@ -1241,7 +1241,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             {
                 _timer.Stop();
             }
-            if (IntervalType == IntervalType.Manual)
+            if (IntervalType == IntervalType.Single)
             {
                 _timer.Interval = TimeSpan.FromSeconds(Interval);
                 _timer.Start();
