@@ -992,7 +992,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 // Signing in with credentials from another host is refused and reported through
                 // the catch below.
                 if (url1.Host != url2.Host)
-                    throw new ArcGISPortalException(new Exception(Properties.Resources.ErrorArcGISOnline));
+                    throw new ArcGISPortalException(Properties.Resources.ErrorArcGISOnline);
 
                 var results = await instance.InitializeTaskAsync(Portal.Url);
 
