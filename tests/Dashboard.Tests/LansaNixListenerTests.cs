@@ -9,7 +9,7 @@ namespace Dashboard.Tests
 {
   public sealed class LansaNixFixture : IDisposable
   {
-    private readonly Process _xvfb;
+    private Process _xvfb;
 
     [DllImport("libdl.so.2")]
     private static extern IntPtr dlopen(string file, int mode);
@@ -21,8 +21,13 @@ namespace Dashboard.Tests
       dlopen(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libLansaNix_Native.so"), 2);
       // WinForms under Mono needs an X display: without one, a private Xvfb is started.
       if (Environment.GetEnvironmentVariable("DISPLAY") != null) return;
-      _xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 640x480x24") { UseShellExecute = false, RedirectStandardOutput = true });
-      Environment.SetEnvironmentVariable("DISPLAY", ":" + _xvfb.StandardOutput.ReadLine());
+      // Xvfb gives up when another server takes the free display number first: try again.
+      for (string display = null; string.IsNullOrEmpty(display);)
+      {
+        _xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 640x480x24") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+        display = _xvfb.StandardOutput.ReadLine();
+        Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
+      }
     }
 
     public void Dispose()
