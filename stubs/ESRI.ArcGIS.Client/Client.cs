@@ -276,7 +276,6 @@ namespace ESRI.ArcGIS.Client
         public Domain Domain { get; set; }
         public string GetDisplayName() => string.IsNullOrEmpty(Alias) ? Name : Alias;
         public bool IsEditable() => Editable && Type != FieldType.OID && Type != FieldType.GlobalID;
-        public bool IsNumeric() => Type == FieldType.SmallInteger || Type == FieldType.Integer || Type == FieldType.Single || Type == FieldType.Double;
         public object ConvertValue(object value)
         {
             if (value == null || value is string s && s.Length == 0) return null;

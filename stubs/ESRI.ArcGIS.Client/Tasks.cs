@@ -201,5 +201,8 @@ namespace ESRI.ArcGIS.Client.Tasks
         public bool AutoNormalize { get; set; }
         public Task<SimplifyResult> SimplifyTaskAsync(IEnumerable<Graphic> graphics) =>
             Task.FromResult(new SimplifyResult { Results = graphics.Select(g => new Graphic { Geometry = g.Geometry?.Clone() }).ToList() });
+        // No geometry engine here: the overlap is taken of the extents.
+        public Task<SimplifyResult> IntersectTaskAsync(IEnumerable<Graphic> graphics, ESRI.ArcGIS.Client.Geometry.Geometry geometry) =>
+            Task.FromResult(new SimplifyResult { Results = graphics.Select(g => new Graphic { Geometry = g.Geometry?.Extent?.Intersection(geometry.Extent) }).ToList() });
     }
 }

@@ -5,6 +5,7 @@ using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 using ESRI.ArcGIS.AppCore.Infrastructure.Helpers;
 using ESRI.ArcGIS.AppCore.Widgets;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
+using Query = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
 using Xunit;
 
 namespace Dashboard.Tests

@@ -33,6 +33,7 @@ namespace ESRI.ArcGIS.AppCore.ContentBrowser
 
         public string Id { get { return Item.Id; } }
         public string Owner { get { return Item.Owner; } }
+        public double AvgRating { get { return Item.AvgRating; } }
         public string Url { get { return Item.Url; } }
         public ItemType Type { get { return Item.Type; } }
         public IEnumerable<string> TypeKeywords { get { return Item.TypeKeywords ?? Enumerable.Empty<string>(); } }

@@ -22,6 +22,12 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             return secure;
         }
 
+        public static bool IsNumeric(this Field field)
+        {
+            var type = field.Type;
+            return type == Field.FieldType.SmallInteger || type == Field.FieldType.Integer || type == Field.FieldType.Single || type == Field.FieldType.Double;
+        }
+
         public static string ConvertToUnsecureString(this SecureString secure)
         {
             if (secure == null)

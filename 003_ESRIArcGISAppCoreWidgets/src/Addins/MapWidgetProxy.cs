@@ -8,6 +8,8 @@ using ESRI.ArcGIS.Client.Geometry;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Addins
 {
+    using Query = ESRI.ArcGIS.Client.Tasks.Query;
+
     /// <summary>
     /// Only the members marked DataMember are serialized: id, name and spatialReference. The extent
     /// is read through GetExtent instead.

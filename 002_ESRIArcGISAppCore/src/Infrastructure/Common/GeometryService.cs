@@ -15,6 +15,14 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
         private static readonly double E2 = F * (2 - F);
         private static readonly double E = Math.Sqrt(E2);
 
+        // The overlap of two geometries comes from the portal's geometry service.
+        public static async Task<Geometry> Intersect(Geometry geometry, Geometry other)
+        {
+            var service = new ESRI.ArcGIS.Client.Tasks.GeometryService(Portal.GeometryServiceUrl);
+            var result = await service.IntersectTaskAsync(new[] { new ESRI.ArcGIS.Client.Graphic { Geometry = geometry } }, other);
+            return result.Results.Select(graphic => graphic.Geometry).FirstOrDefault();
+        }
+
         public static Task<Geometry> Project(Geometry geometry, SpatialReference spatialReference)
         {
             return Task.FromResult(ProjectGeometry(geometry, spatialReference));

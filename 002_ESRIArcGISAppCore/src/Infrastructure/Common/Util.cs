@@ -11,6 +11,20 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
         // Dates in portal and service json are milliseconds since this moment.
         public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
+        // A property of the export attribute (MEF metadata) on the part's class; value stays as it is when none has it.
+        public static void GetMetadataProperty<T>(object part, string name, ref T value)
+        {
+            foreach (var attribute in part.GetType().GetCustomAttributes(typeof(System.ComponentModel.Composition.ExportAttribute), true))
+            {
+                var property = attribute.GetType().GetProperty(name);
+                if (property != null)
+                {
+                    value = (T)property.GetValue(attribute, null);
+                    return;
+                }
+            }
+        }
+
         // Options are given as /name or /name:value.
         public static bool HasCommandLineOption(string name)
         {

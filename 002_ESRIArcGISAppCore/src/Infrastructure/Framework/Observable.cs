@@ -29,9 +29,15 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Framework
             OnPropertyChanged(null);
         }
 
-        protected void NotifyPropertyChanged<T>(Expression<Func<T>> property)
+        public void NotifyPropertyChanged<T>(Expression<Func<T>> property)
         {
             OnPropertyChanged(property.GetPropertyName());
+        }
+
+        // A memberwise clone shares the original's listeners until they are cleared.
+        public void ClearPropertyChangedListeners()
+        {
+            PropertyChanged = null;
         }
 
         protected void OnPropertyChanged(string propertyName)
