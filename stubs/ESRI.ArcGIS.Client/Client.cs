@@ -94,16 +94,16 @@ namespace ESRI.ArcGIS.Client
         }
     }
 
-    public static class LayerExtensions
-    {
-        public static IEnumerable<Layer> EnumerateLeaves(this IEnumerable<Layer> layers) => GroupLayerBase.EnumerateLeaves(layers);
-    }
-
     public abstract class GroupLayerBase : Layer
     {
         public LayerCollection ChildLayers { get; set; } = new LayerCollection();
         public static IEnumerable<Layer> EnumerateLeaves(IEnumerable<Layer> layers) =>
             layers.SelectMany(l => l is GroupLayerBase g ? EnumerateLeaves(g.ChildLayers) : new[] { l });
+    }
+
+    public static class LayerExtensions
+    {
+        public static IEnumerable<Layer> EnumerateLeaves(this IEnumerable<Layer> layers) => GroupLayerBase.EnumerateLeaves(layers);
     }
 
     public class GroupLayer : GroupLayerBase { }
@@ -116,10 +116,10 @@ namespace ESRI.ArcGIS.Client
 
     public class GraphicsLayer : Layer
     {
-        object _mapTip;
-        public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public GraphicCollection Graphics { get; set; } = new GraphicCollection();
         public IRenderer Renderer { get; set; }
+        object _mapTip;
+        public FrameworkElement MapTip { get => (FrameworkElement)_mapTip; set => _mapTip = value; }
         public IEnumerable<Graphic> SelectedGraphics => Graphics.Where(g => g.Selected);
         public void ClearGraphics() => Graphics.Clear();
         public void ClearSelection() { foreach (var g in Graphics) g.Selected = false; }
