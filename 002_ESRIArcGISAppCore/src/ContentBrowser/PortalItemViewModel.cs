@@ -34,6 +34,7 @@ namespace ESRI.ArcGIS.AppCore.ContentBrowser
         public string Id { get { return Item.Id; } }
         public string Owner { get { return Item.Owner; } }
         public double AvgRating { get { return Item.AvgRating; } }
+        public PortalAccess Access { get { return Item.Access; } }
         public string Url { get { return Item.Url; } }
         public ItemType Type { get { return Item.Type; } }
         public IEnumerable<string> TypeKeywords { get { return Item.TypeKeywords ?? Enumerable.Empty<string>(); } }
@@ -127,6 +128,11 @@ namespace ESRI.ArcGIS.AppCore.ContentBrowser
             if (Data == null)
                 await GetData();
             return await Portal.UpdateItem(Item, Folder, Data, Title, TagList, Snippet, Description, thumbnail, string.Join(",", TypeKeywords));
+        }
+
+        public Task<bool> UpdateSharingTaskAsync(bool everyone, bool organization, string[] groupIds)
+        {
+            return Item.ShareItemTaskAsync(everyone, organization, groupIds);
         }
 
         public async Task<bool> UpdateContent(string content, Envelope extent = null, Stream thumbnail = null)

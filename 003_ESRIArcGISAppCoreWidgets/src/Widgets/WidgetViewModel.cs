@@ -33,6 +33,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets
             }
         }
 
+        public bool RequiresDataSource
+        {
+            get { return Widget.GetDataSourceRequired(); }
+        }
+
         private void Widget_CaptionChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Caption")
