@@ -44,7 +44,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Controls
 
         private void _dataSourceSelector_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyNameIs<DataSource>(() => _dataSourceSelector.DataSource))
+            if (e.PropertyNameIs(() => _dataSourceSelector.DataSource))
             {
                 SelectedDataSource = _dataSourceSelector.DataSource != null ? FacadeFactory.Instance.FindDataSource(_dataSourceSelector.DataSource) : null;
             }

@@ -47,7 +47,11 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Framework
                 handler(this, new PropertyChangedEventArgs(propertyName));
         }
     }
+}
 
+// In the root namespace, so every part and the add-in SDK reach PropertyNameIs without a using line.
+namespace ESRI.ArcGIS
+{
     public static class PropertyNameExtensions
     {
         internal static string GetPropertyName<T>(this Expression<Func<T>> property)
