@@ -9,10 +9,16 @@ namespace Dashboard.Tests
 {
   public sealed class LansaNixFixture : IDisposable
   {
-    private Process _xvfb;
+    private readonly Process _xvfb;
 
     [DllImport("libdl.so.2")]
     private static extern IntPtr dlopen(string file, int mode);
+
+    [DllImport("libX11.so.6")]
+    private static extern IntPtr XOpenDisplay(string name);
+
+    [DllImport("libX11.so.6")]
+    private static extern int XCloseDisplay(IntPtr display);
 
     public LansaNixFixture()
     {
@@ -21,12 +27,14 @@ namespace Dashboard.Tests
       dlopen(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libLansaNix_Native.so"), 2);
       // WinForms under Mono needs an X display: without one, a private Xvfb is started.
       if (Environment.GetEnvironmentVariable("DISPLAY") != null) return;
-      // Xvfb gives up when another server takes the free display number first: try again.
-      for (string display = null; string.IsNullOrEmpty(display);)
+      _xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 640x480x24") { UseShellExecute = false, RedirectStandardOutput = true });
+      string display = ":" + _xvfb.StandardOutput.ReadLine();
+      Environment.SetEnvironmentVariable("DISPLAY", display);
+      // The display number comes before the server takes connections: wait until it does.
+      for (int i = 0; i < 50; i++, System.Threading.Thread.Sleep(100))
       {
-        _xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 640x480x24") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-        display = _xvfb.StandardOutput.ReadLine();
-        Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
+        IntPtr connection = XOpenDisplay(display);
+        if (connection != IntPtr.Zero) { XCloseDisplay(connection); break; }
       }
     }
 
