@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using ESRI.ArcGIS.AppCore.Infrastructure.Common;
+using ESRI.ArcGIS.AppCore.Widgets.Dialogs;
+using ESRI.ArcGIS.AppCore.Widgets.Infrastructure;
+using ESRI.ArcGIS.AppCore.Widgets.Models;
+using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
+using ESRI.ArcGIS.Client;
+using ESRI.ArcGIS.Client.FeatureService;
+using Xunit;
+using ModelQuery = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
+
+namespace Dashboard.Tests
+{
+    public class WidgetsCoreTests
+    {
+        private static FeatureLayer Layer()
+        {
+            var info = new FeatureLayerInfo();
+            info.Fields.Add(new Field { Name = "POP", Type = Field.FieldType.Integer });
+            info.Fields.Add(new Field { Name = "NAME", Type = Field.FieldType.String });
+            return new FeatureLayer { LayerInfo = info };
+        }
+
+        [Fact]
+        public void OperationViewIsWrittenAndReadBack()
+        {
+            var map = new MapWidget
+            {
+                Id = "map1",
+                MapId = "web-map",
+                MapTools = new List<MapTool> { new LayerFilteringTool { QueryCollections = new[] { new QueryCollection { LayerId = "parcels", Queries = new[] { new ModelQuery { Name = "Large", WhereClause = "POP > 1000" } } } } } },
+                FeatureActions = new List<FeatureAction> { new ZoomToAction() }
+            };
+            var view = new OperationView
+            {
+                AddInIds = new[] { "addin1" },
+                Widgets = new Widget[] { map },
+                Layout = new DockingLayout { Root = new WidgetDockingContent { WidgetId = "map1" } },
+                Interval = 5,
+                IntervalType = IntervalType.PerLayer
+            };
+
+            var json = AppCore.SaveObject(view);
+            var read = (OperationView)AppCore.ReadObject(typeof(OperationView), json);
+            var addIns = (ConfigurationAddIns)AppCore.ReadObject(typeof(ConfigurationAddIns), json);
+
+            Assert.Equal("1.2", read.Version);
+            Assert.Equal(new[] { "addin1" }, addIns.AddInIds);
+            Assert.Equal(IntervalType.PerLayer, read.IntervalType);
+            Assert.Contains("\"intervalType\":\"perLayer\"", json);
+            var readMap = Assert.IsType<MapWidget>(Assert.Single(read.Widgets));
+            Assert.Equal("web-map", readMap.MapId);
+            var tool = Assert.IsType<LayerFilteringTool>(Assert.Single(readMap.MapTools));
+            Assert.Equal("POP > 1000", tool.QueryCollections[0].Queries[0].WhereClause);
+            Assert.Equal(map.FeatureActions[0].Id, Assert.IsType<ZoomToAction>(Assert.Single(readMap.FeatureActions)).Id);
+            Assert.Equal("map1", Assert.IsType<WidgetDockingContent>(read.Layout.Root).WidgetId);
+        }
+
+        [Fact]
+        public void QueryDefinitionIsParsedAndWrittenBack()
+        {
+            var definition = new QueryDefinitionViewModel(null) { FeatureLayer = Layer() };
+            var query = new ModelQuery { Name = "Named", WhereClause = "POP >= 10 AND (NAME like '%O''Neil%' OR NAME IS NULL)" };
+
+            definition.InitializeUsingExistingQuery(query);
+            var written = new ModelQuery();
+            definition.UpdateQuery(written);
+
+            Assert.Null(definition.ParseError);
+            var group = Assert.IsType<CompoundPredicate>(definition.RootPredicate.Predicates[1]);
+            Assert.Equal(LogicalOperator.And, group.PredicateConnector);
+            Assert.Equal("O'Neil", ((SimplePredicate)group.Predicates[0]).Value);
+            Assert.Equal("POP >= 10 and (NAME like '%O''Neil%' or NAME IS NULL )", written.WhereClause);
+        }
+
+        [Fact]
+        public void QueryDefinitionWithAnUnknownFieldReportsTheParseError()
+        {
+            var definition = new QueryDefinitionViewModel(null) { FeatureLayer = Layer() };
+
+            definition.InitializeUsingExistingQuery(new ModelQuery { Name = "Bad", WhereClause = "AREA > 5" });
+
+            Assert.Equal("Invalid field name.", definition.ParseError);
+            Assert.False(definition.HasCriteria);
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndReadBack()
+        {
+            var settings = new AppSettings { Theme = "Light" };
+            settings.WidgetSettings = new SerializableDictionary<string, string> { { "chat", "on" } };
+            settings.Save();
+
+            var read = new AppSettings();
+
+            Assert.Equal("Light", read.Theme);
+            Assert.Equal("on", read.WidgetSettings["chat"]);
+            Assert.Same(read, AppSettings.Current);
+        }
+    }
+}
