@@ -8,8 +8,7 @@ using Xunit;
 
 namespace Dashboard.Tests
 {
-    // Internal members of part 002 are reached by reflection: a friend-assembly check would load
-    // all of 002's assembly attributes, and Mono has no PresentationFramework for its ThemeInfo.
+    // Part 002's internal JSON helpers, reached by reflection.
     internal static class AppCore
     {
         private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
@@ -71,6 +70,16 @@ namespace Dashboard.Tests
             var again = AppCore.ReadObject(type, AppCore.SaveObject(layer));
 
             Assert.True((bool)type.GetMethod("Equals", new[] { type }).Invoke(layer, new[] { again }));
+        }
+
+        // A sketch shared in the chat keeps its shape as an abstract Geometry member.
+        [Fact]
+        public void Geometry_ReadsBackAsItsShape()
+        {
+            var polygon = new ESRI.ArcGIS.Client.Geometry.Polygon();
+            polygon.Rings.Add(new ESRI.ArcGIS.Client.Geometry.PointCollection(new[] { new ESRI.ArcGIS.Client.Geometry.MapPoint(0, 0), new ESRI.ArcGIS.Client.Geometry.MapPoint(0, 2), new ESRI.ArcGIS.Client.Geometry.MapPoint(3, 0) }));
+            var read = (ESRI.ArcGIS.Client.Geometry.Polygon)AppCore.ReadObject(typeof(ESRI.ArcGIS.Client.Geometry.Geometry), AppCore.SaveObject(polygon));
+            Assert.Equal(new[] { 0.0, 0, 3 }, read.Rings.Single().Select(p => p.X));
         }
 
         [Fact]

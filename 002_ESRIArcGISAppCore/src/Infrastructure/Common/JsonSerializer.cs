@@ -72,6 +72,9 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                 return json;
             if (type == typeof(string))
                 return Convert.ToString(json, CultureInfo.InvariantCulture);
+            // A geometry is kept in its own json form, so an abstract Geometry member reads back as its shape.
+            if (typeof(ESRI.ArcGIS.Client.Geometry.Geometry).IsAssignableFrom(type))
+                return ESRI.ArcGIS.Client.Geometry.Geometry.FromJson(NewJavaScriptSerializer().Serialize(json));
             if (type.IsEnum)
                 return ReadEnum(json, type);
             if (type == typeof(DateTime))
@@ -167,6 +170,8 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                 return converter.Write(value, this);
             if (value is string || type.IsPrimitive || value is decimal)
                 return value;
+            if (value is ESRI.ArcGIS.Client.Geometry.Geometry)
+                return NewJavaScriptSerializer().DeserializeObject(((ESRI.ArcGIS.Client.Geometry.Geometry)value).ToJson());
             if (type.IsEnum)
             {
                 var field = type.GetField(value.ToString());
