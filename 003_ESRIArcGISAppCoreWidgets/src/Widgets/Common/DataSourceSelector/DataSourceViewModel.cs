@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
-using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
 using ESRI.ArcGIS.Client.Tasks;
 

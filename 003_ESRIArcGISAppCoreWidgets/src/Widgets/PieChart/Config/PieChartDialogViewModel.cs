@@ -9,7 +9,6 @@ using System.Linq.Expressions;
 using System.Windows.Media;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
-using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
@@ -251,7 +250,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart.Config
         switch (PreviewPieChartWidget.DisplayType)
         {
           case ChartDisplayType.Attributes:
-            if (!Fields.Any(@field => @field.IsSelected)) 
+            if (!Fields.Any(field => field.IsSelected)) 
               return false;
             break;
           case ChartDisplayType.Features:
