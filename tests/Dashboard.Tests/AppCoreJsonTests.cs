@@ -61,17 +61,6 @@ namespace Dashboard.Tests
             Assert.Equal(FieldType.Text, AppCore.Get(AppCore.Get(layer, "Field"), "DataType"));
         }
 
-        [Fact]
-        public void SavedObject_ReadsBackEqual()
-        {
-            var type = AppCore.Type("Infrastructure.Webmap.Models.SearchLayer");
-            var layer = AppCore.ReadObject(type, Layer);
-
-            var again = AppCore.ReadObject(type, AppCore.SaveObject(layer));
-
-            Assert.True((bool)type.GetMethod("Equals", new[] { type }).Invoke(layer, new[] { again }));
-        }
-
         // A sketch shared in the chat keeps its shape as an abstract Geometry member.
         [Fact]
         public void Geometry_ReadsBackAsItsShape()

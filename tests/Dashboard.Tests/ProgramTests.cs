@@ -7,12 +7,15 @@ namespace Dashboard.Tests
     public class ProgramTests
     {
         [Fact]
-        public void CommandLineOptionsNotGivenReadAsAbsent()
+        public void CommandLineOptionsAreFoundByWholeName()
         {
             var util = AppCore.Type("Infrastructure.Common.Util");
+            var args = new[] { "/addinpathx:D:\\y", "/addinpath:C:\\x", "/debugUrl" };
 
-            Assert.False((bool)AppCore.Call(util, "HasCommandLineOption", "debugUrl"));
-            Assert.Null(AppCore.Call(util, "GetCommandLineOption", "open"));
+            Assert.Equal("C:\\x", AppCore.Call(util, "GetCommandLineOption", "addinpath", args));
+            Assert.Equal("", AppCore.Call(util, "GetCommandLineOption", "debugurl", args));
+            Assert.Null(AppCore.Call(util, "GetCommandLineOption", "addinpat", args));
+            Assert.Null(AppCore.Call(util, "GetCommandLineOption", "open", args));
         }
     }
 }

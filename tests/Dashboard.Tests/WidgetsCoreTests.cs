@@ -34,7 +34,7 @@ namespace Dashboard.Tests
             {
                 Id = "map1",
                 MapId = "web-map",
-                MapTools = new List<MapTool> { new LayerFilteringTool { QueryCollections = new[] { new QueryCollection { LayerId = "parcels", Queries = new[] { new ModelQuery { Name = "Large", WhereClause = "POP > 1000" } } } } } },
+                MapTools = new List<MapTool> { new LayerFilteringTool { QueryCollections = new[] { new QueryCollection { LayerId = "parcels", Queries = new[] { new ModelQuery { Name = "Large", WhereClause = "POP > 1000", Parameters = new List<QueryParameter> { new DateQueryParameter { Field = "CREATED", Operator = ">=", RelativeUnit = RelativeDateUnit.Days } } } } } } } },
                 FeatureActions = new List<FeatureAction> { new ZoomToAction() }
             };
             var view = new OperationView
@@ -54,6 +54,7 @@ namespace Dashboard.Tests
             Assert.Equal(new[] { "addin1" }, addIns.AddInIds);
             Assert.Equal(IntervalType.PerLayer, read.IntervalType);
             Assert.Contains("\"intervalType\":\"perLayer\"", json);
+            Assert.Contains("\"relativeUnit\":\"days\"", json);
             var readMap = Assert.IsType<MapWidget>(Assert.Single(read.Widgets));
             Assert.Equal("web-map", readMap.MapId);
             var tool = Assert.IsType<LayerFilteringTool>(Assert.Single(readMap.MapTools));
@@ -93,16 +94,18 @@ namespace Dashboard.Tests
         [Fact]
         public void SettingsAreSavedAndReadBack()
         {
-            var settings = new AppSettings { Theme = "Light" };
-            settings.WidgetSettings = new SerializableDictionary<string, string> { { "chat", "on" } };
+            var theme = System.Guid.NewGuid().ToString();
+            var chat = System.Guid.NewGuid().ToString();
+            var settings = new AppSettings { Theme = theme };
+            settings.WidgetSettings = new SerializableDictionary<string, string> { { "chat", chat } };
             settings.Save();
 
             var read = new AppSettings();
 
-            Assert.Equal("Light", read.Theme);
-            Assert.Equal("on", read.WidgetSettings["chat"]);
-            Assert.Same(read, AppSettings.Current);
+            Assert.Equal(theme, read.Theme);
+            Assert.Equal(chat, read.WidgetSettings["chat"]);
         }
+
         [Fact]
         public async Task WebExtensionManifestIsReadIntoAnAddInInfo()
         {

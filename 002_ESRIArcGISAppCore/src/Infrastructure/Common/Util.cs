@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
@@ -34,7 +35,12 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
         // The value of /name:value; empty for /name; null when the option is not given.
         public static string GetCommandLineOption(string name)
         {
-            var option = FindCommandLineOption(name);
+            return GetCommandLineOption(name, Environment.GetCommandLineArgs().Skip(1));
+        }
+
+        internal static string GetCommandLineOption(string name, IEnumerable<string> args)
+        {
+            var option = FindCommandLineOption(name, args);
             if (option == null)
                 return null;
             return option.Length == name.Length + 1 ? "" : option.Substring(name.Length + 2);
@@ -42,7 +48,12 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
 
         private static string FindCommandLineOption(string name)
         {
-            return Environment.GetCommandLineArgs().Skip(1).FirstOrDefault(a =>
+            return FindCommandLineOption(name, Environment.GetCommandLineArgs().Skip(1));
+        }
+
+        private static string FindCommandLineOption(string name, IEnumerable<string> args)
+        {
+            return args.FirstOrDefault(a =>
                 a.Length > name.Length && a[0] == '/' && string.Compare(a, 1, name, 0, name.Length, StringComparison.OrdinalIgnoreCase) == 0
                 && (a.Length == name.Length + 1 || a[name.Length + 1] == ':'));
         }
