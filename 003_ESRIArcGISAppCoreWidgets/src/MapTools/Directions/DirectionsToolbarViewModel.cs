@@ -1,3 +1,4 @@
+using System.Linq;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
@@ -6,53 +7,44 @@ using ESRI.ArcGIS.Client.Geometry;
 namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.Directions
 {
     /// <summary>
-    /// Toolbar holding the start and end of a route; closing it restores the map's own toolbar.
+    /// Toolbar showing the route of the map's directions tool; closing it restores the map's own toolbar.
+    /// The start, end and route live on the directions tool, so a new toolbar shows what an earlier one set.
     /// </summary>
     internal class DirectionsToolbarViewModel : ViewModel, IScreen
     {
-        private MapPoint _from;
-        private MapPoint _to;
-
         public DirectionsToolbarViewModel(MapWidgetViewModel mapWidget, DirectionsTool tool)
         {
             MapWidget = mapWidget;
             Tool = tool;
+            var shown = mapWidget.Toolbar as DirectionsToolbarViewModel;
+            Directions = mapWidget.DefaultToolbar.Tools.OfType<DirectionsViewModel>().FirstOrDefault(t => t.Tool == tool)
+                ?? (shown != null ? shown.Directions : new DirectionsViewModel(mapWidget, tool));
         }
 
         public MapWidgetViewModel MapWidget { get; private set; }
 
         public DirectionsTool Tool { get; private set; }
 
-        public MapPoint From
-        {
-            get { return _from; }
-            private set { SetProperty(ref _from, value, "From"); }
-        }
-
-        public MapPoint To
-        {
-            get { return _to; }
-            private set { SetProperty(ref _to, value, "To"); }
-        }
+        public DirectionsViewModel Directions { get; private set; }
 
         public void SetFromLocation(MapPoint location)
         {
-            From = location;
+            Directions.SetFromLocation(location);
         }
 
         public void SetToLocation(MapPoint location)
         {
-            To = location;
+            Directions.SetToLocation(location);
         }
 
         public void ClearResult()
         {
-            From = null;
-            To = null;
+            Directions.ClearResult();
         }
 
         public void Close()
         {
+            Directions.ClearResult();
             MapWidget.Toolbar = null;
         }
 
