@@ -14,6 +14,11 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
     {
         public const string TypeKeyword = "Desktop";
 
+        public DesktopOperationViewModel()
+        {
+            Layout = new DockingLayout { Root = new WidgetDockingContent() };
+        }
+
         public DesktopOperationViewModel(PortalItemViewModel item, OperationView operationView)
             : base(item, operationView)
         {

@@ -19,8 +19,18 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
 
         private WidgetContainerViewModel _movingWidget;
 
+        public TabletOperationViewModel()
+        {
+            Init();
+        }
+
         public TabletOperationViewModel(PortalItemViewModel item, OperationView operationView)
             : base(item, operationView)
+        {
+            Init();
+        }
+
+        private void Init()
         {
             Panels = new ObservableCollection<TabletPanelViewModel>();
             WidgetContainers.CollectionChanged += WidgetContainers_CollectionChanged;

@@ -12,6 +12,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
   using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
   using ESRI.ArcGIS.Client;
   using ESRI.ArcGIS.Client.Portal;
+  using ESRI.ArcGIS.OperationsDashboard.Internal.Dialogs;
   using ESRI.ArcGIS.OperationsDashboard.Internal.Resources.Localization;
 
   /// <summary>
@@ -25,6 +26,26 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
     public AccountPanelView()
     {
       InitializeComponent();
+    }
+
+    private void TermsOfUseButton_Click(object sender, RoutedEventArgs e)
+    {
+      ((AccountPanelViewModel)DataContext).ShowTermsOfUse();
+    }
+
+    private void PrivacyPolicyButton_Click(object sender, RoutedEventArgs e)
+    {
+      ((AccountPanelViewModel)DataContext).ShowPrivacyPolicy();
+    }
+
+    private void SendFeedbackButton_Click(object sender, RoutedEventArgs e)
+    {
+      ((AccountPanelViewModel)DataContext).SendFeedback();
+    }
+
+    private void AboutButton_Click(object sender, RoutedEventArgs e)
+    {
+      AboutDialogViewModel.ShowAboutDialog(MainViewModel.Instance);
     }
   }
 

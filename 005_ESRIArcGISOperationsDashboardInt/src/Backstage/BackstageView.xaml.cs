@@ -16,5 +16,13 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
       // Builds the XAML-defined layout; named elements are null until this runs.
       this.InitializeComponent();
     }
+
+    /// <summary>
+    /// Returns to the open operation view, or to the start screen.
+    /// </summary>
+    private void BackButton_Click(object sender, RoutedEventArgs e)
+    {
+      ((BackstageViewModel)DataContext).Back();
+    }
   }
 }

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
@@ -12,6 +13,11 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
             // InitializeComponent loads the markup, so any code touching the view's content must
             // come after it.
             InitializeComponent();
+        }
+
+        private void OpenButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((PortalItemDetailsViewModel)DataContext).Open();
         }
     }
 }
