@@ -24,8 +24,11 @@ namespace ESRI.ArcGIS.AppCore.Controls
 
         public ImageSource DisplayImage { get; private set; }
 
+        // A relative address is a resource of a loaded assembly ("/Assembly;component/...").
         private static ImageSource Load(Uri uri)
         {
+            if (!uri.IsAbsoluteUri)
+                return new BitmapImage(new Uri("pack://application:,,," + uri.OriginalString));
             var token = Portal.CurrentToken;
             if (!uri.IsFile && !string.IsNullOrEmpty(token))
                 uri = new Uri(uri + (string.IsNullOrEmpty(uri.Query) ? "?" : "&") + "token=" + Uri.EscapeDataString(token));

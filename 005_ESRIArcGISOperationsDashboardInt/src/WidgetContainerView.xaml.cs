@@ -1,0 +1,29 @@
+using System.Windows;
+using System.Windows.Controls;
+using ESRI.ArcGIS.OperationsDashboard.Internal;
+
+namespace ESRI.ArcGIS.AppCore.Widgets
+{
+    /// <summary>
+    /// Frames one widget with its caption, alert indicator, configure and remove. It sits in the
+    /// program, beside the view model's namespace, since configure and remove are the program's
+    /// operation view's jobs.
+    /// </summary>
+    internal partial class WidgetContainerView : UserControl
+    {
+        public WidgetContainerView()
+        {
+            InitializeComponent();
+        }
+
+        private void ConfigureButton_Click(object sender, RoutedEventArgs e)
+        {
+            MainViewModel.Instance.Operation.Configure(((WidgetContainerViewModel)DataContext).Widget);
+        }
+
+        private void RemoveButton_Click(object sender, RoutedEventArgs e)
+        {
+            MainViewModel.Instance.Operation.Remove((WidgetContainerViewModel)DataContext);
+        }
+    }
+}
