@@ -14,5 +14,15 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
             // InitializeComponent runs; use them only after this call.
             InitializeComponent();
         }
+
+        private void SetThumbnailButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((SavePanelViewModel)DataContext).SetThumbnail();
+        }
+
+        private void SaveButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((SavePanelViewModel)DataContext).Save();
+        }
     }
 }
