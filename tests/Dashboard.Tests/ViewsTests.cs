@@ -54,6 +54,7 @@ namespace Dashboard.Tests
                 "ESRI.ArcGIS.AppCore.Widgets.Dialogs.PromptToSaveDialogViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.Dialogs.ProgressDialogViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.Dialogs.DependentWidgetsDialogViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.Widgets.Query.QueryParameterViewModel",
             };
 
             Assert.Equal(new string[0], shown.Where(vm => !names.Contains(vm)));
