@@ -1,4 +1,5 @@
 namespace ESRI.ArcGIS.AppCore.Dialogs {
+    using System.Windows;
     using ESRI.ArcGIS.AppCore.Controls;
 
     /// <summary>
@@ -12,6 +13,26 @@ namespace ESRI.ArcGIS.AppCore.Dialogs {
         /// </summary>
         public SignInDialogView() {
             InitializeComponent();
+        }
+
+        private SignInDialogViewModel ViewModel {
+            get { return DataContext as SignInDialogViewModel; }
+        }
+
+        private void ValidateButton_Click(object sender, RoutedEventArgs e) {
+            ViewModel.ValidatePortal();
+        }
+
+        private void TryItNowButton_Click(object sender, RoutedEventArgs e) {
+            ViewModel.TryItNow();
+        }
+
+        private void HelpButton_Click(object sender, RoutedEventArgs e) {
+            ViewModel.ShowHelp();
+        }
+
+        private void BackButton_Click(object sender, RoutedEventArgs e) {
+            ViewModel.BackToOrgUrl();
         }
     }
 }

@@ -13,5 +13,25 @@ namespace ESRI.ArcGIS.AppCore.SignIn
     {
       InitializeComponent();
     }
+
+    private TokenSignInViewModel ViewModel
+    {
+      get { return DataContext as TokenSignInViewModel; }
+    }
+
+    private void passwordBox1_PasswordChanged(object sender, RoutedEventArgs e)
+    {
+      ViewModel.PasswordChanged(passwordBox1);
+    }
+
+    private void SignInButton_Click(object sender, RoutedEventArgs e)
+    {
+      ViewModel.SignIn(passwordBox1);
+    }
+
+    private void ForgotPasswordButton_Click(object sender, RoutedEventArgs e)
+    {
+      ViewModel.ForgotPassword();
+    }
   }
 }
