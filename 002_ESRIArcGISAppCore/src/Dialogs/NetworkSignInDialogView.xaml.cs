@@ -1,3 +1,5 @@
+using System.Windows;
+
 namespace ESRI.ArcGIS.AppCore.Dialogs
 {
     partial class NetworkSignInDialogView : System.Windows.Window
@@ -9,6 +11,11 @@ namespace ESRI.ArcGIS.AppCore.Dialogs
         public NetworkSignInDialogView()
         {
             this.InitializeComponent();
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((NetworkSignInDialogViewModel)DataContext).PasswordChanged(PasswordBox);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Windows;
+
 namespace ESRI.ArcGIS.AppCore.Dialogs
 {
     partial class ServiceSignInDialogView : System.Windows.Window
@@ -9,6 +11,16 @@ namespace ESRI.ArcGIS.AppCore.Dialogs
         public ServiceSignInDialogView()
         {
             this.InitializeComponent();
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((ServiceSignInDialogViewModel)DataContext).PasswordChanged(PasswordBox);
+        }
+
+        private void SignInButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ServiceSignInDialogViewModel)DataContext).SignIn(PasswordBox);
         }
     }
 }
