@@ -11,8 +11,8 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
         NetworkUsername,
         IntegratedWindows,
         // What a secured service asks for: a token, or network credentials.
-        Required,
-        OptionalNeedIntegratedAuth,
+        Required = Token,
+        OptionalNeedIntegratedAuth = NetworkHttp,
         // The names the settings use for the same modes ("networkHttp", "networkIwa", none given).
         NetworkBasic = NetworkHttp,
         NetworkWindows = NetworkIWA,
