@@ -219,7 +219,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets
 
         public static bool Remove(string addInId)
         {
-            var catalog = _container.Catalog as AggregateCatalog;
+            // Before the add-ins are loaded there is no container: only the folder is deleted.
+            var catalog = _container != null ? _container.Catalog as AggregateCatalog : new AggregateCatalog();
             DirectoryCatalog refCatalog = null;
             foreach (var cat in catalog.Catalogs)
             {
