@@ -252,7 +252,10 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                 return candidates.Count == 1 ? candidates[0] : type;
             object typeName;
             json.TryGetValue("type", out typeName);
-            return candidates.FirstOrDefault(t => string.Equals(ContractName(t), typeName as string, StringComparison.OrdinalIgnoreCase)) ?? type;
+            // A type may write a shorter name than its contract name (a "featureSelectionDataSource"
+            // writes "selectionDataSource"), so a contract name that ends with it comes next.
+            return candidates.FirstOrDefault(t => string.Equals(ContractName(t), typeName as string, StringComparison.OrdinalIgnoreCase))
+                ?? candidates.FirstOrDefault(t => !string.IsNullOrEmpty(typeName as string) && ContractName(t).EndsWith((string)typeName, StringComparison.OrdinalIgnoreCase)) ?? type;
         }
 
         private static void AddKnownTypes(Type type, List<Type> types)
