@@ -18,12 +18,36 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             : base(item, operationView)
         {
             Layout = operationView.Layout ?? new DockingLayout { Root = new WidgetDockingContent() };
+            // The dock site and the floating windows are built again from Layout when it changes.
+            WidgetContainers.CollectionChanged += (s, e) => NotifyPropertyChanged(() => Layout);
         }
 
         public DockingLayout Layout { get; private set; }
 
         /// <summary>
-        /// The first widget fills an empty dock site; later ones open in a 400x400 window.
+        /// The container of the widget that a widget docking content holds, or null.
+        /// </summary>
+        public WidgetContainerViewModel FindWidgetContainer(DockingContent content)
+        {
+            var widget = content as WidgetDockingContent;
+            return widget == null ? null : WidgetContainers.FirstOrDefault(c => c.Widget.Id == widget.WidgetId);
+        }
+
+        /// <summary>
+        /// A widget that is not docked floats in a 400x400 window placed by the system.
+        /// </summary>
+        public static WindowInfo CreateFloatingWindow(string widgetId)
+        {
+            return new WindowInfo
+            {
+                Layout = new WidgetDockingContent { WidgetId = widgetId },
+                Size = "400,400",
+                Position = ""
+            };
+        }
+
+        /// <summary>
+        /// The first widget fills an empty dock site; later ones float.
         /// </summary>
         protected override void HostWidget(WidgetContainerViewModel widgetContainer)
         {
@@ -31,16 +55,14 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             if (root != null && string.IsNullOrEmpty(root.WidgetId))
             {
                 root.WidgetId = widgetContainer.Widget.Id;
-                return;
             }
-            var windows = new List<WindowInfo>(Layout.Windows ?? new WindowInfo[0]);
-            windows.Add(new WindowInfo
+            else
             {
-                Layout = new WidgetDockingContent { WidgetId = widgetContainer.Widget.Id },
-                Size = "400,400",
-                Position = ""
-            });
-            Layout.Windows = windows.ToArray();
+                var windows = new List<WindowInfo>(Layout.Windows ?? new WindowInfo[0]);
+                windows.Add(CreateFloatingWindow(widgetContainer.Widget.Id));
+                Layout.Windows = windows.ToArray();
+            }
+            NotifyPropertyChanged(() => Layout);
         }
 
         /// <summary>
@@ -49,12 +71,21 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         protected override DockingLayout GetDockingLayout()
         {
             var ids = new HashSet<string>(Widgets.Select(w => w.Id));
-            var root = Layout.Root as WidgetDockingContent;
-            if (root != null && !ids.Contains(root.WidgetId))
-                root.WidgetId = null;
+            ClearRemovedWidgets(Layout.Root, ids);
             if (Layout.Windows != null)
                 Layout.Windows = Layout.Windows.Where(w => !(w.Layout is WidgetDockingContent) || ids.Contains(((WidgetDockingContent)w.Layout).WidgetId)).ToArray();
             return Layout;
+        }
+
+        private static void ClearRemovedWidgets(DockingContent content, HashSet<string> ids)
+        {
+            var widget = content as WidgetDockingContent;
+            if (widget != null && !ids.Contains(widget.WidgetId))
+                widget.WidgetId = null;
+            var container = content as SplitContainerDockingContent;
+            if (container != null && container.Children != null)
+                foreach (var child in container.Children)
+                    ClearRemovedWidgets(child, ids);
         }
     }
 }

@@ -160,16 +160,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                 }
                 else
                 {
-                    var wdc = new WindowInfo()
-                    {
-                        Layout = new WidgetDockingContent()
-                        {
-                            WidgetId = widget.Widget.Id
-                        },
-                        Size = "400,400",
-                        Position = "",
-                    };
-                    windows.Add(wdc);
+                    windows.Add(DesktopOperationViewModel.CreateFloatingWindow(widget.Widget.Id));
                 }
             }
             // Windows stays unset rather than an empty array when only the map exists.

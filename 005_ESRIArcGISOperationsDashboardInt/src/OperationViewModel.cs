@@ -1087,7 +1087,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                 }
                 // Install add-ins referenced by the operation view.
                 var configInstaller = WebUtil.ReadObject<ConfigurationAddIns>(item.Data);
-                if (configInstaller != null)
+                if (configInstaller != null && configInstaller.AddInIds != null)
                 {
                     await AddInHelper.Install(configInstaller.AddInIds, true);
                 }
@@ -1154,6 +1154,13 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                    }
                 }
             }
+            // Activated and given its data sources as a loaded widget is.
+            widgetVM.Activate();
+            if (widgetVM.IsDataSourceProvider)
+            {
+                widgetVM.DataSources.CollectionChanged += DataSources_CollectionChanged;
+            }
+            UpdateDataSources(widgetVM);
             var widgetContainer = new WidgetContainerViewModel(widgetVM, this);
             // The container is added before it is hosted. The add marks the view modified and, for
             // a map widget in System mode, rebuilds the timer.

@@ -37,6 +37,7 @@ namespace ESRI.ArcGIS.AppCore.ContentBrowser
         public PortalAccess Access { get { return Item.Access; } }
         public string Url { get { return Item.Url; } }
         public ItemType Type { get { return Item.Type; } }
+        public DateTime ModificationDate { get { return Item.ModificationDate; } }
         public IEnumerable<string> TypeKeywords { get { return Item.TypeKeywords ?? Enumerable.Empty<string>(); } }
 
         // Web operation views of the newer kind ("V2") can't be opened here.

@@ -1,4 +1,6 @@
+using System.ComponentModel;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
@@ -6,23 +8,98 @@ using ESRI.ArcGIS.AppCore.Widgets.Models;
 namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
 {
     /// <summary>
-    /// The dock site of a desktop view: shows the widget docked at the root of the view's layout.
+    /// The dock site of a desktop view: builds the docked tree from the root of the view's layout,
+    /// and builds it again when the layout changes. A container in the tree is a nested split
+    /// container whose children sit side by side (horizontal) or one above the other (vertical),
+    /// sized by the container's sizes and divided by splitters; a widget is shown in its container.
     /// </summary>
     class SplitContainer : Grid
     {
+        private DesktopOperationViewModel _operation;
+
         public SplitContainer()
         {
-            DataContextChanged += (s, e) => ShowDockedWidget();
+            Loaded += (s, e) =>
+            {
+                _operation = DataContext as DesktopOperationViewModel;
+                if (_operation != null)
+                    _operation.PropertyChanged += Operation_PropertyChanged;
+                ShowDockedWidgets();
+            };
+            Unloaded += (s, e) =>
+            {
+                if (_operation != null)
+                    _operation.PropertyChanged -= Operation_PropertyChanged;
+                _operation = null;
+            };
         }
 
-        private void ShowDockedWidget()
+        private SplitContainer(SplitContainerDockingContent content, DesktopOperationViewModel operation)
+        {
+            var horizontal = content.Orientation == SplitContainerOrientation.Horizontal;
+            var children = content.Children ?? new DockingContent[0];
+            for (int i = 0; i < children.Length; i++)
+            {
+                if (i > 0)
+                {
+                    var splitter = new GridSplitter
+                    {
+                        Width = horizontal ? 5 : double.NaN,
+                        Height = horizontal ? double.NaN : 5,
+                        HorizontalAlignment = HorizontalAlignment.Stretch,
+                        VerticalAlignment = VerticalAlignment.Stretch,
+                        ResizeBehavior = GridResizeBehavior.PreviousAndNext
+                    };
+                    // The new shares are written back to the layout, so a save keeps them.
+                    splitter.DragCompleted += (s, e) => content.Sizes = horizontal
+                        ? ColumnDefinitions.Where((d, index) => index % 2 == 0).Select(d => d.ActualWidth).ToArray()
+                        : RowDefinitions.Where((d, index) => index % 2 == 0).Select(d => d.ActualHeight).ToArray();
+                    Place(splitter, horizontal, new GridLength(1, GridUnitType.Auto));
+                }
+                var size = content.Sizes != null && i < content.Sizes.Length && content.Sizes[i] > 0 ? content.Sizes[i] : 1;
+                Place(CreateContent(children[i], operation), horizontal, new GridLength(size, GridUnitType.Star));
+            }
+        }
+
+        /// <summary>
+        /// A nested split container for a container, or the widget's container view for a widget
+        /// (an empty place when the widget is not in the view).
+        /// </summary>
+        internal static UIElement CreateContent(DockingContent content, DesktopOperationViewModel operation)
+        {
+            var container = content as SplitContainerDockingContent;
+            if (container != null)
+                return new SplitContainer(container, operation);
+            var widgetContainer = operation.FindWidgetContainer(content);
+            return new ContentControl { Content = widgetContainer == null ? null : ViewLocator.LocateAndBind(widgetContainer) };
+        }
+
+        private void Place(UIElement element, bool horizontal, GridLength length)
+        {
+            if (horizontal)
+            {
+                ColumnDefinitions.Add(new ColumnDefinition { Width = length });
+                SetColumn(element, ColumnDefinitions.Count - 1);
+            }
+            else
+            {
+                RowDefinitions.Add(new RowDefinition { Height = length });
+                SetRow(element, RowDefinitions.Count - 1);
+            }
+            Children.Add(element);
+        }
+
+        private void Operation_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyNameIs(() => _operation.Layout))
+                ShowDockedWidgets();
+        }
+
+        private void ShowDockedWidgets()
         {
             Children.Clear();
-            var operation = DataContext as DesktopOperationViewModel;
-            var root = operation == null ? null : operation.Layout.Root as WidgetDockingContent;
-            var widget = root == null ? null : operation.Widgets.FirstOrDefault(w => w.Id == root.WidgetId);
-            if (widget != null)
-                Children.Add(ViewLocator.LocateAndBind(widget));
+            if (_operation != null && _operation.Layout.Root != null)
+                Children.Add(CreateContent(_operation.Layout.Root, _operation));
         }
     }
 }

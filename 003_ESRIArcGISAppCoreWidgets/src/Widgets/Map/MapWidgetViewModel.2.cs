@@ -608,6 +608,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 			{
 				e.Handled = true;
 				DismissContextMenu();
+				OperationViewModel.Instance.LastClickLocation = e.MapPoint;
 				if (MapWidget.ShowFeaturePopups)
 					ShowFeaturePopupsAtLocation(e.MapPoint);
 			}
