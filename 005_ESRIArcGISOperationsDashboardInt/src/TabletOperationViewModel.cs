@@ -18,6 +18,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         public const string TypeKeyword = "Tablet";
 
         private WidgetContainerViewModel _movingWidget;
+        private string _mapWidgetId;
 
         public TabletOperationViewModel(PortalItemViewModel item, OperationView operationView)
             : base(item, operationView)
@@ -28,7 +29,23 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
 
         public ObservableCollection<TabletPanelViewModel> Panels { get; private set; }
 
-        public string MapWidgetId { get; private set; }
+        public string MapWidgetId
+        {
+            get { return _mapWidgetId; }
+            private set
+            {
+                if (SetProperty(ref _mapWidgetId, value, () => MapWidgetId))
+                    NotifyPropertyChanged(() => MapWidgetContainer);
+            }
+        }
+
+        /// <summary>
+        /// The container of the background map, or null.
+        /// </summary>
+        public WidgetContainerViewModel MapWidgetContainer
+        {
+            get { return WidgetContainers.FirstOrDefault(c => c.Widget.Id == MapWidgetId); }
+        }
 
         /// <summary>
         /// The widget the user picked up; SwapWidget puts it down.
