@@ -47,14 +47,15 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         }
 
         /// <summary>
-        /// The first widget fills an empty dock site; later ones float.
+        /// A widget fills the first empty place of the dock site (one whose widget is not in the
+        /// view); when there is none it floats.
         /// </summary>
         protected override void HostWidget(WidgetContainerViewModel widgetContainer)
         {
-            var root = Layout.Root as WidgetDockingContent;
-            if (root != null && string.IsNullOrEmpty(root.WidgetId))
+            var place = FindEmptyPlace(Layout.Root);
+            if (place != null)
             {
-                root.WidgetId = widgetContainer.Widget.Id;
+                place.WidgetId = widgetContainer.Widget.Id;
             }
             else
             {
@@ -75,6 +76,14 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             if (Layout.Windows != null)
                 Layout.Windows = Layout.Windows.Where(w => !(w.Layout is WidgetDockingContent) || ids.Contains(((WidgetDockingContent)w.Layout).WidgetId)).ToArray();
             return Layout;
+        }
+
+        private WidgetDockingContent FindEmptyPlace(DockingContent content)
+        {
+            var container = content as SplitContainerDockingContent;
+            if (container != null)
+                return (container.Children ?? new DockingContent[0]).Select(FindEmptyPlace).FirstOrDefault(place => place != null);
+            return content is WidgetDockingContent && FindWidgetContainer(content) == null ? (WidgetDockingContent)content : null;
         }
 
         private static void ClearRemovedWidgets(DockingContent content, HashSet<string> ids)

@@ -48,6 +48,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
                         Height = horizontal ? double.NaN : 5,
                         HorizontalAlignment = HorizontalAlignment.Stretch,
                         VerticalAlignment = VerticalAlignment.Stretch,
+                        ResizeDirection = horizontal ? GridResizeDirection.Columns : GridResizeDirection.Rows,
                         ResizeBehavior = GridResizeBehavior.PreviousAndNext
                     };
                     // The new shares are written back to the layout, so a save keeps them.
