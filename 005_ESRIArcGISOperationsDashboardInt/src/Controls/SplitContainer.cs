@@ -1,8 +1,10 @@
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using ESRI.ArcGIS.AppCore.Widgets;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 
 namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
@@ -15,6 +17,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
     /// </summary>
     class SplitContainer : Grid
     {
+        private static readonly ConditionalWeakTable<WidgetContainerViewModel, FrameworkElement> Views = new ConditionalWeakTable<WidgetContainerViewModel, FrameworkElement>();
         private DesktopOperationViewModel _operation;
 
         public SplitContainer()
@@ -72,7 +75,15 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
             if (container != null)
                 return new SplitContainer(container, operation);
             var widgetContainer = operation.FindWidgetContainer(content);
-            return new ContentControl { Content = widgetContainer == null ? null : ViewLocator.LocateAndBind(widgetContainer) };
+            if (widgetContainer == null)
+                return new ContentControl();
+            // A widget keeps its view when the tree is built again: a map widget's view model owns
+            // its map control, which can't be put into a second view while the first holds it.
+            var view = Views.GetValue(widgetContainer, ViewLocator.LocateAndBind);
+            var place = view.Parent as ContentControl;
+            if (place != null)
+                place.Content = null;
+            return new ContentControl { Content = view };
         }
 
         private void Place(UIElement element, bool horizontal, GridLength length)
