@@ -15,8 +15,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal {
 
         /// <summary>
         /// InitializeComponent loads the XAML and assigns named parts such as DockSite; they are
-        /// null before it runs. The floating widgets open in windows owned by the main window while
-        /// the view is shown, and close with it.
+        /// null before it runs.
         /// </summary>
         public DesktopOperationView() {
             InitializeComponent();
@@ -25,6 +24,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal {
                 if (operation != null)
                     operation.SetPrintElement(LayoutRoot);
             };
+            // The floating widgets open in windows owned by the main window while the view is
+            // shown, and close with it.
             Loaded += (s, e) => {
                 _operation = DataContext as DesktopOperationViewModel;
                 if (_operation != null)
