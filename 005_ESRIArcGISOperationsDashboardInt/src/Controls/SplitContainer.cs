@@ -74,16 +74,23 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
             var container = content as SplitContainerDockingContent;
             if (container != null)
                 return new SplitContainer(container, operation);
-            var widgetContainer = operation.FindWidgetContainer(content);
+            return new ContentControl { Content = ViewOf(operation.FindWidgetContainer(content)) };
+        }
+
+        /// <summary>
+        /// A widget keeps its view when the view showing it is built again: a map widget's view
+        /// model owns its map control, which can't be put into a second view while the first holds
+        /// it. The view is taken from the place that showed it before.
+        /// </summary>
+        internal static FrameworkElement ViewOf(WidgetContainerViewModel widgetContainer)
+        {
             if (widgetContainer == null)
-                return new ContentControl();
-            // A widget keeps its view when the tree is built again: a map widget's view model owns
-            // its map control, which can't be put into a second view while the first holds it.
+                return null;
             var view = Views.GetValue(widgetContainer, ViewLocator.LocateAndBind);
             var place = view.Parent as ContentControl;
             if (place != null)
                 place.Content = null;
-            return new ContentControl { Content = view };
+            return view;
         }
 
         private void Place(UIElement element, bool horizontal, GridLength length)
