@@ -23,29 +23,52 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             : base(item, operationView)
         {
             Layout = operationView.Layout ?? new DockingLayout { Root = new WidgetDockingContent() };
+            // The dock site and the floating windows are built again from Layout when it changes.
+            WidgetContainers.CollectionChanged += (s, e) => NotifyPropertyChanged(() => Layout);
         }
 
         public DockingLayout Layout { get; private set; }
 
         /// <summary>
-        /// The first widget fills an empty dock site; later ones open in a 400x400 window.
+        /// The container of the widget that a widget docking content holds, or null.
+        /// </summary>
+        public WidgetContainerViewModel FindWidgetContainer(DockingContent content)
+        {
+            var widget = content as WidgetDockingContent;
+            return widget == null ? null : WidgetContainers.FirstOrDefault(c => c.Widget.Id == widget.WidgetId);
+        }
+
+        /// <summary>
+        /// A widget that is not docked floats in a 400x400 window placed by the system.
+        /// </summary>
+        public static WindowInfo CreateFloatingWindow(string widgetId)
+        {
+            return new WindowInfo
+            {
+                Layout = new WidgetDockingContent { WidgetId = widgetId },
+                Size = "400,400",
+                Position = ""
+            };
+        }
+
+        /// <summary>
+        /// A widget fills the first empty place of the dock site (one whose widget is not in the
+        /// view); when there is none it floats.
         /// </summary>
         protected override void HostWidget(WidgetContainerViewModel widgetContainer)
         {
-            var root = Layout.Root as WidgetDockingContent;
-            if (root != null && string.IsNullOrEmpty(root.WidgetId))
+            var place = FindEmptyPlace(Layout.Root);
+            if (place != null)
             {
-                root.WidgetId = widgetContainer.Widget.Id;
-                return;
+                place.WidgetId = widgetContainer.Widget.Id;
             }
-            var windows = new List<WindowInfo>(Layout.Windows ?? new WindowInfo[0]);
-            windows.Add(new WindowInfo
+            else
             {
-                Layout = new WidgetDockingContent { WidgetId = widgetContainer.Widget.Id },
-                Size = "400,400",
-                Position = ""
-            });
-            Layout.Windows = windows.ToArray();
+                var windows = new List<WindowInfo>(Layout.Windows ?? new WindowInfo[0]);
+                windows.Add(CreateFloatingWindow(widgetContainer.Widget.Id));
+                Layout.Windows = windows.ToArray();
+            }
+            NotifyPropertyChanged(() => Layout);
         }
 
         /// <summary>
@@ -54,12 +77,29 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         protected override DockingLayout GetDockingLayout()
         {
             var ids = new HashSet<string>(Widgets.Select(w => w.Id));
-            var root = Layout.Root as WidgetDockingContent;
-            if (root != null && !ids.Contains(root.WidgetId))
-                root.WidgetId = null;
+            ClearRemovedWidgets(Layout.Root, ids);
             if (Layout.Windows != null)
                 Layout.Windows = Layout.Windows.Where(w => !(w.Layout is WidgetDockingContent) || ids.Contains(((WidgetDockingContent)w.Layout).WidgetId)).ToArray();
             return Layout;
+        }
+
+        private WidgetDockingContent FindEmptyPlace(DockingContent content)
+        {
+            var container = content as SplitContainerDockingContent;
+            if (container != null)
+                return (container.Children ?? new DockingContent[0]).Select(FindEmptyPlace).FirstOrDefault(place => place != null);
+            return content is WidgetDockingContent && FindWidgetContainer(content) == null ? (WidgetDockingContent)content : null;
+        }
+
+        private static void ClearRemovedWidgets(DockingContent content, HashSet<string> ids)
+        {
+            var widget = content as WidgetDockingContent;
+            if (widget != null && !ids.Contains(widget.WidgetId))
+                widget.WidgetId = null;
+            var container = content as SplitContainerDockingContent;
+            if (container != null && container.Children != null)
+                foreach (var child in container.Children)
+                    ClearRemovedWidgets(child, ids);
         }
     }
 }
