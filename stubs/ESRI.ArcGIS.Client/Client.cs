@@ -1,4 +1,5 @@
-// Stand-in for the mapping runtime's map, layers and graphics (values kept, nothing drawn).
+// Stand-in for the mapping runtime's map, layers and graphics (values kept, nothing drawn); a feature layer reads its
+// description and attachments from its service.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -41,12 +42,6 @@ namespace ESRI.ArcGIS.Client
         public void SetZIndex(int value) => _zIndex = value;
         public void AnimatePosition(MapPoint position) { if (position != null) Geometry = position.Clone(); }
         public void CopyAttributes(Graphic source) { foreach (var a in source.Attributes) Attributes[a.Key] = a.Value; }
-        public Graphic Clone()
-        {
-            var g = new Graphic { Geometry = _geometry?.Clone(), Symbol = _symbol, _zIndex = _zIndex };
-            g.CopyAttributes(this);
-            return g;
-        }
         public event GraphicMouseEventHandler MouseLeftButtonDown;
     }
 
@@ -66,7 +61,7 @@ namespace ESRI.ArcGIS.Client
         public double Opacity { get => _opacity; set => Set(ref _opacity, value); }
         public double MinimumResolution { get; set; }
         public double MaximumResolution { get; set; } = double.PositiveInfinity;
-        public bool IsBasemap { get; set; }
+        internal bool IsBasemap { get; set; }
         object _map;
         public Map Map { get => (Map)_map; internal set => _map = value; }
         public bool IsInitialized { get; private set; }
@@ -79,8 +74,6 @@ namespace ESRI.ArcGIS.Client
             IsInitialized = true;
             if (InitializationFailure == null) Initialized?.Invoke(this, EventArgs.Empty);
         }
-        public bool IsFeatureLayer() => this is FeatureLayer;
-        public static bool GetIsInfoLayer(Layer layer) => false;
     }
 
     public class LayerCollection : ObservableCollection<Layer>
@@ -109,10 +102,7 @@ namespace ESRI.ArcGIS.Client
     public class GroupLayer : GroupLayerBase { }
     public class AcceleratedDisplayLayers : GroupLayerBase { }
 
-    public interface IRenderer
-    {
-        Symbol GetSymbol(Graphic graphic);
-    }
+    public interface IRenderer { }
 
     public class GraphicsLayer : Layer
     {
@@ -126,7 +116,6 @@ namespace ESRI.ArcGIS.Client
         public void Refresh() { }
         public IEnumerable<Graphic> FindGraphicsInHostCoordinates(Rect rect, int maxHits) => Enumerable.Empty<Graphic>();
         public IEnumerable<Graphic> FindGraphicsInHostCoordinates(Point point, int maxHits) => Enumerable.Empty<Graphic>();
-        public event EventHandler<GraphicMouseButtonEventArgs> MouseLeftButtonDown;
         public event EventHandler<GraphicMouseButtonEventArgs> MouseRightButtonDown;
     }
 
@@ -154,11 +143,16 @@ namespace ESRI.ArcGIS.Client
         public System.Windows.Media.Brush SelectionColor { get => (System.Windows.Media.Brush)_selectionColor; set => _selectionColor = value; }
         public FeatureLayerInfo LayerInfo { get; set; }
         public void Update() { }
-        public Task<bool> InitializeLayer(bool includeTables)
+        // Reads the layer's description from its service.
+        public async Task<bool> InitializeLayer(bool includeTables)
         {
-            if (LayerInfo == null && InitializationFailure == null) InitializationFailure = new InvalidOperationException("No layer information at " + Url);
+            if (LayerInfo == null && InitializationFailure == null)
+            {
+                try { LayerInfo = FeatureLayerInfo.Read(await Rest.Json(Url, null, false, null, CancellationToken.None).ConfigureAwait(false)); }
+                catch (Exception e) { InitializationFailure = e; }
+            }
             Initialize();
-            return Task.FromResult(InitializationFailure == null);
+            return InitializationFailure == null;
         }
         public Field FindField(string name) => LayerInfo?.Fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
         public Graphic FindGraphic(object graphicOrId)
@@ -176,10 +170,19 @@ namespace ESRI.ArcGIS.Client
             IList<Graphic> hits = Graphics.Where(x => extent != null && extent.Intersects(x.Geometry?.Extent)).ToList();
             return Task.FromResult(hits);
         }
-        public void QueryAttachmentInfos(Graphic graphic, Action<IEnumerable<AttachmentInfo>> callback, Action<Exception> errorCallback) => callback(Enumerable.Empty<AttachmentInfo>());
+        public async void QueryAttachmentInfos(Graphic graphic, Action<IEnumerable<AttachmentInfo>> callback, Action<Exception> errorCallback)
+        {
+            IEnumerable<AttachmentInfo> infos;
+            try
+            {
+                var featureUrl = Url.TrimEnd('/') + "/" + Convert.ToString(graphic.Attributes[LayerInfo.ObjectIdField], System.Globalization.CultureInfo.InvariantCulture) + "/attachments";
+                var answer = await Rest.Json(featureUrl, null, false, null, CancellationToken.None);
+                infos = answer.List("attachmentInfos").Select(a => new AttachmentInfo { Name = a.Str("name"), ContentType = a.Str("contentType"), Uri = new Uri(featureUrl + "/" + a.Str("id")) }).ToList();
+            }
+            catch (Exception e) { errorCallback?.Invoke(e); return; }
+            callback(infos);
+        }
     }
-
-    public class FeatureCollectionLayer : FeatureLayer { }
 
     public class LayerInfo
     {
@@ -187,7 +190,6 @@ namespace ESRI.ArcGIS.Client
         public string Name { get; set; }
         public double MinScale { get; set; }
         public double MaxScale { get; set; }
-        public int[] SubLayerIds { get; set; }
     }
 
     public abstract class DynamicLayer : Layer
@@ -198,7 +200,6 @@ namespace ESRI.ArcGIS.Client
     public class Lod
     {
         public double Resolution { get; set; }
-        public double Scale { get; set; }
     }
 
     public class TileInfo
@@ -274,23 +275,6 @@ namespace ESRI.ArcGIS.Client
         public int Length { get; set; }
         public bool Editable { get; set; }
         public Domain Domain { get; set; }
-        public string GetDisplayName() => string.IsNullOrEmpty(Alias) ? Name : Alias;
-        public bool IsEditable() => Editable && Type != FieldType.OID && Type != FieldType.GlobalID;
-        public object ConvertValue(object value)
-        {
-            if (value == null || value is string s && s.Length == 0) return null;
-            var c = System.Globalization.CultureInfo.InvariantCulture;
-            switch (Type)
-            {
-                case FieldType.SmallInteger: return Convert.ToInt16(value, c);
-                case FieldType.Integer: case FieldType.OID: return Convert.ToInt32(value, c);
-                case FieldType.Single: return Convert.ToSingle(value, c);
-                case FieldType.Double: return Convert.ToDouble(value, c);
-                case FieldType.Date: return value is DateTime ? value : Convert.ToDateTime(value, c);
-                case FieldType.String: return Convert.ToString(value, c);
-                default: return value;
-            }
-        }
     }
 
     public class ExtentEventArgs : EventArgs
@@ -347,7 +331,6 @@ namespace ESRI.ArcGIS.Client
         public event EventHandler<ProgressEventArgs> Progress;
         public event EventHandler<MapGestureEventArgs> MapGesture;
 
-        public Layer FindLayer(string id) => Layers.SelectMany(l => l is GroupLayerBase g ? new[] { l }.Concat(GroupLayerBase.EnumerateLeaves(g.ChildLayers)) : new[] { l }).FirstOrDefault(l => l.ID == id);
         public void ZoomTo(Geometry.Geometry geometry) { if (geometry?.Extent != null) Extent = geometry.Extent; }
         public void Zoom(double factor) { if (_extent != null && factor > 0) Extent = _extent.Expand(1 / factor); }
         public void ZoomToResolution(double resolution)
@@ -374,27 +357,5 @@ namespace ESRI.ArcGIS.Client
             if (double.IsNaN(r) || mapPoint == null) return new Point(double.NaN, double.NaN);
             return new Point((mapPoint.X - _extent.XMin) / r, (_extent.YMax - mapPoint.Y) / r);
         }
-        public Toolkit.MapUnits GetMapUnits() =>
-            SpatialReference == null ? Toolkit.MapUnits.Undefined : SpatialReference.IsGeographic(SpatialReference) ? Toolkit.MapUnits.DecimalDegrees : Toolkit.MapUnits.Meters;
-        public int GetWidthInMeters()
-        {
-            if (_extent == null) return 0;
-            if (!SpatialReference.IsGeographic(_extent.SpatialReference)) return (int)Math.Round(_extent.Width * (SpatialReference.IsWebMercator(_extent.SpatialReference?.WKID ?? 0) ? Math.Cos(Projection.WebMercator.Latitude(_extent.GetCenter().Y)) : 1));
-            return (int)Math.Round(_extent.Width * Math.PI * 6378137 / 180 * Math.Cos(_extent.GetCenter().Y * Math.PI / 180));
-        }
-        public GraphicsLayer CreateFeedbackLayer()
-        {
-            var layer = new GraphicsLayer { ID = "Feedback" + Guid.NewGuid().ToString("N") };
-            Layers.Add(layer);
-            return layer;
-        }
-        public bool IsLayerInVisibleScaleRange(Layer layer) => layer != null && InRange(layer.MinimumResolution, layer.MaximumResolution, Resolution);
-        public bool IsLayerInVisibleScaleRange(LayerInfo layerInfo) => layerInfo != null && IsLayerInVisibleScaleRange(layerInfo.MinScale, layerInfo.MaxScale);
-        public bool IsLayerInVisibleScaleRange(double minimumScale, double maximumScale)
-        {
-            var scale = Scale;
-            return double.IsNaN(scale) || (minimumScale <= 0 || scale <= minimumScale) && (maximumScale <= 0 || scale >= maximumScale);
-        }
-        static bool InRange(double min, double max, double value) => double.IsNaN(value) || value >= min && value <= max;
     }
 }

@@ -17,7 +17,6 @@ namespace ESRI.ArcGIS.Client.Geometry
         public int WKID { get; set; }
         public string WKT { get; set; }
         public SpatialReference Clone() => new SpatialReference { WKID = WKID, WKT = WKT };
-        public bool Equals(SpatialReference other) => other != null && (WKID != 0 ? WKID == other.WKID || IsWebMercator(WKID) && IsWebMercator(other.WKID) : WKT == other.WKT);
         internal static bool IsWebMercator(int wkid) => wkid == 102100 || wkid == 3857 || wkid == 102113;
         internal static bool IsGeographic(SpatialReference sr) => sr != null && (sr.WKID == 4326 || sr.WKID == 4269 || sr.WKID == 4267);
     }
@@ -58,7 +57,6 @@ namespace ESRI.ArcGIS.Client.Geometry
             else if (d.ContainsKey("xmin")) g = new Envelope(Num("xmin"), Num("ymin"), Num("xmax"), Num("ymax"));
             else if (d.ContainsKey("paths")) { var l = new Polyline(); ReadParts(d["paths"], l.Paths); g = l; }
             else if (d.ContainsKey("rings")) { var p = new Polygon(); ReadParts(d["rings"], p.Rings); g = p; }
-            else if (d.ContainsKey("points")) { var m = new MultiPoint(); foreach (IList c in (IEnumerable)d["points"]) m.Points.Add(new MapPoint(Convert.ToDouble(c[0]), Convert.ToDouble(c[1]))); g = m; }
             else return null;
             if (d.TryGetValue("spatialReference", out var sr) && sr is IDictionary<string, object> s)
                 g.SpatialReference = s.TryGetValue("wkid", out var w) ? new SpatialReference(Convert.ToInt32(w)) : new SpatialReference(s.TryGetValue("wkt", out var t) ? t as string : null);
@@ -176,21 +174,5 @@ namespace ESRI.ArcGIS.Client.Geometry
         public ObservableCollection<PointCollection> Rings => Parts;
         protected override Geometry CloneGeometry() { var g = new Polygon(); return CopyTo(g, g.Rings); }
         internal override Dictionary<string, object> ToDictionary() => PartsJson("rings");
-    }
-
-    public class MultiPoint : Geometry
-    {
-        public PointCollection Points { get; } = new PointCollection();
-        internal override IEnumerable<MapPoint> Vertices => Points;
-        public override Envelope Extent => Multipath.Bounds(Points, SpatialReference);
-        protected override Geometry CloneGeometry() { var g = new MultiPoint(); foreach (var p in Points) g.Points.Add(p.Clone()); return WithSr(g); }
-        internal override Dictionary<string, object> ToDictionary() { var d = new Dictionary<string, object> { { "points", Points.Select(v => new[] { v.X, v.Y }).ToArray() } }; AddSr(d); return d; }
-    }
-
-    public static class GeometryUtility
-    {
-        public static GeometryType GetGeometryType(Geometry geometry) =>
-            geometry is MapPoint ? GeometryType.Point : geometry is MultiPoint ? GeometryType.MultiPoint : geometry is Polyline ? GeometryType.Polyline
-            : geometry is Polygon ? GeometryType.Polygon : geometry is Envelope ? GeometryType.Envelope : GeometryType.Unknown;
     }
 }

@@ -28,7 +28,6 @@ namespace ESRI.ArcGIS.Client.Symbols
                     if (outline != null) { var line = (SimpleLineSymbol)FromJson(Geometry.Geometry.Json.Serialize(outline)); fill.BorderBrush = line?.Color; fill.BorderThickness = line?.Width ?? 0; }
                     return fill;
                 case "esriTS": return new TextSymbol { Text = d.TryGetValue("text", out var t) ? t as string : null, Foreground = ColorOf("color") };
-                case "esriPMS": return new PictureMarkerSymbol { Width = Num("width"), Height = Num("height") };
                 default: return null;
             }
         }
@@ -65,14 +64,6 @@ namespace ESRI.ArcGIS.Client.Symbols
     {
         public string Text { get; set; }
         public Brush Foreground { get; set; }
-        public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; }
-    }
-
-    public class PictureMarkerSymbol : MarkerSymbol
-    {
-        public ImageSource Source { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
     }
 }

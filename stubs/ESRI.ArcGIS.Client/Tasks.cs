@@ -1,6 +1,8 @@
-// Stand-in for the mapping runtime's server tasks: each answers as a server with no data would.
+// Stand-in for the mapping runtime's server tasks: query, locator and geometry service requests sent to the task's url, their
+// answers read; an error answer is an error.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,7 +13,6 @@ namespace ESRI.ArcGIS.Client.Tasks
     public enum GeometryType { Unknown, Point, MultiPoint, Polyline, Polygon, Envelope }
     public enum SortOrder { Ascending, Descending }
     public enum SpatialRelationship { esriSpatialRelIntersects }
-    public enum StatisticType { Count, Sum, Min, Max, Average, StandardDeviation }
 
     public class OrderByField
     {
@@ -30,17 +31,19 @@ namespace ESRI.ArcGIS.Client.Tasks
         {
             OnStatisticField = onStatisticField;
             OutStatisticFieldName = outStatisticFieldName;
-            switch (statisticType?.ToString())
+            switch (statisticType?.ToString().ToLowerInvariant())
             {
-                case "Minimum": case "Min": StatisticType = StatisticType.Min; break;
-                case "Maximum": case "Max": StatisticType = StatisticType.Max; break;
-                case "StdDev": case "StDev": case "StandardDeviation": StatisticType = StatisticType.StandardDeviation; break;
-                default: StatisticType = Enum.TryParse(statisticType?.ToString(), out StatisticType t) ? t : StatisticType.Count; break;
+                case "minimum": case "min": StatisticType = "min"; break;
+                case "maximum": case "max": StatisticType = "max"; break;
+                case "average": case "avg": StatisticType = "avg"; break;
+                case "stddev": case "standarddeviation": StatisticType = "stddev"; break;
+                case "sum": StatisticType = "sum"; break;
+                default: StatisticType = "count"; break;
             }
         }
-        public string OnStatisticField { get; set; }
-        public string OutStatisticFieldName { get; set; }
-        public StatisticType StatisticType { get; set; }
+        internal string OnStatisticField { get; }
+        internal string OutStatisticFieldName { get; }
+        internal string StatisticType { get; }
     }
 
     public class RelationshipQuery { }
@@ -104,8 +107,31 @@ namespace ESRI.ArcGIS.Client.Tasks
         public string Token { get; set; }
         public bool DisableClientCaching { get; set; }
         public IDictionary<string, string> CustomParameters { get; } = new Dictionary<string, string>();
-        protected static Task<T> Answer<T>(T value, CancellationToken token) =>
-            token.IsCancellationRequested ? Task.FromCanceled<T>(token) : Task.FromResult(value);
+
+        // A json request to the task's url (and operation), with its token and custom parameters.
+        internal Task<IDictionary<string, object>> Send(string operation, Dictionary<string, string> parameters, bool post, CancellationToken cancellationToken)
+        {
+            foreach (var p in CustomParameters) parameters[p.Key] = p.Value;
+            if (DisableClientCaching) parameters["_ts"] = DateTime.UtcNow.Ticks.ToString(CultureInfo.InvariantCulture);
+            return Rest.Json(operation == null ? Url : Url.TrimEnd('/') + "/" + operation, parameters, post, string.IsNullOrEmpty(Token) ? null : Token, cancellationToken);
+        }
+
+        internal static string Json(object value) => Geometry.Geometry.Json.Serialize(value);
+        internal static string Sr(SpatialReference sr) => sr == null ? null : sr.WKID != 0 ? sr.WKID.ToString(CultureInfo.InvariantCulture) : Json(new Dictionary<string, object> { { "wkt", sr.WKT } });
+        internal static string TypeOf(Geometry.Geometry g) => g is MapPoint ? "esriGeometryPoint" : g is Polyline ? "esriGeometryPolyline" : g is Polygon ? "esriGeometryPolygon" : "esriGeometryEnvelope";
+        internal static string Point(MapPoint p) => Json(p.ToDictionary(true));
+
+        internal static Graphic ReadGraphic(IDictionary<string, object> d, SpatialReference sr)
+        {
+            var g = new Graphic { Geometry = Geometry.Geometry.FromDictionary(d.Obj("geometry")) };
+            if (g.Geometry != null && g.Geometry.SpatialReference == null) g.Geometry.SpatialReference = sr;
+            var attributes = d.Obj("attributes");
+            if (attributes != null) foreach (var a in attributes) g.Attributes[a.Key] = a.Value;
+            return g;
+        }
+
+        internal static SpatialReference ReadSr(IDictionary<string, object> d) =>
+            d == null ? null : d.ContainsKey("wkid") ? new SpatialReference((int)d.Num("wkid")) : new SpatialReference(d.Str("wkt"));
     }
 
     public class QueryTask : TaskBase
@@ -113,9 +139,69 @@ namespace ESRI.ArcGIS.Client.Tasks
         public QueryTask() { }
         public QueryTask(string url) : base(url) { }
         public Query CreateValidDefaultQuery() => new Query { Where = "1=1", ReturnGeometry = true, OutFields = { "*" } };
-        public Task<QueryTaskResult> ExecuteTaskAsync(Query query, CancellationToken cancellationToken = default(CancellationToken)) => Answer(new QueryTaskResult(), cancellationToken);
-        public Task<CountResult> ExecuteCountTaskAsync(Query query, CancellationToken cancellationToken = default(CancellationToken)) => Answer(new CountResult(), cancellationToken);
-        public void CancelAsync() { }
+        CancellationTokenSource _running = new CancellationTokenSource();
+
+        public async Task<QueryTaskResult> ExecuteTaskAsync(Query query, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            var answer = await Run(Parameters(query), cancellationToken).ConfigureAwait(false);
+            var sr = ReadSr(answer.Obj("spatialReference"));
+            return new QueryTaskResult
+            {
+                FeatureSet = new FeatureSet(answer.List("features").Select(f => ReadGraphic(f, sr)))
+                {
+                    SpatialReference = sr,
+                    GeometryType = Enum.TryParse((answer.Str("geometryType") ?? "").Replace("esriGeometry", ""), out GeometryType type) ? type : GeometryType.Unknown,
+                    Fields = answer.ContainsKey("fields") ? answer.List("fields").Select(FeatureService.FeatureLayerInfo.ReadField).ToList() : null,
+                }
+            };
+        }
+
+        public async Task<CountResult> ExecuteCountTaskAsync(Query query, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            var parameters = Parameters(query);
+            parameters["returnCountOnly"] = "true";
+            return new CountResult { Count = (int)(await Run(parameters, cancellationToken).ConfigureAwait(false)).Num("count") };
+        }
+
+        // Cancels the requests running.
+        public void CancelAsync()
+        {
+            var running = Interlocked.Exchange(ref _running, new CancellationTokenSource());
+            running.Cancel();
+        }
+
+        async Task<IDictionary<string, object>> Run(Dictionary<string, string> parameters, CancellationToken cancellationToken)
+        {
+            using (var both = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, _running.Token))
+            {
+                try { return await Send("query", parameters, true, both.Token).ConfigureAwait(false); }
+                catch (OperationCanceledException) when (!cancellationToken.IsCancellationRequested) { throw new OperationCanceledException(); }
+            }
+        }
+
+        static Dictionary<string, string> Parameters(Query query)
+        {
+            var p = new Dictionary<string, string>
+            {
+                { "where", query.Where }, { "text", query.Text }, { "returnGeometry", query.ReturnGeometry ? "true" : "false" },
+                { "outFields", query.OutFields.Count > 0 ? string.Join(",", query.OutFields) : null }, { "outSR", Sr(query.OutSpatialReference) },
+                { "objectIds", query.ObjectIDs == null ? null : string.Join(",", query.ObjectIDs) },
+                { "orderByFields", query.OrderByFields.Count == 0 ? null : string.Join(",", query.OrderByFields.Select(o => o.FieldName + (o.SortOrder == SortOrder.Descending ? " DESC" : " ASC"))) },
+            };
+            if (query.MaxAllowableOffset > 0) p["maxAllowableOffset"] = query.MaxAllowableOffset.ToString(CultureInfo.InvariantCulture);
+            if (query.Geometry != null)
+            {
+                p["geometry"] = Json(query.Geometry.ToDictionary(true));
+                p["geometryType"] = TypeOf(query.Geometry);
+                p["spatialRel"] = query.SpatialRelationship.ToString();
+            }
+            if (query.OutStatistics.Count > 0)
+                p["outStatistics"] = Json(query.OutStatistics.Select(s => new Dictionary<string, object>
+                {
+                    { "statisticType", s.StatisticType }, { "onStatisticField", s.OnStatisticField }, { "outStatisticFieldName", s.OutStatisticFieldName }
+                }).ToArray());
+            return p;
+        }
     }
 
     public class AddressCandidate
@@ -181,12 +267,66 @@ namespace ESRI.ArcGIS.Client.Tasks
     {
         public Locator() { }
         public Locator(string url) : base(url) { }
-        public Task<AddressToLocationsResult> AddressToLocationsTaskAsync(AddressToLocationsParameters parameters, CancellationToken cancellationToken) => Answer(new AddressToLocationsResult(), cancellationToken);
-        public Task<LocatorTaskFindResult> FindTaskAsync(LocatorFindParameters parameters, CancellationToken cancellationToken) => Answer(new LocatorTaskFindResult(), cancellationToken);
-        public Task<LocatorServiceInfo> GetServiceInfoTaskAsync() => Task.FromResult(new LocatorServiceInfo());
-        public Task<LocationToAddressResult> LocationToAddressTaskAsync(MapPoint location, double distance, CancellationToken cancellationToken) =>
-            cancellationToken.IsCancellationRequested ? Task.FromCanceled<LocationToAddressResult>(cancellationToken)
-            : Task.FromException<LocationToAddressResult>(new InvalidOperationException("Unable to find address for the specified location."));
+        static AddressCandidate Candidate(IDictionary<string, object> c, SpatialReference sr)
+        {
+            var location = Geometry.Geometry.FromDictionary(c.Obj("location")) as MapPoint;
+            if (location != null && location.SpatialReference == null) location.SpatialReference = sr;
+            return new AddressCandidate { Address = c.Str("address"), Location = location, Score = c.Num("score"), Attributes = c.Obj("attributes") as Dictionary<string, object> ?? new Dictionary<string, object>() };
+        }
+
+        public async Task<AddressToLocationsResult> AddressToLocationsTaskAsync(AddressToLocationsParameters parameters, CancellationToken cancellationToken)
+        {
+            var p = parameters.Address.ToDictionary(a => a.Key, a => a.Value);
+            p["outSR"] = Sr(parameters.OutSpatialReference);
+            if (parameters.Location != null) { p["location"] = Point(parameters.Location); p["distance"] = parameters.Distance.ToString(CultureInfo.InvariantCulture); }
+            if (parameters.OutFields.Count > 0) p["outFields"] = string.Join(",", parameters.OutFields);
+            var answer = await Send("findAddressCandidates", p, false, cancellationToken).ConfigureAwait(false);
+            var sr = ReadSr(answer.Obj("spatialReference"));
+            return new AddressToLocationsResult { Results = answer.List("candidates").Select(c => Candidate(c, sr)).ToList() };
+        }
+
+        public async Task<LocatorTaskFindResult> FindTaskAsync(LocatorFindParameters parameters, CancellationToken cancellationToken)
+        {
+            var p = new Dictionary<string, string> { { "text", parameters.Text }, { "outSR", Sr(parameters.OutSpatialReference) }, { "maxLocations", parameters.MaxLocations.ToString(CultureInfo.InvariantCulture) } };
+            if (parameters.Location != null) p["location"] = Point(parameters.Location);
+            if (parameters.Distance > 0) p["distance"] = parameters.Distance.ToString(CultureInfo.InvariantCulture);
+            if (parameters.OutFields.Count > 0) p["outFields"] = string.Join(",", parameters.OutFields);
+            var answer = await Send("find", p, false, cancellationToken).ConfigureAwait(false);
+            var sr = ReadSr(answer.Obj("spatialReference"));
+            return new LocatorTaskFindResult
+            {
+                Result = new LocatorFindResult
+                {
+                    Locations = answer.List("locations").Select(l =>
+                    {
+                        var extent = Geometry.Geometry.FromDictionary(l.Obj("extent")) as Envelope;
+                        if (extent != null && extent.SpatialReference == null) extent.SpatialReference = sr;
+                        return new Location { Name = l.Str("name"), Extent = extent, Graphic = ReadGraphic(l.Obj("feature"), sr) };
+                    }).ToList()
+                }
+            };
+        }
+
+        public async Task<LocatorServiceInfo> GetServiceInfoTaskAsync()
+        {
+            var field = (await Send(null, new Dictionary<string, string>(), false, CancellationToken.None).ConfigureAwait(false)).Obj("singleLineAddressField");
+            return new LocatorServiceInfo { SingleLineAddressField = field == null ? null : FeatureService.FeatureLayerInfo.ReadField(field) };
+        }
+
+        public async Task<LocationToAddressResult> LocationToAddressTaskAsync(MapPoint location, double distance, CancellationToken cancellationToken)
+        {
+            var answer = await Send("reverseGeocode", new Dictionary<string, string> { { "location", Point(location) }, { "distance", distance.ToString(CultureInfo.InvariantCulture) } }, false, cancellationToken).ConfigureAwait(false);
+            var address = answer.Obj("address");
+            var point = Geometry.Geometry.FromDictionary(answer.Obj("location")) as MapPoint;
+            return new LocationToAddressResult
+            {
+                Address = new AddressCandidate
+                {
+                    Address = address.Str("Match_addr") ?? address.Str("Address"), Location = point, Score = 100,
+                    Attributes = address as Dictionary<string, object> ?? new Dictionary<string, object>()
+                }
+            };
+        }
     }
 
     public class SimplifyResult
@@ -199,10 +339,26 @@ namespace ESRI.ArcGIS.Client.Tasks
         public GeometryService() { }
         public GeometryService(string url) : base(url) { }
         public bool AutoNormalize { get; set; }
-        public Task<SimplifyResult> SimplifyTaskAsync(IEnumerable<Graphic> graphics) =>
-            Task.FromResult(new SimplifyResult { Results = graphics.Select(g => new Graphic { Geometry = g.Geometry?.Clone() }).ToList() });
-        // No geometry engine here: the overlap is taken of the extents.
+        static string Geometries(IList<Graphic> graphics) => Json(new Dictionary<string, object>
+        {
+            { "geometryType", TypeOf(graphics.Select(g => g.Geometry).FirstOrDefault()) }, { "geometries", graphics.Select(g => g.Geometry.ToDictionary(false)).ToArray() }
+        });
+
+        async Task<SimplifyResult> Run(string operation, IList<Graphic> graphics, Dictionary<string, string> parameters)
+        {
+            var sr = graphics.Select(g => g.Geometry?.SpatialReference).FirstOrDefault(s => s != null);
+            parameters["geometries"] = Geometries(graphics);
+            parameters["sr"] = Sr(sr);
+            var answer = await Send(operation, parameters, true, CancellationToken.None).ConfigureAwait(false);
+            return new SimplifyResult { Results = answer.List("geometries").Select(g => ReadGraphic(new Dictionary<string, object> { { "geometry", g } }, sr)).ToList() };
+        }
+
+        public Task<SimplifyResult> SimplifyTaskAsync(IEnumerable<Graphic> graphics) => Run("simplify", graphics.ToList(), new Dictionary<string, string>());
+
         public Task<SimplifyResult> IntersectTaskAsync(IEnumerable<Graphic> graphics, ESRI.ArcGIS.Client.Geometry.Geometry geometry) =>
-            Task.FromResult(new SimplifyResult { Results = graphics.Select(g => new Graphic { Geometry = g.Geometry?.Extent?.Intersection(geometry.Extent) }).ToList() });
+            Run("intersect", graphics.ToList(), new Dictionary<string, string>
+            {
+                { "geometry", Json(new Dictionary<string, object> { { "geometryType", TypeOf(geometry) }, { "geometry", geometry.ToDictionary(false) } }) }
+            });
     }
 }

@@ -25,16 +25,6 @@ namespace ESRI.ArcGIS.Client.Toolkit.Primitives
     }
 }
 
-namespace ESRI.ArcGIS.Client.Toolkit.MapApplication
-{
-    static class Namespace { }
-}
-
-namespace ESRI.ArcGIS.Client.Location
-{
-    static class Namespace { }
-}
-
 namespace ESRI.ArcGIS.Client.Toolkit.DataSources
 {
     public class KmlLayer : Layer { }

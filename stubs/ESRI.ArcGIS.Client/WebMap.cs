@@ -1,4 +1,5 @@
-// Stand-in for the mapping runtime's web map reader: web map JSON is read into plain values; no map is built from a server.
+// Stand-in for the mapping runtime's web map reader: web map JSON, read from a portal item's data, into plain values; the map
+// built from it holds its layers undrawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,27 +12,12 @@ using ESRI.ArcGIS.Client.Portal;
 
 namespace ESRI.ArcGIS.Client.WebMap
 {
-    static class JsonRead
-    {
-        public static IDictionary<string, object> Parse(string json) => Geometry.Geometry.Json.DeserializeObject(json) as IDictionary<string, object>;
-        public static IDictionary<string, object> Obj(this IDictionary<string, object> d, string key) => d != null && d.TryGetValue(key, out var v) ? v as IDictionary<string, object> : null;
-        public static IEnumerable<IDictionary<string, object>> List(this IDictionary<string, object> d, string key) =>
-            d != null && d.TryGetValue(key, out var v) && v is IEnumerable e ? e.OfType<IDictionary<string, object>>() : Enumerable.Empty<IDictionary<string, object>>();
-        public static string Str(this IDictionary<string, object> d, string key) => d != null && d.TryGetValue(key, out var v) && v != null ? Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture) : null;
-        public static double Num(this IDictionary<string, object> d, string key) => d != null && d.TryGetValue(key, out var v) && v != null ? Convert.ToDouble(v) : 0;
-        public static bool? Bool(this IDictionary<string, object> d, string key) => d != null && d.TryGetValue(key, out var v) && v is bool b ? b : (bool?)null;
-    }
-
     public class WebMap
     {
         IDictionary<string, object> _json;
         public List<WebMapLayer> OperationalLayers { get; set; } = new List<WebMapLayer>();
         public BaseMap BaseMap { get; set; } = new BaseMap();
-        public BaseMap Basemap => BaseMap;
-        public List<WebMapLayer> BaseMapLayers => BaseMap.Layers;
         public List<Bookmark> Bookmarks { get; set; } = new List<Bookmark>();
-        public ApplicationPropertiesInfo ApplicationProperties { get; set; }
-        public WebMapServiceInfo Service { get; set; }
         public LayerMapping MapOperationalLayers { get; } = new LayerMapping();
 
         public object GetCustomProperty(string name) => _json != null && _json.TryGetValue(name, out var v) ? v : null;
@@ -43,19 +29,25 @@ namespace ESRI.ArcGIS.Client.WebMap
             var d = JsonRead.Parse(json);
             if (d == null) return null;
             var baseMap = d.Obj("baseMap");
-            var viewing = d.Obj("applicationProperties").Obj("viewing");
             return new WebMap
             {
                 _json = d,
                 OperationalLayers = d.List("operationalLayers").Select(WebMapLayer.Read).ToList(),
                 BaseMap = new BaseMap { Title = baseMap.Str("title"), Layers = baseMap.List("baseMapLayers").Select(WebMapLayer.Read).ToList() },
                 Bookmarks = d.List("bookmarks").Select(b => new Bookmark { Name = b.Str("name"), Extent = Geometry.Geometry.FromDictionary(b.Obj("extent")) as Envelope }).ToList(),
-                ApplicationProperties = viewing == null ? null : new ApplicationPropertiesInfo { Viewing = new ViewingInfo { Tools = new Dictionary<string, object>(viewing) } },
             };
         }
 
+        // The item's data read as a web map.
         public static void FromPortalItemAsync(ArcGISPortalItem item, Action<WebMap, Exception> callback) =>
-            callback(null, new InvalidOperationException("The portal has no data for item " + item?.Id));
+            item.GetItemDataAsync(null, (stream, error) =>
+            {
+                if (error != null) { callback(null, error); return; }
+                WebMap webMap;
+                try { using (var reader = new System.IO.StreamReader(stream)) webMap = FromJson(reader.ReadToEnd()); }
+                catch (Exception e) { callback(null, e); return; }
+                callback(webMap, webMap == null ? new InvalidOperationException("The data of item " + item.Id + " is not a web map.") : null);
+            });
     }
 
     public class LayerMapping
@@ -70,21 +62,6 @@ namespace ESRI.ArcGIS.Client.WebMap
         public string Title { get; set; }
         public List<WebMapLayer> Layers { get; set; } = new List<WebMapLayer>();
         public bool IsReference(Layer layer) => layer != null && Layers.Any(l => l.IsReference && l.Id == layer.ID);
-    }
-
-    public class WebMapServiceInfo
-    {
-        public List<BaseMap> Basemaps { get; set; } = new List<BaseMap>();
-    }
-
-    public class ApplicationPropertiesInfo
-    {
-        public ViewingInfo Viewing { get; set; }
-    }
-
-    public class ViewingInfo
-    {
-        public IDictionary<string, object> Tools { get; set; } = new Dictionary<string, object>();
     }
 
     public class WebMapLayer
@@ -162,11 +139,8 @@ namespace ESRI.ArcGIS.Client.WebMap
 
     public class SimpleRenderer : IRenderer
     {
-        readonly IDictionary<string, object> _symbolJson;
-        Symbols.Symbol _symbol;
-        public SimpleRenderer(IDictionary<string, object> symbolJson) { _symbolJson = symbolJson; }
-        public Symbols.Symbol GetSymbol(Graphic graphic) =>
-            _symbol ?? (_symbol = _symbolJson == null ? null : Symbols.Symbol.FromJson(Geometry.Geometry.Json.Serialize(_symbolJson)));
+        public SimpleRenderer(IDictionary<string, object> symbolJson) { Symbol = symbolJson == null ? null : Symbols.Symbol.FromJson(Geometry.Geometry.Json.Serialize(symbolJson)); }
+        public Symbols.Symbol Symbol { get; }
     }
 
     public class FeatureFilter
@@ -261,8 +235,51 @@ namespace ESRI.ArcGIS.Client.WebMap
         public string ServerBaseUrl { get; set; }
         public string BingToken { get; set; }
         public event EventHandler<GetMapCompletedEventArgs> GetMapCompleted;
-        public void GetMapAsync(string itemId, object userToken) =>
-            GetMapCompleted?.Invoke(this, new GetMapCompletedEventArgs { Error = new InvalidOperationException("The portal has no data for item " + itemId), UserState = userToken });
+
+        // Reads the item and its web map data under ServerBaseUrl (the portal's content url) and builds the map's layers from it.
+        public async void GetMapAsync(string itemId, object userToken)
+        {
+            var args = new GetMapCompletedEventArgs { UserState = userToken };
+            try
+            {
+                var portal = new ArcGISPortal { Url = ServerBaseUrl };
+                var item = ArcGISPortalItem.Read(portal, await Rest.Json(ServerBaseUrl.TrimEnd('/') + "/items/" + itemId, null, false, null, CancellationToken.None));
+                var dataUrl = ServerBaseUrl.TrimEnd('/') + "/items/" + itemId + "/data";
+                var data = System.Text.Encoding.UTF8.GetString(Rest.Data(await Rest.Bytes(dataUrl, null, false, null, CancellationToken.None), dataUrl));
+                args.WebMap = WebMap.FromJson(data) ?? throw new InvalidOperationException("The data of item " + itemId + " is not a web map.");
+                args.ItemInfo = new ItemInfo { Item = item };
+                var map = new Map();
+                foreach (var layer in args.WebMap.BaseMap.Layers)
+                    map.Layers.Add(CreateLayer(layer, true));
+                foreach (var layer in args.WebMap.OperationalLayers)
+                    map.Layers.Add(CreateLayer(layer, false));
+                args.Map = map;
+            }
+            catch (Exception e)
+            {
+                args.Error = e;
+            }
+            GetMapCompleted?.Invoke(this, args);
+        }
+
+        static Layer CreateLayer(WebMapLayer webMapLayer, bool isBasemap)
+        {
+            var url = webMapLayer.Url ?? "";
+            Layer layer;
+            if (System.Text.RegularExpressions.Regex.IsMatch(url, @"/(Feature|Map)Server/\d+/?$", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                layer = new FeatureLayer { Url = url };
+            else if (url.IndexOf("/ImageServer", StringComparison.OrdinalIgnoreCase) >= 0)
+                layer = new ArcGISImageServiceLayer { Url = url };
+            else if (isBasemap)
+                layer = new ArcGISTiledMapServiceLayer { Url = url };
+            else
+                layer = new ArcGISDynamicMapServiceLayer { Url = url };
+            layer.ID = webMapLayer.Id;
+            layer.DisplayName = webMapLayer.Title;
+            layer.IsBasemap = isBasemap;
+            return layer;
+        }
+
         public static bool GetIsBaseMap(Layer layer) => layer != null && layer.IsBasemap;
     }
 

@@ -938,7 +938,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             catch (Exception e)
             {
                 // On failure the instance is cleared, which raises InstanceChanged, and the result
-                // is null, so the callers' test against Default reads it as a failure.
+                // is null, so the callers read it as a failure.
                 Instance = null;
                 Debug.WriteLine("<{0}> {1}", Assembly.GetExecutingAssembly().GetName(), String.Format("SignIn( OnwingSystemUrl: {0} )", credential.ServerInfo.OwningSystemUrl));
                 String title = String.Format(Properties.Resources.LogInExceptionCaption, credential.ServerInfo.OwningSystemUrl);
@@ -1021,9 +1021,9 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             {
                 MessageBox.Show(string.Format(Properties.Resources.InfoPKCEAppSignInResponse, response.RefreshToken, response.ExpiresIn), oauthInfo.RedirectUri);
                 // The refresh token stands in the password position of the internal SignIn, which
-                // uses it only for logging. The returned bool is true when that call returns
-                // Default.
-                return await SignIn(oauthInfo.PortalUrl, response.Username, response.RefreshToken) == PortalInitializeResult.Default;
+                // uses it only for logging. The returned bool is true when that call returns a
+                // result.
+                return await SignIn(oauthInfo.PortalUrl, response.Username, response.RefreshToken) != null;
             }
             
             return false;
@@ -1044,7 +1044,20 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             if (Portal.Authentication == PortalAuthentication.NetworkUsername) // Legacy applications using old API
             {
                 var credential = new Credential { Credentials = new System.Net.NetworkCredential(username, password), ServerInfo = new IdentityManager.ServerInfo { ServerUrl = Portal.Url, TokenServiceUrl = Portal.Url }, UserDomain = Environment.MachineName };
-                return await SignIn(credential) == PortalInitializeResult.Default;
+                return await SignIn(credential) != null;
+            }
+            else if (Portal.Authentication == PortalAuthentication.Token)
+            {
+                // The portal's token service gives a token for the name and password; the portal
+                // is then read with it. A refused name or password gives no credential.
+                var serverInfo = await IdentityManager.Current.GetServerInfoAsync(Portal.SharingUrl);
+                var credential = await IdentityManager.Current.GenerateCredentialAsync(username, password, serverInfo.TokenServiceUrl, CreateGenerateTokenOptions(PortalAuthentication.Token));
+                if (credential == null)
+                    return false;
+                credential.ServerInfo = serverInfo;
+                if (saveCredential)
+                    credential.SaveCredential(false);
+                return await SignIn(credential) != null;
             }
             else if (Portal.Authentication == PortalAuthentication.IntegratedWindows || retryCount != null)
             {
@@ -1069,7 +1082,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                                 Debug.WriteLine("<{0}> " + info, Assembly.GetExecutingAssembly().GetName(), "SignIn: GetResponseAsync - cookie received", "Custom");
 
                                 var credential = new Credential { Credentials = new System.Net.NetworkCredential(username, password),  ServerInfo = new IdentityManager.ServerInfo { ServerUrl = Portal.Url, TokenServiceUrl = Portal.Url}, UserDomain = Environment.MachineName };
-                                return await SignIn(credential) == PortalInitializeResult.Default;
+                                return await SignIn(credential) != null;
                             }
                         }
                     }
@@ -1135,7 +1148,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
 
                 var results = await SignIn(credential);
 
-                return results == PortalInitializeResult.Default;
+                return results != null;
             }
             catch (ArcGISPortalException e)
             {
@@ -1173,14 +1186,14 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
 
                 var results = await SignIn(credential);
 
-                if (results == PortalInitializeResult.Default)
+                if (results != null)
                 {
-                    // Credentials are persisted only after the sign-in returns Default.
+                    // Credentials are persisted only after the sign-in returns a result.
                     if (saveCredential)
                         SaveCredential(networkCredentials, (Portal.Url == credential.ServerInfo.ServerUrl) ? Portal.Url : credential.ServerInfo.ServerUrl);
                 }
 
-                return results == PortalInitializeResult.Default;
+                return results != null;
             }
 
             // ICredentials that are not a NetworkCredential, for example a CredentialCache, always
@@ -1201,7 +1214,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 ESRI.ArcGIS.Client.Portal.Resources.Current.CurrentLocale = CultureInfo.CurrentUICulture;
                 InstanceChanged(null, EventArgs.Empty);
 
-                // Success here means the portal reports sign-in access, not the Default result the
+                // Success here means the portal reports sign-in access, not only the result the
                 // other SignIn overloads test for.
                 return results.Access == PortalAccess.SignIn;
             }

@@ -3,6 +3,7 @@ using System.Windows.Input;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Symbols;
+using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Mapping;
 
 namespace ESRI.ArcGIS.AppCore.InputHandlers

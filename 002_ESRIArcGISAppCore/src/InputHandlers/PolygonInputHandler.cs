@@ -5,6 +5,7 @@ using System.Windows.Media;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Symbols;
+using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Mapping;
 using Geometry = ESRI.ArcGIS.Client.Geometry.Geometry;
 using PointCollection = ESRI.ArcGIS.Client.Geometry.PointCollection;

@@ -5,7 +5,6 @@ using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Portal;
 using ESRI.ArcGIS.Client.Tasks;
 using ESRI.ArcGIS.Client.Toolkit.DataSources;
-using ESRI.ArcGIS.Client.Toolkit.MapApplication;
 using ESRI.ArcGIS.Client.WebMap;
 using System;
 using System.Collections.Generic;

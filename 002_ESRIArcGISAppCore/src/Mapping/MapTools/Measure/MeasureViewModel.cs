@@ -8,7 +8,6 @@ using ESRI.ArcGIS.AppCore.InputHandlers;
 using ESRI.ArcGIS.Client.Toolkit;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client;
-using ESRI.ArcGIS.Client.Location;
 using ESRI.ArcGIS.Client.Toolkit.DataSources;
 using ESRI.ArcGIS.Client.Symbols;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
