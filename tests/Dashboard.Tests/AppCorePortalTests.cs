@@ -61,15 +61,16 @@ namespace Dashboard.Tests
         }
     }
 
+    [Collection("Portal")]
     public class AppCorePortalTests
     {
+        // The test portal, signed in as its user tester; what it doesn't serve gets the reply.
         private static async Task<PortalListener> SignedInPortal(Func<HttpListenerRequest, string, HttpListenerResponse, string> reply)
         {
-            var listener = new PortalListener(reply);
-            Portal.HomeUrl = listener.Url;
-            Portal.Url = listener.Url + "sharing/rest/";
-            await Portal.SignInAnonymously();
-            Portal.Instance.CurrentUser = new ArcGISPortalUser { UserName = "tester" };
+            PortalListener listener = null;
+            listener = new PortalListener((request, body, response) => TestPortal.Answer(request, body, listener.Url) ?? reply(request, body, response));
+            TestPortal.Use(listener);
+            Assert.True(await Portal.SignIn("tester", "secret", false));
             return listener;
         }
 
@@ -80,30 +81,32 @@ namespace Dashboard.Tests
         }
 
         [Fact]
-        public async Task SignInWithUserNameAndPassword_SendsTheCredentialsToTheSharingUrl()
+        public async Task TokenSignIn_TakesTheUserAndRoleFromThePortal()
         {
-            using (var listener = new PortalListener((request, body, response) =>
+            using (var listener = TestPortal.Serve())
             {
-                if (request.Headers["Authorization"] == null)
-                {
-                    response.StatusCode = 401;
-                    response.AddHeader("WWW-Authenticate", "Basic realm=\"portal\"");
-                    return null;
-                }
-                response.AppendCookie(new Cookie("session", "1"));
-                return "{}";
-            }))
+                TestPortal.Use(listener);
+
+                Assert.True(await Portal.SignIn("tester", "secret", false));
+
+                Assert.Equal("tester", Portal.Instance.CurrentUser.UserName);
+                Assert.Equal(UserRole.Publisher, Portal.CurrentUserRole);
+                Assert.Equal(listener.Url + "home/", Portal.HomeUrl);
+                Assert.Contains(listener.Requests, r => r.StartsWith("POST /sharing/rest/generateToken") && r.EndsWith("\nusername=tester&password=secret&referer=arcgis.com&f=json"));
+            }
+        }
+
+        [Fact]
+        public async Task TokenSignIn_RefusedPassword_LeavesNoUser()
+        {
+            using (var listener = TestPortal.Serve())
             {
-                Portal.Url = listener.Url + "sharing/rest/";
-                Portal.Authentication = PortalAuthentication.Token;
+                TestPortal.Use(listener);
 
-                // The first attempt finds no network sign-in and marks the name for a retry; the
-                // retry signs in to the sharing url with the name and password.
-                await Portal.SignIn("tester", "secret");
-                await Portal.SignIn("tester", "secret");
+                Assert.False(await Portal.SignIn("tester", "wrong", false));
 
-                var expected = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("tester:secret"));
-                Assert.Contains(listener.Requests, r => r.StartsWith("GET /sharing/rest/") && r.Contains(expected));
+                Assert.Null(Portal.Instance);
+                Assert.DoesNotContain(listener.Requests, r => r.Contains("portals/self"));
             }
         }
 
@@ -119,7 +122,7 @@ namespace Dashboard.Tests
                     var ok = await Portal.UpdateItem(item, null, "{\"version\":\"1.2\"}", "Ops", "a,b", "short", "long", "keys");
 
                     Assert.True(ok);
-                    var update = listener.Requests.Single(r => r.StartsWith("POST "));
+                    var update = listener.Requests.Single(r => r.StartsWith("POST /sharing/rest/content/"));
                     Assert.StartsWith("POST /sharing/rest/content/users/tester/items/item1/update?f=json&token=tok123", update);
                     Assert.Contains("name=\"title\"\r\n\r\nOps", update);
                     Assert.Contains("name=\"text\"\r\n\r\n{\"version\":\"1.2\"}", update);
@@ -159,7 +162,12 @@ namespace Dashboard.Tests
                 AppCore.Call(AppCore.Type("Infrastructure.Common.CredentialManager"), "SaveCredential", key, new NetworkCredential("tester", "secret"), "Dashboard");
                 Assert.True(Portal.CachedSignInExists);
 
+                var signedOut = new TaskCompletionSource<bool>();
+                EventHandler<SignedOutEventArgs> done = (s, e) => signedOut.TrySetResult(true);
+                Portal.SignedOut += done;
                 Portal.SignOut();
+                await signedOut.Task;
+                Portal.SignedOut -= done;
 
                 Assert.False(Portal.CachedSignInExists);
                 Assert.Null(Portal.Instance);

@@ -1048,16 +1048,28 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             }
             else if (Portal.Authentication == PortalAuthentication.Token)
             {
-                // The portal's token service gives a token for the name and password; the portal
-                // is then read with it. A refused name or password gives no credential.
-                var serverInfo = await IdentityManager.Current.GetServerInfoAsync(Portal.SharingUrl);
-                var credential = await IdentityManager.Current.GenerateCredentialAsync(username, password, serverInfo.TokenServiceUrl, CreateGenerateTokenOptions(PortalAuthentication.Token));
-                if (credential == null)
+                // The portal's token service gives a token for the name and password (none when
+                // it refuses them); the portal is then read with it, as the signed-in user.
+                try
+                {
+                    var serverInfo = await IdentityManager.Current.GetServerInfoAsync(Portal.SharingUrl);
+                    var credential = await IdentityManager.Current.GenerateCredentialAsync(username, password, serverInfo.TokenServiceUrl, CreateGenerateTokenOptions(PortalAuthentication.Token));
+                    if (credential == null)
+                        return false;
+                    credential.ServerInfo = serverInfo;
+
+                    var signedIn = (await InitializeTaskAsync(new ArcGISPortal(), Portal.Url)).Access == PortalAccess.SignIn;
+                    GetHelperServices();
+                    InstanceChanged(null, EventArgs.Empty);
+                    if (signedIn && saveCredential)
+                        credential.SaveCredential(false);
+                    return signedIn;
+                }
+                catch (Exception e)
+                {
+                    Debug.WriteLine("<{0}> {1}", Assembly.GetExecutingAssembly().GetName(), String.Format("SignIn( Url: {0} Username: {1} ) : {2}", Portal.Url, username, e.Message));
                     return false;
-                credential.ServerInfo = serverInfo;
-                if (saveCredential)
-                    credential.SaveCredential(false);
-                return await SignIn(credential) != null;
+                }
             }
             else if (Portal.Authentication == PortalAuthentication.IntegratedWindows || retryCount != null)
             {
