@@ -74,6 +74,18 @@ namespace ESRI.ArcGIS.Client
             IsInitialized = true;
             if (InitializationFailure == null) Initialized?.Invoke(this, EventArgs.Empty);
         }
+
+        // A layer on a map initializes from its service's description (layers without a service at once).
+        internal virtual Task ReadServiceAsync() => Task.FromResult(0);
+        internal async void InitializeOnMap()
+        {
+            try { await ReadServiceAsync(); }
+            catch (Exception e) { InitializationFailure = e; }
+            Initialize();
+        }
+
+        internal static LayerInfo[] ReadLayers(IDictionary<string, object> service) =>
+            service.List("layers").Select(l => new LayerInfo { ID = (int)l.Num("id"), Name = l.Str("name"), MinScale = l.Num("minScale"), MaxScale = l.Num("maxScale") }).ToArray();
     }
 
     public class LayerCollection : ObservableCollection<Layer>
@@ -143,6 +155,8 @@ namespace ESRI.ArcGIS.Client
         public System.Windows.Media.Brush SelectionColor { get => (System.Windows.Media.Brush)_selectionColor; set => _selectionColor = value; }
         public FeatureLayerInfo LayerInfo { get; set; }
         public void Update() { }
+        internal override Task ReadServiceAsync() => InitializeLayer(false);
+
         // Reads the layer's description from its service.
         public async Task<bool> InitializeLayer(bool includeTables)
         {
@@ -218,11 +232,19 @@ namespace ESRI.ArcGIS.Client
         public string Url { get; set; }
         public LayerInfo[] Layers { get; set; }
         public int[] VisibleLayers { get; set; }
+        internal override async Task ReadServiceAsync()
+        {
+            var service = await Rest.Json(Url, null, false, null, CancellationToken.None);
+            Layers = ReadLayers(service);
+            SpatialReference = Tasks.TaskBase.ReadSr(service.Obj("spatialReference"));
+        }
     }
 
     public class ArcGISImageServiceLayer : DynamicLayer
     {
         public string Url { get; set; }
+        internal override async Task ReadServiceAsync() =>
+            SpatialReference = Tasks.TaskBase.ReadSr((await Rest.Json(Url, null, false, null, CancellationToken.None)).Obj("spatialReference"));
     }
 
     public class ArcGISTiledMapServiceLayer : TiledLayer
@@ -230,6 +252,13 @@ namespace ESRI.ArcGIS.Client
         public string Url { get; set; }
         public LayerInfo[] Layers { get; set; }
         public bool GetLayerVisibility(int layerId) => true;
+        internal override async Task ReadServiceAsync()
+        {
+            var service = await Rest.Json(Url, null, false, null, CancellationToken.None);
+            Layers = ReadLayers(service);
+            SpatialReference = Tasks.TaskBase.ReadSr(service.Obj("spatialReference"));
+            TileInfo = new TileInfo { Lods = service.Obj("tileInfo").List("lods").Select(l => new Lod { Resolution = l.Num("resolution") }).ToArray() };
+        }
     }
 
     public class EditGeometry
@@ -308,7 +337,7 @@ namespace ESRI.ArcGIS.Client
         {
             Layers.CollectionChanged += (s, e) =>
             {
-                if (e.NewItems != null) foreach (Layer l in e.NewItems) l.Map = this;
+                if (e.NewItems != null) foreach (Layer l in e.NewItems) { l.Map = this; l.InitializeOnMap(); }
                 if (e.OldItems != null) foreach (Layer l in e.OldItems) if (l.Map == this) l.Map = null;
             };
         }
