@@ -138,7 +138,7 @@ namespace ESRI.ArcGIS.Client
         public async Task<ServerInfo> GetServerInfoAsync(string url)
         {
             var restRoot = Rest.RestRoot(url);
-            var info = await Rest.Json(restRoot + "/info", null, false, null, CancellationToken.None).ConfigureAwait(false);
+            var info = await Rest.Json(restRoot + "/info", null, false, "", CancellationToken.None).ConfigureAwait(false);
             var authInfo = info.Obj("authInfo");
             return new ServerInfo(url, authInfo.Bool("isTokenBasedSecurity") ?? true)
             {
@@ -155,7 +155,8 @@ namespace ESRI.ArcGIS.Client
             if (infos.ServerInfo == null)
                 infos.ServerInfo = await GetServerInfoAsync(infos.Url).ConfigureAwait(false);
             var tcs = new TaskCompletionSource<Credential>();
-            ChallengeMethodEx(infos, (credential, error) => { if (error != null) tcs.TrySetException(error); else tcs.TrySetResult(credential); }, options);
+            var challenge = ChallengeMethodEx;
+            OnUiThread(() => challenge(infos, (credential, error) => { if (error != null) tcs.TrySetException(error); else tcs.TrySetResult(credential); }, options));
             var answer = await tcs.Task.ConfigureAwait(false);
             if (answer == null)
                 throw new InvalidOperationException("No credential for " + infos.Url);
@@ -211,6 +212,14 @@ namespace ESRI.ArcGIS.Client
             var expiresIn = (long)token.Num("expires_in");
             Hold(new Credential { Url = info.PortalUrl, UserName = token.Str("username"), Token = token.Str("access_token"), ValidUntil = DateTime.UtcNow.AddSeconds(expiresIn) });
             return new OAuthResponse { Username = token.Str("username"), RefreshToken = token.Str("refresh_token"), ExpiresIn = expiresIn };
+        }
+
+        // A challenge asks the user, so it runs on the program's UI thread when there is one.
+        static void OnUiThread(Action action)
+        {
+            var dispatcher = System.Windows.Application.Current?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess()) dispatcher.BeginInvoke(action);
+            else action();
         }
 
         static SecureString ToSecure(string text)
@@ -286,8 +295,10 @@ namespace ESRI.ArcGIS.Client
     // An error answer of a server: its {"error":{...}} or an HTTP error status.
     class ServerException : Exception
     {
-        public ServerException(int code, string message) : base(message) { Code = code; }
+        public ServerException(int code, string message, bool network = false) : base(message) { Code = code; Network = network; }
         public int Code { get; }
+        // An HTTP 401 asking for network (Windows, basic) credentials.
+        public bool Network { get; }
     }
 
     // The requests the runtime's clients send to the REST url they are given, with the token of the credential held for its server.
@@ -319,10 +330,11 @@ namespace ESRI.ArcGIS.Client
             {
                 return Read(await Text(url, all, post, token, cancellationToken).ConfigureAwait(false), url);
             }
-            catch (ServerException e) when (token == null && (e.Code == 499 || e.Code == 498 || e.Code == 401 || e.Code == 403) && IdentityManager.Current.ChallengeMethodEx != null)
+            catch (ServerException e) when (token == null && (e.Code == 499 || e.Code == 498 || e.Network) && IdentityManager.Current.ChallengeMethodEx != null)
             {
-                var credential = await IdentityManager.Current.GetCredentialTaskAsync(new IdentityManager.CredentialRequestInfos { Url = url, AuthenticationType = IdentityManager.AuthenticationType.Token }, false, IdentityManager.Current.GenerateTokenOptions).ConfigureAwait(false);
-                return Read(await Text(url, all, post, credential.Token ?? "", cancellationToken).ConfigureAwait(false), url);
+                var type = e.Network ? IdentityManager.AuthenticationType.NetworkCredential : IdentityManager.AuthenticationType.Token;
+                await IdentityManager.Current.GetCredentialTaskAsync(new IdentityManager.CredentialRequestInfos { Url = url, AuthenticationType = type }, false, IdentityManager.Current.GenerateTokenOptions).ConfigureAwait(false);
+                return Read(await Text(url, all, post, null, cancellationToken).ConfigureAwait(false), url);
             }
         }
 
@@ -392,7 +404,8 @@ namespace ESRI.ArcGIS.Client
                     IDictionary<string, object> answer = null;
                     try { answer = JsonRead.Parse(text); } catch (ArgumentException) { }
                     var error = answer.Obj("error");
-                    throw new ServerException(error != null ? (int)error.Num("code") : (int)http.StatusCode, error?.Str("message") ?? http.StatusDescription);
+                    throw new ServerException(error != null ? (int)error.Num("code") : (int)http.StatusCode, error?.Str("message") ?? http.StatusDescription,
+                        http.StatusCode == HttpStatusCode.Unauthorized && http.Headers["WWW-Authenticate"] != null);
                 }
             }
         }
