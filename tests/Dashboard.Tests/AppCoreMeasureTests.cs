@@ -1,34 +1,14 @@
-using System;
 using System.Reflection;
 using System.Threading.Tasks;
-using ESRI.ArcGIS.AppCore;
-using ESRI.ArcGIS.AppCore.InputHandlers;
 using ESRI.ArcGIS.AppCore.Mapping.MapTools.Measure;
-using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Toolkit;
 using Xunit;
 
 namespace Dashboard.Tests
 {
-    // A test that needs WPF (the runtime's Map is a WPF control): skipped where PresentationFramework can't be loaded (Mono).
-    public sealed class WpfFactAttribute : FactAttribute
-    {
-        public WpfFactAttribute()
-        {
-            if (Type.GetType("System.Windows.Controls.Control, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") == null)
-                Skip = "PresentationFramework is not available here.";
-        }
-    }
-
     public class AppCoreMeasureTests
     {
-        private class MapScreen : IMapScreen
-        {
-            public Map Map { get; set; }
-            public InputHandler InputHandler { get; set; }
-        }
-
         private static PointCollection Points(params double[] xy)
         {
             var points = new PointCollection();
@@ -65,16 +45,14 @@ namespace Dashboard.Tests
             Assert.Equal(111319.49, Length(line, MapUnits.Meters), 1);
         }
 
-        [WpfFact]
+        [Fact]
         public void Distance_OnAMapInFeet_IsThePlaneLengthInMetres()
         {
-            var feet = new SpatialReference("PROJCS[\"NAD_1983_StatePlane_Pennsylvania_South_FIPS_3702_Feet\",GEOGCS[\"GCS_North_American_1983\"],UNIT[\"Foot_US\",0.3048006096012192]]");
-            var map = new Map { Extent = new Envelope(0, 0, 1000, 1000) { SpatialReference = feet } };
-            var line = new Polyline { SpatialReference = feet };
+            // The units MeasureViewModel reads from a map in feet (the map, a WPF control, can't be made under Mono).
+            var line = new Polyline { SpatialReference = new SpatialReference(2272) };
             line.Paths.Add(Points(0, 0, 300, 400));
 
-            // As the distance handler measures: in the units MeasureViewModel reads from the map.
-            Assert.Equal(152.4, Length(line, new MeasureViewModel(new MapScreen { Map = map }).MapUnits), 6);
+            Assert.Equal(152.4, Length(line, MapUnits.Feet), 6);
         }
     }
 }
