@@ -15,5 +15,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.BasemapGallery
       // runs.
       InitializeComponent();
     }
+
+    // Choosing a basemap in the list applies it to the map.
+    private void BasemapListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+      var basemap = BasemapListBox.SelectedItem as ESRI.ArcGIS.Client.Portal.ArcGISPortalItem;
+      if (basemap != null)
+        ((BasemapGalleryViewModel)DataContext).SetBasemap(basemap);
+    }
   }
 }

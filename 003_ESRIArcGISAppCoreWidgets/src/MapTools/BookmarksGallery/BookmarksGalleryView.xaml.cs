@@ -19,6 +19,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.BookmarksGallery
 
         #endregion Constructors
 
+        // Choosing a bookmark zooms the map to it.
+        private void Bookmark_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            var bookmark = ((System.Windows.Controls.ListBox)sender).SelectedItem as BookmarksGalleryViewModel.BookmarkViewModel;
+            if (bookmark != null)
+                bookmark.ZoomTo();
+        }
+
     }
 
 }

@@ -20,6 +20,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.ClearSelection
 
         #endregion Constructors
 
+        private void ClearSelection_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ((ClearSelectionToolViewModel)DataContext).ClearSelection();
+        }
+
     }
 
 }

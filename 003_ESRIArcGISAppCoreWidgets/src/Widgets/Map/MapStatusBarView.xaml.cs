@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
@@ -8,11 +9,31 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     public partial class MapStatusBarView : UserControl
     {
         /// <summary>
-        /// Only loads the XAML layout; this class adds no behavior.
+        /// Loads the XAML layout; the zoom buttons call the status bar's zoom methods.
         /// </summary>
         public MapStatusBarView()
         {
             InitializeComponent();
+        }
+
+        private MapStatusBarViewModel ViewModel
+        {
+            get { return (MapStatusBarViewModel)DataContext; }
+        }
+
+        private void ZoomHome_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ZoomHome();
+        }
+
+        private void ZoomIn_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ZoomIn();
+        }
+
+        private void ZoomOut_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ZoomOut();
         }
     }
 }
