@@ -8,6 +8,11 @@ namespace ESRI.ArcGIS.OperationsDashboard
     /// </summary>
     public interface IMapTool
     {
+        /// <summary>
+        /// The id of the map widget whose toolbar the tool is on; the host sets it.
+        /// </summary>
+        string MapWidgetId { get; set; }
+
         void OnActivated();
 
         void OnDeactivated();

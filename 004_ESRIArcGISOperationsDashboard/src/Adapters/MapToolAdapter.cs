@@ -21,7 +21,18 @@ namespace ESRI.ArcGIS.OperationsDashboard.Adapters
             get { return _tool as FrameworkElement; }
         }
 
-        public MapWidgetViewModel MapWidget { get; set; }
+        private MapWidgetViewModel _mapWidget;
+
+        // The tool is told which map widget it works on.
+        public MapWidgetViewModel MapWidget
+        {
+            get { return _mapWidget; }
+            set
+            {
+                _mapWidget = value;
+                _tool.MapWidgetId = value == null ? null : value.Id;
+            }
+        }
 
         public void Activate()
         {

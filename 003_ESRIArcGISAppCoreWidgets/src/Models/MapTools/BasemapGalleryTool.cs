@@ -6,6 +6,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     /// Basemap gallery tool; it has no settings of its own to save.
     /// </summary>
     [DataContract]
+    [ExportMapTool(DisplayName = "BasemapGalleryTool", Description = "BasemapGalleryToolDescription")]
     class BasemapGalleryTool : MapTool
     {
         public BasemapGalleryTool()

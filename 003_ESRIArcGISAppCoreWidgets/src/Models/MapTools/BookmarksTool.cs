@@ -6,6 +6,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     /// Bookmarks tool; it has no settings of its own to save.
     /// </summary>
     [DataContract]
+    [ExportMapTool(DisplayName = "BookmarksTool", Description = "BookmarksToolDescription")]
     class BookmarksTool : MapTool
     {
         public BookmarksTool()

@@ -6,6 +6,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     /// Directions tool; it saves the units its distances are given in.
     /// </summary>
     [DataContract]
+    [ExportMapTool(DisplayName = "DirectionsTool", Description = "DirectionsToolDescription", ImagePath = "directions.png")]
     class DirectionsTool : MapTool
     {
         public DirectionsTool()

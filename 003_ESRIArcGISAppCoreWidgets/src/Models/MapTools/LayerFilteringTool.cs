@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
 {
     [DataContract]
+    [ExportMapTool(DisplayName = "LayerFilteringTool", Description = "LayerFilteringToolDescription", ImagePath = "FilterDataSource.png")]
     class LayerFilteringTool: MapTool
     {
         /// <summary>

@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
 {
     [DataContract]
+    [ExportMapTool(DisplayName = "MeasureTool", Description = "MeasureToolDescription")]
     class MeasureTool : MapTool
     {
         /// <summary>

@@ -8,6 +8,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
     /// Place finder tool; it saves the coordinate notations it searches besides the locators.
     /// </summary>
     [DataContract]
+    [ExportMapTool(DisplayName = "PlaceFinderTool", Description = "PlaceFinderToolDescription")]
     class PlaceFinderTool : MapTool
     {
         public PlaceFinderTool()

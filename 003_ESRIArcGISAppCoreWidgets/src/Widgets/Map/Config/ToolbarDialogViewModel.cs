@@ -27,18 +27,25 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
             Tools = new List<ToolItemViewModel>();
             foreach (var export in MapTools ?? new List<Lazy<object, IMapToolMetadata>>())
             {
-                var tool = export.Value as MapTool;
-                if (tool == null)
-                    continue;
-                var existing = current.FirstOrDefault(t => t.GetType() == tool.GetType());
+                // An add-in's IMapTool is offered wrapped in a CustomTool, as the feature action
+                // list wraps add-in actions in a CustomAction.
+                var tool = export.Value as MapTool ?? new CustomTool(export.Value);
+                var existing = current.FirstOrDefault(t => ToolType(t) == ToolType(tool));
                 Tools.Add(new ToolItemViewModel(existing ?? tool, export.Metadata.DisplayName, existing != null));
             }
-            // Tools that no export describes (custom and add-in tools) stay as they are.
+            // Tools that no export describes (add-in tools, custom tools of absent add-ins) stay as they are.
             foreach (var tool in current.Where(t => !Tools.Any(i => i.Tool == t)))
                 Tools.Add(new ToolItemViewModel(tool, tool.GetType().Name, true));
         }
 
         public IList<ToolItemViewModel> Tools { get; private set; }
+
+        // A custom tool is matched by the add-in tool it wraps.
+        private static Type ToolType(MapTool tool)
+        {
+            var custom = tool as CustomTool;
+            return custom != null && custom.Adapter != null ? custom.Adapter.Visual.GetType() : tool.GetType();
+        }
 
         public override void Ok()
         {
