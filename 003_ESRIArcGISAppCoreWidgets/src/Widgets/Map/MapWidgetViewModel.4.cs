@@ -140,8 +140,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             SetupDefaultFeatureLayerProperties(Layers);
             SetMapTips(Layers);
             UpdateFeatureLayerProperties(ProvidedFeatureLayerDataSources);
-            LinkSelectionDataSourcesToParents(ProvidedFeatureLayerDataSources);
-            LinkFilteredDataSourcesToParents(ProvidedFeatureLayerDataSources);
+            // Parents are looked up among all the map's feature layer sources, the map-made ones
+            // included, whose ids stay the same at every load.
+            var featureLayerDataSources = _allFeatureLayerDataSources.Values.OfType<FeatureLayerDataSource>().ToList();
+            LinkSelectionDataSourcesToParents(featureLayerDataSources);
+            LinkFilteredDataSourcesToParents(featureLayerDataSources);
             AttachToMapEvents();
             // Persisted data sources are added only after all feature layer sources exist and are
             // linked.

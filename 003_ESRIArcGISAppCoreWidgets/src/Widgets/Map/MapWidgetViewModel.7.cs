@@ -6,7 +6,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Threading;
+using ESRI.ArcGIS.AppCore.Widgets.FeatureActions;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Geometry;
 
@@ -15,7 +17,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     internal partial class MapWidgetViewModel
     {
         private bool _isBusy;
-        private bool _isRefreshing;
         private string _mapName;
         private MapPopupHelper _mapPopupHelper;
 
@@ -41,19 +42,47 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             private set { SetProperty(ref _isBusy, value, "IsBusy"); }
         }
 
-        public bool IsRefreshing
-        {
-            get { return _isRefreshing; }
-            private set { SetProperty(ref _isRefreshing, value, "IsRefreshing"); }
-        }
-
         public string MapName
         {
             get { return _mapName; }
             private set { SetProperty(ref _mapName, value, "MapName"); }
         }
 
-        public ObservableCollection<DataSource> SelectedDataSources { get; } = new ObservableCollection<DataSource>();
+        private ICommand _executeActionCommand;
+
+        // The feature menu's items run their action through this command while CanExecuteAction
+        // allows it.
+        public ICommand ExecuteActionCommand
+        {
+            get { return _executeActionCommand ?? (_executeActionCommand = new FeatureActionCommand(this)); }
+        }
+
+        private class FeatureActionCommand : ICommand
+        {
+            private readonly MapWidgetViewModel _mapWidget;
+
+            public FeatureActionCommand(MapWidgetViewModel mapWidget)
+            {
+                _mapWidget = mapWidget;
+            }
+
+            public event EventHandler CanExecuteChanged
+            {
+                add { CommandManager.RequerySuggested += value; }
+                remove { CommandManager.RequerySuggested -= value; }
+            }
+
+            public bool CanExecute(object parameter)
+            {
+                var featureAction = parameter as FeatureActionViewModel;
+                return featureAction != null && _mapWidget.CanExecuteAction(featureAction);
+            }
+
+            public void Execute(object parameter)
+            {
+                _mapWidget.ExecuteAction((FeatureActionViewModel)parameter);
+            }
+        }
 
         // The name of the service's sublayer with that id, or null.
         private static string GetSubLayerName(Geoprocessing.WebServiceInfo info, int sublayerId)
@@ -90,13 +119,24 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 OperationViewModel.Instance.Modified = true;
         }
 
-        // A map data source's update refreshes its feature layer on the map's dispatcher.
+        // A map data source's update refreshes its feature layer on the map's dispatcher, and the
+        // followed feature if it is on that layer.
         private async Task UpdateDataSource(DataSource dataSource, Dispatcher dispatcher)
         {
             var featureLayerDataSource = dataSource as FeatureLayerDataSource;
             if (featureLayerDataSource == null || Map == null)
                 return;
             await dispatcher.InvokeAsync(() => RefreshFeatureLayer(featureLayerDataSource));
+            // That refresh skips the followed feature, which is refreshed by its own path; when
+            // that path finds nothing to do while the map is off the feature, the map is brought
+            // back to the feature's graphic in the layer.
+            if (FollowedFeature == null || featureLayerDataSource.FeatureLayer != FollowedFeatureLayer)
+                return;
+            await await dispatcher.InvokeAsync(async () =>
+            {
+                if (!await RefreshFollowedFeatureIfOutsideMapExtent(featureLayerDataSource) && IsCenteringOnFollowedFeature && !IsFollowedFeatureCenteredOnMap)
+                    await UpdateMapExtentOnFollowedFeatureUpdate(featureLayerDataSource);
+            });
         }
 
         private void NotifyError(Exception exception, string widgetId)

@@ -600,6 +600,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         var featureContainer = new FeatureContainer(featureLayer) { HandlesSession = true, Id = webmapLayer.ID };
         var datasource = new FeatureLayerDataSource
         {
+          // The map, its layer and an id that stays the same at every load let feature actions
+          // find this map and other widgets find this source after a reload.
+          Id = MapWidget.Id + "_" + webmapLayer.ID,
+          MapId = MapWidget.Id,
+          LayerId = webmapLayer.ID,
           FeatureLayer = featureLayer,
           FeatureContainer = featureContainer,
           Title = webmapLayer.Title,
@@ -617,13 +622,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         // But don't create for DataSources that were already defined
         // by the Widget
         if ((MapWidget.PersistedDataSources == null 
-              || !MapWidget.PersistedDataSources.Any(d => d.Id == datasource.Id))
+              || !MapWidget.PersistedDataSources.OfType<FilteredFeatureLayerDataSource>().Any(d => d.ParentDataSourceId == datasource.Id))
             && webmapLayer.FeatureFilter != null 
             && webmapLayer.FeatureFilter.FilterBlocks != null 
             && webmapLayer.FeatureFilter.FilterBlocks.Count > 0)
         {
           FilteredFeatureLayerDataSource filteredFL = new FilteredFeatureLayerDataSource();
-          filteredFL.ParentDataSource = datasource;            
+          filteredFL.ParentDataSource = datasource;
+          filteredFL.ParentDataSourceId = datasource.Id;
           filteredFL.Filter = new RelationshipFilter(webmapLayer.FeatureFilter);
           MapWidget.PersistedDataSources.Add(filteredFL);
         }
