@@ -359,9 +359,27 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             get { return ProvidedFeatureLayerDataSources.Any(d => d.IsBroken && d.WebmapLayer != null); }
         }
 
-        public void Repair()
+        [DebuggerStepThrough]
+        public async void Repair()
         {
-            BrokenWebmapDetectAndRepair();
+            try
+            {
+                BusyContent = Properties.Resources.RepairWebMap;
+                IsBusy = true;
+                // Both repairs are awaited in turn. The notice appears only when neither found
+                // anything to repair.
+                var unitializedExist = await RepairUnitializedFeatureLayerDataSources();
+                var brokenExist = await RepairBrokenFeatureLayerDataSources();
+                if (!unitializedExist & !brokenExist)
+                {
+                    DialogManager.ShowMessageBox(Properties.Resources.ResolveLayerProblemsNotRepairable, Properties.Resources.RepairWebMap);
+                }
+            }
+            finally
+            {
+                // The busy state is cleared even when a repair throws.
+                IsBusy = false;
+            }
         }
 
         public List<FeatureActionViewModel> FeatureActions { get; private set; }

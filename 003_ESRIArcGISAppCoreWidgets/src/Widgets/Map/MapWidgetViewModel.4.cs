@@ -49,6 +49,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         /// </summary>
         internal async void MapLoaded(object sender, RoutedEventArgs e)
         {
+            await LoadWebMap();
+        }
+
+        // Loads the widget's web map when the widget has no map yet.
+        private async Task LoadWebMap()
+        {
             if (Map == null)
             {
                 WebmapHelper.WebmapResult result = await WebmapHelper.GetWebmap(MapWidget.MapId);

@@ -17,6 +17,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     internal partial class MapWidgetViewModel
     {
         private bool _isBusy;
+        private string _busyContent;
         private string _mapName;
         private MapPopupHelper _mapPopupHelper;
 
@@ -36,10 +37,17 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             get { return IsBroken; }
         }
 
+        // Set while the web map is repaired; the view shows BusyContent meanwhile.
         public bool IsBusy
         {
             get { return _isBusy; }
             private set { SetProperty(ref _isBusy, value, "IsBusy"); }
+        }
+
+        public string BusyContent
+        {
+            get { return _busyContent; }
+            private set { SetProperty(ref _busyContent, value, "BusyContent"); }
         }
 
         public string MapName

@@ -369,7 +369,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
     public override bool Configure(ViewModel owner, IList<DataSource> dataSources)
     {
-      var dialog = new MapDialogViewModel(this, UpdateDataSources);
+      var dialog = new MapDialogViewModel(this, ApplyDialogSettings);
       return DialogManager.ShowDialog(dialog, owner) == true;
     }
     
@@ -377,6 +377,46 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     {
       get { return _isUpdatingMap; }
       private set { SetProperty(ref _isUpdatingMap, value, "IsUpdatingMap"); }
+    }
+
+    async Task ApplyDialogSettings(MapDialogViewModel dialog)
+    {
+      MapWidget.FeatureActions = dialog.FeatureActions;
+      MapWidget.MapTools = dialog.SelectedMapTools;
+      DefaultToolbar.UpdateTools();
+
+      // The same web map keeps its map; only the data sources chosen among its services change.
+      if (Map != null && dialog.MapId == MapWidget.MapId)
+      {
+        // sync up data sources (if any)
+        await UpdateDataSources(dialog);
+        return;
+      }
+
+      // Rebuilding the map is skipped without a running application.
+      if (Application.Current == null)
+        return;
+
+      // Clear the current map: its sources, including the ones it made, its popups and its
+      // events belong to the web map being replaced.
+      FeaturePopupResult = null;
+      if (Map != null)
+        DetachFromMapEvents();
+      RemoveDataSources();
+      RemoveDataSource(DataSources);
+      _allFeatureLayerDataSources.Clear();
+      _popupDataSources.Clear();
+      Map = null;
+      MapWidget.MapId = dialog.MapId;
+      this.IsUpdatingMap = true;
+      try
+      {
+        await LoadWebMap();
+      }
+      finally
+      {
+        this.IsUpdatingMap = false;
+      }
     }
 
     

@@ -9,5 +9,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
             // Loads the XAML; named elements stay null until this runs.
             InitializeComponent();
         }
+
+        private void Configure_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ((CoordinateDisplaySettingViewModel)DataContext).Configure();
+        }
     }
 }

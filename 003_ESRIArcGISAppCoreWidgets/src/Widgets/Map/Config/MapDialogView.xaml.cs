@@ -11,5 +11,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
             // Builds the window from its XAML, including OKButton.
             InitializeComponent();
         }
+
+        private void ChooseWebMap_Click(object sender, RoutedEventArgs e)
+        {
+            ((MapDialogViewModel)DataContext).ChooseWebMap();
+        }
     }
 }

@@ -5,32 +5,36 @@ using System.Threading.Tasks;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
+using ESRI.ArcGIS.AppCore.Widgets.ContentBrowser;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector;
+using ESRI.ArcGIS.Client.Portal;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.FeatureService;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
 {
     /// <summary>
-    /// Configuration dialog of the map widget: basemap, tools, feature actions, coordinate display
-    /// and the sublayers of the map's dynamic services offered as data sources. OK hands the
-    /// choices to the map through the apply callback.
+    /// Configuration dialog of the map widget: the web map, basemap, tools, feature actions,
+    /// coordinate display and the sublayers of the map's dynamic services offered as data sources.
+    /// OK hands the choices to the map through the apply callback.
     /// </summary>
     internal class MapDialogViewModel : DialogViewModel
     {
         private readonly MapWidgetViewModel _mapWidget;
         private readonly Func<MapDialogViewModel, Task> _apply;
         private string _selectedBasemap;
+        private string _mapId;
 
         public MapDialogViewModel(MapWidgetViewModel mapWidget, Func<MapDialogViewModel, Task> apply)
         {
             _mapWidget = mapWidget;
             _apply = apply;
             var widget = mapWidget.MapWidget;
-            FeatureActions = widget.FeatureActions != null ? new List<FeatureAction>(widget.FeatureActions) : new List<FeatureAction>();
+            _mapId = widget.MapId;
+            FeatureActionList = new FeatureActionListViewModel(widget.FeatureActions);
             SelectedMapTools = widget.MapTools != null ? new List<MapTool>(widget.MapTools) : new List<MapTool>();
             CoordinateDisplaySetting = new CoordinateDisplaySettingViewModel(this, widget.ShowCoordinates, widget.CoordinateNotation);
-            SelectedDataSourcees = mapWidget.DataSources.Select(d => new DataSourceViewModel(null, null, d, null)).ToList();
             DynamicServices = mapWidget.Map == null ? new List<MapDynamicMapServiceViewModel>() :
                 mapWidget.Layers.OfType<ArcGISDynamicMapServiceLayer>().Select(l => new MapDynamicMapServiceViewModel(l, mapWidget)).ToList();
         }
@@ -41,13 +45,37 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
             set { SetProperty(ref _selectedBasemap, value, "SelectedBasemap"); }
         }
 
+        // The web map the widget shows, chosen through the content browser.
+        public string MapId
+        {
+            get { return _mapId; }
+            set
+            {
+                SetProperty(ref _mapId, value, "MapId");
+                NotifyPropertyChanged(() => CanOk);
+            }
+        }
+
+        public void ChooseWebMap()
+        {
+            var dialog = new ContentBrowserDialogViewModel(ItemType.WebMap);
+            if (DialogManager.ShowDialog(dialog, this) == true && dialog.SelectedItem != null)
+                MapId = dialog.SelectedItem.Id;
+        }
+
+        public override bool CanOk
+        {
+            get { return !string.IsNullOrEmpty(MapId); }
+        }
+
+        public FeatureActionListViewModel FeatureActionList { get; private set; }
+
+        // The feature actions included in the list, taken when OK is pressed.
         public List<FeatureAction> FeatureActions { get; private set; }
 
         public List<MapTool> SelectedMapTools { get; private set; }
 
         public CoordinateDisplaySettingViewModel CoordinateDisplaySetting { get; private set; }
-
-        public IList<DataSourceViewModel> SelectedDataSourcees { get; private set; }
 
         public IList<MapDynamicMapServiceViewModel> DynamicServices { get; private set; }
 
@@ -55,8 +83,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
         {
             _mapWidget.MapWidget.ShowCoordinates = CoordinateDisplaySetting.ShowCoordinates;
             _mapWidget.MapWidget.CoordinateNotation = CoordinateDisplaySetting.CoordinateNotation;
-            _mapWidget.MapWidget.FeatureActions = FeatureActions;
-            _mapWidget.MapWidget.MapTools = SelectedMapTools;
+            FeatureActions = FeatureActionList.GetIncludedFeatureActions();
             await _apply(this);
             base.Ok();
         }
