@@ -38,6 +38,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             _result.CollectionChanged -= Result_CollectionChanged;
         }
 
+        public void Close()
+        {
+            _mapWidget.FeaturePopupResult = null;
+        }
+
         private void Result_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (Current != null && _result.Contains(Current))

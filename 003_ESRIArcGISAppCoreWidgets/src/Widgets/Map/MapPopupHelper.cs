@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,7 +10,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
     /// <summary>
     /// Finds the features a map popup shows: one given feature, or the features of the map's
-    /// visible feature layers at a point.
+    /// layers that support popups at a point, each carrying its layer's popup info.
     /// </summary>
     internal class MapPopupHelper
     {
@@ -19,22 +21,51 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             _mapWidget = mapWidget;
         }
 
-        // Null when the data source has no popup to show.
+        // Null when the data source has no popup to show. A feature that was not identified on
+        // the map carries no popup info, so its popup is placed where the user last clicked.
         public Task<FeaturePopupResult> ShowFeaturePopupAsync(DataSource dataSource, Graphic feature)
         {
             if (dataSource == null || feature == null || dataSource.GetOrMakePopupInfo() == null)
                 return Task.FromResult<FeaturePopupResult>(null);
+            if (!feature.Attributes.ContainsKey(FeaturePopupHelper.PopupInfo))
+                feature.Attributes[FeaturePopupHelper.PopupInfo] = null;
             return Task.FromResult(new FeaturePopupResult { feature });
         }
 
-        // Null when no visible feature layer has a feature at the point.
-        public Task<FeaturePopupResult> ShowFeaturePopupsAtLocationAsync(MapPoint mapPoint)
+        // Null when no visible layer that supports popups has a feature at the point. Feature
+        // layers are hit-tested on the map; dynamic, tiled and image service layers are
+        // identified through IdentifyHelper.
+        public async Task<FeaturePopupResult> ShowFeaturePopupsAtLocationAsync(MapPoint mapPoint)
         {
             var result = new FeaturePopupResult();
-            foreach (var layer in _mapWidget.Layers.OfType<FeatureLayer>().Where(l => l.Visible).Reverse())
-                foreach (var feature in _mapWidget.FindGraphics(layer, mapPoint).Where(g => g != null))
-                    result.Add(feature);
-            return Task.FromResult(result.Count > 0 ? result : null);
+            foreach (var layer in _mapWidget.Layers.Where(l => l.Visible && _mapWidget.SupportsPopups(l)).Reverse().ToList())
+            {
+                var webmapLayer = _mapWidget.WebMap.FindLayer(layer);
+                IEnumerable<Tuple<Graphic, DataSource>> features;
+                if (layer is FeatureLayer)
+                {
+                    var dataSource = _mapWidget.FindDataSource((FeatureLayer)layer);
+                    features = dataSource == null ? null : _mapWidget.FindGraphics((FeatureLayer)layer, mapPoint)
+                        .Where(g => g != null).Select(g => Tuple.Create(g, (DataSource)dataSource));
+                }
+                else if (webmapLayer == null)
+                    continue;
+                else if (layer is ArcGISImageServiceLayer)
+                    features = await IdentifyHelper.IdentifyFeatures(_mapWidget, _mapWidget.PopupDataSources, mapPoint, (ArcGISImageServiceLayer)layer, webmapLayer);
+                else
+                    features = await IdentifyHelper.IdentifyFeatures(_mapWidget, _mapWidget.ProvidedFeatureLayerDataSources, _mapWidget.PopupDataSources, mapPoint, layer, webmapLayer);
+                if (features == null)
+                    continue;
+                foreach (var feature in features)
+                {
+                    var popupInfo = feature.Item2.GetOrMakePopupInfo();
+                    if (popupInfo == null)
+                        continue;
+                    feature.Item1.Attributes[FeaturePopupHelper.PopupInfo] = popupInfo;
+                    result.Add(feature.Item1);
+                }
+            }
+            return result.Count > 0 ? result : null;
         }
     }
 

@@ -323,7 +323,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 			}
 		}
 
-		private bool SupportsPopups(Layer layer)
+		internal bool SupportsPopups(Layer layer)
 		{
 			//If the layer is a baselayer, we will not show popups for it either.
 			if (WebMap.BaseMap.Layers != null && WebMap.BaseMap.Layers.Any(l => l.Id == layer.ID))
@@ -651,7 +651,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 		#endregion
 
 		#region private methods.
-		private IEnumerable<FeatureLayerDataSource> ProvidedFeatureLayerDataSources
+		internal IEnumerable<FeatureLayerDataSource> ProvidedFeatureLayerDataSources
 		{
 			get { return MapWidget.PersistedDataSources.OfType<FeatureLayerDataSource>(); }
 		}

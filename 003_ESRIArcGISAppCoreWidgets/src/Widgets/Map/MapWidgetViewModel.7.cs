@@ -26,6 +26,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             get { return _mapPopupHelper ?? (_mapPopupHelper = new MapPopupHelper(this)); }
         }
 
+        // The popup sources of the map's layers, by name or sublayer url, that identify reuses.
+        internal Dictionary<string, FeaturePopupDataSource> PopupDataSources
+        {
+            get { return _popupDataSources; }
+        }
+
         // A repair that changed what ShowWarning reports tells the map's listeners through Repaired.
         private EventHandler ShowWarningChanged
         {
