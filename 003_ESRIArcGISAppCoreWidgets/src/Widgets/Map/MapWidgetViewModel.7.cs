@@ -159,10 +159,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             Error = exception;
         }
 
-        /// <summary>
-        /// Opens the feature action menu for the first feature found at the point, searching the
-        /// map's feature layers from the top.
-        /// </summary>
         // A dynamic service source that gets a new layer is found on the map by that layer.
         private void dynamicMapServiceDataSource_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -171,6 +167,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 _allFeatureLayerDataSources[dataSource.FeatureLayer] = dataSource;
         }
 
+        /// <summary>
+        /// Opens the feature action menu for the first feature found at the point, searching the
+        /// map's feature layers from the top.
+        /// </summary>
         private Task GetFeatureByContextmenu(MapPoint mapPoint, Point screenPosition)
         {
             foreach (var layer in Layers.OfType<FeatureLayer>().Reverse().Where(l => l.Visible))
