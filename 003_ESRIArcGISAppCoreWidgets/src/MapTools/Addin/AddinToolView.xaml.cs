@@ -7,6 +7,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.Addin
     {
         public AddinToolView()
         {
+            // Loads the XAML; its button activates the add-in's toolbar.
             InitializeComponent();
         }
 

@@ -1,9 +1,9 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
 namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
 {
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Input;
-
     internal partial class PlaceFinderView : UserControl
     {
         public PlaceFinderView()

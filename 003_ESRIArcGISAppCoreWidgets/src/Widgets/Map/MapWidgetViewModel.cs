@@ -668,7 +668,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             && webmapLayer.FeatureFilter.FilterBlocks.Count > 0)
         {
           FilteredFeatureLayerDataSource filteredFL = new FilteredFeatureLayerDataSource();
-          filteredFL.ParentDataSource = datasource;
+          filteredFL.ParentDataSource = datasource;            
           filteredFL.ParentDataSourceId = datasource.Id;
           filteredFL.Filter = new RelationshipFilter(webmapLayer.FeatureFilter);
           MapWidget.PersistedDataSources.Add(filteredFL);
