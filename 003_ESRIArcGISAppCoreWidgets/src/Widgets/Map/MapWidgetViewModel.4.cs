@@ -48,6 +48,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         /// </summary>
         internal async void MapLoaded(object sender, RoutedEventArgs e)
         {
+            await LoadWebMap();
+        }
+
+        // Loads the widget's web map when the widget has no map yet.
+        private async Task LoadWebMap()
+        {
             if (Map == null)
             {
                 WebmapHelper.WebmapResult result = await WebmapHelper.GetWebmap(MapWidget.MapId);
@@ -139,8 +145,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             SetupDefaultFeatureLayerProperties(Layers);
             SetMapTips(Layers);
             UpdateFeatureLayerProperties(ProvidedFeatureLayerDataSources);
-            LinkSelectionDataSourcesToParents(ProvidedFeatureLayerDataSources);
-            LinkFilteredDataSourcesToParents(ProvidedFeatureLayerDataSources);
+            // Parents are looked up among all the map's feature layer sources, the map-made ones
+            // included, whose ids stay the same at every load.
+            var featureLayerDataSources = _allFeatureLayerDataSources.Values.OfType<FeatureLayerDataSource>().ToList();
+            LinkSelectionDataSourcesToParents(featureLayerDataSources);
+            LinkFilteredDataSourcesToParents(featureLayerDataSources);
             AttachToMapEvents();
             // Persisted data sources are added only after all feature layer sources exist and are
             // linked.

@@ -369,7 +369,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
     public override bool Configure(ViewModel owner, IList<DataSource> dataSources)
     {
-      var dialog = new MapDialogViewModel(this, UpdateDataSources);
+      var dialog = new MapDialogViewModel(this, ApplyDialogSettings);
       return DialogManager.ShowDialog(dialog, owner) == true;
     }
     
@@ -377,6 +377,46 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
     {
       get { return _isUpdatingMap; }
       private set { SetProperty(ref _isUpdatingMap, value, "IsUpdatingMap"); }
+    }
+
+    async Task ApplyDialogSettings(MapDialogViewModel dialog)
+    {
+      MapWidget.FeatureActions = dialog.FeatureActions;
+      MapWidget.MapTools = dialog.SelectedMapTools;
+      DefaultToolbar.UpdateTools();
+
+      // The same web map keeps its map; only the data sources chosen among its services change.
+      if (Map != null && dialog.MapId == MapWidget.MapId)
+      {
+        // sync up data sources (if any)
+        await UpdateDataSources(dialog);
+        return;
+      }
+
+      // Rebuilding the map is skipped without a running application.
+      if (Application.Current == null)
+        return;
+
+      // Clear the current map: its sources, including the ones it made, its popups and its
+      // events belong to the web map being replaced.
+      FeaturePopupResult = null;
+      if (Map != null)
+        DetachFromMapEvents();
+      RemoveDataSources();
+      RemoveDataSource(DataSources);
+      _allFeatureLayerDataSources.Clear();
+      _popupDataSources.Clear();
+      Map = null;
+      MapWidget.MapId = dialog.MapId;
+      this.IsUpdatingMap = true;
+      try
+      {
+        await LoadWebMap();
+      }
+      finally
+      {
+        this.IsUpdatingMap = false;
+      }
     }
 
     
@@ -600,6 +640,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         var featureContainer = new FeatureContainer(featureLayer) { HandlesSession = true, Id = webmapLayer.ID };
         var datasource = new FeatureLayerDataSource
         {
+          // The map, its layer and an id that stays the same at every load let feature actions
+          // find this map and other widgets find this source after a reload.
+          Id = MapWidget.Id + "_" + webmapLayer.ID,
+          MapId = MapWidget.Id,
+          LayerId = webmapLayer.ID,
           FeatureLayer = featureLayer,
           FeatureContainer = featureContainer,
           Title = webmapLayer.Title,
@@ -617,13 +662,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         // But don't create for DataSources that were already defined
         // by the Widget
         if ((MapWidget.PersistedDataSources == null 
-              || !MapWidget.PersistedDataSources.Any(d => d.Id == datasource.Id))
+              || !MapWidget.PersistedDataSources.OfType<FilteredFeatureLayerDataSource>().Any(d => d.ParentDataSourceId == datasource.Id))
             && webmapLayer.FeatureFilter != null 
             && webmapLayer.FeatureFilter.FilterBlocks != null 
             && webmapLayer.FeatureFilter.FilterBlocks.Count > 0)
         {
           FilteredFeatureLayerDataSource filteredFL = new FilteredFeatureLayerDataSource();
           filteredFL.ParentDataSource = datasource;            
+          filteredFL.ParentDataSourceId = datasource.Id;
           filteredFL.Filter = new RelationshipFilter(webmapLayer.FeatureFilter);
           MapWidget.PersistedDataSources.Add(filteredFL);
         }
