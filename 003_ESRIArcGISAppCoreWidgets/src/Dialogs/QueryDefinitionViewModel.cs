@@ -33,6 +33,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
 
         public bool AllowSpatialFilter { get; set; }
 
+        /// <summary>
+        /// Whether the query keeps to the map's current extent; written only where the spatial
+        /// filter is allowed.
+        /// </summary>
+        public bool UseCurrentExtent { get; set; }
+
         public bool ShowName
         {
             get { return _showName; }
@@ -110,6 +116,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             if (query == null)
                 return;
             Name = query.Name;
+            UseCurrentExtent = query.UseCurrentExtent;
             if (string.IsNullOrEmpty(query.WhereClause) || FeatureLayer == null)
                 return;
             try
@@ -128,6 +135,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             query.Name = Name;
             query.WhereClause = string.Empty;
             query.Parameters = new List<QueryParameter>();
+            query.UseCurrentExtent = AllowSpatialFilter && UseCurrentExtent;
             RootPredicate.ExportToQuery(query);
         }
     }

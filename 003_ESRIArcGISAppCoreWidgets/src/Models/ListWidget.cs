@@ -5,7 +5,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 namespace ESRI.ArcGIS.AppCore.Widgets.Models
 {
     [DataContract(Name = "listWidget")]
-    [ExportWidget(DisplayName = "List", Description = "ListWidgetDescription", ImagePath = "List32.png")]
+    [ExportWidget(DisplayName = "List", Description = "ListWidgetDescription", ImagePath = "list.png")]
     internal class ListWidget : Widget
     {
         private string _dataSourceId;
@@ -117,7 +117,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
             return r;
         }
 
-        private void CopyTo(ListWidget target)
+        internal void CopyTo(ListWidget target)
         {
             target.Caption = Caption;
             target.DataSourceId = DataSourceId;

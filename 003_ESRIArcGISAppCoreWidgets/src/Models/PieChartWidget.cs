@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Windows.Media;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Models
 {
@@ -26,6 +27,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         public PieChartWidget()
         {
             Type = WidgetType.PieChartWidget;
+            // The defaults a new bar chart gets: with no cutoff or colours nothing is drawn.
+            Caption = StringResources.NewPieChart;
+            DisplayType = ChartDisplayType.Features;
+            Cutoff = 20;
+            Colors = new[] { Color.FromArgb(255, 79, 129, 189) };
+            Statistic = Statistic.Sum;
         }
 
         [DataMember(Name = "dataSourceId")]

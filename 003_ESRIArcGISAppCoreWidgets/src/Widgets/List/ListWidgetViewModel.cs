@@ -44,19 +44,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
       if (DialogManager.ShowDialog(dialog, owner) != true)
         return false;
 
-      var preview = dialog.PreviewListWidget;
-      ListWidget.DataSourceId = preview.DataSourceId;
-      ListWidget.MapSelectionDataSourceId = preview.MapSelectionDataSourceId;
-      ListWidget.AutoShowMapSelection = preview.AutoShowMapSelection;
-      ListWidget.MaxCount = preview.MaxCount;
-      ListWidget.SortField = preview.SortField;
-      ListWidget.SortOrder = preview.SortOrder;
-      ListWidget.ItemTitle = preview.ItemTitle;
-      ListWidget.ItemDescriptionType = preview.ItemDescriptionType;
-      ListWidget.ItemDescriptionField = preview.ItemDescriptionField;
-      ListWidget.ItemDescription = preview.ItemDescription;
-      ListWidget.FeatureActions = preview.FeatureActions;
-      ListWidget.DoubleClickFeatureAction = preview.DoubleClickFeatureAction;
+      dialog.PreviewListWidget.CopyTo(ListWidget);
       return true;
     }
 

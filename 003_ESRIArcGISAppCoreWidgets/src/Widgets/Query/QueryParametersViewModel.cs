@@ -141,7 +141,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
                     }
                 }
             }
-            _widgetViewModel.ExecuteQuery(_query);
+            _widgetViewModel.ExecuteQuery(_query, false);
         }
 
         #region IPage Members
