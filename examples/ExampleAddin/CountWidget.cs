@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,8 +14,11 @@ namespace ExampleAddin
     [ExportMetadata("DisplayName", "Feature count")]
     [ExportMetadata("Description", "Shows the number of features of a data source.")]
     [ExportMetadata("DataSourceRequired", true)]
+    // Saved with the view: the host keeps the data members (the data source id) and gives them back on load.
+    [DataContract]
     public class CountWidget : TextBlock, IWidget
     {
+        [DataMember(Name = "dataSourceId")]
         private string _dataSourceId;
 
         public string Id { get; set; }

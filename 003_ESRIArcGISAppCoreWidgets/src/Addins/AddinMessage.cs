@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Addins
 {

@@ -45,6 +45,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
                     case ItemType.Geometry_Service:
                     case ItemType.Network_Analysis_Service:
                     case ItemType.Geoprocessing_Service:
+                    case ItemType.Add_inApplication:
                         return true;
                     default:
                         return false;
@@ -106,6 +107,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
                 case ItemType.Geocoding_Service:
                     return "RecentGeocodingServices";
                 case ItemType.Operation_View:
+                case ItemType.Add_inApplication:
                     return "RecentAddIns";
                 case ItemType.Geometry_Service:
                     return "RecentGeometryServices";

@@ -1,10 +1,19 @@
+using System;
 using System.Runtime.Serialization;
+using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Models
 {
+    /// <summary>
+    /// An add-in's widget. Saved as CustomAction saves its action: the add-in type and the state
+    /// of the add-in object, from which Load builds the object and its adapter again.
+    /// </summary>
     [DataContract(Name = "customWidget")]
-    internal class CustomWidget : Widget
+    internal class CustomWidget : Widget, IJsonSerializable
     {
+        private JsonObject _json;
+        private object _externalWidget;
+
         public CustomWidget()
         {
             Type = WidgetType.CustomWidget;
@@ -13,10 +22,43 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         public CustomWidget(object externalWidget)
             : this()
         {
+            _externalWidget = externalWidget;
             Adapter = AdapterFactory.Instance.CreateWidget(externalWidget);
             Caption = Adapter.Caption;
         }
 
         public IWidgetAdapter Adapter { get; private set; }
+
+        public void Load(JsonObject jsonObject, JsonSerializer serializer)
+        {
+            _json = jsonObject;
+            Id = (string)JsonUtil.GetChildValue(jsonObject, "id");
+            Caption = (string)JsonUtil.GetChildValue(jsonObject, "caption");
+            var typeName = JsonUtil.GetChildValue(jsonObject, "customType");
+            Type type = typeName == null ? null : Util.FindType(typeName.ToString());
+            if (type == null)
+                return;
+            _externalWidget = Activator.CreateInstance(type);
+            var o = JsonUtil.GetChild(jsonObject, "customWidget") as JsonObject;
+            if (o != null)
+                serializer.LoadFromJson(_externalWidget, o);
+            Adapter = AdapterFactory.Instance.CreateWidget(_externalWidget);
+            if (Adapter != null)
+                Adapter.Caption = Caption;
+        }
+
+        public JsonObject Save(JsonSerializer serializer)
+        {
+            // Without an adapter (its add-in is missing) the widget is written back as it was read.
+            if (Adapter == null)
+                return _json;
+            JsonObject jsonObject = new JsonObject();
+            jsonObject.AddChild("type", new JsonValue { Type = JsonValueType.String, Value = "customWidget" });
+            jsonObject.AddChild("id", new JsonValue { Type = JsonValueType.String, Value = Id });
+            jsonObject.AddChild("caption", new JsonValue { Type = JsonValueType.String, Value = Caption });
+            jsonObject.AddChild("customType", new JsonValue { Type = JsonValueType.String, Value = _externalWidget.GetType().AssemblyQualifiedName });
+            jsonObject.AddChild("customWidget", serializer.SaveToJson(_externalWidget));
+            return jsonObject;
+        }
     }
 }

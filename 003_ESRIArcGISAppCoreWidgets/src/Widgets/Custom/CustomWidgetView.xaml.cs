@@ -5,7 +5,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Custom
   {
     public CustomWidgetView()
     {
-      // Loads CustomWidgetView.xaml, which declares no child elements.
+      // Loads CustomWidgetView.xaml, which shows the add-in's own visual.
       InitializeComponent();
     }
   }

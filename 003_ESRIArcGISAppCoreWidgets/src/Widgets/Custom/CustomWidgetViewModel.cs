@@ -16,6 +16,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Custom
     public CustomWidgetViewModel(CustomWidget widget)
     {
       Widget = widget;
+      // The id is given to the model (new or loaded); the add-in's widget gets the same one.
+      if (widget.Adapter != null)
+        widget.Adapter.Id = widget.Id;
     }
 
     public CustomWidget CustomWidget { get { return (Widget as CustomWidget); } }
