@@ -716,3 +716,29 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
         #endregion
     }
 }
+
+namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
+{
+    /// <summary>
+    /// Builds one condition (a SimplePredicate, its DataContext) for the query definition dialog,
+    /// which shows this window itself and adds the condition once it returns true.
+    /// </summary>
+    internal partial class AddSimplePredicateDialog
+    {
+        public AddSimplePredicateDialog()
+        {
+            InitializeComponent();
+        }
+
+        // A condition can be asked for when the query run only where the query allows parameters.
+        public bool AllowParameters
+        {
+            set { InputParameterBox.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+    }
+}

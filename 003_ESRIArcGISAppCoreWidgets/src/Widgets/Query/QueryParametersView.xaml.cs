@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 
@@ -11,6 +12,19 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
         public QueryParametersView()
         {
             InitializeComponent();
+        }
+
+        private void GoBack_Click(object sender, RoutedEventArgs e)
+        {
+            ((QueryParametersViewModel)DataContext).GoBack();
+        }
+
+        // Runs the query with the values typed in, once every parameter has one.
+        private void ExecuteQuery_Click(object sender, RoutedEventArgs e)
+        {
+            var viewModel = (QueryParametersViewModel)DataContext;
+            if (viewModel.CanExecuteQuery)
+                viewModel.ExecuteQuery();
         }
     }
 }
