@@ -1,50 +1,55 @@
 using System.Linq;
+using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Histogram;
 using ESRI.ArcGIS.Client;
 using Xunit;
 
 namespace Dashboard.Tests
 {
+    // The histogram widget fed by its data source, read from the intervals its chart binds.
     public class ChartTests
     {
-        private static Graphic Feature(object value)
+        private static HistogramWidgetViewModel Histogram(bool useProportionalValues, int intervalCount, params object[] values)
         {
-            var feature = new Graphic();
-            feature.Attributes["POP"] = value;
-            return feature;
+            var source = new WidgetViewModelTests.RecordingSource();
+            foreach (var value in values)
+                source.Features.Add(WidgetViewModelTests.Feature(null, value));
+            var histogram = new HistogramWidgetViewModel(new HistogramWidget
+            {
+                DataSourceId = source.Id, Field = "POP", IntervalCount = intervalCount, UseProportionalValues = useProportionalValues
+            });
+            histogram.DataSourceUpdated(source);
+            return histogram;
         }
 
-        [Fact]
+        [WpfFact]
         public void HistogramSplitsTheValueRangeIntoEqualIntervalsAndCountsTheFeatures()
         {
-            var features = new[] { Feature(1), Feature(2.0), Feature(2), Feature(3), Feature(9), Feature(null) };
+            var histogram = Histogram(false, 4, 1, 2.0, 2, 3, 9, null);
 
-            var intervals = HistogramWidgetViewModel.CreateIntervals(features, "POP", 4, false);
-
+            var intervals = histogram.Intervals;
             Assert.Equal(new[] { "1 - 3", "3 - 5", "5 - 7", "7 - 9" }, intervals.Select(i => i.Label));
             Assert.Equal(new[] { 3, 1, 0, 1 }, intervals.Select(i => i.Count));
             Assert.Equal(new[] { 3.0, 1, 0, 1 }, intervals.Select(i => i.Value));
-            Assert.Same(features[4], intervals[3].Features.Single());
+            Assert.Equal(9, intervals[3].Features.Single().Attributes["POP"]);
         }
 
-        [Fact]
+        [WpfFact]
         public void ProportionalHistogramShowsEachIntervalsShareOfTheCountedFeatures()
         {
-            var features = new[] { Feature(1), Feature(2), Feature(2), Feature(3), Feature(9), Feature(null) };
+            var histogram = Histogram(true, 4, 1, 2, 2, 3, 9, null);
 
-            var intervals = HistogramWidgetViewModel.CreateIntervals(features, "POP", 4, true);
-
-            Assert.Equal(new[] { 60.0, 20, 0, 20 }, intervals.Select(i => i.Value));
+            Assert.Equal(new[] { 60.0, 20, 0, 20 }, histogram.Intervals.Select(i => i.Value));
         }
 
-        [Fact]
+        [WpfFact]
         public void HistogramOfEqualValuesHasOneIntervalAndOfNoValuesNone()
         {
-            var intervals = HistogramWidgetViewModel.CreateIntervals(new[] { Feature(4), Feature(4) }, "POP", 5, false);
+            var intervals = Histogram(false, 5, 4, 4).Intervals;
 
             Assert.Equal(2, intervals.Single().Count);
             Assert.Equal("4 - 4", intervals[0].Label);
-            Assert.Null(HistogramWidgetViewModel.CreateIntervals(new[] { Feature(null) }, "POP", 5, false));
+            Assert.Null(Histogram(false, 5, new object[] { null }).Intervals);
         }
     }
 }
