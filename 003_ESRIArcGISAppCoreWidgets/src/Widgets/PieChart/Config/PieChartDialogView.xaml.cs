@@ -15,5 +15,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart.Config
       // Must run first, or the named XAML elements stay null.
       InitializeComponent();
     }
+
+    private void HelpButton_Click(object sender, RoutedEventArgs e)
+    {
+      ((PieChartDialogViewModel)DataContext).ShowHelp();
+    }
   }
 }
