@@ -15,6 +15,17 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List.Config {
         public ListDialogView() {
             InitializeComponent();
         }
+
+        // A picked field goes into the title as its {placeholder}.
+        private void FeatureTitleField_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
+            var list = (System.Windows.Controls.ListBox)sender;
+            var field = list.SelectedItem as ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.FieldViewModel;
+            if (field == null)
+                return;
+            ((ListDialogViewModel)DataContext).ItemTitle += "{" + field.Name + "}";
+            list.SelectedItem = null;
+            FeatureTitleFieldInjectorToggleButton.IsChecked = false;
+        }
     }
 }
 
