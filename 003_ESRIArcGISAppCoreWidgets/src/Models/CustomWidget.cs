@@ -6,7 +6,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
 {
     /// <summary>
     /// An add-in's widget. Saved as CustomAction saves its action: the add-in type and the state
-    /// of the add-in object, from which Load builds the object and its adapter again.
+    /// of the add-in object (its data members), from which Load builds the object and its adapter
+    /// again.
     /// </summary>
     [DataContract(Name = "customWidget")]
     internal class CustomWidget : Widget, IJsonSerializable
@@ -57,7 +58,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
             jsonObject.AddChild("id", new JsonValue { Type = JsonValueType.String, Value = Id });
             jsonObject.AddChild("caption", new JsonValue { Type = JsonValueType.String, Value = Caption });
             jsonObject.AddChild("customType", new JsonValue { Type = JsonValueType.String, Value = _externalWidget.GetType().AssemblyQualifiedName });
-            jsonObject.AddChild("customWidget", serializer.SaveToJson(_externalWidget));
+            // The state kept is the add-in's data members; a widget that declares no data contract
+            // (a control's own properties are no state to keep) is saved without any.
+            if (_externalWidget.GetType().IsDefined(typeof(DataContractAttribute), true))
+                jsonObject.AddChild("customWidget", serializer.SaveToJson(_externalWidget));
             return jsonObject;
         }
     }
