@@ -1,11 +1,9 @@
-using System.Windows.Controls;
-
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
 {
     /// <summary>
-    /// One input of a query: its prompt and the value typed or picked from the field's coded values.
+    /// Interaction logic for QueryParameterView.xaml: one input parameter's prompt and value.
     /// </summary>
-    internal partial class QueryParameterView : UserControl
+    internal partial class QueryParameterView
     {
         public QueryParameterView()
         {
