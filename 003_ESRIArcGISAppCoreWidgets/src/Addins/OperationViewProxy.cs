@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map;
+using ESRI.ArcGIS.Client;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Addins
 {
@@ -73,7 +75,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
         }
 
         /// <summary>
-        /// Runs a query an add-in sent as json: "where", "outFields" and "returnGeometry".
+        /// Runs a query an add-in sent as json: "where", "outFields", "returnGeometry", "geometry"
+        /// (the spatial filter), and either "objectIds" or "outStatistics". As with the SDK's data
+        /// source, a statistic query computes one statistic (the first "statisticType") over each
+        /// "onStatisticField".
         /// </summary>
         public async Task<Dictionary<string, object>> ExecuteQuery(DataSource dataSource, IDictionary<string, object> query, CancellationToken cancellationToken)
         {
@@ -88,14 +93,29 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
                 dataSourceQuery.Fields = ((IEnumerable)value).Cast<object>().Select(field => field.ToString()).ToArray();
             if (request.TryGetValue("returnGeometry", out value))
                 dataSourceQuery.ReturnGeometry = Convert.ToBoolean(value);
+            if (request.TryGetValue("geometry", out value) && value != null)
+                dataSourceQuery.SpatialFilter = GraphicsLayerProxy.CreateGeometry(value);
 
-            var result = await dataSource.ExecuteQuery(dataSourceQuery);
+            QueryResult result;
+            if (request.TryGetValue("outStatistics", out value) && value is IEnumerable)
+            {
+                var statistics = ((IEnumerable)value).OfType<IDictionary<string, object>>().ToList();
+                var type = statistics.Select(s => s["statisticType"] as string).FirstOrDefault();
+                var statistic = Enum.GetValues(typeof(Statistic)).Cast<Statistic>()
+                    .First(s => string.Equals(s.GetDescription(), type, StringComparison.OrdinalIgnoreCase));
+                dataSourceQuery.Fields = statistics.Select(s => s["onStatisticField"] as string).ToArray();
+                result = await dataSource.ExecuteQueryStatistic(statistic, dataSourceQuery);
+            }
+            else if (request.TryGetValue("objectIds", out value) && value is IEnumerable)
+                result = await dataSource.ExecuteQueryObjectIDs(((IEnumerable)value).Cast<object>().Select(Convert.ToInt32).ToArray(), dataSourceQuery);
+            else
+                result = await dataSource.ExecuteQuery(dataSourceQuery);
             if (result.Canceled)
                 throw result.Error ?? new OperationCanceledException();
             return new Dictionary<string, object>
             {
                 {
-                    "features", result.Features.Select(feature => new Dictionary<string, object>
+                    "features", (result.Features ?? new List<Graphic>()).Select(feature => new Dictionary<string, object>
                     {
                         { "attributes", feature.Attributes.ToDictionary(a => a.Key, a => a.Value) },
                         { "geometry", feature.Geometry != null && dataSourceQuery.ReturnGeometry ? feature.Geometry.ToJson() : null }
