@@ -1,6 +1,4 @@
-using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Windows;
 using ESRI.ArcGIS.AppCore.Widgets.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets;
@@ -59,16 +57,6 @@ namespace ESRI.ArcGIS.OperationsDashboard
                 case ZoomToActionViewModel a: return new ZoomToFeatureAction(a);
                 default: return null;
             }
-        }
-
-        /// <summary>
-        /// The window that shows the owner view model, else the main window.
-        /// </summary>
-        public static Window FindWindow(object owner)
-        {
-            if (Application.Current == null)
-                return null;
-            return Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.DataContext == owner) ?? Application.Current.MainWindow;
         }
     }
 }

@@ -87,60 +87,35 @@ SETI(ContextSettingsBase, UserAgent, 2) SETI(ContextSettingsBase, DebuggerPort, 
 API void CSharp_ContextSettings_SetCachePath(Obj *o, const uint16_t *path) { put(o, 4, dup16(path)); }
 API void CSharp_ContextSettings_SetCustomUserAgentString(Obj *o, const char *agent) { put(o, 5, dup8(agent)); }
 
-/* Contexts come only from a factory. A view keeps its size, listener and what it was asked. */
-API void *CSharp_ViewContextFactory_CreateViewContext__SWIG_2(void *factory, Obj *settings) { return factory ? make() : NULL; }
+/* Contexts come only from a factory, and no key gives one: past this point nothing is ever called with an
+   object, so these keep nothing and answer empty. */
+API void *CSharp_ViewContextFactory_CreateViewContext__SWIG_2(void *factory, Obj *settings) { return NULL; }
 API void *CSharp_ViewContextFactory_CreateSharedTexture(void *factory, unsigned width, unsigned height, void **surface) { *surface = NULL; return NULL; }
 API int CSharp_ViewContextFactory_DestroySharedTexture(void *factory, Obj *handle) { return 0; }
 API void CSharp_ViewContext_Update(Obj *o) { }
 API void CSharp_ViewContext_FetchSurfaces(Obj *o) { }
-API int CSharp_ViewContext_Uninitialize(Obj *o) { free(o); return 1; }
-/* View fields: 0 width, 1 height, 2 URL, 3 listener, 4 binder, 5 last script, 6 intercept URL requests,
-   7/8 JavaScript reply, 9/10/11 credentials reply, 12 reload count, 13 history position. */
-API void CSharp_ViewContext_CreateView__SWIG_1(Obj *context, Obj *info, const uint16_t *url, Obj *listener, const char *script) {
-  Obj *view = make();
-  view->f[0].i = info->f[0].i;
-  view->f[1].i = info->f[1].i;
-  view->f[2].p = dup16(url);
-  view->f[3].p = listener;
-  view->f[4].p = make();
-  view->f[5].p = dup8(script);
-  if (listener && listener->f[2].p) ((void (*)(void *))listener->f[2].p)(view);
-}
+API int CSharp_ViewContext_Uninitialize(Obj *o) { return 0; }
+API void CSharp_ViewContext_CreateView__SWIG_1(Obj *context, Obj *info, const uint16_t *url, Obj *listener, const char *script) { }
 UPCAST(BrowserView)
-API int CSharp_View_GetWidth(Obj *o) { return (int)o->f[0].i; }
-API int CSharp_View_GetHeight(Obj *o) { return (int)o->f[1].i; }
-API void CSharp_View_Resize(Obj *o, unsigned width, unsigned height) { o->f[0].i = width; o->f[1].i = height; }
-API void CSharp_View_Load(Obj *o, const uint16_t *url) { put(o, 2, dup16(url)); }
-API void CSharp_View_Reload(Obj *o, int ignoreCache) { o->f[12].i++; }
-API void CSharp_View_ExecuteScript(Obj *o, const char *script) { put(o, 5, dup8(script)); }
-API void CSharp_View_InterceptURLRequests(Obj *o, int intercept) { o->f[6].i = intercept; }
-API void CSharp_View_ReplyToJavaScriptMessage(Obj *o, int success, const char *result) { o->f[7].i = success; put(o, 8, dup8(result)); }
-API void CSharp_View_AuthCredentialsResponse(Obj *o, const uint16_t *user, const uint16_t *password, int proceed) {
-  put(o, 9, dup16(user));
-  put(o, 10, dup16(password));
-  o->f[11].i = proceed;
-}
+API int CSharp_View_GetWidth(Obj *o) { return 0; }
+API int CSharp_View_GetHeight(Obj *o) { return 0; }
+API void CSharp_View_Resize(Obj *o, unsigned width, unsigned height) { }
+API void CSharp_View_Load(Obj *o, const uint16_t *url) { }
+API void CSharp_View_Reload(Obj *o, int ignoreCache) { }
+API void CSharp_View_ExecuteScript(Obj *o, const char *script) { }
+API void CSharp_View_InterceptURLRequests(Obj *o, int intercept) { }
+API void CSharp_View_ReplyToJavaScriptMessage(Obj *o, int success, const char *result) { }
+API void CSharp_View_AuthCredentialsResponse(Obj *o, const uint16_t *user, const uint16_t *password, int proceed) { }
 API void CSharp_View_KeyEvent(Obj *o, Obj *data) { }
 API void CSharp_View_MouseEvent(Obj *o, Obj *data) { }
-API void CSharp_BrowserView_GoBack(Obj *o) { o->f[13].i--; }
-API void CSharp_BrowserView_GoForward(Obj *o) { o->f[13].i++; }
-API void CSharp_View_Destroy(Obj *o) { o->f[3].p = NULL; }
-API void CSharp_View_DeleteNativeInstance(Obj *o) { free(o->f[4].p); free(o); }
-/* Binder fields: 0 last event name, 1 its argument count, 2 its data. A bound call keeps name, callback, argument count. */
-API void *CSharp_View_GetBinder(Obj *o) { return o->f[4].p; }
-API void CSharp_DotNetBinder_RawEvent(Obj *o, const char *name, unsigned count, unsigned length, const uint8_t *data) {
-  put(o, 0, dup8(name));
-  o->f[1].i = count;
-  put(o, 2, memcpy(malloc(length + 1), data, length));
-}
-API void *CSharp_View_BindCallImpl(Obj *o, const char *name, void *callback, int count) {
-  Obj *bound = make();
-  bound->f[0].p = dup8(name);
-  bound->f[1].p = callback;
-  bound->f[2].i = count;
-  return bound;
-}
-API void CSharp_View_UnbindCall(Obj *o, Obj *bound) { free(bound->f[0].p); free(bound); }
+API void CSharp_BrowserView_GoBack(Obj *o) { }
+API void CSharp_BrowserView_GoForward(Obj *o) { }
+API void CSharp_View_Destroy(Obj *o) { }
+API void CSharp_View_DeleteNativeInstance(Obj *o) { }
+API void *CSharp_View_GetBinder(Obj *o) { return NULL; }
+API void CSharp_DotNetBinder_RawEvent(Obj *o, const char *name, unsigned count, unsigned length, const uint8_t *data) { }
+API void *CSharp_View_BindCallImpl(Obj *o, const char *name, void *callback, int count) { return NULL; }
+API void CSharp_View_UnbindCall(Obj *o, Obj *bound) { }
 
 /* Value objects. ViewInfo: 0 width, 1 height, 2 rate, 3 transparent, 4 shared memory, 5 software. */
 NEW(ViewInfo) DEL(ViewInfo)

@@ -79,20 +79,12 @@ namespace Dashboard.Tests
         // What the engine calls through the listener's slot 4.
         object listener = type.GetProperty("ViewListener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(disposable);
         typeof(BrowserViewListener).GetMethod("SwigDirectorOnFinishLoad", BindingFlags.NonPublic | BindingFlags.Instance)
-          .Invoke(listener, new object[] { 1, "http://localhost/page", true, 200, HeaderBlock(1, "Content-Type", "text/html") });
+          .Invoke(listener, new object[] { 1, "http://localhost/page", true, 200, HeaderBlock(2, "Content-Type", "text/html", "Content-Length", "42") });
 
         Assert.Equal("http://localhost/page", path);
-        Assert.Equal("text/html", Assert.Single(received).Content);
+        Assert.Equal(new[] { "Content-Type", "Content-Length" }, Array.ConvertAll(received, h => h.Field));
+        Assert.Equal(new[] { "text/html", "42" }, Array.ConvertAll(received, h => h.Content));
       }
-    }
-
-    [Fact]
-    public void HeadersAreReadAsFieldContentPairsInOrder()
-    {
-      HTTPHeader[] headers = GetHeaders(HeaderBlock(2, "Server", "test", "Content-Length", "42"));
-
-      Assert.Equal(new[] { "Server", "Content-Length" }, Array.ConvertAll(headers, h => h.Field));
-      Assert.Equal(new[] { "test", "42" }, Array.ConvertAll(headers, h => h.Content));
     }
 
     [Fact]

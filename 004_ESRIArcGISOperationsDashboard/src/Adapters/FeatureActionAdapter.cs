@@ -37,7 +37,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Adapters
 
         public bool Configure(ViewModel owner)
         {
-            return _action.Configure(FacadeFactory.FindWindow(owner));
+            return _action.Configure(DialogManager.FindWindow(owner));
         }
     }
 }

@@ -40,7 +40,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Adapters
 
         public bool Configure(ViewModel owner)
         {
-            return _tool.Configure(FacadeFactory.FindWindow(owner));
+            return _tool.Configure(DialogManager.FindWindow(owner));
         }
     }
 }

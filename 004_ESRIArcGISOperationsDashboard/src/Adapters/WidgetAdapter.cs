@@ -52,7 +52,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Adapters
 
         public bool Configure(ViewModel owner, IList<AppCore.Widgets.DataSource> dataSources)
         {
-            return Widget.Configure(FacadeFactory.FindWindow(owner), dataSources.Select(FacadeFactory.Instance.FindDataSource).ToList());
+            return Widget.Configure(DialogManager.FindWindow(owner), dataSources.Select(FacadeFactory.Instance.FindDataSource).ToList());
         }
 
         public bool IsDataSourceConsumer

@@ -93,7 +93,8 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Framework
                 };
         }
 
-        private static Window FindWindow(object owner)
+        // Also the owner window the add-in adapters hand to an add-in's Configure.
+        public static Window FindWindow(object owner)
         {
             var window = owner as Window;
             if (window != null || Application.Current == null)

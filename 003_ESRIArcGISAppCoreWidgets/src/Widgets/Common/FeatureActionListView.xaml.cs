@@ -18,5 +18,22 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common
         {
             InitializeComponent();
         }
+
+        // An item's check box adds the action to the widget or removes it (IsIncluded); these
+        // buttons run the list's and the item's calls.
+        private void Configure_Click(object sender, RoutedEventArgs e)
+        {
+            ((FeatureActionListItemViewModel)((FrameworkElement)sender).DataContext).Configure();
+        }
+
+        private void MoveUp_Click(object sender, RoutedEventArgs e)
+        {
+            ((FeatureActionListViewModel)DataContext).MoveSelectedToolUp();
+        }
+
+        private void MoveDown_Click(object sender, RoutedEventArgs e)
+        {
+            ((FeatureActionListViewModel)DataContext).MoveSelectedToolDown();
+        }
     }
 }
