@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Addins
 {
@@ -46,24 +45,5 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
 
         [DataMember(Name = "name")]
         public string Name { get; private set; }
-    }
-
-    /// <summary>
-    /// A feature action of the view as an add-in sees it.
-    /// </summary>
-    [DataContract]
-    internal class AddinFeatureAction
-    {
-        public AddinFeatureAction(FeatureAction featureAction)
-        {
-            Id = featureAction.Id;
-            Type = featureAction.Type;
-        }
-
-        [DataMember(Name = "id")]
-        public string Id { get; private set; }
-
-        [DataMember(Name = "type")]
-        public FeatureActionType Type { get; private set; }
     }
 }
