@@ -9,7 +9,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin.Config
     partial class AddinDialogView : Window
     {
         /// <summary>
-        /// Only loads the XAML layout: one tab hosting a web control.
+        /// Loads the XAML layout: the caption and choices, a tab hosting the add-in's settings page, and the
+        /// feature actions.
         /// </summary>
         public AddinDialogView()
         {
