@@ -17,6 +17,9 @@ namespace ESRI.ArcGIS.Client.WebMap
         IDictionary<string, object> _json;
         public List<WebMapLayer> OperationalLayers { get; set; } = new List<WebMapLayer>();
         public BaseMap BaseMap { get; set; } = new BaseMap();
+        public BaseMap Basemap => BaseMap;
+        // The basemaps the service the web map is shown from offers; none unless set.
+        public WebMapServiceInfo Service { get; set; }
         public List<Bookmark> Bookmarks { get; set; } = new List<Bookmark>();
         public LayerMapping MapOperationalLayers { get; } = new LayerMapping();
 
@@ -55,6 +58,11 @@ namespace ESRI.ArcGIS.Client.WebMap
         readonly List<KeyValuePair<WebMapLayer, Layer>> _pairs = new List<KeyValuePair<WebMapLayer, Layer>>();
         public void Insert(WebMapLayer webMapLayer, Layer layer) => _pairs.Add(new KeyValuePair<WebMapLayer, Layer>(webMapLayer, layer));
         internal WebMapLayer Find(Layer layer) => _pairs.FirstOrDefault(p => p.Value == layer).Key;
+    }
+
+    public class WebMapServiceInfo
+    {
+        public List<BaseMap> Basemaps { get; set; } = new List<BaseMap>();
     }
 
     public class BaseMap

@@ -16,6 +16,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         private List<MapTool> _mapTools;
         private List<FeatureAction> _featureActions;
         private List<DataSource> _persistedDataSources;
+        private string _basemap;
 
         public MapWidget()
         {
@@ -62,6 +63,20 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         {
             get { return _featureActions; }
             set { SetProperty(ref _featureActions, value, "FeatureActions"); }
+        }
+
+        // The basemap chosen for the map by its id, or null for no basemap; ChangeBasemap sets it.
+        public string Basemap
+        {
+            get { return _basemap; }
+        }
+
+        // Shows the basemap with that id on the widget's map, or no basemap for null. Every call is
+        // told to the map, also one that repeats the choice.
+        public void ChangeBasemap(string basemapId)
+        {
+            _basemap = basemapId;
+            OnPropertyChanged("Basemap");
         }
 
         [DataMember(Name = "persistedDataSources")]

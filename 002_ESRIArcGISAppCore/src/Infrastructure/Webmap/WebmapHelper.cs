@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.Client;
@@ -46,17 +47,17 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
 
             public Exception Error { get; set; }
         }
-        public static async Task<WebmapResult> GetWebmap(string id)
+        public static async Task<WebmapResult> GetWebmap(string id, object userToken = null)
         {
             ArcGISPortalItem item = await Portal.GetItem(id);
             if (item == null)
             {
                 return new WebmapResult() { Error = new Exception("Failed to load webmap item.")};
             }
-            WebmapResult webmap = await GetWebmap(item);
+            WebmapResult webmap = await GetWebmap(item, userToken);
             return webmap;
         }
-       public static async Task<WebmapResult> GetWebmap(ArcGISPortalItem item)
+       public static async Task<WebmapResult> GetWebmap(ArcGISPortalItem item, object userToken = null)
         {
             ESRI.ArcGIS.AppCore.ContentBrowser.PortalItemViewModel viewModel = new AppCore.ContentBrowser.PortalItemViewModel(item);
             await viewModel.GetData();
@@ -81,13 +82,52 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
             document.BingToken = Portal.Instance.ArcGISPortalInfo.BingKey;
             // The Map is built separately by Document from the item id; the parsed webMap is
             // returned alongside it.
-            var args = await GetMapAsync(document, item.Id);
+            var args = await GetMapAsync(document, item.Id, userToken);
             // A missing Map is a failure even if no Error was set; when a Map exists, any Error is
             // still passed on as a warning.
             if (args.Map == null)
                 return new WebmapResult() { Error = args.Error };
 
             return new WebmapResult() { Webmap = webMap, Map = args.Map, Error = args.Error, ItemInfo = args.ItemInfo };
+        }
+
+        // True while CreateWebmap builds a map, so another build waits for that one.
+        public static bool IsWebMapBeingMutated { get; private set; }
+
+        // What the widget changes in the map built from its web map.
+        internal class MapSettings
+        {
+            // Leaves the web map's basemap layers out of the map.
+            public bool TurnOffBasemap { get; set; }
+        }
+
+        /// <summary>
+        /// Builds the map of the web map with that id as the settings say. The uid goes with this
+        /// build's map request, which tells it from other builds of the same web map.
+        /// </summary>
+        public static async Task<WebmapResult> CreateWebmap(string id, MapSettings settings, string uid)
+        {
+            IsWebMapBeingMutated = true;
+            try
+            {
+                WebmapResult result = await GetWebmap(id, uid);
+                if (result.Map != null && settings.TurnOffBasemap)
+                {
+                    foreach (Layer layer in result.Map.Layers.Where(Document.GetIsBaseMap).ToList())
+                        result.Map.Layers.Remove(layer);
+                }
+                return result;
+            }
+            finally
+            {
+                IsWebMapBeingMutated = false;
+            }
+        }
+
+        // A basemap is known by its title, as the basemap gallery lists it.
+        public static string GetBasemapId(BaseMap basemap)
+        {
+            return basemap == null ? null : basemap.Title;
         }
 
         private static Task<ESRI.ArcGIS.Client.WebMap.WebMap> GetWebMapAsync(ArcGISPortalItem item, CancellationToken cancelToken)
@@ -111,13 +151,13 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
             return tcs.Task;
         }
 
-        private static Task<GetMapCompletedEventArgs> GetMapAsync(Document document, string itemId)
+        private static Task<GetMapCompletedEventArgs> GetMapAsync(Document document, string itemId, object userToken)
         {
             var tcs = new TaskCompletionSource<GetMapCompletedEventArgs>();
             // The handler is attached before GetMapAsync starts so a completion raised during the
             // call is not missed. TrySetResult keeps a second completion from throwing.
             document.GetMapCompleted += (sender, e) => tcs.TrySetResult(e);
-            document.GetMapAsync(itemId, null);
+            document.GetMapAsync(itemId, userToken);
             return tcs.Task;
         }
 

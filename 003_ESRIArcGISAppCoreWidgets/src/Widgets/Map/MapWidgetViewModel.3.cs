@@ -404,6 +404,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             {
                 FindFeatureActions();
             }
+            else if (e.PropertyNameIs(() => MapWidget.Basemap))
+            {
+                ChangeBasemap(MapWidget.Basemap);
+            }
         }
 
         private void FindFeatureActions()

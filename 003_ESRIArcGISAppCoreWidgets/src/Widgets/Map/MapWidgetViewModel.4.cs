@@ -182,6 +182,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         /// </summary>
         async void ValidateBasemap()
         {
+            // if the user has explicitly turned off base map -- we don't want to try to pick 
+            // a base map for them
+            if (ApplicationProperties.TurnOffBasemap ?? false) return;
             if (AppCore.Infrastructure.Portal.Instance == null || !string.IsNullOrEmpty(AppCore.Infrastructure.Portal.Instance.ArcGISPortalInfo.BingKey)) return;
             foreach (Layer l in Layers)
                 if (Document.GetIsBaseMap(l)) return;

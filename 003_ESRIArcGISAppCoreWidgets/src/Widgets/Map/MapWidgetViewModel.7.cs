@@ -62,6 +62,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             private set { SetProperty(ref _mapName, value, "MapName"); }
         }
 
+        // The widget's data sources as the map dialog last listed them.
+        public ObservableCollection<DataSource> SelectedDataSources { get; } = new ObservableCollection<DataSource>();
+
         private ICommand _executeActionCommand;
 
         // The feature menu's items run their action through this command while CanExecuteAction

@@ -31,6 +31,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
   using Map = ESRI.ArcGIS.Client.Map;
   using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
+  using MapTool = ESRI.ArcGIS.AppCore.Widgets.Models.MapTools.MapTool;
 
   internal partial class MapWidgetViewModel : WidgetViewModel, IMapScreen
   {
@@ -82,6 +83,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
     private Map _map;
     private WebMap _webmap;
+    private ApplicationProperties _applicationProperties;
     private Exception _error;
     private FeaturePopupViewModel _featurePopup;
     
@@ -159,16 +161,22 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       get { return _webmap; }
       private set
       {
+        // A map rebuilt for the widget keeps the basemap switch that was set for it.
+        var turnOffBasemap = _webmap != null ? ApplicationProperties.TurnOffBasemap : null;
         if (SetProperty(ref _webmap, value, () => WebMap))
         {
+          _applicationProperties = ApplicationProperties.FromWebMap(value);
+          if (turnOffBasemap != null)
+            _applicationProperties.TurnOffBasemap = turnOffBasemap;
           NotifyPropertyChanged(() => ApplicationProperties);
         }
       }
     }
 
+    // Read once a web map, so what the widget sets on them (TurnOffBasemap) stays.
     public ApplicationProperties ApplicationProperties
     {
-      get { return ApplicationProperties.FromWebMap(WebMap); }
+      get { return _applicationProperties ?? (_applicationProperties = ApplicationProperties.FromWebMap(WebMap)); }
     }
 
     void SetMapTips(IEnumerable<Layer> layers)
@@ -381,37 +389,86 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
     async Task ApplyDialogSettings(MapDialogViewModel dialog)
     {
+      CreateFeatureActionXElement(dialog.FeatureActions, MapWidget.FeatureActions);
+      CreateMapToolXElement(dialog.SelectedMapTools, MapWidget.MapTools);
+
       MapWidget.FeatureActions = dialog.FeatureActions;
       MapWidget.MapTools = dialog.SelectedMapTools;
       DefaultToolbar.UpdateTools();
 
-      // The same web map keeps its map; only the data sources chosen among its services change.
-      if (Map != null && dialog.MapId == MapWidget.MapId)
+      Func<WebMap, string, string> changeWebMapBasemapAction = (webmap, basemap) =>
+        {
+          if (webmap != null && webmap.Service != null && webmap.Service.Basemaps != null && webmap.Service.Basemaps.Any())
+          {
+            var webmapBasemap = webmap.Basemap;
+            string webmapBasemapId = WebmapHelper.GetBasemapId(webmapBasemap);
+
+            return webmapBasemapId;
+          }
+          return null;
+        };
+
+      // The chosen basemap name is compared with the localized no-basemap label shown in the
+      // dialog.
+      if (dialog.SelectedBasemap == DialogResources.Resources.NoBasemap)
       {
-        // sync up data sources (if any)
-        await UpdateDataSources(dialog);
-        return;
+        this.MapWidget.ChangeBasemap(null);
+      }
+      else
+      {
+        // When the web map's service lists basemaps, the web map's current basemap id takes
+        // precedence over the dialog's choice.
+        this.MapWidget.ChangeBasemap(changeWebMapBasemapAction(WebMap, dialog.SelectedBasemap) ?? dialog.SelectedBasemap);
       }
 
-      // Rebuilding the map is skipped without a running application.
-      if (Application.Current == null)
+      // Choosing no basemap records an explicit opt-out so ValidateBasemap does not pick one.
+      // Choosing any basemap clears the flag to null rather than false.
+      if (dialog.SelectedBasemap == DialogResources.Resources.NoBasemap)
+      {
+        ApplicationProperties.TurnOffBasemap = true;
+      }
+      // If the user selects a basemap -- the property is cleared.
+      else
+      {
+        ApplicationProperties.TurnOffBasemap = null;
+      }
+
+      // sync up data sources (if any)
+      SelectedDataSources.Clear();
+      foreach (var ds in dialog.SelectedDataSourcees)
+      {
+        SelectedDataSources.Add(ds.DataSource);
+      }
+      await UpdateDataSources(dialog);
+
+      // Rebuilding the map is skipped without a running application, while the web map is being
+      // changed elsewhere, or when the widget keeps the web map it shows.
+      if (Application.Current == null || WebmapHelper.IsWebMapBeingMutated || (Map != null && dialog.MapId == MapWidget.MapId))
         return;
 
-      // Clear the current map: its sources, including the ones it made, its popups and its
-      // events belong to the web map being replaced.
-      FeaturePopupResult = null;
-      if (Map != null)
-        DetachFromMapEvents();
-      RemoveDataSources();
-      RemoveDataSource(DataSources);
-      _allFeatureLayerDataSources.Clear();
-      _popupDataSources.Clear();
-      Map = null;
-      MapWidget.MapId = dialog.MapId;
-      this.IsUpdatingMap = true;
       try
       {
-        await LoadWebMap();
+        // Create a unique Id for the map to differentiate it from other maps with the same WebMapId.
+        DateTime now = DateTime.Now;
+        string uid = string.Format("{0}_{1}-{2}-{3}-{4}-{5}-{6}-{7}", dialog.MapId, now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, now.Millisecond);
+
+
+        // The current map is cleared by UpdateMap, which detaches it first.
+        this.IsUpdatingMap = true;
+
+        await WebmapHelper.CreateWebmap(dialog.MapId, MapSettings(), uid)
+                             .ContinueWith(async t => {
+                                                        string hash = Application.Current != null ? await Application.Current.Dispatcher.InvokeAsync(
+                                                             () => dialog.MapId) : null;
+
+                                                        if (t.Result.Map != null)
+                                                          MoveWebMapIntoAcceleratedDisplayLayer(t.Result);
+                                                        await UpdateMap(t.Result.Map, t.Result.Webmap, hash, t.Result.Error);
+                                                      }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
+      }
+      catch (Exception e)
+      {
+        await UpdateMap(null, null, dialog.MapId, e);
       }
       finally
       {
@@ -419,8 +476,27 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       }
     }
 
-    
-    private void UpdateMap(Map map, WebMap webmap, string webmapId, Exception error)
+    // The settings the widget's map is built with: no basemap when it is turned off.
+    private WebmapHelper.MapSettings MapSettings()
+    {
+      return new WebmapHelper.MapSettings { TurnOffBasemap = ApplicationProperties.TurnOffBasemap ?? false };
+    }
+
+    // The dialog's feature actions as an element, each with its type and whether the widget had it.
+    private static XElement CreateFeatureActionXElement(IEnumerable<FeatureAction> featureActions, IEnumerable<FeatureAction> previous)
+    {
+      return new XElement("featureActions", (featureActions ?? Enumerable.Empty<FeatureAction>()).Select(fa =>
+        new XElement("featureAction", new XAttribute("type", fa.GetType().Name), new XAttribute("kept", previous != null && previous.Contains(fa)))));
+    }
+
+    // The dialog's map tools as an element, each with its type and whether the widget had it.
+    private static XElement CreateMapToolXElement(IEnumerable<MapTool> mapTools, IEnumerable<MapTool> previous)
+    {
+      return new XElement("mapTools", (mapTools ?? Enumerable.Empty<MapTool>()).Select(mt =>
+        new XElement("mapTool", new XAttribute("type", mt.GetType().Name), new XAttribute("kept", previous != null && previous.Contains(mt)))));
+    }
+
+    private async Task UpdateMap(Map map, WebMap webmap, string webmapId, Exception error)
     {
       // Swapping to the same map would tear down and rebuild everything for no change, so it
       // returns.
@@ -432,8 +508,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       FeaturePopupResult = null;
 
       Toolbar.Deactivate();
-      MapWidget.FeatureActions = null;
       RemoveDataSources();
+      RemoveDataSource(DataSources);
 
       _allFeatureLayerDataSources.Clear();
       _popupDataSources.Clear();
@@ -455,8 +531,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       WebMap = webmap;
       Error = error;
       MapWidget.MapId = webmapId;
-      AttachToMapEvents();
-      SetupDefaultFeatureLayerProperties(Layers);
+      // Activate attaches to the map's events, sets up its layers and makes its data sources.
+      if (map != null)
+        await Activate(map, webmap);
     }
 
     public override string[] ReferencedItems

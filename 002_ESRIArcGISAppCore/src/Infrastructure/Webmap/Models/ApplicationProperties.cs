@@ -19,6 +19,11 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap.Models
         [DataMember(Name = "viewing")]
         public ViewingProperties ViewingProperties { get; set; }
 
+        // True when the basemap is explicitly turned off, so none is picked for the map; null when
+        // not said.
+        [DataMember(Name = "turnOffBasemap")]
+        public bool? TurnOffBasemap { get; set; }
+
         /// <summary>
         /// Converts an object to a new instance based on the webmap's application properties
         /// </summary>

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using ESRI.ArcGIS.AppCore.Infrastructure.Webmap;
 using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Models.MapTools;
 using ESRI.ArcGIS.AppCore.Widgets.ContentBrowser;
@@ -35,8 +37,28 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
             FeatureActionList = new FeatureActionListViewModel(widget.FeatureActions);
             SelectedMapTools = widget.MapTools != null ? new List<MapTool>(widget.MapTools) : new List<MapTool>();
             CoordinateDisplaySetting = new CoordinateDisplaySettingViewModel(this, widget.ShowCoordinates, widget.CoordinateNotation);
+            SelectedDataSourcees = mapWidget.DataSources.Select(d => new DataSourceViewModel(null, null, d, null)).ToList();
+            // The basemap shown: none when it is turned off, else the one chosen or the web map's own.
+            _selectedBasemap = (mapWidget.ApplicationProperties.TurnOffBasemap ?? false) ? DialogResources.Resources.NoBasemap :
+                widget.Basemap ?? (mapWidget.WebMap != null ? WebmapHelper.GetBasemapId(mapWidget.WebMap.Basemap) : null);
+            Basemaps = new ObservableCollection<string> { DialogResources.Resources.NoBasemap };
+            if (_selectedBasemap != null && _selectedBasemap != DialogResources.Resources.NoBasemap)
+                Basemaps.Add(_selectedBasemap);
+            LoadBasemaps();
             DynamicServices = mapWidget.Map == null ? new List<MapDynamicMapServiceViewModel>() :
                 mapWidget.Layers.OfType<ArcGISDynamicMapServiceLayer>().Select(l => new MapDynamicMapServiceViewModel(l, mapWidget)).ToList();
+        }
+
+        // No basemap, the basemap shown, and the basemap gallery's basemaps by id.
+        public ObservableCollection<string> Basemaps { get; private set; }
+
+        private async void LoadBasemaps()
+        {
+            foreach (var basemap in await MapWidgetViewModel.GetBasemaps())
+            {
+                if (!Basemaps.Contains(basemap.Title))
+                    Basemaps.Add(basemap.Title);
+            }
         }
 
         public string SelectedBasemap
@@ -76,6 +98,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
         public List<MapTool> SelectedMapTools { get; private set; }
 
         public CoordinateDisplaySettingViewModel CoordinateDisplaySetting { get; private set; }
+
+        public IList<DataSourceViewModel> SelectedDataSourcees { get; private set; }
 
         public IList<MapDynamicMapServiceViewModel> DynamicServices { get; private set; }
 
