@@ -406,7 +406,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             }
             else if (e.PropertyNameIs(() => MapWidget.Basemap))
             {
-                ChangeBasemap(MapWidget.Basemap);
+                ChangeBasemap(MapWidget.Basemap).CheckErrors();
             }
         }
 

@@ -173,7 +173,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       }
     }
 
-    // Read once a web map, so what the widget sets on them (TurnOffBasemap) stays.
+    // Read once per web map, so what the widget sets on it (TurnOffBasemap) stays.
     public ApplicationProperties ApplicationProperties
     {
       get { return _applicationProperties ?? (_applicationProperties = ApplicationProperties.FromWebMap(WebMap)); }

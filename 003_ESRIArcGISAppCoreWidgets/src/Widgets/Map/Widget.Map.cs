@@ -61,7 +61,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
         // Shows the basemap the widget's ChangeBasemap names: with no id the map's basemap layers
         // are removed, otherwise the basemap gallery's basemap of that id replaces them.
-        private async void ChangeBasemap(string basemapId)
+        private async Task ChangeBasemap(string basemapId)
         {
             if (Map == null)
                 return;

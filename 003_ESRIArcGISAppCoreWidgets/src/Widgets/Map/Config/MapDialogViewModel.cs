@@ -44,7 +44,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
             Basemaps = new ObservableCollection<string> { DialogResources.Resources.NoBasemap };
             if (_selectedBasemap != null && _selectedBasemap != DialogResources.Resources.NoBasemap)
                 Basemaps.Add(_selectedBasemap);
-            LoadBasemaps();
+            LoadBasemaps().CheckErrors();
             DynamicServices = mapWidget.Map == null ? new List<MapDynamicMapServiceViewModel>() :
                 mapWidget.Layers.OfType<ArcGISDynamicMapServiceLayer>().Select(l => new MapDynamicMapServiceViewModel(l, mapWidget)).ToList();
         }
@@ -52,7 +52,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
         // No basemap, the basemap shown, and the basemap gallery's basemaps by id.
         public ObservableCollection<string> Basemaps { get; private set; }
 
-        private async void LoadBasemaps()
+        private async Task LoadBasemaps()
         {
             foreach (var basemap in await MapWidgetViewModel.GetBasemaps())
             {
