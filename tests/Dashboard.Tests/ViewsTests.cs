@@ -55,6 +55,12 @@ namespace Dashboard.Tests
                 "ESRI.ArcGIS.AppCore.Widgets.Dialogs.ProgressDialogViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.Dialogs.DependentWidgetsDialogViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.Widgets.Query.QueryParameterViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector.DataSourceSelectorViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.Widgets.Description.Config.DescriptionDialogViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Config.HighlightActionDialogViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Dialogs.ChooseRecipientDialogViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin.AddinWidgetToolbarViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemDetailsDialogViewModel",
             };
 
             Assert.Equal(new string[0], shown.Where(vm => !names.Contains(vm)));

@@ -16,5 +16,11 @@ namespace ESRI.ArcGIS.AppCore.Controls
             // Builds the window from XAML; OK is the default button, so Enter presses it.
             InitializeComponent();
         }
+
+        // WebControl shows this dialog itself and reads Prompt once it returns true.
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }

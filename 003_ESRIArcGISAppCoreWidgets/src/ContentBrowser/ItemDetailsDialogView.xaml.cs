@@ -18,6 +18,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
             this.InitializeComponent();
         }
 
+        private void DoneButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ItemDetailsDialogViewModel)DataContext).Ok();
+        }
+
 
     } // class ItemDetailsDialogView
 } // namespace ContentBrowser

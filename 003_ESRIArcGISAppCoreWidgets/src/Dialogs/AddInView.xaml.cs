@@ -19,5 +19,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             InitializeComponent();
         }
         #endregion
+
+        private void Details_Click(object sender, RoutedEventArgs e)
+        {
+            ((AddInViewModel)DataContext).ShowDetails();
+        }
     }
 }

@@ -14,5 +14,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Dialogs
         {
             InitializeComponent();
         }
+
+        // A double-click on a recipient sends to it, as OK does.
+        private void Recipients_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            var viewModel = (ChooseRecipientDialogViewModel)DataContext;
+            if (viewModel.CanOk)
+                viewModel.Send();
+        }
     }
 }

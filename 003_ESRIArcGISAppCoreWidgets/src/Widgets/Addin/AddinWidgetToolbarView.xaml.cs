@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
@@ -7,6 +8,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
         public AddinWidgetToolbarView()
         {
             InitializeComponent();
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((AddinWidgetToolbarViewModel)DataContext).Cancel();
         }
     }
 }

@@ -8,11 +8,16 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Description.Config
     internal partial class DescriptionDialogView
     {
         /// <summary>
-        /// Code-behind only loads the XAML; the caption box binds to Caption.
+        /// Loads the XAML; the caption and description boxes bind to Caption and Description.
         /// </summary>
         public DescriptionDialogView()
         {
             InitializeComponent();
+        }
+
+        private void HelpButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((DescriptionDialogViewModel)DataContext).ShowHelp();
         }
     }
 }
