@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
@@ -11,5 +12,25 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
             {
                   InitializeComponent();
             }
+
+        private void JoinButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((BookmarkViewModel)DataContext).JoinRoom();
+        }
+
+        private void AutoJoinCheckBox_Click(object sender, RoutedEventArgs e)
+        {
+            ((BookmarkViewModel)DataContext).JoinRoomAutomatically();
+        }
+
+        private void RemoveBookmarkButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((BookmarkViewModel)DataContext).RemoveBookmark();
+        }
+
+        private void DeleteRoomButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((BookmarkViewModel)DataContext).DeleteRoom();
+        }
       }
 }

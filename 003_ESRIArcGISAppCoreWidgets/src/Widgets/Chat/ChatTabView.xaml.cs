@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
@@ -7,6 +8,16 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         public ChatTabView()
         {
             InitializeComponent();
+        }
+
+        private void AddContactButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ChatTabViewModel)DataContext).AddContact();
+        }
+
+        private void OptionsButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ChatTabViewModel)DataContext).ShowOptions();
         }
     }
 }

@@ -27,5 +27,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         {
             InitializeComponent();
         }
+
+        private void MessageButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ContactViewModel)DataContext).StartDirectMessage();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
@@ -12,6 +13,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
 		public DirectMessageHeaderView()
 		{
 			InitializeComponent();
+		}
+
+		private void CloseButton_Click(object sender, RoutedEventArgs e)
+		{
+			((DirectMessageHeaderViewModel)DataContext).Close();
 		}
 	}
 }

@@ -15,5 +15,21 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         {
             InitializeComponent();
         }
+
+        // A password remembered for the server fills the box.
+        private void SignInView_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((SignInViewModel)DataContext).SetPassword(passwordBox);
+        }
+
+        private void SignInButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((SignInViewModel)DataContext).SignIn(passwordBox);
+        }
+
+        private void ConnectionButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((SignInViewModel)DataContext).Connection();
+        }
     }
 }

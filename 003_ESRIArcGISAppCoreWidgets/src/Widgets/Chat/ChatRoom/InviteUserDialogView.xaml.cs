@@ -8,5 +8,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.ChatRoom
         {
             InitializeComponent();
         }
+
+        private void ChooseContactsButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((InviteUserDialogViewModel)DataContext).ChooseContacts();
+        }
     }
 }

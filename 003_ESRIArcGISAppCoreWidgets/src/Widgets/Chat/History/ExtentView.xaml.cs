@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 
@@ -14,5 +15,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
 		{
 			InitializeComponent();
 		}		
+
+		private void ExtentButton_Click(object sender, RoutedEventArgs e)
+		{
+			((ExtentViewModel)DataContext).ClickedExtent();
+		}
 	}
 }

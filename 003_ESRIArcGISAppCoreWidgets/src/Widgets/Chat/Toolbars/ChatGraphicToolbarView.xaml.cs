@@ -15,5 +15,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Toolbars
         {
             InitializeComponent();
         }
+
+        private void SendButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ChatGraphicToolbarViewModel)DataContext).SendGraphics();
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ChatGraphicToolbarViewModel)DataContext).Cancel();
+        }
     }
 }
