@@ -220,9 +220,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
                 }
                 else
                 {
-                    // With no open tab, a message with a body opens one. A bodiless Normal message
-                    // is handled as an invitation, and any other bodiless message is dropped.
-                    if (message.Body != null)
+                    // With no open tab, a message with a body opens one. A Normal message carrying
+                    // a room's user element (the server may add a body to it) is handled as an
+                    // invitation, and any other bodiless message is dropped.
+                    if (message.Body != null && (message.Type != Matrix.Xmpp.MessageType.Normal || message.Element<Matrix.Xmpp.Muc.User.X>() == null))
                     {
                         Contact contact = FindContact(message.From);
                         if (contact == null)
