@@ -161,7 +161,7 @@ namespace Matrix.Xmpp.Client
                     Write(new XElement(SaslNs + "auth", new XAttribute("mechanism", "PLAIN"), plain).ToString(SaveOptions.DisableFormatting));
                     XElement answer = ReadElement(reader);
                     if (answer == null || answer.Name != SaslNs + "success")
-                        throw new InvalidCredentialException(answer == null ? "The server closed the stream." : "Sign-in failed: " + string.Join(" ", answer.Elements().Select(e => e.Name.LocalName)));
+                        throw new InvalidCredentialException("Sign-in failed: " + (answer?.Elements().FirstOrDefault()?.Name.LocalName ?? "no answer"));
                     authenticated = true;
                 }
                 else

@@ -8,8 +8,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
     internal partial class MessagingView : UserControl
     {
         /// <summary>
-        /// The buttons call the messaging view model; the formatting buttons through it, so the
-        /// style is kept for the next message.
+        /// The buttons call the messaging view model; the formatting buttons through it, so a box
+        /// shown again (the tab selected again) gets the same style on load.
         /// </summary>
         public MessagingView()
         {
@@ -21,16 +21,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
             get { return (MessagingViewModel)DataContext; }
         }
 
+        // The saved text style on the first load, the toggled one on later loads.
         private void MessagingView_Loaded(object sender, RoutedEventArgs e)
         {
             Messaging.SetDefaultTextProperties(EnteredMessageTextBox);
         }
 
-        // The box is cleared by the send; the text style is then set on it again.
         private void SendButton_Click(object sender, RoutedEventArgs e)
         {
             Messaging.SendMessage(EnteredMessageTextBox.PlainText);
-            Messaging.SetDefaultTextProperties(EnteredMessageTextBox);
         }
 
         private void BoldButton_Click(object sender, RoutedEventArgs e)
