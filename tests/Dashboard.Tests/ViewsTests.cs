@@ -55,6 +55,16 @@ namespace Dashboard.Tests
                 "ESRI.ArcGIS.AppCore.Widgets.Dialogs.ProgressDialogViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.Dialogs.DependentWidgetsDialogViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.Widgets.Query.QueryParameterViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ContentBrowserDialogViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.MyContentViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.RecentViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.GroupsViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.SearchResultsViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.MoreItemsViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemOverviewViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemDetailsViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemDetailsDialogViewModel",
             };
 
             Assert.Equal(new string[0], shown.Where(vm => !names.Contains(vm)));

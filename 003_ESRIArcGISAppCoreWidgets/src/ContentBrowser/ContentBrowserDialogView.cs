@@ -12,5 +12,25 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
         {
             this.InitializeComponent();
         }
+
+        private ContentBrowserDialogViewModel ViewModel
+        {
+            get { return (ContentBrowserDialogViewModel)DataContext; }
+        }
+
+        private void SearchButton_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.Search();
+        }
+
+        private void ClearSearchButton_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ClearSearchResults();
+        }
+
+        private void HideItemDetailsButton_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.HideItemDetails();
+        }
 	}
 }

@@ -18,6 +18,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
             this.InitializeComponent();
         }
 
+        // Done closes the dialog through the view model, as an OK button would.
+        private void DoneButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ItemDetailsDialogViewModel)DataContext).Ok();
+        }
+
 
     } // class ItemDetailsDialogView
 } // namespace ContentBrowser

@@ -69,8 +69,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
             {
                 SetProperty(ref _isEditing, value);
 
-                // CanUpdateThumbnail depends on IsEditing, so it is re-announced on every change.
+                // CanUpdateThumbnail and Description depend on IsEditing, so they are re-announced on
+                // every change; a new Item leaves edit mode through here, so Description follows it.
                 NotifyPropertyChanged(() => CanUpdateThumbnail);
+                NotifyPropertyChanged(() => Description);
             }
         }
 

@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
 {
@@ -8,6 +10,42 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
         {
             // Loads the markup defining the Normal and ItemOverviewVisible visual states.
             InitializeComponent();
+        }
+
+        private BrowserPanelViewModel ViewModel
+        {
+            get { return (BrowserPanelViewModel)DataContext; }
+        }
+
+        // A double-click chooses the item and closes the browser.
+        private void ItemsListBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var item = ((ListBox)sender).SelectedItem as ItemViewModel;
+            if (item != null)
+                item.Open();
+        }
+
+        private void OverviewButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel.SelectedItem != null)
+                ViewModel.ShowItemOverview(ViewModel.SelectedItem);
+        }
+
+        // The view shows the selected option; choosing another one reloads the items in its order.
+        private void SortOptions_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var viewModel = (SearchResultsViewModel)DataContext;
+            var option = ((ComboBox)sender).SelectedItem as SortOrderOption;
+            if (option != null && option != viewModel.SelectedSortOption)
+                viewModel.SetSortOption(option);
+        }
+
+        private void FilterOptions_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var viewModel = (SearchResultsViewModel)DataContext;
+            var option = ((ListBox)sender).SelectedItem as FilterOption;
+            if (option != null && option != viewModel.SelectedFilter)
+                viewModel.SetFilterOption(option);
         }
     }
 }
