@@ -49,6 +49,10 @@ namespace Dashboard.Tests
 
                 Assert.Contains("Description", changed);
                 Assert.Equal("Streets and parks", dialog.ItemDetails.Description);
+                // The details look up the item's folder (the user's root, named after its owner) before the portal goes.
+                for (var i = 0; i < 100 && dialog.ItemDetails.FolderName == null; i++)
+                    await Task.Delay(50);
+                Assert.Equal("tester", dialog.ItemDetails.FolderName);
 
                 Assert.True(dialog.DialogResult);
                 Assert.Equal("map1", dialog.SelectedItem.Id);
