@@ -60,6 +60,15 @@ namespace Dashboard.Tests
                 "ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Config.HighlightActionDialogViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Dialogs.ChooseRecipientDialogViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin.AddinWidgetToolbarViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ContentBrowserDialogViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.MyContentViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.RecentViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.GroupsViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.SearchResultsViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.MoreItemsViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemOverviewViewModel",
+                "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemDetailsViewModel",
                 "ESRI.ArcGIS.AppCore.Widgets.ContentBrowser.ItemDetailsDialogViewModel",
             };
 
