@@ -88,6 +88,23 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
 
         public List<FeatureActionViewModel> FeatureActions { get; private set; }
 
+        private ICommand _executeActionCommand;
+
+        // The feature menu (MapResources.xaml) runs its items through its placement target's
+        // ExecuteActionCommand; the web control's data context is this view model.
+        public ICommand ExecuteActionCommand
+        {
+            get
+            {
+                return _executeActionCommand ?? (_executeActionCommand = new DelegateCommand(p =>
+                {
+                    var featureAction = p as FeatureActionViewModel;
+                    if (featureAction != null && CanExecuteAction(featureAction))
+                        ExecuteAction(featureAction);
+                }));
+            }
+        }
+
         public FeatureActionViewModel DefaultFeatureAction { get; private set; }
 
         #endregion
