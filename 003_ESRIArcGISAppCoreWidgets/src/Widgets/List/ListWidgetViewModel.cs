@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
+using ESRI.ArcGIS.AppCore.Widgets.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.List.Config;
 using ESRI.ArcGIS.Client;
@@ -16,6 +18,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
   {
     private IList<ListItemViewModel> _items = new List<ListItemViewModel>();
     private Query _query;
+    private DataSource _dataSource;
 
     public ListWidgetViewModel(ListWidget widget)
     {
@@ -64,6 +67,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
         _query.Cancel();
       var query = _query = new Query { SortField = ListWidget.SortField, SortOrder = ListWidget.SortOrder, ReturnGeometry = true };
       IsInitialized = true;
+      _dataSource = dataSource;
       base.DataSourceUpdated(dataSource);
 
       var result = await dataSource.ExecuteQuery(query);
@@ -99,8 +103,30 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
       return text;
     }
 
+    /// <summary>
+    /// The actions an item's menu offers; the double-clicked item runs the double-click action.
+    /// </summary>
+    public List<FeatureActionViewModel> FeatureActions
+    {
+      get { return Util.FindFeatureActions(ListWidget.FeatureActions); }
+    }
+
+    public void ExecuteDoubleClickAction(ListItemViewModel item)
+    {
+      if (ListWidget.DoubleClickFeatureAction != null)
+        ExecuteAction(FeatureActionViewModel.Create(ListWidget.DoubleClickFeatureAction), item);
+    }
+
+    public void ExecuteAction(FeatureActionViewModel featureAction, ListItemViewModel item)
+    {
+      var features = new[] { item.Feature };
+      if (featureAction != null && _dataSource != null && featureAction.CanExecute(_dataSource, features))
+        featureAction.Execute(_dataSource, features);
+    }
+
     public override void DataSourceRemoved(DataSource dataSource)
     {
+      _dataSource = null;
       ListWidget.DataSourceId = null;
       Items = new List<ListItemViewModel>();
       base.DataSourceRemoved(dataSource);

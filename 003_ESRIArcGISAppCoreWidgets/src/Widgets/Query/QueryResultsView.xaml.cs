@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 
@@ -11,6 +12,41 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
         public QueryResultsView()
         {
             InitializeComponent();
+        }
+
+        private QueryResultsViewModel ViewModel
+        {
+            get { return (QueryResultsViewModel)DataContext; }
+        }
+
+        private void GoBack_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.GoBack();
+        }
+
+        private void ReExecuteQuery_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ReExecuteQuery();
+        }
+
+        private void ZoomToResults_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ZoomToResults();
+        }
+
+        private void Select_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.Select();
+        }
+
+        private void ShowResults_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.ShowResults();
+        }
+
+        private void HideResults_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.HideResults();
         }
     }
 }

@@ -15,5 +15,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Config
         {
             InitializeComponent();
         }
+
+        private void ConfigureClickFeatureAction_Click(object sender, RoutedEventArgs e)
+        {
+            ((ChatDialogViewModel)DataContext).ConfigureClickFeatureAction();
+        }
     }
 }

@@ -26,6 +26,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List.Config {
             list.SelectedItem = null;
             FeatureTitleFieldInjectorToggleButton.IsChecked = false;
         }
+
+        private void ConfigureDoubleClickFeatureAction_Click(object sender, System.Windows.RoutedEventArgs e) {
+            ((ListDialogViewModel)DataContext).ConfigureDoubleClickFeatureAction();
+        }
     }
 }
 
