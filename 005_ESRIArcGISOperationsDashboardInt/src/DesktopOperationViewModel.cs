@@ -17,13 +17,15 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         public DesktopOperationViewModel()
         {
             Layout = new DockingLayout { Root = new WidgetDockingContent() };
+            WidgetContainers.CollectionChanged += (s, e) => NotifyPropertyChanged(() => Layout);
         }
 
         public DesktopOperationViewModel(PortalItemViewModel item, OperationView operationView)
             : base(item, operationView)
         {
             Layout = operationView.Layout ?? new DockingLayout { Root = new WidgetDockingContent() };
-            // The dock site and the floating windows are built again from Layout when it changes.
+            // The dock site and the floating windows are built again from Layout when it changes
+            // (in a new view as in a loaded one).
             WidgetContainers.CollectionChanged += (s, e) => NotifyPropertyChanged(() => Layout);
         }
 

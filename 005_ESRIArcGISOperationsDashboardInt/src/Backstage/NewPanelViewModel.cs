@@ -1,3 +1,4 @@
+using System;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 
 namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
@@ -9,23 +10,24 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
     {
         public void CreateDesktopView()
         {
-            Create(new DesktopOperationViewModel());
+            Create(() => new DesktopOperationViewModel());
         }
 
         public void CreateTabletView()
         {
-            Create(new TabletOperationViewModel());
+            Create(() => new TabletOperationViewModel());
         }
 
         /// <summary>
-        /// The open view is offered for saving first; cancelling keeps it open.
+        /// The open view is offered for saving first; cancelling keeps it open. The new view is
+        /// made only then, since making one makes it the widgets' current view (Instance).
         /// </summary>
-        private static void Create(OperationViewModel operation)
+        private static void Create(Func<OperationViewModel> create)
         {
             var main = MainViewModel.Instance;
             if (!main.SaveCurrentOperationView())
                 return;
-            main.Operation = operation;
+            main.Operation = create();
             main.ShowOperation();
         }
     }
