@@ -32,5 +32,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         {
             ((ContactViewModel)DataContext).StartDirectMessage();
         }
+
+        private void RenameButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ContactViewModel)DataContext).RenameContact();
+        }
+
+        private void RemoveButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((ContactViewModel)DataContext).RemoveContact();
+        }
     }
 }

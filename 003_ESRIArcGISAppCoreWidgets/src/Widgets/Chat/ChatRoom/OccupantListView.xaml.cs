@@ -11,5 +11,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.ChatRoom
             {
                   InitializeComponent();
             }
+
+            private void AddAsContactButton_Click(object sender, System.Windows.RoutedEventArgs e)
+            {
+                  ((OccupantViewModel)((System.Windows.FrameworkElement)sender).DataContext).AddAsContact();
+            }
       }
 }
