@@ -120,7 +120,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
     public void ExecuteAction(FeatureActionViewModel featureAction, ListItemViewModel item)
     {
       var features = new[] { item.Feature };
-      if (featureAction != null && _dataSource != null && featureAction.CanExecute(_dataSource, features))
+      // Actions never run from the configuration dialog's preview.
+      if (!IsPreview && featureAction != null && _dataSource != null && featureAction.CanExecute(_dataSource, features))
         featureAction.Execute(_dataSource, features);
     }
 
