@@ -31,8 +31,15 @@ namespace Dashboard.Tests
             Task.Run(() => Serve());
         }
 
+        private readonly List<string> _requests = new List<string>();
+
         public string Url { get; private set; }
-        public List<string> Requests { get; } = new List<string>();
+
+        // The requests received so far (a copy: the listener keeps adding on its own thread).
+        public List<string> Requests
+        {
+            get { lock (_requests) return new List<string>(_requests); }
+        }
 
         private void Serve()
         {
@@ -45,8 +52,8 @@ namespace Dashboard.Tests
                 string body;
                 using (var reader = new StreamReader(context.Request.InputStream))
                     body = reader.ReadToEnd();
-                lock (Requests)
-                    Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + "\n" + context.Request.Headers["Authorization"] + "\n" + body);
+                lock (_requests)
+                    _requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + "\n" + context.Request.Headers["Authorization"] + "\n" + body);
                 var text = _reply(context.Request, body, context.Response) ?? "";
                 var bytes = Encoding.UTF8.GetBytes(text);
                 context.Response.ContentType = "application/json";

@@ -39,6 +39,8 @@ namespace Dashboard.Tests
             var login = new TaskCompletionSource<bool>();
             client.OnLogin += (s, e) => login.TrySetResult(true);
             client.OnError += (s, e) => login.TrySetResult(false);
+            // With no UI thread to raise them on, the client raises its events in order on its own thread.
+            SynchronizationContext.SetSynchronizationContext(null);
             client.Open();
             Assert.True(login.Task.Wait(5000) && login.Task.Result);
             return client;
