@@ -1,4 +1,3 @@
-using System;
 using System.Runtime.Serialization;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 
@@ -35,14 +34,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
             _json = jsonObject;
             Id = (string)JsonUtil.GetChildValue(jsonObject, "id");
             Caption = (string)JsonUtil.GetChildValue(jsonObject, "caption");
-            var typeName = JsonUtil.GetChildValue(jsonObject, "customType");
-            Type type = typeName == null ? null : Util.FindType(typeName.ToString());
-            if (type == null)
+            _externalWidget = CustomJson.Read(jsonObject, "customWidget", serializer);
+            if (_externalWidget == null)
                 return;
-            _externalWidget = Activator.CreateInstance(type);
-            var o = JsonUtil.GetChild(jsonObject, "customWidget") as JsonObject;
-            if (o != null)
-                serializer.LoadFromJson(_externalWidget, o);
             Adapter = AdapterFactory.Instance.CreateWidget(_externalWidget);
             if (Adapter != null)
                 Adapter.Caption = Caption;
@@ -57,11 +51,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
             jsonObject.AddChild("type", new JsonValue { Type = JsonValueType.String, Value = "customWidget" });
             jsonObject.AddChild("id", new JsonValue { Type = JsonValueType.String, Value = Id });
             jsonObject.AddChild("caption", new JsonValue { Type = JsonValueType.String, Value = Caption });
-            jsonObject.AddChild("customType", new JsonValue { Type = JsonValueType.String, Value = _externalWidget.GetType().AssemblyQualifiedName });
             // The state kept is the add-in's data members; a widget that declares no data contract
             // (a control's own properties are no state to keep) is saved without any.
-            if (_externalWidget.GetType().IsDefined(typeof(DataContractAttribute), true))
-                jsonObject.AddChild("customWidget", serializer.SaveToJson(_externalWidget));
+            CustomJson.Write(jsonObject, "customWidget", _externalWidget, serializer,
+                _externalWidget.GetType().IsDefined(typeof(DataContractAttribute), true));
             return jsonObject;
         }
     }

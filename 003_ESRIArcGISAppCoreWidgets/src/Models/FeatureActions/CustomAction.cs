@@ -41,15 +41,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions
         {
             _json = jsonObject;
             TypeName = JsonUtil.GetChildValue(jsonObject, "customTypeName").ToString();
-            Type type = Util.FindType(JsonUtil.GetChildValue(jsonObject, "customType").ToString());
-            if (type != null)
+            object obj = CustomJson.Read(jsonObject, "customAction", serializer);
+            if (obj != null)
             {
-                object obj = Activator.CreateInstance(type);
-                JsonObject o = (JsonObject)JsonUtil.GetChild(jsonObject, "customAction");
-                if (o != null)
-                {
-                    serializer.LoadFromJson(obj, o);
-                }
                 Adapter = AdapterFactory.Instance.CreateFeatureAction(obj);
             }
         }
@@ -65,9 +59,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions
                 JsonObject jsonObject = new JsonObject();
                 jsonObject.AddChild("type", new JsonValue { Type = JsonValueType.String, Value = "customAction" });
                 jsonObject.AddChild("customTypeName", new JsonValue { Type = JsonValueType.String, Value = TypeName });
-                jsonObject.AddChild("customType", new JsonValue { Type = JsonValueType.String, Value = Adapter.Action.GetType().AssemblyQualifiedName });
-
-                jsonObject.AddChild("customAction", serializer.SaveToJson(Adapter.Action));
+                CustomJson.Write(jsonObject, "customAction", Adapter.Action, serializer);
                 return jsonObject;
             }
         }

@@ -46,15 +46,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
         {
             _json = jsonObject;
             TypeName = JsonUtil.GetChildValue(jsonObject, "customTypeName").ToString();
-            Type type = Util.FindType(JsonUtil.GetChildValue(jsonObject, "customType").ToString());
-            if (type != null)
+            object obj = CustomJson.Read(jsonObject, "customTool", serializer);
+            if (obj != null)
             {
-                object obj = Activator.CreateInstance(type);
-                JsonObject o = (JsonObject)JsonUtil.GetChild(jsonObject, "customTool");
-                if (o != null)
-                {
-                    serializer.LoadFromJson(obj, o);
-                }
                 Adapter = AdapterFactory.Instance.CreateMapTool(obj);
             }
         }
@@ -70,9 +64,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
                 JsonObject jsonObject = new JsonObject();
                 jsonObject.AddChild("type", new JsonValue { Type = JsonValueType.String, Value = "customTool" });
                 jsonObject.AddChild("customTypeName", new JsonValue { Type = JsonValueType.String, Value = TypeName });
-                jsonObject.AddChild("customType", new JsonValue { Type = JsonValueType.String, Value = Adapter.Visual.GetType().AssemblyQualifiedName });
-
-                jsonObject.AddChild("customTool", serializer.SaveToJson(Adapter.Visual));
+                CustomJson.Write(jsonObject, "customTool", Adapter.Visual, serializer);
                 return jsonObject;
             }
         }
