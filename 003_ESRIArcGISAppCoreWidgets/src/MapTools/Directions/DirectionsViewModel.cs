@@ -1,6 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Net;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
@@ -111,8 +111,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.Directions
                 if (MapWidget != null)
                     ShowRoute(result.Routes);
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
+                // A refused solve or an unreachable service: the answer's message is shown.
                 Error = ex.Message;
             }
         }
