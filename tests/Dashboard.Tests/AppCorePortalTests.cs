@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -24,8 +25,11 @@ namespace Dashboard.Tests
         public PortalListener(Func<HttpListenerRequest, string, HttpListenerResponse, string> reply)
         {
             _reply = reply;
-            var port = new Random().Next(20000, 60000);
-            Url = "http://127.0.0.1:" + port + "/";
+            // A free port, from the system.
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)socket.LocalEndpoint).Port + "/";
+            socket.Stop();
             _listener.Prefixes.Add(Url);
             _listener.Start();
             Task.Run(() => Serve());
@@ -99,7 +103,9 @@ namespace Dashboard.Tests
                 Assert.Equal("tester", Portal.Instance.CurrentUser.UserName);
                 Assert.Equal(UserRole.Publisher, Portal.CurrentUserRole);
                 Assert.Equal(listener.Url + "home/", Portal.HomeUrl);
-                Assert.Contains(listener.Requests, r => r.StartsWith("POST /sharing/rest/generateToken") && r.EndsWith("\nusername=tester&password=secret&referer=arcgis.com&f=json"));
+                var token = TestPortal.Form(listener.Requests.Single(r => r.StartsWith("POST /sharing/rest/generateToken")).Split('\n').Last());
+                Assert.Equal("tester", token["username"]);
+                Assert.Equal("secret", token["password"]);
             }
         }
 

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.AppCore.Widgets;
 using ESRI.ArcGIS.AppCore.Infrastructure.Common;
@@ -109,32 +106,21 @@ namespace Dashboard.Tests
         [Fact]
         public async Task WebExtensionManifestIsReadIntoAnAddInInfo()
         {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            var serve = listener.GetContextAsync().ContinueWith(t =>
+            using (var listener = new PortalListener((request, body, response) =>
+                "{\"type\":\"Widget\",\"title\":\"Counter\",\"runtime\":{\"path\":\"index.html\"},\"configuration\":{\"path\":\"config.html\",\"requireDataSource\":true}}"))
             {
-                var body = Encoding.UTF8.GetBytes("{\"type\":\"Widget\",\"title\":\"Counter\",\"runtime\":{\"path\":\"index.html\"},\"configuration\":{\"path\":\"config.html\",\"requireDataSource\":true}}");
-                t.Result.Response.OutputStream.Write(body, 0, body.Length);
-                t.Result.Response.Close();
-            });
-            var manifest = "http://127.0.0.1:" + port + "/ext/manifest.json";
+                var manifest = listener.Url + "ext/manifest.json";
 
-            var found = await CrossPlatformAddInHelper.FindDebugAddinInfo(manifest);
-            await serve;
-            listener.Stop();
+                var found = await CrossPlatformAddInHelper.FindDebugAddinInfo(manifest);
 
-            Assert.True(found);
-            var info = CrossPlatformAddInHelper.GetAddinInfo<WidgetAddinInfo>(manifest);
-            Assert.Equal("Counter", info.Title);
-            Assert.True(info.IsLocalItem);
-            Assert.True(info.ConfigurationInfo.RequireDataSource);
-            Assert.StartsWith("http://127.0.0.1:" + port + "/ext/index.html?locale=", info.RuntimeInfo.Url);
-            Assert.Contains(info, CrossPlatformAddInHelper.FindWidgetAddinInfos());
+                Assert.True(found);
+                var info = CrossPlatformAddInHelper.GetAddinInfo<WidgetAddinInfo>(manifest);
+                Assert.Equal("Counter", info.Title);
+                Assert.True(info.IsLocalItem);
+                Assert.True(info.ConfigurationInfo.RequireDataSource);
+                Assert.StartsWith(listener.Url + "ext/index.html?locale=", info.RuntimeInfo.Url);
+                Assert.Contains(info, CrossPlatformAddInHelper.FindWidgetAddinInfos());
+            }
         }
     }
 }
