@@ -78,7 +78,6 @@ namespace ESRI.ArcGIS.Client.WebMap
         public string ID { get => Id; set => Id = value; }
         public string Title { get; set; }
         public string Url { get; set; }
-        public string LayerUrl { get => Url; set => Url = value; }
         public string ItemId { get; set; }
         public bool IsReference { get; set; }
         public bool ShowLegend { get; set; } = true;
@@ -86,7 +85,6 @@ namespace ESRI.ArcGIS.Client.WebMap
         public double MaximumScale { get; set; }
         public TimeSpan? RefreshInterval { get; set; }
         public PopupInfo PopUpInfo { get; set; }
-        public LayerDefinition LayerDefinition { get; set; }
         public FeatureFilter FeatureFilter { get; set; }
         public List<WebMapSubLayer> SubLayers { get; set; }
 
@@ -107,7 +105,6 @@ namespace ESRI.ArcGIS.Client.WebMap
                 MinimumScale = d.Num("minScale"), MaximumScale = d.Num("maxScale"),
                 RefreshInterval = interval > 0 ? TimeSpan.FromMinutes(interval) : (TimeSpan?)null,
                 PopUpInfo = PopupInfo.Read(d.Obj("popupInfo")),
-                LayerDefinition = LayerDefinition.Read(d.Obj("layerDefinition")),
                 FeatureFilter = filter == null ? null : new FeatureFilter { FilterBlocks = filter.List("filterBlocks").ToList() },
                 SubLayers = d.ContainsKey("layers") ? d.List("layers").Select(s => new WebMapSubLayer
                 {
@@ -135,7 +132,7 @@ namespace ESRI.ArcGIS.Client.WebMap
             return d == null ? null : new LayerDefinition
             {
                 DefinitionExpression = d.Str("definitionExpression"),
-                DrawingInfo = renderer == null ? null : new DrawingInfo { Renderer = new SimpleRenderer(renderer.Obj("symbol")) },
+                DrawingInfo = renderer == null ? null : new DrawingInfo { Renderer = new SimpleRenderer() },
             };
         }
     }
@@ -147,8 +144,6 @@ namespace ESRI.ArcGIS.Client.WebMap
 
     public class SimpleRenderer : IRenderer
     {
-        public SimpleRenderer(IDictionary<string, object> symbolJson) { Symbol = symbolJson == null ? null : Symbols.Symbol.FromJson(Geometry.Geometry.Json.Serialize(symbolJson)); }
-        public Symbols.Symbol Symbol { get; }
     }
 
     public class FeatureFilter
@@ -226,16 +221,13 @@ namespace ESRI.ArcGIS.Client.WebMap
 
     public class ItemInfo
     {
-        public ArcGISPortalItem Item { get; set; }
     }
 
     public class GetMapCompletedEventArgs : EventArgs
     {
         public Map Map { get; set; }
         public ItemInfo ItemInfo { get; set; }
-        public WebMap WebMap { get; set; }
         public Exception Error { get; set; }
-        public object UserState { get; set; }
     }
 
     public class Document
@@ -244,22 +236,19 @@ namespace ESRI.ArcGIS.Client.WebMap
         public string BingToken { get; set; }
         public event EventHandler<GetMapCompletedEventArgs> GetMapCompleted;
 
-        // Reads the item and its web map data under ServerBaseUrl (the portal's content url) and builds the map's layers from it.
+        // Reads the item's web map data under ServerBaseUrl (the portal's content url) and builds the map's layers from it.
         public async void GetMapAsync(string itemId, object userToken)
         {
-            var args = new GetMapCompletedEventArgs { UserState = userToken };
+            var args = new GetMapCompletedEventArgs();
             try
             {
-                var portal = new ArcGISPortal { Url = ServerBaseUrl };
-                var item = ArcGISPortalItem.Read(portal, await Rest.Json(ServerBaseUrl.TrimEnd('/') + "/items/" + itemId, null, false, null, CancellationToken.None));
                 var dataUrl = ServerBaseUrl.TrimEnd('/') + "/items/" + itemId + "/data";
                 var data = System.Text.Encoding.UTF8.GetString(Rest.Data(await Rest.Bytes(dataUrl, null, false, null, CancellationToken.None), dataUrl));
-                args.WebMap = WebMap.FromJson(data) ?? throw new InvalidOperationException("The data of item " + itemId + " is not a web map.");
-                args.ItemInfo = new ItemInfo { Item = item };
+                var webMap = WebMap.FromJson(data) ?? throw new InvalidOperationException("The data of item " + itemId + " is not a web map.");
                 var map = new Map();
-                foreach (var layer in args.WebMap.BaseMap.Layers)
+                foreach (var layer in webMap.BaseMap.Layers)
                     map.Layers.Add(CreateLayer(layer, true));
-                foreach (var layer in args.WebMap.OperationalLayers)
+                foreach (var layer in webMap.OperationalLayers)
                     map.Layers.Add(CreateLayer(layer, false));
                 args.Map = map;
             }

@@ -47,17 +47,17 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
 
             public Exception Error { get; set; }
         }
-        public static async Task<WebmapResult> GetWebmap(string id, object userToken = null)
+        public static async Task<WebmapResult> GetWebmap(string id)
         {
             ArcGISPortalItem item = await Portal.GetItem(id);
             if (item == null)
             {
                 return new WebmapResult() { Error = new Exception("Failed to load webmap item.")};
             }
-            WebmapResult webmap = await GetWebmap(item, userToken);
+            WebmapResult webmap = await GetWebmap(item);
             return webmap;
         }
-       public static async Task<WebmapResult> GetWebmap(ArcGISPortalItem item, object userToken = null)
+       public static async Task<WebmapResult> GetWebmap(ArcGISPortalItem item)
         {
             ESRI.ArcGIS.AppCore.ContentBrowser.PortalItemViewModel viewModel = new AppCore.ContentBrowser.PortalItemViewModel(item);
             await viewModel.GetData();
@@ -82,7 +82,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
             document.BingToken = Portal.Instance.ArcGISPortalInfo.BingKey;
             // The Map is built separately by Document from the item id; the parsed webMap is
             // returned alongside it.
-            var args = await GetMapAsync(document, item.Id, userToken);
+            var args = await GetMapAsync(document, item.Id);
             // A missing Map is a failure even if no Error was set; when a Map exists, any Error is
             // still passed on as a warning.
             if (args.Map == null)
@@ -91,7 +91,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
             return new WebmapResult() { Webmap = webMap, Map = args.Map, Error = args.Error, ItemInfo = args.ItemInfo };
         }
 
-        // True while CreateWebmap builds a map, so another build waits for that one.
+        // True while CreateWebmap builds a map; a map widget's dialog starts no other build meanwhile.
         public static bool IsWebMapBeingMutated { get; private set; }
 
         // What the widget changes in the map built from its web map.
@@ -102,15 +102,14 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
         }
 
         /// <summary>
-        /// Builds the map of the web map with that id as the settings say. The uid goes with this
-        /// build's map request, which tells it from other builds of the same web map.
+        /// Builds the map of the web map with that id as the settings say.
         /// </summary>
         public static async Task<WebmapResult> CreateWebmap(string id, MapSettings settings, string uid)
         {
             IsWebMapBeingMutated = true;
             try
             {
-                WebmapResult result = await GetWebmap(id, uid);
+                WebmapResult result = await GetWebmap(id);
                 if (result.Map != null && settings.TurnOffBasemap)
                 {
                     foreach (Layer layer in result.Map.Layers.Where(Document.GetIsBaseMap).ToList())
@@ -151,13 +150,13 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
             return tcs.Task;
         }
 
-        private static Task<GetMapCompletedEventArgs> GetMapAsync(Document document, string itemId, object userToken)
+        private static Task<GetMapCompletedEventArgs> GetMapAsync(Document document, string itemId)
         {
             var tcs = new TaskCompletionSource<GetMapCompletedEventArgs>();
             // The handler is attached before GetMapAsync starts so a completion raised during the
             // call is not missed. TrySetResult keeps a second completion from throwing.
             document.GetMapCompleted += (sender, e) => tcs.TrySetResult(e);
-            document.GetMapAsync(itemId, userToken);
+            document.GetMapAsync(itemId, null);
             return tcs.Task;
         }
 
