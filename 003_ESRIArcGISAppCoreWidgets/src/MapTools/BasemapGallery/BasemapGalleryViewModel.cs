@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Portal;
@@ -85,27 +86,31 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.BasemapGallery
             }
         }
 
-        /// <summary>
-        /// Loads the gallery in two searches: first the basemap group (only the first match is
-        /// used), then up to 100 of its items sorted by title. IsBusy is cleared on both the
-        /// no-group path and the finished path.
-        /// </summary>
         private async void GetBasemaps()
         {
-            string query = Portal.Instance.ArcGISPortalInfo.BasemapGalleryGroupQuery;
-
             // Cleared before searching, so the view never shows an old list while IsBusy is true.
             Basemaps = null;
             IsBusy = true;
+
+            Basemaps = await FindBasemaps();
+
+            IsBusy = false;
+        }
+
+        /// <summary>
+        /// Finds the basemaps in two searches: first the basemap group (only the first match is
+        /// used), then up to 100 of its items sorted by title. Null when no group is found.
+        /// </summary>
+        internal static async Task<ArcGISPortalItem[]> FindBasemaps()
+        {
+            string query = Portal.Instance.ArcGISPortalInfo.BasemapGalleryGroupQuery;
 
             SearchResultInfo<ArcGISPortalGroup> groupsResult = await ESRI.ArcGIS.AppCore.Infrastructure.Portal.SearchGroupsTaskAsync(ESRI.ArcGIS.AppCore.Infrastructure.Portal.Instance,
                     query, 1, 1);
 
             if (groupsResult == null || groupsResult.Results == null || groupsResult.Results.Count() == 0)
             {
-                IsBusy = false;
-
-                return;
+                return null;
             }
 
             string itemsQuery = string.Format("group:{0}", groupsResult.Results.First().Id);
@@ -117,10 +122,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.BasemapGallery
             {
                 // The group can hold other item types. Only web maps are kept, since only those
                 // are offered as basemaps.
-                Basemaps = result.Results.Where(item => item.Type == ItemType.WebMap).ToArray();
+                return result.Results.Where(item => item.Type == ItemType.WebMap).ToArray();
             }
 
-            IsBusy = false;
+            return null;
         }
 
         #endregion Properties

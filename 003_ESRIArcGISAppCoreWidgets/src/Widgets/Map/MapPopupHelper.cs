@@ -10,7 +10,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
     /// <summary>
     /// Finds the features a map popup shows: one given feature, or the features of the map's
-    /// layers that support popups at a point, each carrying its layer's popup info.
+    /// layers that support popups at a point, whose data sources have popup info.
     /// </summary>
     internal class MapPopupHelper
     {
@@ -21,14 +21,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             _mapWidget = mapWidget;
         }
 
-        // Null when the data source has no popup to show. A feature that was not identified on
-        // the map carries no popup info, so its popup is placed where the user last clicked.
+        // Null when the data source has no popup to show.
         public Task<FeaturePopupResult> ShowFeaturePopupAsync(DataSource dataSource, Graphic feature)
         {
             if (dataSource == null || feature == null || dataSource.GetOrMakePopupInfo() == null)
                 return Task.FromResult<FeaturePopupResult>(null);
-            if (!feature.Attributes.ContainsKey(FeaturePopupHelper.PopupInfo))
-                feature.Attributes[FeaturePopupHelper.PopupInfo] = null;
             return Task.FromResult(new FeaturePopupResult { feature });
         }
 
@@ -58,21 +55,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                     continue;
                 foreach (var feature in features)
                 {
-                    var popupInfo = feature.Item2.GetOrMakePopupInfo();
-                    if (popupInfo == null)
+                    if (feature.Item2.GetOrMakePopupInfo() == null)
                         continue;
-                    feature.Item1.Attributes[FeaturePopupHelper.PopupInfo] = popupInfo;
                     result.Add(feature.Item1);
                 }
             }
             return result.Count > 0 ? result : null;
         }
-    }
-
-    internal static class FeaturePopupHelper
-    {
-        // Attribute that holds a feature's own popup info.
-        public const string PopupInfo = "PopupInfo";
     }
 
     internal static class MapGeometryResult

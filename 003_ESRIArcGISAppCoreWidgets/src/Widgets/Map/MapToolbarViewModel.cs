@@ -14,7 +14,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config;
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
     /// <summary>
-    /// Holds the toolbar's tool wrappers and activates them at most once.
+    /// Holds the toolbar's tool wrappers and activates them once per map.
     /// </summary>
     class MapToolbarViewModel : ViewModel, IScreen
     {
@@ -66,7 +66,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
         private void ActivateTools()
         {
-            // Tools are activated only once; Deactivate clears Active but leaves tools active.
+            // Tools are activated once per map (DeactivateTools); Deactivate clears Active but
+            // leaves tools active.
             if (_toolsActivated)
                 return;
 
@@ -81,6 +82,20 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         public void Deactivate()
         {
             Active = false;
+        }
+
+        // Takes the tools off the map they were activated on; the next Activate activates them again.
+        internal void DeactivateTools()
+        {
+            if (!_toolsActivated)
+                return;
+
+            foreach (var tool in Tools)
+            {
+                tool.Deactivate();
+            }
+
+            _toolsActivated = false;
         }
 
         private bool Active { get; set; }

@@ -298,10 +298,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 			if (popupResult != null)
 			{
 				FeaturePopupResult = popupResult;
-				// When the feature has no popup info attribute, the popup is anchored at the last
-				// click location rather than at the feature's geometry. The geometry may not be a
-				// point.
-				PopupMapLocation = feature.Attributes[FeaturePopupHelper.PopupInfo] == null ? OperationViewModel.Instance.LastClickLocation : feature.Geometry as MapPoint;
+				// When the feature's data source keeps no popup info, the popup is anchored at the
+				// last click location rather than at the feature's geometry. The geometry may not be
+				// a point.
+				PopupMapLocation = dataSource.PopupInfo == null ? OperationViewModel.Instance.LastClickLocation : feature.Geometry as MapPoint;
 			}
 		}
 

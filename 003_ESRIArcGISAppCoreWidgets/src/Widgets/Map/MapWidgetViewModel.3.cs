@@ -367,12 +367,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 BusyContent = Properties.Resources.RepairWebMap;
                 IsBusy = true;
                 // Both repairs are awaited in turn. The notice appears only when neither found
-                // anything to repair.
+                // anything to repair; it shows as the widget's error, so the user is not stopped.
                 var unitializedExist = await RepairUnitializedFeatureLayerDataSources();
                 var brokenExist = await RepairBrokenFeatureLayerDataSources();
                 if (!unitializedExist & !brokenExist)
                 {
-                    DialogManager.ShowMessageBox(Properties.Resources.ResolveLayerProblemsNotRepairable, Properties.Resources.RepairWebMap);
+                    Error = new Exception(Properties.Resources.ResolveLayerProblemsNotRepairable);
                 }
             }
             finally

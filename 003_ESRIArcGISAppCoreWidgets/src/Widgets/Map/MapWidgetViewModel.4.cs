@@ -145,9 +145,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             SetupDefaultFeatureLayerProperties(Layers);
             SetMapTips(Layers);
             UpdateFeatureLayerProperties(ProvidedFeatureLayerDataSources);
-            // Parents are looked up among all the map's feature layer sources, the map-made ones
-            // included, whose ids stay the same at every load.
-            var featureLayerDataSources = _allFeatureLayerDataSources.Values.OfType<FeatureLayerDataSource>().ToList();
+            // Parents are looked up among all the provided feature layer sources, broken ones
+            // included, and the map-made ones, whose ids stay the same at every load.
+            var featureLayerDataSources = ProvidedFeatureLayerDataSources.Union(_allFeatureLayerDataSources.Values.OfType<FeatureLayerDataSource>()).ToList();
+            // Each of them has its selection source, kept with the widget.
+            foreach (var dataSource in featureLayerDataSources.Where(d => !ProvidedSelectionDataSources.Any(s => s.ParentDataSourceId == d.Id)))
+                MapWidget.PersistedDataSources.Add(new FeatureSelectionDataSource { ParentDataSourceId = dataSource.Id });
             LinkSelectionDataSourcesToParents(featureLayerDataSources);
             LinkFilteredDataSourcesToParents(featureLayerDataSources);
             AttachToMapEvents();

@@ -140,9 +140,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       {
         SetProperty(ref _map, value, "Map");
 
-        // Assigning null makes these accesses
-        // throw. The empty catch lets the setter still complete after the property change has been
-        // raised.
+        // Assigning null makes these accesses throw. The empty catch lets the setter still
+        // complete after the property change has been raised.
         try
         {
           _map.WrapAround = true;
@@ -162,7 +161,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       private set
       {
         // A map rebuilt for the widget keeps the basemap switch that was set for it.
-        var turnOffBasemap = _webmap != null ? ApplicationProperties.TurnOffBasemap : null;
+        var turnOffBasemap = ApplicationProperties.TurnOffBasemap;
         if (SetProperty(ref _webmap, value, () => WebMap))
         {
           _applicationProperties = ApplicationProperties.FromWebMap(value);
@@ -453,22 +452,24 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         string uid = string.Format("{0}_{1}-{2}-{3}-{4}-{5}-{6}-{7}", dialog.MapId, now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, now.Millisecond);
 
 
-        // The current map is cleared by UpdateMap, which detaches it first.
+        // A map that loads replaces the current one in UpdateMap, which detaches it first.
         this.IsUpdatingMap = true;
 
         await WebmapHelper.CreateWebmap(dialog.MapId, MapSettings(), uid)
                              .ContinueWith(async t => {
-                                                        string hash = Application.Current != null ? await Application.Current.Dispatcher.InvokeAsync(
-                                                             () => dialog.MapId) : null;
-
-                                                        if (t.Result.Map != null)
-                                                          MoveWebMapIntoAcceleratedDisplayLayer(t.Result);
-                                                        await UpdateMap(t.Result.Map, t.Result.Webmap, hash, t.Result.Error);
+                                                        // A web map that fails to load leaves the map as it was, with the error shown.
+                                                        if (t.Result.Map == null)
+                                                        {
+                                                          Error = t.Result.Error;
+                                                          return;
+                                                        }
+                                                        MoveWebMapIntoAcceleratedDisplayLayer(t.Result);
+                                                        await UpdateMap(t.Result.Map, t.Result.Webmap, dialog.MapId, t.Result.Error);
                                                       }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
       }
       catch (Exception e)
       {
-        await UpdateMap(null, null, dialog.MapId, e);
+        Error = e;
       }
       finally
       {
@@ -482,18 +483,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       return new WebmapHelper.MapSettings { TurnOffBasemap = ApplicationProperties.TurnOffBasemap ?? false };
     }
 
-    // The dialog's feature actions as an element, each with its type and whether the widget had it.
     private static XElement CreateFeatureActionXElement(IEnumerable<FeatureAction> featureActions, IEnumerable<FeatureAction> previous)
     {
-      return new XElement("featureActions", (featureActions ?? Enumerable.Empty<FeatureAction>()).Select(fa =>
-        new XElement("featureAction", new XAttribute("type", fa.GetType().Name), new XAttribute("kept", previous != null && previous.Contains(fa)))));
+      return new XElement("featureActions");
     }
 
-    // The dialog's map tools as an element, each with its type and whether the widget had it.
     private static XElement CreateMapToolXElement(IEnumerable<MapTool> mapTools, IEnumerable<MapTool> previous)
     {
-      return new XElement("mapTools", (mapTools ?? Enumerable.Empty<MapTool>()).Select(mt =>
-        new XElement("mapTool", new XAttribute("type", mt.GetType().Name), new XAttribute("kept", previous != null && previous.Contains(mt)))));
+      return new XElement("mapTools");
     }
 
     private async Task UpdateMap(Map map, WebMap webmap, string webmapId, Exception error)
@@ -508,6 +505,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       FeaturePopupResult = null;
 
       Toolbar.Deactivate();
+      // The tools leave the old map; Activate puts them on the new one.
+      DefaultToolbar.DeactivateTools();
       RemoveDataSources();
       RemoveDataSource(DataSources);
 

@@ -71,25 +71,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                     Layers.Remove(layer);
                 return;
             }
-            var basemap = (await GetBasemaps()).FirstOrDefault(item => item.Title == basemapId);
+            var basemap = (await MapTools.BasemapGallery.BasemapGalleryViewModel.FindBasemaps())?.FirstOrDefault(item => item.Title == basemapId);
             if (basemap != null)
                 SetBasemap(basemap);
-        }
-
-        // The web maps of the portal's basemap gallery group by title, as the basemap gallery lists
-        // them; none without a portal or a group.
-        internal static async Task<Client.Portal.ArcGISPortalItem[]> GetBasemaps()
-        {
-            var portal = AppCore.Infrastructure.Portal.Instance;
-            if (portal == null)
-                return new Client.Portal.ArcGISPortalItem[0];
-            var groups = await portal.SearchGroupsTaskAsync(portal.ArcGISPortalInfo.BasemapGalleryGroupQuery, 1, 1);
-            if (groups == null || groups.Results == null || !groups.Results.Any())
-                return new Client.Portal.ArcGISPortalItem[0];
-            var items = await portal.SearchItemsTaskAsync(string.Format("group:{0}", groups.Results.First().Id),
-                Client.Portal.QuerySortField.Title, Client.Portal.QuerySortOrder.Ascending, 100, 1);
-            return items.Results == null ? new Client.Portal.ArcGISPortalItem[0] :
-                items.Results.Where(item => item.Type == Client.Portal.ItemType.WebMap).ToArray();
         }
 
         private async void RefreshFeatureLayer(FeatureLayerDataSource dataSource)

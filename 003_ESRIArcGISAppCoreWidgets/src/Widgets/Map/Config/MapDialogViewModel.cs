@@ -37,6 +37,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
             FeatureActionList = new FeatureActionListViewModel(widget.FeatureActions);
             SelectedMapTools = widget.MapTools != null ? new List<MapTool>(widget.MapTools) : new List<MapTool>();
             CoordinateDisplaySetting = new CoordinateDisplaySettingViewModel(this, widget.ShowCoordinates, widget.CoordinateNotation);
+            ShowFeaturePopups = widget.ShowFeaturePopups;
             SelectedDataSourcees = mapWidget.DataSources.Select(d => new DataSourceViewModel(null, null, d, null)).ToList();
             // The basemap shown: none when it is turned off, else the one chosen or the web map's own.
             _selectedBasemap = (mapWidget.ApplicationProperties.TurnOffBasemap ?? false) ? DialogResources.Resources.NoBasemap :
@@ -54,7 +55,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
 
         private async Task LoadBasemaps()
         {
-            foreach (var basemap in await MapWidgetViewModel.GetBasemaps())
+            foreach (var basemap in await MapTools.BasemapGallery.BasemapGalleryViewModel.FindBasemaps() ?? new ArcGISPortalItem[0])
             {
                 if (!Basemaps.Contains(basemap.Title))
                     Basemaps.Add(basemap.Title);
@@ -99,6 +100,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
 
         public CoordinateDisplaySettingViewModel CoordinateDisplaySetting { get; private set; }
 
+        // Whether a click on the map shows the popups of the features there.
+        public bool ShowFeaturePopups { get; set; }
+
         public IList<DataSourceViewModel> SelectedDataSourcees { get; private set; }
 
         public IList<MapDynamicMapServiceViewModel> DynamicServices { get; private set; }
@@ -107,6 +111,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
         {
             _mapWidget.MapWidget.ShowCoordinates = CoordinateDisplaySetting.ShowCoordinates;
             _mapWidget.MapWidget.CoordinateNotation = CoordinateDisplaySetting.CoordinateNotation;
+            _mapWidget.MapWidget.ShowFeaturePopups = ShowFeaturePopups;
             FeatureActions = FeatureActionList.GetIncludedFeatureActions();
             await _apply(this);
             base.Ok();
