@@ -163,6 +163,30 @@ namespace Dashboard.Tests
         }
 
         [Fact]
+        public void LeftRoomIsToldAndNoLongerFollowed()
+        {
+            using (var server = new ChatServer())
+            {
+                var client = server.SignIn();
+                var room = new Room(client, new Jid("ops@conference.localhost"), "Ops", "ann", null);
+                room.Enter();
+                server.Next();
+
+                room.Leave();
+                var leave = server.Next();
+                Assert.Equal("unavailable", (string)leave.Attribute("type"));
+                Assert.Equal("ops@conference.localhost/ann", (string)leave.Attribute("to"));
+
+                // The client raises its events in order, so the room would have had the message first.
+                var received = new TaskCompletionSource<bool>();
+                client.OnMessage += (s, e) => received.TrySetResult(true);
+                server.Send("<message type='groupchat' from='ops@conference.localhost/bob'><body>north gate</body></message>");
+                Assert.True(received.Task.Wait(5000));
+                Assert.Empty(room.Messages);
+            }
+        }
+
+        [Fact]
         public void InvitationGoesThroughTheRoomToEachInvitee()
         {
             using (var server = new ChatServer())

@@ -66,5 +66,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         {
             Messaging.ConfigureRoom();
         }
+
+        private void LeaveButton_Click(object sender, RoutedEventArgs e)
+        {
+            Messaging.LeaveRoom();
+        }
     }
 }

@@ -615,6 +615,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
             Room.InviteUserToRoom(invitees.ToArray(), inviteDialog.Message);
         }
 
+        public void LeaveRoom()
+        {
+            MainViewModel.UserSession.LeaveChatRoom(Room);
+        }
+
         private void InitializeGraphicsLayer()
         {
             if (MapWidget == null || MapWidget.Map == null)

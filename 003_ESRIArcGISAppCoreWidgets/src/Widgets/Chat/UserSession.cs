@@ -35,6 +35,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         private static readonly XNamespace XHtmlNs = "http://www.w3.org/1999/xhtml";
 
         private readonly AvatarManager _avatarManager = new AvatarManager();
+        private readonly HashSet<string> _subscriptionRequests = new HashSet<string>();
 
         public UserSession()
         {
@@ -93,6 +94,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
             if (signedIn)
             {
                 XmppClient.OnMessage += XmppClient_OnMessage;
+                XmppClient.OnPresence += XmppClient_OnPresence;
                 LoadRoster();
                 XmppClient.Send(new Presence());
                 LoadFavoriteRooms();
@@ -105,6 +107,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
             foreach (Room room in Rooms)
                 room.Leave();
             XmppClient.OnMessage -= XmppClient_OnMessage;
+            XmppClient.OnPresence -= XmppClient_OnPresence;
             XmppClient.Close();
             _avatarManager.Save();
         }
@@ -134,12 +137,28 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         }
 
         /// <summary>
+        /// A roster contact's ask to see our presence is approved; anyone else's waits until it is
+        /// added as a contact.
+        /// </summary>
+        private void XmppClient_OnPresence(object sender, PresenceEventArgs e)
+        {
+            if (e.Presence.Type != PresenceType.subscribe)
+                return;
+            if (Contacts.Any(c => c.RosterItem.Jid.Bare == e.Presence.From.Bare))
+                XmppClient.Send(new Presence { To = e.Presence.From, Type = PresenceType.subscribed });
+            else
+                _subscriptionRequests.Add(e.Presence.From.Bare);
+        }
+
+        /// <summary>
         /// Adds the JID to the roster under the nickname and asks to see its presence.
         /// </summary>
         public void AddContact(Jid jid, string nickname)
         {
             new RosterManager(XmppClient).Update(jid, nickname);
             XmppClient.Send(new Presence { To = jid, Type = PresenceType.subscribe });
+            if (_subscriptionRequests.Remove(jid.Bare))
+                XmppClient.Send(new Presence { To = jid, Type = PresenceType.subscribed });
             Contacts.Add(new Contact(XmppClient, new RosterItem { Jid = jid, Name = nickname }, _avatarManager));
         }
 
@@ -248,13 +267,23 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
         #region Rooms
 
         /// <summary>
-        /// The room is added to Rooms before its presence is sent, so its tab exists at once.
+        /// The room's presence is sent before it is added to Rooms, whose new tab asks for the
+        /// owner's form: a room this entry makes exists only once the server has the presence.
         /// </summary>
         public void EnterChatRoom(string roomName, string roomNickname, string nickname, string password)
         {
             var room = new Room(XmppClient, new Jid(roomName + "@" + ConferenceServer), roomNickname, nickname, password);
-            Rooms.Add(room);
             room.Enter();
+            Rooms.Add(room);
+        }
+
+        /// <summary>
+        /// Leaving takes the room out of Rooms, which closes its tab.
+        /// </summary>
+        public void LeaveChatRoom(Room room)
+        {
+            room.Leave();
+            Rooms.Remove(room);
         }
 
         /// <summary>
