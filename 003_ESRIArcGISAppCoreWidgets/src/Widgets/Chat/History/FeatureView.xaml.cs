@@ -16,5 +16,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
 		{
 			InitializeComponent();
 		}
+
+		private void ClickButton_Click(object sender, RoutedEventArgs e)
+		{
+			((FeatureViewModel)DataContext).ClickFeatureAction();
+		}
 	}
 }

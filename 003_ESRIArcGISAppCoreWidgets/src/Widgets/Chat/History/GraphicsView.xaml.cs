@@ -10,11 +10,16 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
     partial class GraphicsView : UserControl
     {
         /// <summary>
-        /// The code-behind only loads the XAML, which declares no content of its own.
+        /// The shared graphics' text, and a button that shows or hides them on the map.
         /// </summary>
         public GraphicsView()
         {
             InitializeComponent();
+        }
+
+        private void ShowButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((GraphicsViewModel)DataContext).ToggleShow();
         }
     }
 }
