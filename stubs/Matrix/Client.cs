@@ -77,7 +77,7 @@ namespace Matrix.Xmpp.Client
         {
             if (!_loggedIn)
             {
-                Fail(new SocketException((int)SocketError.NotConnected));
+                Fail();
                 return;
             }
             if (stanza is IQ && stanza.Attribute("id") == null)
@@ -86,9 +86,9 @@ namespace Matrix.Xmpp.Client
             {
                 Write(stanza.ToString(SaveOptions.DisableFormatting));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Fail(ex);
+                Fail();
             }
         }
 
@@ -119,11 +119,11 @@ namespace Matrix.Xmpp.Client
                 if (!_closing)
                     throw new IOException("The server closed the XMPP stream.");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 _loggedIn = false;
                 if (!_closing)
-                    Fail(ex);
+                    Fail();
             }
         }
 
@@ -339,7 +339,7 @@ namespace Matrix.Xmpp.Client
                 action();
         }
 
-        private void Fail(Exception exception) => Raise(() => OnError?.Invoke(this, new ExceptionEventArgs(exception)));
+        private void Fail() => Raise(() => OnError?.Invoke(this, new ExceptionEventArgs()));
     }
 
     public class IqFilter

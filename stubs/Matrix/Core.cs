@@ -6,12 +6,14 @@ using System.Xml.Linq;
 
 namespace Matrix
 {
+    // The user and server parts are case-folded, as addresses are compared (RFC 7622); the
+    // resource keeps its case.
     public class Jid
     {
         public Jid(string jid)
         {
             int slash = jid.IndexOf('/');
-            string bare = slash < 0 ? jid : jid.Substring(0, slash);
+            string bare = (slash < 0 ? jid : jid.Substring(0, slash)).ToLowerInvariant();
             if (slash >= 0)
                 Resource = jid.Substring(slash + 1);
             int at = bare.IndexOf('@');
@@ -33,8 +35,6 @@ namespace Matrix
 
     public class ExceptionEventArgs : EventArgs
     {
-        public ExceptionEventArgs(Exception exception) { Exception = exception; }
-        public Exception Exception { get; }
     }
 }
 
