@@ -75,12 +75,24 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
         }
 
         /// <summary>
+        /// The query of a web map tool or feature action, on the data source its message names.
+        /// </summary>
+        [AccessData]
+        public Task<Dictionary<string, object>> ExecuteQuery(string dataSourceId, IDictionary<string, object> query)
+        {
+            var dataSource = OperationViewModel.Instance.FindDataSource(dataSourceId);
+            if (dataSource == null)
+                throw new InvalidOperationException("Datasource not found");
+            return ExecuteQuery(dataSource, query, CancellationToken.None);
+        }
+
+        /// <summary>
         /// Runs a query an add-in sent as json: "where", "outFields", "returnGeometry", "geometry"
         /// (the spatial filter), and either "objectIds" or "outStatistics". As with the SDK's data
         /// source, a statistic query computes one statistic (the first "statisticType") over each
         /// "onStatisticField".
         /// </summary>
-        public async Task<Dictionary<string, object>> ExecuteQuery(DataSource dataSource, IDictionary<string, object> query, CancellationToken cancellationToken)
+        internal async Task<Dictionary<string, object>> ExecuteQuery(DataSource dataSource, IDictionary<string, object> query, CancellationToken cancellationToken)
         {
             var request = query != null
                 ? new Dictionary<string, object>(query, StringComparer.InvariantCultureIgnoreCase)
