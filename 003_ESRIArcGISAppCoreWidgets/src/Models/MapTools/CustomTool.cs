@@ -6,7 +6,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
 {
     /// <summary>
     /// A map tool of an add-in, held through its adapter. It is saved and rebuilt the way a
-    /// CustomAction is: its type name, its type, and the tool object's own json.
+    /// CustomWidget is: its type name, its type, and the tool object's data members.
     /// </summary>
     [DataContract(Name = "customTool")]
     internal class CustomTool : MapTool, IJsonSerializable
@@ -64,7 +64,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models.MapTools
                 JsonObject jsonObject = new JsonObject();
                 jsonObject.AddChild("type", new JsonValue { Type = JsonValueType.String, Value = "customTool" });
                 jsonObject.AddChild("customTypeName", new JsonValue { Type = JsonValueType.String, Value = TypeName });
-                CustomJson.Write(jsonObject, "customTool", Adapter.Visual, serializer);
+                // The tool is a control: a tool that declares no data contract is saved without state.
+                CustomJson.Write(jsonObject, "customTool", Adapter.Visual, serializer,
+                    Adapter.Visual.GetType().IsDefined(typeof(DataContractAttribute), true));
                 return jsonObject;
             }
         }
