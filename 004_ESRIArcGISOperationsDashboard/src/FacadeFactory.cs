@@ -14,6 +14,8 @@ namespace ESRI.ArcGIS.OperationsDashboard
     {
         private readonly ConditionalWeakTable<AppCore.Widgets.DataSource, DataSource> _dataSources =
             new ConditionalWeakTable<AppCore.Widgets.DataSource, DataSource>();
+        private readonly ConditionalWeakTable<WidgetViewModel, IWidget> _widgets =
+            new ConditionalWeakTable<WidgetViewModel, IWidget>();
 
         public static readonly FacadeFactory Instance = new FacadeFactory();
 
@@ -26,13 +28,14 @@ namespace ESRI.ArcGIS.OperationsDashboard
         }
 
         /// <summary>
-        /// The add-in widget a custom widget hosts; null for the host's own widgets.
+        /// The add-in widget a custom widget hosts; for any other widget, one facade per widget,
+        /// so the same widget always gives the same object.
         /// </summary>
         public IWidget FindWidget(WidgetViewModel widget)
         {
             var custom = widget as CustomWidgetViewModel;
             var adapter = custom == null ? null : custom.CustomWidget.Adapter as WidgetAdapter;
-            return adapter == null ? null : adapter.Widget;
+            return adapter == null ? _widgets.GetValue(widget, w => new HostWidget(w)) : adapter.Widget;
         }
 
         /// <summary>

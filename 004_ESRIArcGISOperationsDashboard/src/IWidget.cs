@@ -4,7 +4,8 @@ using System.Windows;
 namespace ESRI.ArcGIS.OperationsDashboard
 {
     /// <summary>
-    /// A widget of an add-in. The object that implements it is also the element the view shows.
+    /// A widget of an add-in, whose object is also the element the view shows; the host's own
+    /// widgets are given to add-ins as it too.
     /// </summary>
     public interface IWidget
     {
