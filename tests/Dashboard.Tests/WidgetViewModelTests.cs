@@ -1,11 +1,6 @@
-using System.Threading.Tasks;
-using ESRI.ArcGIS.AppCore.Widgets;
-using ESRI.ArcGIS.AppCore.Widgets.Dialogs;
-using ESRI.ArcGIS.Client;
-using ESRI.ArcGIS.Client.FeatureService;
+using ESRI.ArcGIS.AppCore.Widgets.Models;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Custom;
 using Xunit;
-using ModelQuery = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
-using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
 
 namespace Dashboard.Tests
 {
@@ -13,40 +8,15 @@ namespace Dashboard.Tests
     // widgets (configured with a Window) can't be loaded under Mono, which has no PresentationCore or PresentationFramework.
     public class WidgetViewModelTests
     {
-        private class Source : DataSource
-        {
-            public Source(FeatureLayer layer)
-            {
-                Id = "source";
-                FeatureLayer = layer;
-            }
-
-            public override Task<QueryResult> ExecuteQuery(Query query = null)
-            {
-                return Task.FromResult(new QueryResult());
-            }
-
-            public override Task<QueryResult> ExecuteQueryStatistic(Statistic statistic, Query query)
-            {
-                return Task.FromResult(new QueryResult());
-            }
-        }
-
         [Fact]
-        public void DataSourceFilterKeepsTheCurrentExtentChoice()
+        public void CustomWidgetWhoseAddInIsMissingConsumesNoDataSource()
         {
-            var info = new FeatureLayerInfo();
-            info.Fields.Add(new Field { Name = "POP", Type = Field.FieldType.Integer });
-            var source = new Source(new FeatureLayer { LayerInfo = info });
-            var filter = new ModelQuery { WhereClause = "POP > 10", UseCurrentExtent = true };
+            // A saved custom widget whose add-in type is missing is read into a widget with no adapter (Mono
+            // can't run the read itself: it starts the add-in composition, which loads WPF).
+            var widget = new CustomWidgetViewModel(new CustomWidget { Id = "w1" });
 
-            // As the data sources dialog edits a filter, and as a query widget edits a query.
-            var dialog = new QueryDefinitionDialogViewModel(source, filter) { ShowName = false, AllowParameters = false, AllowSpatialFilter = true };
-            var query = new QueryDefinitionDialogViewModel(source, filter);
-
-            Assert.True(dialog.CreateQuery().UseCurrentExtent);
-            Assert.Equal("POP > 10", dialog.CreateQuery().WhereClause);
-            Assert.False(query.CreateQuery().UseCurrentExtent);
+            // As the operation view asks each widget when a data source is updated.
+            Assert.False(widget.ConsumesDataSource("source"));
         }
     }
 }

@@ -283,7 +283,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             var dataSource = SelectedDataSource.DataSource as FeatureServiceDataSource;
             // Passing a null query starts a new definition. The name field is hidden and
             // parameters are not allowed for this filter.
-            var dialog = new QueryDefinitionDialogViewModel(SelectedDataSource.DataSource, null){ShowName = false, AllowParameters = false, AllowSpatialFilter = true};
+            var dialog = new QueryDefinitionDialogViewModel(SelectedDataSource.DataSource, null){ShowName = false, AllowParameters = false};
             bool? dialogResult = DialogManager.ShowDialog(dialog, this);
             if (!dialogResult.GetValueOrDefault() || !dialogResult.HasValue)
                 return;
@@ -304,7 +304,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
         public void EditFilter()
         {
             var dataSource = SelectedDataSource.DataSource as FeatureServiceDataSource;
-            var dialog = new QueryDefinitionDialogViewModel(SelectedDataSource.DataSource, dataSource.Filter){ShowName = false, AllowParameters = false, AllowSpatialFilter = true};
+            var dialog = new QueryDefinitionDialogViewModel(SelectedDataSource.DataSource, dataSource.Filter){ShowName = false, AllowParameters = false};
             bool? dialogResult = DialogManager.ShowDialog(dialog, this);
             if (!dialogResult.GetValueOrDefault() || !dialogResult.HasValue)
                 return;

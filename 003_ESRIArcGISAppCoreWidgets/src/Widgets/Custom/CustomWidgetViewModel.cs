@@ -65,7 +65,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Custom
       }
     }
 
-    public override string[] DataSourceIds { get { return CustomWidget.Adapter.DataSourceIds; } }
+    // Without an adapter (its add-in is missing) the widget consumes no data source.
+    public override string[] DataSourceIds { get { return CustomWidget.Adapter == null ? base.DataSourceIds : CustomWidget.Adapter.DataSourceIds; } }
 
     public override void DataSourceUpdated(DataSource dataSource)
     {
