@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
@@ -19,30 +18,12 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal {
         /// </summary>
         public DesktopOperationView() {
             InitializeComponent();
-            DataContextChanged += (s, e) => {
-                var operation = DataContext as OperationViewModel;
-                if (operation != null)
-                    operation.SetPrintElement(LayoutRoot);
-            };
             // The floating widgets open in windows owned by the main window while the view is
             // shown, and close with it.
-            Loaded += (s, e) => {
-                _operation = DataContext as DesktopOperationViewModel;
-                if (_operation != null)
-                    _operation.PropertyChanged += Operation_PropertyChanged;
+            OperationViewModel.Follow<DesktopOperationViewModel>(this, LayoutRoot, e => e.PropertyNameIs(() => _operation.Layout), operation => {
+                _operation = operation;
                 ShowFloatingWidgets();
-            };
-            Unloaded += (s, e) => {
-                if (_operation != null)
-                    _operation.PropertyChanged -= Operation_PropertyChanged;
-                _operation = null;
-                ShowFloatingWidgets();
-            };
-        }
-
-        private void Operation_PropertyChanged(object sender, PropertyChangedEventArgs e) {
-            if (e.PropertyNameIs(() => _operation.Layout))
-                ShowFloatingWidgets();
+            });
         }
 
         /// <summary>
@@ -78,8 +59,18 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal {
                     window.Top = position[1];
                 }
                 var entry = info;
-                window.LocationChanged += (s, e) => entry.Position = string.Format(CultureInfo.InvariantCulture, "{0},{1}", window.Left, window.Top);
-                window.SizeChanged += (s, e) => entry.Size = string.Format(CultureInfo.InvariantCulture, "{0},{1}", e.NewSize.Width, e.NewSize.Height);
+                var operation = _operation;
+                // Once the window has shown, a move or resize also leaves the view modified.
+                window.LocationChanged += (s, e) => {
+                    entry.Position = string.Format(CultureInfo.InvariantCulture, "{0},{1}", window.Left, window.Top);
+                    if (window.IsLoaded)
+                        operation.Modified = true;
+                };
+                window.SizeChanged += (s, e) => {
+                    entry.Size = string.Format(CultureInfo.InvariantCulture, "{0},{1}", e.NewSize.Width, e.NewSize.Height);
+                    if (window.IsLoaded)
+                        operation.Modified = true;
+                };
                 window.Closed += (s, e) => {
                     if (_windows.ContainsKey(entry) && _windows[entry] == window)
                         _windows.Remove(entry);

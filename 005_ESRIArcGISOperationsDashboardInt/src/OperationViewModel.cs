@@ -876,6 +876,41 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             _printElement = element;
         }
 
+        /// <summary>
+        /// Joins a view of the operation to the view model it shows: the view model prints the
+        /// given element, and while the view is loaded, show runs with the view model on load and
+        /// on each change that changes picks, and with null once the view is unloaded.
+        /// </summary>
+        internal static void Follow<T>(FrameworkElement view, FrameworkElement printElement, Func<PropertyChangedEventArgs, bool> changes, Action<T> show) where T : OperationViewModel
+        {
+            T operation = null;
+            PropertyChangedEventHandler changed = (s, e) =>
+            {
+                if (changes(e))
+                    show(operation);
+            };
+            view.DataContextChanged += (s, e) =>
+            {
+                var shown = view.DataContext as OperationViewModel;
+                if (shown != null)
+                    shown.SetPrintElement(printElement);
+            };
+            view.Loaded += (s, e) =>
+            {
+                operation = view.DataContext as T;
+                if (operation != null)
+                    operation.PropertyChanged += changed;
+                show(operation);
+            };
+            view.Unloaded += (s, e) =>
+            {
+                if (operation != null)
+                    operation.PropertyChanged -= changed;
+                operation = null;
+                show(null);
+            };
+        }
+
         public BitmapSource CaptureScreen(int width, int height)
         {
             // Return an empty bitmap if no print element.

@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.OperationsDashboard.Internal.Controls;
 
@@ -12,27 +11,10 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal {
 
         public TabletOperationView() {
             InitializeComponent();
-            DataContextChanged += (s, e) => {
-                var operation = DataContext as OperationViewModel;
-                if (operation != null)
-                    operation.SetPrintElement(LayoutRoot);
-            };
-            Loaded += (s, e) => {
-                _operation = DataContext as TabletOperationViewModel;
-                if (_operation != null)
-                    _operation.PropertyChanged += Operation_PropertyChanged;
+            OperationViewModel.Follow<TabletOperationViewModel>(this, LayoutRoot, e => e.PropertyNameIs(() => _operation.MapWidgetContainer), operation => {
+                _operation = operation;
                 ShowMap();
-            };
-            Unloaded += (s, e) => {
-                if (_operation != null)
-                    _operation.PropertyChanged -= Operation_PropertyChanged;
-                _operation = null;
-            };
-        }
-
-        private void Operation_PropertyChanged(object sender, PropertyChangedEventArgs e) {
-            if (e.PropertyNameIs(() => _operation.MapWidgetContainer))
-                ShowMap();
+            });
         }
 
         private void ShowMap() {

@@ -54,10 +54,14 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
                         ResizeDirection = horizontal ? GridResizeDirection.Columns : GridResizeDirection.Rows,
                         ResizeBehavior = GridResizeBehavior.PreviousAndNext
                     };
-                    // The new shares are written back to the layout, so a save keeps them.
-                    splitter.DragCompleted += (s, e) => content.Sizes = horizontal
-                        ? ColumnDefinitions.Where((d, index) => index % 2 == 0).Select(d => d.ActualWidth).ToArray()
-                        : RowDefinitions.Where((d, index) => index % 2 == 0).Select(d => d.ActualHeight).ToArray();
+                    // The new shares are written back to the layout and the view is modified, so a save keeps them.
+                    splitter.DragCompleted += (s, e) =>
+                    {
+                        content.Sizes = horizontal
+                            ? ColumnDefinitions.Where((d, index) => index % 2 == 0).Select(d => d.ActualWidth).ToArray()
+                            : RowDefinitions.Where((d, index) => index % 2 == 0).Select(d => d.ActualHeight).ToArray();
+                        operation.Modified = true;
+                    };
                     Place(splitter, horizontal, new GridLength(1, GridUnitType.Auto));
                 }
                 var size = content.Sizes != null && i < content.Sizes.Length && content.Sizes[i] > 0 ? content.Sizes[i] : 1;
