@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using ESRI.ArcGIS.OperationsDashboard.Internal;
 
 namespace ESRI.ArcGIS.AppCore.Widgets
@@ -14,6 +15,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets
         public WidgetContainerView()
         {
             InitializeComponent();
+        }
+
+        // A click anywhere in the frame tells that the user has seen the alert.
+        private void Frame_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            ((WidgetContainerViewModel)DataContext).IsAlertIndicatorVisible = false;
         }
 
         private void ConfigureButton_Click(object sender, RoutedEventArgs e)
