@@ -67,11 +67,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
     public abstract class Series : Control
     {
-        public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(object), typeof(Series));
-
         private Chart _seriesHost;
-
-        public object Title { get => GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
 
         public Chart SeriesHost
         {
@@ -90,10 +86,13 @@ namespace System.Windows.Controls.DataVisualization.Charting
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(DataPointSeries),
             new PropertyMetadata((d, e) => ((DataPointSeries)d).Refresh()));
+        public static readonly DependencyProperty DataPointStyleProperty = DependencyProperty.Register("DataPointStyle", typeof(Style), typeof(DataPointSeries),
+            new PropertyMetadata((d, e) => ((DataPointSeries)d).Refresh()));
 
         private readonly List<DataPoint> _dataPoints = new List<DataPoint>();
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public Style DataPointStyle { get => (Style)GetValue(DataPointStyleProperty); set => SetValue(DataPointStyleProperty, value); }
         public Binding IndependentValueBinding { get; set; }
         public Binding DependentValueBinding { get; set; }
         public string IndependentValuePath { get => IndependentValueBinding?.Path.Path; set => IndependentValueBinding = new Binding(value); }
@@ -105,14 +104,14 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
         protected override void OnSeriesHostChanged() => Refresh();
 
-        // One data point per item, its values read through the value bindings; points are
-        // updated once the series is in a chart.
+        // One data point per item in the data point style, its values read through the value
+        // bindings; points are updated once the series is in a chart.
         private void Refresh()
         {
             _dataPoints.Clear();
             foreach (object item in ItemsSource ?? new object[0])
             {
-                var dataPoint = new DataPoint { DataContext = item };
+                var dataPoint = new DataPoint { DataContext = item, Style = DataPointStyle };
                 Bind(dataPoint, DataPoint.IndependentValueProperty, IndependentValueBinding, item);
                 Bind(dataPoint, DataPoint.DependentValueProperty, DependentValueBinding, item);
                 _dataPoints.Add(dataPoint);
@@ -130,13 +129,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
     public class ColumnSeries : DataPointSeries
     {
-        public static readonly DependencyProperty IndependentAxisProperty = DependencyProperty.Register("IndependentAxis", typeof(Axis), typeof(ColumnSeries));
-        public static readonly DependencyProperty DependentRangeAxisProperty = DependencyProperty.Register("DependentRangeAxis", typeof(Axis), typeof(ColumnSeries));
-
-        public Axis IndependentAxis { get => (Axis)GetValue(IndependentAxisProperty); set => SetValue(IndependentAxisProperty, value); }
-        public Axis DependentRangeAxis { get => (Axis)GetValue(DependentRangeAxisProperty); set => SetValue(DependentRangeAxisProperty, value); }
-
-        public Axis ActualIndependentAxis => IndependentAxis ?? SeriesHost?.Axes.FirstOrDefault(a => a.Orientation == AxisOrientation.X);
+        public Axis ActualIndependentAxis => SeriesHost?.Axes.FirstOrDefault(a => a.Orientation == AxisOrientation.X);
 
         // Each distinct independent value gets an equal slot of the series' laid-out width; a
         // series that has not been laid out has no ranges.
@@ -170,10 +163,8 @@ namespace System.Windows.Controls.DataVisualization.Charting
     public abstract class Axis : Control
     {
         public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register("Orientation", typeof(AxisOrientation), typeof(Axis));
-        public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(object), typeof(Axis));
 
         public AxisOrientation Orientation { get => (AxisOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
-        public object Title { get => GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
 
         internal Chart Host { get; set; }
     }
@@ -182,19 +173,14 @@ namespace System.Windows.Controls.DataVisualization.Charting
     {
         public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(double?), typeof(LinearAxis));
         public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double?), typeof(LinearAxis));
-        public static readonly DependencyProperty IntervalProperty = DependencyProperty.Register("Interval", typeof(double?), typeof(LinearAxis));
 
         public double? Minimum { get => (double?)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
         public double? Maximum { get => (double?)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
-        public double? Interval { get => (double?)GetValue(IntervalProperty); set => SetValue(IntervalProperty, value); }
 
-        // An explicit Interval wins; otherwise a 1, 2 or 5 times a power of ten step that gives
-        // about one tick per 50 units of the axis length over the range of the chart's values.
+        // A 1, 2 or 5 times a power of ten step that gives about one tick per 50 units of the
+        // axis length over the range of the chart's values.
         protected virtual double CalculateActualInterval(Size availableSize)
         {
-            if (Interval.HasValue)
-                return Interval.Value;
-
             var values = (Host?.Series.OfType<DataPointSeries>() ?? Enumerable.Empty<DataPointSeries>())
                 .SelectMany(s => s.DataPoints).Select(p => p.DependentValue as IConvertible)
                 .Where(v => v != null && v.GetTypeCode() >= TypeCode.SByte && v.GetTypeCode() <= TypeCode.Decimal).Select(v => v.ToDouble(null)).ToList();

@@ -27,12 +27,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         public PieChartWidget()
         {
             Type = WidgetType.PieChartWidget;
-            // The defaults a new bar chart gets: with no cutoff or colours nothing is drawn.
+            // The defaults a new pie chart gets: with no cutoff nothing is drawn.
             Caption = StringResources.NewPieChart;
-            DisplayType = ChartDisplayType.Features;
             Cutoff = 20;
-            Colors = new[] { Color.FromArgb(255, 79, 129, 189) };
-            Statistic = Statistic.Sum;
         }
 
         [DataMember(Name = "dataSourceId")]

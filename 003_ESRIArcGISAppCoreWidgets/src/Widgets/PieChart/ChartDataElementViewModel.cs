@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows.Media;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
@@ -37,6 +38,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart
     public double Value
     {
       get { return _element.Value; }
+    }
+
+    /// <summary>
+    /// The colour the chart's colour ramp gave the slice.
+    /// </summary>
+    public Brush Brush
+    {
+      get { return new SolidColorBrush(_element.Color); }
     }
 
     /// <summary>

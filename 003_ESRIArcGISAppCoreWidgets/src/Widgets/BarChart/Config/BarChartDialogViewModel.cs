@@ -13,7 +13,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.BarChart.Config
 {
   /// <summary>
   /// Bar chart settings on a clone of the widget, shown in a preview: the data source, the display
-  /// type, its value field (or checked fields for Attributes), statistic, label field and cutoff.
+  /// type, its value field (or checked fields for Attributes), statistic, label field, cutoff and
+  /// the feature actions.
   /// </summary>
   internal class BarChartDialogViewModel : SingleDataSourceDialogViewModel
   {
@@ -44,6 +45,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.BarChart.Config
     public ObservableCollection<FieldViewModel> UniqueValueFields { get; private set; }
     public ObservableCollection<FieldViewModel> LabelFields { get; private set; }
     public IntegerValidation Cutoff { get; private set; }
+    public FeatureActionListViewModel FeatureActionList { get; private set; }
+    public FeatureActionComboViewModel FeatureActionCombo { get; private set; }
 
     public ChartDisplayType DisplayType
     {
@@ -122,6 +125,17 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.BarChart.Config
         UpdateFields();
     }
 
+    private void FeatureActionsUpdated(object sender, EventArgs e)
+    {
+      PreviewBarChartWidget.FeatureActions = FeatureActionList.GetIncludedFeatureActions();
+    }
+
+    private void FeatureActionCombo_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+      if (e.PropertyNameIs(() => FeatureActionCombo.SelectedFeatureAction))
+        PreviewBarChartWidget.ClickFeatureAction = FeatureActionCombo.SelectedFeatureAction.FeatureAction;
+    }
+
     private void Cutoff_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
       if (!e.PropertyNameIs(() => Cutoff.Value))
@@ -132,7 +146,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.BarChart.Config
     }
 
     /// <summary>
-    /// Runs before IsInitialized, so the setters only take the values the preview already holds.
+    /// Runs before IsInitialized, so the setters only take the values; the chosen fields are then
+    /// written to the preview.
     /// </summary>
     protected override void OnInitializing()
     {
@@ -140,6 +155,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.BarChart.Config
       Statistic = PreviewBarChartWidget.Statistic;
       Cutoff = new IntegerValidation(PreviewBarChartWidget.Cutoff, this);
       Cutoff.PropertyChanged += Cutoff_PropertyChanged;
+      FeatureActionList = new FeatureActionListViewModel(PreviewBarChartWidget.FeatureActions);
+      FeatureActionList.FeatureActionsUpdated += FeatureActionsUpdated;
+      FeatureActionCombo = new FeatureActionComboViewModel(PreviewBarChartWidget.ClickFeatureAction);
+      FeatureActionCombo.PropertyChanged += FeatureActionCombo_PropertyChanged;
       var saved = PreviewBarChartWidget.Fields ?? new string[0];
       if (DisplayType == ChartDisplayType.Attributes)
         foreach (var field in Fields.Where(f => saved.Contains(f.Name)))
@@ -150,6 +169,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.BarChart.Config
         ValueField = valueFields.FirstOrDefault(f => saved.Length > 0 && f.Name == saved[0]) ?? valueFields.FirstOrDefault();
       }
       LabelField = LabelFields.FirstOrDefault(f => f.Name == PreviewBarChartWidget.LabelField) ?? LabelFields.FirstOrDefault();
+      UpdateFields();
     }
 
     protected override void OnDataSourceUpdated(DataSource previousDataSource)

@@ -62,7 +62,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart.Config
         if (!SetProperty(ref _valueField, value))
           return;
 
-        // Before initialization the preview already holds this value, so it is only stored.
+        // Before initialization it is only stored; OnInitializing writes the fields to the preview.
         if (!IsInitialized)
           return;
         PreviewPieChartWidget.Fields = GetSelectedFields();
@@ -377,8 +377,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart.Config
     }
 
     /// <summary>
-    /// Runs while IsInitialized is false, so these setters only store values the preview widget
-    /// already holds.
+    /// Runs while IsInitialized is false, so these setters only store the values; the chosen
+    /// fields are then written to the preview widget.
     /// </summary>
     protected override void OnInitializing()
     {
@@ -425,6 +425,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart.Config
             ValueField = UniqueValueFields[0];
           break;
       }
+      PreviewPieChartWidget.Fields = GetSelectedFields();
       if (DataSource.SupportsDisplayName && !String.IsNullOrEmpty(PreviewPieChartWidget.DisplayField))
       {
         var displayField = NameFields.FirstOrDefault(f => f.Name == PreviewPieChartWidget.DisplayField);
