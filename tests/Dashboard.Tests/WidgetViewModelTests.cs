@@ -1,3 +1,8 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using ESRI.ArcGIS.AppCore.Widgets;
+using ESRI.ArcGIS.AppCore.Widgets.Dialogs;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Custom;
 using Xunit;
@@ -17,6 +22,22 @@ namespace Dashboard.Tests
 
             // As the operation view asks each widget when a data source is updated.
             Assert.False(widget.ConsumesDataSource("source"));
+        }
+
+        // The add widget dialog's entry for a built-in widget, in a view with no data source and no map.
+        private static WidgetItemViewModel Item(Type widget)
+        {
+            var container = new CompositionContainer(new TypeCatalog(widget));
+            return new WidgetItemViewModel(container.GetExports<object, IWidgetMetadata>("ESRI.ArcGIS.OperationsDashboard.Widget").Single(), false, false);
+        }
+
+        [Fact]
+        public void WidgetsThatNeedNoDataSourceAreAddedToAViewWithoutOneAndProvidersComeFirst()
+        {
+            Assert.True(Item(typeof(DescriptionWidget)).CanAdd);
+            Assert.False(Item(typeof(ListWidget)).CanAdd);
+            Assert.Equal(WidgetItemViewModel.WidgetItemPriority.High, Item(typeof(MapWidget)).SortPriority);
+            Assert.Equal(WidgetItemViewModel.WidgetItemPriority.Low, Item(typeof(QueryWidget)).SortPriority);
         }
     }
 }

@@ -5,7 +5,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 namespace ESRI.ArcGIS.AppCore.Widgets.Models
 {
     [DataContract(Name = "listWidget")]
-    [ExportWidget(DisplayName = "List", Description = "ListWidgetDescription", ImagePath = "list.png")]
+    [ExportWidget(DisplayName = "List", Description = "ListWidgetDescription", ImagePath = "list.png", DataSourceRequired = true)]
     internal class ListWidget : Widget
     {
         private string _dataSourceId;

@@ -6,7 +6,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 namespace ESRI.ArcGIS.AppCore.Widgets.Models
 {
     [DataContract(Name = "mapWidget")]
-    [ExportWidget(DisplayName = "Map", Description = "MapWidgetDescription", ImagePath = "Map16.png", DataSourceRequired = false)]
+    [ExportWidget(DisplayName = "Map", Description = "MapWidgetDescription", ImagePath = "Map16.png", DataSourceProvider = true)]
     internal class MapWidget : Widget
     {
         private string _mapId;

@@ -7,7 +7,7 @@ using ESRI.ArcGIS.AppCore.Widgets.Resources.Localization;
 namespace ESRI.ArcGIS.AppCore.Widgets.Models
 {
     [DataContract(Name = "pieChartWidget")]
-    [ExportWidget(DisplayName = "PieChart", Description = "PieChartWidgetDescription", ImagePath = "piechart.png")]
+    [ExportWidget(DisplayName = "PieChart", Description = "PieChartWidgetDescription", ImagePath = "piechart.png", DataSourceRequired = true)]
     internal class PieChartWidget : Widget
     {
         private string _dataSourceId;

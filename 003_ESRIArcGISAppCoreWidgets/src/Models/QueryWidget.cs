@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace ESRI.ArcGIS.AppCore.Widgets.Models
 {
     [DataContract(Name = "queryWidget")]
-    [ExportWidget(DisplayName = "Query", Description = "QueryWidgetDescription", ImagePath = "Query.png")]
+    [ExportWidget(DisplayName = "Query", Description = "QueryWidgetDescription", ImagePath = "Query.png", DataSourceRequired = true, DataSourceProvider = true)]
     internal class QueryWidget : Widget
     {
         private string _dataSourceId;
