@@ -1,11 +1,11 @@
-using System.Threading.Tasks;
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
 using ESRI.ArcGIS.AppCore.Widgets;
 using ESRI.ArcGIS.AppCore.Widgets.Dialogs;
-using ESRI.ArcGIS.Client;
-using ESRI.ArcGIS.Client.FeatureService;
+using ESRI.ArcGIS.AppCore.Widgets.Models;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Custom;
 using Xunit;
-using ModelQuery = ESRI.ArcGIS.AppCore.Widgets.Models.Query;
-using Query = ESRI.ArcGIS.AppCore.Widgets.Query;
 
 namespace Dashboard.Tests
 {
@@ -13,40 +13,31 @@ namespace Dashboard.Tests
     // widgets (configured with a Window) can't be loaded under Mono, which has no PresentationCore or PresentationFramework.
     public class WidgetViewModelTests
     {
-        private class Source : DataSource
+        [Fact]
+        public void CustomWidgetWhoseAddInIsMissingConsumesNoDataSource()
         {
-            public Source(FeatureLayer layer)
-            {
-                Id = "source";
-                FeatureLayer = layer;
-            }
+            // A saved custom widget whose add-in type is missing is read into a widget with no adapter (Mono
+            // can't run the read itself: it starts the add-in composition, which loads WPF).
+            var widget = new CustomWidgetViewModel(new CustomWidget { Id = "w1" });
 
-            public override Task<QueryResult> ExecuteQuery(Query query = null)
-            {
-                return Task.FromResult(new QueryResult());
-            }
+            // As the operation view asks each widget when a data source is updated.
+            Assert.False(widget.ConsumesDataSource("source"));
+        }
 
-            public override Task<QueryResult> ExecuteQueryStatistic(Statistic statistic, Query query)
-            {
-                return Task.FromResult(new QueryResult());
-            }
+        // The add widget dialog's entry for a built-in widget, in a view with no data source and no map.
+        private static WidgetItemViewModel Item(Type widget)
+        {
+            var container = new CompositionContainer(new TypeCatalog(widget));
+            return new WidgetItemViewModel(container.GetExports<object, IWidgetMetadata>("ESRI.ArcGIS.OperationsDashboard.Widget").Single(), false, false);
         }
 
         [Fact]
-        public void DataSourceFilterKeepsTheCurrentExtentChoice()
+        public void WidgetsThatNeedNoDataSourceAreAddedToAViewWithoutOneAndProvidersComeFirst()
         {
-            var info = new FeatureLayerInfo();
-            info.Fields.Add(new Field { Name = "POP", Type = Field.FieldType.Integer });
-            var source = new Source(new FeatureLayer { LayerInfo = info });
-            var filter = new ModelQuery { WhereClause = "POP > 10", UseCurrentExtent = true };
-
-            // As the data sources dialog edits a filter, and as a query widget edits a query.
-            var dialog = new QueryDefinitionDialogViewModel(source, filter) { ShowName = false, AllowParameters = false, AllowSpatialFilter = true };
-            var query = new QueryDefinitionDialogViewModel(source, filter);
-
-            Assert.True(dialog.CreateQuery().UseCurrentExtent);
-            Assert.Equal("POP > 10", dialog.CreateQuery().WhereClause);
-            Assert.False(query.CreateQuery().UseCurrentExtent);
+            Assert.True(Item(typeof(DescriptionWidget)).CanAdd);
+            Assert.False(Item(typeof(ListWidget)).CanAdd);
+            Assert.Equal(WidgetItemViewModel.WidgetItemPriority.High, Item(typeof(MapWidget)).SortPriority);
+            Assert.Equal(WidgetItemViewModel.WidgetItemPriority.Low, Item(typeof(QueryWidget)).SortPriority);
         }
     }
 }
