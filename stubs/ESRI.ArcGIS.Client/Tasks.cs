@@ -1,5 +1,5 @@
-// Stand-in for the mapping runtime's server tasks: query, locator and geometry service requests sent to the task's url, their
-// answers read; an error answer is an error.
+// Stand-in for the mapping runtime's server tasks: query, locator and geometry service (simplify, intersect, project) requests
+// sent to the task's url, their answers read; an error answer is an error.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -344,13 +344,14 @@ namespace ESRI.ArcGIS.Client.Tasks
             { "geometryType", TypeOf(graphics.Select(g => g.Geometry).FirstOrDefault()) }, { "geometries", graphics.Select(g => g.Geometry.ToDictionary(false)).ToArray() }
         });
 
-        async Task<SimplifyResult> Run(string operation, IList<Graphic> graphics, Dictionary<string, string> parameters)
+        // The geometries in their spatial reference (sr, or inSR when projected to outSr), the answer's geometries in outSr or theirs.
+        async Task<SimplifyResult> Run(string operation, IList<Graphic> graphics, Dictionary<string, string> parameters, SpatialReference outSr = null)
         {
             var sr = graphics.Select(g => g.Geometry?.SpatialReference).FirstOrDefault(s => s != null);
             parameters["geometries"] = Geometries(graphics);
-            parameters["sr"] = Sr(sr);
+            parameters[outSr == null ? "sr" : "inSR"] = Sr(sr);
             var answer = await Send(operation, parameters, true, CancellationToken.None).ConfigureAwait(false);
-            return new SimplifyResult { Results = answer.List("geometries").Select(g => ReadGraphic(new Dictionary<string, object> { { "geometry", g } }, sr)).ToList() };
+            return new SimplifyResult { Results = answer.List("geometries").Select(g => ReadGraphic(new Dictionary<string, object> { { "geometry", g } }, outSr ?? sr)).ToList() };
         }
 
         public Task<SimplifyResult> SimplifyTaskAsync(IEnumerable<Graphic> graphics) => Run("simplify", graphics.ToList(), new Dictionary<string, string>());
@@ -360,5 +361,8 @@ namespace ESRI.ArcGIS.Client.Tasks
             {
                 { "geometry", Json(new Dictionary<string, object> { { "geometryType", TypeOf(geometry) }, { "geometry", geometry.ToDictionary(false) } }) }
             });
+
+        public Task<SimplifyResult> ProjectTaskAsync(IEnumerable<Graphic> graphics, SpatialReference outSpatialReference) =>
+            Run("project", graphics.ToList(), new Dictionary<string, string> { { "outSR", Sr(outSpatialReference) } }, outSpatialReference);
     }
 }

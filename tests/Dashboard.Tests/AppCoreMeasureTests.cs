@@ -1,5 +1,7 @@
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using ESRI.ArcGIS.AppCore.Infrastructure;
 using ESRI.ArcGIS.AppCore.Mapping.MapTools.Measure;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client.Toolkit;
@@ -7,6 +9,7 @@ using Xunit;
 
 namespace Dashboard.Tests
 {
+    [Collection("Portal")]
     public class AppCoreMeasureTests
     {
         private static PointCollection Points(params double[] xy)
@@ -23,16 +26,30 @@ namespace Dashboard.Tests
         }
 
         [Fact]
-        public async Task Area_IsMeasuredInAnEqualAreaProjection()
+        public async Task Area_OnAMapInFeet_IsMeasuredInTheEqualAreaProjectionOfThePortalsGeometryService()
         {
-            // One degree square on the equator: 110.57 km by 111.32 km on the ellipsoid.
-            var square = new Polygon { SpatialReference = new SpatialReference(4326) };
-            square.Rings.Add(Points(0, 0, 0, 1, 1, 1, 1, 0, 0, 0));
-            var calculate = typeof(MeasureViewModel).GetMethod("CalculateAreaSquareMeters", BindingFlags.NonPublic | BindingFlags.Static);
+            // The portal's geometry service answers with a rectangle of 1000 m by 2000 m in the equal-area projection.
+            PortalListener listener = null;
+            using (listener = new PortalListener((request, body, response) =>
+                request.Url.AbsolutePath == "/sharing/rest/portals/self" ? "{\"id\":\"org1\",\"helperServices\":{\"geometry\":{\"url\":\"" + listener.Url + "geometry\"}}}"
+                : request.Url.AbsolutePath == "/geometry/project" ? "{\"geometries\":[{\"rings\":[[[0,0],[0,2000],[1000,2000],[1000,0],[0,0]]]}]}"
+                : TestPortal.Answer(request, body, listener.Url)))
+            {
+                TestPortal.Use(listener);
+                Portal.HomeUrl = listener.Url;
+                await Portal.SignInAnonymously();
+                var square = new Polygon { SpatialReference = new SpatialReference(2272) };
+                square.Rings.Add(Points(2690000, 230000, 2690000, 236562, 2693281, 236562, 2693281, 230000, 2690000, 230000));
+                var calculate = typeof(MeasureViewModel).GetMethod("CalculateAreaSquareMeters", BindingFlags.NonPublic | BindingFlags.Static);
 
-            var area = await (Task<double>)calculate.Invoke(null, new object[] { square });
+                var area = await (Task<double>)calculate.Invoke(null, new object[] { square });
 
-            Assert.InRange(area, 12.30e9, 12.32e9);
+                Assert.Equal(2e6, area);
+                var project = TestPortal.Form(listener.Requests.Single(r => r.StartsWith("POST /geometry/project")).Split('\n')[2]);
+                Assert.Equal("2272", project["inSR"]);
+                Assert.Equal("54034", project["outSR"]);
+                Assert.Contains("[2693281,236562]", project["geometries"]);
+            }
         }
 
         [Fact]

@@ -6,31 +6,35 @@ using ESRI.ArcGIS.Client.Geometry;
 
 namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
 {
-    // Projects and measures geometries here, between geographic (WGS 84), Web Mercator and the
-    // world cylindrical equal-area projection (whose plane area is the true area).
+    // Projects through the portal's geometry service; measures here (plane area, length along the ellipsoid).
     internal static class GeometryService
     {
         private const double A = 6378137;
         private const double F = 1 / 298.257223563;
-        private static readonly double E2 = F * (2 - F);
-        private static readonly double E = Math.Sqrt(E2);
 
         // The overlap of two geometries comes from the portal's geometry service.
-        public static async Task<Geometry> Intersect(Geometry geometry, Geometry other)
+        public static Task<Geometry> Intersect(Geometry geometry, Geometry other)
         {
-            var service = new ESRI.ArcGIS.Client.Tasks.GeometryService(Portal.GeometryServiceUrl);
-            var result = await service.IntersectTaskAsync(new[] { new ESRI.ArcGIS.Client.Graphic { Geometry = geometry } }, other);
-            return result.Results.Select(graphic => graphic.Geometry).FirstOrDefault();
+            return Run(geometry, (service, graphics) => service.IntersectTaskAsync(graphics, other));
         }
 
+        // So does a geometry in another spatial reference.
         public static Task<Geometry> Project(Geometry geometry, SpatialReference spatialReference)
         {
-            return Task.FromResult(ProjectGeometry(geometry, spatialReference));
+            return Run(geometry, (service, graphics) => service.ProjectTaskAsync(graphics, spatialReference));
         }
 
         public static Task<Geometry> ProjectEnvelope(Envelope envelope, SpatialReference spatialReference)
         {
-            return Task.FromResult(ProjectGeometry(envelope, spatialReference));
+            return Project(envelope, spatialReference);
+        }
+
+        private static async Task<Geometry> Run(Geometry geometry,
+            Func<ESRI.ArcGIS.Client.Tasks.GeometryService, ESRI.ArcGIS.Client.Graphic[], Task<ESRI.ArcGIS.Client.Tasks.SimplifyResult>> operation)
+        {
+            var service = new ESRI.ArcGIS.Client.Tasks.GeometryService(Portal.GeometryServiceUrl);
+            var result = await operation(service, new[] { new ESRI.ArcGIS.Client.Graphic { Geometry = geometry } });
+            return result.Results.Select(graphic => graphic.Geometry).FirstOrDefault();
         }
 
         // Plane area of a polygon, holes taken off; square metres in an equal-area projection.
@@ -46,82 +50,9 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
             return Task.FromResult(Math.Abs(area / 2));
         }
 
-        private static Geometry ProjectGeometry(Geometry geometry, SpatialReference spatialReference)
-        {
-            var from = geometry.SpatialReference == null ? WKIDs.Geographic : geometry.SpatialReference.WKID;
-            Func<MapPoint, MapPoint> project = p =>
-            {
-                var geographic = ToGeographic(p.X, p.Y, from);
-                var xy = FromGeographic(geographic[0], geographic[1], spatialReference.WKID);
-                return new MapPoint(xy[0], xy[1]) { SpatialReference = spatialReference };
-            };
-            var point = geometry as MapPoint;
-            if (point != null)
-                return project(point);
-            var envelope = geometry as Envelope;
-            if (envelope != null)
-            {
-                var min = project(new MapPoint(envelope.XMin, envelope.YMin));
-                var max = project(new MapPoint(envelope.XMax, envelope.YMax));
-                return new Envelope(min.X, min.Y, max.X, max.Y) { SpatialReference = spatialReference };
-            }
-            var polyline = geometry as Polyline;
-            if (polyline != null)
-            {
-                var result = new Polyline { SpatialReference = spatialReference };
-                foreach (var path in polyline.Paths)
-                    result.Paths.Add(ProjectPoints(path, project));
-                return result;
-            }
-            var polygon = geometry as Polygon;
-            if (polygon != null)
-            {
-                var result = new Polygon { SpatialReference = spatialReference };
-                foreach (var ring in polygon.Rings)
-                    result.Rings.Add(ProjectPoints(ring, project));
-                return result;
-            }
-            throw new NotSupportedException(geometry.GetType().Name);
-        }
-
-        private static PointCollection ProjectPoints(IEnumerable<MapPoint> points, Func<MapPoint, MapPoint> project)
-        {
-            var result = new PointCollection();
-            foreach (var point in points)
-                result.Add(project(point));
-            return result;
-        }
-
         internal static bool IsWebMercator(int wkid)
         {
             return wkid == WKIDs.WebMercatorAuxiliarySphere || wkid == WKIDs.WebMercator || wkid == WKIDs.EpsgWebMercator || wkid == WKIDs.GoogleWebMercator;
-        }
-
-        // Longitude and latitude in degrees.
-        internal static double[] ToGeographic(double x, double y, int wkid)
-        {
-            if (wkid == WKIDs.Geographic)
-                return new[] { x, y };
-            if (IsWebMercator(wkid))
-                return new[] { x / A * 180 / Math.PI, (2 * Math.Atan(Math.Exp(y / A)) - Math.PI / 2) * 180 / Math.PI };
-            throw new NotSupportedException("WKID " + wkid);
-        }
-
-        private static double[] FromGeographic(double longitude, double latitude, int wkid)
-        {
-            var lambda = longitude * Math.PI / 180;
-            var phi = latitude * Math.PI / 180;
-            if (wkid == WKIDs.Geographic)
-                return new[] { longitude, latitude };
-            if (IsWebMercator(wkid))
-                return new[] { A * lambda, A * Math.Log(Math.Tan(Math.PI / 4 + phi / 2)) };
-            if (wkid == WKIDs.CylindricalEqualAreaWorld)
-            {
-                var sin = Math.Sin(phi);
-                var q = (1 - E2) * (sin / (1 - E2 * sin * sin) - Math.Log((1 - E * sin) / (1 + E * sin)) / (2 * E));
-                return new[] { A * lambda, A * q / 2 };
-            }
-            throw new NotSupportedException("WKID " + wkid);
         }
 
         // Length in metres of lines given in geographic degrees, along the ellipsoid (Vincenty).

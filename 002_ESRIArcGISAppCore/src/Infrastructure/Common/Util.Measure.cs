@@ -1,5 +1,6 @@
 using System.Linq;
 using ESRI.ArcGIS.Client.Geometry;
+using ESRI.ArcGIS.Client.Projection;
 using ESRI.ArcGIS.Client.Toolkit;
 
 namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
@@ -14,16 +15,8 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                 return 0;
             var wkid = polyline.SpatialReference == null ? 0 : polyline.SpatialReference.WKID;
             if (mapUnits == MapUnits.DecimalDegrees || wkid == WKIDs.Geographic || GeometryService.IsWebMercator(wkid))
-                return GeometryService.GeodesicLength(polyline.Paths.Select(path =>
-                {
-                    var geographic = new PointCollection();
-                    foreach (var point in path)
-                    {
-                        var lonLat = GeometryService.ToGeographic(point.X, point.Y, mapUnits == MapUnits.DecimalDegrees ? WKIDs.Geographic : wkid);
-                        geographic.Add(new MapPoint(lonLat[0], lonLat[1]));
-                    }
-                    return geographic;
-                }));
+                return GeometryService.GeodesicLength((mapUnits == MapUnits.DecimalDegrees || wkid == WKIDs.Geographic
+                    ? polyline : (Polyline)new WebMercator().ToGeographic(polyline)).Paths);
             var length = polyline.Paths.Sum(path => path.Zip(path.Skip(1), (p, q) => System.Math.Sqrt((q.X - p.X) * (q.X - p.X) + (q.Y - p.Y) * (q.Y - p.Y))).Sum());
             return mapUnits == MapUnits.Feet ? length * 0.3048 : length;
         }
