@@ -134,7 +134,6 @@ namespace ESRI.ArcGIS.Client
     public class GraphicMouseButtonEventArgs : EventArgs
     {
         public Graphic Graphic { get; set; }
-        public bool Handled { get; set; }
         public Point Position { get; set; }
         public Point GetPosition(UIElement relativeTo) => Position;
     }
@@ -191,7 +190,7 @@ namespace ESRI.ArcGIS.Client
             {
                 var featureUrl = Url.TrimEnd('/') + "/" + Convert.ToString(graphic.Attributes[LayerInfo.ObjectIdField], System.Globalization.CultureInfo.InvariantCulture) + "/attachments";
                 var answer = await Rest.Json(featureUrl, null, false, null, CancellationToken.None);
-                infos = answer.List("attachmentInfos").Select(a => new AttachmentInfo { Name = a.Str("name"), ContentType = a.Str("contentType"), Uri = new Uri(featureUrl + "/" + a.Str("id")) }).ToList();
+                infos = answer.List("attachmentInfos").Select(a => new AttachmentInfo()).ToList();
             }
             catch (Exception e) { errorCallback?.Invoke(e); return; }
             callback(infos);
@@ -268,7 +267,6 @@ namespace ESRI.ArcGIS.Client
         {
             public Action Action { get; set; }
             public Geometry.Geometry Geometry { get; set; }
-            public Graphic Graphic { get; set; }
         }
         public Map Map { get; set; }
         public bool IsEnabled { get; set; }
@@ -282,7 +280,7 @@ namespace ESRI.ArcGIS.Client
         {
             if (!IsEnabled || graphic == null) return false;
             Graphic = graphic;
-            GeometryEdit?.Invoke(this, new GeometryEditEventArgs { Action = Action.EditStarted, Geometry = graphic.Geometry, Graphic = graphic });
+            GeometryEdit?.Invoke(this, new GeometryEditEventArgs { Action = Action.EditStarted, Geometry = graphic.Geometry });
             return true;
         }
         public void StopEdit()
@@ -290,7 +288,7 @@ namespace ESRI.ArcGIS.Client
             var g = Graphic;
             if (g == null) return;
             Graphic = null;
-            GeometryEdit?.Invoke(this, new GeometryEditEventArgs { Action = Action.EditCompleted, Geometry = g.Geometry, Graphic = g });
+            GeometryEdit?.Invoke(this, new GeometryEditEventArgs { Action = Action.EditCompleted, Geometry = g.Geometry });
         }
     }
 
@@ -308,8 +306,7 @@ namespace ESRI.ArcGIS.Client
 
     public class ExtentEventArgs : EventArgs
     {
-        public ExtentEventArgs(Envelope oldExtent, Envelope newExtent) { OldExtent = oldExtent; NewExtent = newExtent; }
-        public Envelope OldExtent { get; }
+        public ExtentEventArgs(Envelope newExtent) { NewExtent = newExtent; }
         public Envelope NewExtent { get; }
     }
 
@@ -345,7 +342,7 @@ namespace ESRI.ArcGIS.Client
         public Envelope Extent
         {
             get => _extent;
-            set { var old = _extent; ExtentChanging?.Invoke(this, new ExtentEventArgs(old, value)); _extent = value; ExtentChanged?.Invoke(this, new ExtentEventArgs(old, value)); }
+            set { ExtentChanging?.Invoke(this, new ExtentEventArgs(value)); _extent = value; ExtentChanged?.Invoke(this, new ExtentEventArgs(value)); }
         }
         public SpatialReference SpatialReference => _extent?.SpatialReference ?? Layers.Select(l => l.SpatialReference).FirstOrDefault(s => s != null);
         public double Resolution => _extent == null || ActualWidth <= 0 ? double.NaN : _extent.Width / ActualWidth;

@@ -6,10 +6,7 @@ using ESRI.ArcGIS.Client.Tasks;
 
 namespace ESRI.ArcGIS.Client.FeatureService
 {
-    public abstract class Domain
-    {
-        public string Name { get; set; }
-    }
+    public abstract class Domain { }
 
     public class CodedValueDomain : Domain
     {
@@ -64,18 +61,13 @@ namespace ESRI.ArcGIS.Client.FeatureService
         {
             if (d == null) return null;
             if (d.Str("type") == "codedValue")
-                return new CodedValueDomain { Name = d.Str("name"), CodedValues = d.List("codedValues").ToDictionary(c => c["code"], c => c.Str("name")) };
+                return new CodedValueDomain { CodedValues = d.List("codedValues").ToDictionary(c => c["code"], c => c.Str("name")) };
             var range = d.TryGetValue("range", out var r) ? ((System.Collections.IEnumerable)r).Cast<object>().Select(v => Convert.ToDouble(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : new double[0];
-            return range.Length == 2 ? new RangeDomain { Name = d.Str("name"), MinimumValue = range[0], MaximumValue = range[1] } : null;
+            return range.Length == 2 ? new RangeDomain { MinimumValue = range[0], MaximumValue = range[1] } : null;
         }
     }
 
-    public class AttachmentInfo
-    {
-        public string Name { get; set; }
-        public string ContentType { get; set; }
-        public Uri Uri { get; set; }
-    }
+    public class AttachmentInfo { }
 
     public class ValidationException : Exception
     {

@@ -109,7 +109,6 @@ namespace ESRI.ArcGIS.Client.Portal
 
     public class GeocodeService : HelperService
     {
-        public string Name { get; set; }
         public bool SupportsSuggest { get; set; }
     }
 
@@ -171,7 +170,6 @@ namespace ESRI.ArcGIS.Client.Portal
     public class ArcGISPortal
     {
         public string Url { get; set; }
-        public string Token { get; set; }
         public string CurrentVersion { get; set; }
         public ArcGISPortalInfo ArcGISPortalInfo { get; set; }
         public ArcGISPortalUser CurrentUser { get; set; }
@@ -187,7 +185,6 @@ namespace ESRI.ArcGIS.Client.Portal
             var user = self.Obj("user");
             CurrentUser = user == null ? null : ArcGISPortalUser.Read(this, user);
             var credential = IdentityManager.Current.CredentialFor(SharingUrl);
-            Token = credential?.Token;
             return new PortalInitializeResult { Access = CurrentUser != null ? PortalAccess.SignIn : PortalAccess.Anonymous, Credential = credential, HomeUrl = Rest.Root(url) + "/home/" };
         }
         public void SearchItemsAsync(SearchParameters parameters, Action<SearchResultInfo<ArcGISPortalItem>, Exception> callback) =>
@@ -273,7 +270,7 @@ namespace ESRI.ArcGIS.Client.Portal
                     GeometryService = new HelperService { Url = helpers.Obj("geometry").Str("url") },
                     RouteService = new HelperService { Url = helpers.Obj("route").Str("url") },
                     ServiceAreaService = new HelperService { Url = helpers.Obj("serviceArea").Str("url") },
-                    GeocodeServices = helpers.List("geocode").Select(g => new GeocodeService { Url = g.Str("url"), Name = g.Str("name"), SupportsSuggest = g.Bool("suggest") ?? false }).ToList(),
+                    GeocodeServices = helpers.List("geocode").Select(g => new GeocodeService { Url = g.Str("url"), SupportsSuggest = g.Bool("suggest") ?? false }).ToList(),
                 },
             };
         }
@@ -409,7 +406,7 @@ namespace ESRI.ArcGIS.Client.Portal
             (await PortalRest.Get(ArcGISPortal, "community/users/" + Uri.EscapeDataString(UserName)).ConfigureAwait(false)).List("groups").Select(ArcGISPortalGroup.Read).ToList();
         public void GetUserTagsAsync(Action<IEnumerable<ArcGISPortalUserTag>, Exception> callback) => PortalRest.Answer(GetUserTagsTaskAsync(), callback);
         async Task<IEnumerable<ArcGISPortalUserTag>> GetUserTagsTaskAsync() =>
-            (await PortalRest.Get(ArcGISPortal, "community/users/" + Uri.EscapeDataString(UserName) + "/tags").ConfigureAwait(false)).List("tags").Select(t => new ArcGISPortalUserTag { Tag = t.Str("tag"), Count = (int)t.Num("count") }).ToList();
+            (await PortalRest.Get(ArcGISPortal, "community/users/" + Uri.EscapeDataString(UserName) + "/tags").ConfigureAwait(false)).List("tags").Select(t => new ArcGISPortalUserTag { Tag = t.Str("tag") }).ToList();
         // The new text and properties go to the item's update; a thumbnail stream is not uploaded.
         public async Task<bool> UpdateItemFileTaskAsync(string folderId, string itemId, ItemProperties properties, string content, string fileName, string thumbnailFilePath, MemoryStream thumbnail) =>
             PortalRest.Success(await PortalRest.Post(ArcGISPortal, PortalRest.UserPath(UserName, folderId) + "/items/" + itemId + "/update", new Dictionary<string, string>
@@ -471,7 +468,7 @@ namespace ESRI.ArcGIS.Client.Portal
 
     public class ArcGISPortalComment { public string Id { get; set; } }
     public class ArcGISPortalSharingInfo { public IEnumerable<string> GroupIds { get; set; } = new List<string>(); }
-    public class ArcGISPortalUserTag { public string Tag { get; set; } public int Count { get; set; } }
+    public class ArcGISPortalUserTag { public string Tag { get; set; } }
 }
 
 // A namespace, not a class: a using line for ESRI.ArcGIS.Client.Portal then leaves the parts' own Resources.Localization alone.

@@ -20,8 +20,6 @@ namespace ESRI.ArcGIS.Client.Tasks
 
     public class DirectionsFeatureSet
     {
-        public string RouteName { get; set; }
-        public double TotalLength { get; set; }
         public IList<Graphic> Graphics { get; } = new List<Graphic>();
     }
 
@@ -53,7 +51,7 @@ namespace ESRI.ArcGIS.Client.Tasks
                 result.Routes.Add(ReadGraphic(route, sr));
             foreach (var directions in answer.List("directions"))
             {
-                var set = new DirectionsFeatureSet { RouteName = directions.Str("routeName"), TotalLength = directions.Obj("summary").Num("totalLength") };
+                var set = new DirectionsFeatureSet();
                 foreach (var direction in directions.List("features"))
                     set.Graphics.Add(ReadGraphic(direction, sr));
                 result.Directions.Add(set);

@@ -53,7 +53,6 @@ namespace ESRI.ArcGIS.Client.Tasks
     public class Query
     {
         public string Where { get; set; }
-        public string Text { get; set; }
         public Geometry.Geometry Geometry { get; set; }
         public SpatialRelationship SpatialRelationship { get; set; }
         public OutFields OutFields { get; set; } = new OutFields();
@@ -70,9 +69,6 @@ namespace ESRI.ArcGIS.Client.Tasks
         public FeatureSet() { }
         public FeatureSet(IEnumerable<Graphic> features) { Features = features.ToList(); }
         public IList<Graphic> Features { get; set; } = new List<Graphic>();
-        public GeometryType GeometryType { get; set; }
-        public SpatialReference SpatialReference { get; set; }
-        public List<Field> Fields { get; set; }
         public IEnumerator<Graphic> GetEnumerator() => Features.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
         public string ToJson(bool includeSpatialReference)
@@ -83,9 +79,7 @@ namespace ESRI.ArcGIS.Client.Tasks
                 if (g.Geometry != null) d["geometry"] = g.Geometry.ToDictionary(includeSpatialReference);
                 return d;
             }).ToArray();
-            var set = new Dictionary<string, object> { { "features", features } };
-            if (includeSpatialReference && SpatialReference != null) set["spatialReference"] = new Dictionary<string, object> { { "wkid", SpatialReference.WKID } };
-            return Geometry.Geometry.Json.Serialize(set);
+            return Geometry.Geometry.Json.Serialize(new Dictionary<string, object> { { "features", features } });
         }
     }
 
@@ -104,7 +98,6 @@ namespace ESRI.ArcGIS.Client.Tasks
         protected TaskBase() { }
         protected TaskBase(string url) { Url = url; }
         public string Url { get; set; }
-        public string Token { get; set; }
         public bool DisableClientCaching { get; set; }
         public IDictionary<string, string> CustomParameters { get; } = new Dictionary<string, string>();
 
@@ -113,7 +106,7 @@ namespace ESRI.ArcGIS.Client.Tasks
         {
             foreach (var p in CustomParameters) parameters[p.Key] = p.Value;
             if (DisableClientCaching) parameters["_ts"] = DateTime.UtcNow.Ticks.ToString(CultureInfo.InvariantCulture);
-            return Rest.Json(operation == null ? Url : Url.TrimEnd('/') + "/" + operation, parameters, post, string.IsNullOrEmpty(Token) ? null : Token, cancellationToken);
+            return Rest.Json(operation == null ? Url : Url.TrimEnd('/') + "/" + operation, parameters, post, null, cancellationToken);
         }
 
         internal static string Json(object value) => Geometry.Geometry.Json.Serialize(value);
@@ -148,11 +141,6 @@ namespace ESRI.ArcGIS.Client.Tasks
             return new QueryTaskResult
             {
                 FeatureSet = new FeatureSet(answer.List("features").Select(f => ReadGraphic(f, sr)))
-                {
-                    SpatialReference = sr,
-                    GeometryType = Enum.TryParse((answer.Str("geometryType") ?? "").Replace("esriGeometry", ""), out GeometryType type) ? type : GeometryType.Unknown,
-                    Fields = answer.ContainsKey("fields") ? answer.List("fields").Select(FeatureService.FeatureLayerInfo.ReadField).ToList() : null,
-                }
             };
         }
 
@@ -183,7 +171,7 @@ namespace ESRI.ArcGIS.Client.Tasks
         {
             var p = new Dictionary<string, string>
             {
-                { "where", query.Where }, { "text", query.Text }, { "returnGeometry", query.ReturnGeometry ? "true" : "false" },
+                { "where", query.Where }, { "returnGeometry", query.ReturnGeometry ? "true" : "false" },
                 { "outFields", query.OutFields.Count > 0 ? string.Join(",", query.OutFields) : null }, { "outSR", Sr(query.OutSpatialReference) },
                 { "objectIds", query.ObjectIDs == null ? null : string.Join(",", query.ObjectIDs) },
                 { "orderByFields", query.OrderByFields.Count == 0 ? null : string.Join(",", query.OrderByFields.Select(o => o.FieldName + (o.SortOrder == SortOrder.Descending ? " DESC" : " ASC"))) },
@@ -208,7 +196,6 @@ namespace ESRI.ArcGIS.Client.Tasks
     {
         public string Address { get; set; }
         public MapPoint Location { get; set; }
-        public double Score { get; set; }
         public Dictionary<string, object> Attributes { get; set; } = new Dictionary<string, object>();
     }
 
@@ -240,7 +227,6 @@ namespace ESRI.ArcGIS.Client.Tasks
     {
         public string Name { get; set; }
         public Graphic Graphic { get; set; }
-        public Envelope Extent { get; set; }
     }
 
     public class LocatorFindResult
@@ -271,7 +257,7 @@ namespace ESRI.ArcGIS.Client.Tasks
         {
             var location = Geometry.Geometry.FromDictionary(c.Obj("location")) as MapPoint;
             if (location != null && location.SpatialReference == null) location.SpatialReference = sr;
-            return new AddressCandidate { Address = c.Str("address"), Location = location, Score = c.Num("score"), Attributes = c.Obj("attributes") as Dictionary<string, object> ?? new Dictionary<string, object>() };
+            return new AddressCandidate { Address = c.Str("address"), Location = location, Attributes = c.Obj("attributes") as Dictionary<string, object> ?? new Dictionary<string, object>() };
         }
 
         public async Task<AddressToLocationsResult> AddressToLocationsTaskAsync(AddressToLocationsParameters parameters, CancellationToken cancellationToken)
@@ -297,12 +283,7 @@ namespace ESRI.ArcGIS.Client.Tasks
             {
                 Result = new LocatorFindResult
                 {
-                    Locations = answer.List("locations").Select(l =>
-                    {
-                        var extent = Geometry.Geometry.FromDictionary(l.Obj("extent")) as Envelope;
-                        if (extent != null && extent.SpatialReference == null) extent.SpatialReference = sr;
-                        return new Location { Name = l.Str("name"), Extent = extent, Graphic = ReadGraphic(l.Obj("feature"), sr) };
-                    }).ToList()
+                    Locations = answer.List("locations").Select(l => new Location { Name = l.Str("name"), Graphic = ReadGraphic(l.Obj("feature"), sr) }).ToList()
                 }
             };
         }
@@ -322,7 +303,7 @@ namespace ESRI.ArcGIS.Client.Tasks
             {
                 Address = new AddressCandidate
                 {
-                    Address = address.Str("Match_addr") ?? address.Str("Address"), Location = point, Score = 100,
+                    Address = address.Str("Match_addr") ?? address.Str("Address"), Location = point,
                     Attributes = address as Dictionary<string, object> ?? new Dictionary<string, object>()
                 }
             };
