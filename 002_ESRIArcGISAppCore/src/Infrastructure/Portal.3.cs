@@ -185,7 +185,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
 		}
 
 		// Result of initializing the portal
-		private class PortalConnectResult
+		private class PortalInitializeResult
 		{
 			public ArcGISPortal Portal { get; set; }
 			public Exception Exception { get; set; }

@@ -913,7 +913,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
         /// <summary>
         /// Sign-in using internal portal authentication.
         /// </summary>
-        private static async Task<PortalInitializeResult> SignIn(Credential credential)
+        private static async Task<ESRI.ArcGIS.Client.Portal.PortalInitializeResult> SignIn(Credential credential)
         {
             try
             {
@@ -970,7 +970,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
         /// <summary>
         /// Sign-in using OAuth 2.0 authentication.
         /// </summary>
-        private static async Task<PortalInitializeResult> SignIn(string url, string username, string password)
+        private static async Task<ESRI.ArcGIS.Client.Portal.PortalInitializeResult> SignIn(string url, string username, string password)
         {
             try
             {
@@ -1441,7 +1441,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
         /// <summary>
         /// Connect to the portal, authenticating as a portal account.
         /// </summary>
-        private static async Task<PortalInitializeResult> InitializeTaskAsync(this ArcGISPortal portal, string url)
+        private static async Task<ESRI.ArcGIS.Client.Portal.PortalInitializeResult> InitializeTaskAsync(this ArcGISPortal portal, string url)
         {
             if (Portal.Authentication == PortalAuthentication.OAuth2 && Regex.Match(url, "(?i:^https://www.arcgis.com/sharing/rest/portals/[a-z0-9]{16}$)").Success)
                 await Portal.SignInAnonymously().ContinueWith(t => SignInUsingCachedCredential(Portal.Authentication));
