@@ -71,8 +71,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             WidgetContainers.CollectionChanged += WidgetContainers_CollectionChanged;
             StandaloneDataSources = new ObservableCollection<DataSource>();
 
-            // Defaults to a 30-second System refresh. A multi-tenant portal at version 2.2
-            // switches the default to Manual.
+            // Defaults to a 30-second PerLayer refresh. A multi-tenant portal at version 2.2
+            // switches the default to Single.
             Interval = 30;
             IntervalType = IntervalType.PerLayer;
             if (Portal.Instance.ArcGISPortalInfo.PortalMode == PortalMode.MultiTenant && ESRI.ArcGIS.AppCore.Infrastructure.Portal.CurrentVersion == new Version(2, 2))
@@ -671,8 +671,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         }
 
         /// <summary>
-        /// In Manual mode every tick repairs broken sources and refreshes all auto-update sources.
-        /// In System mode the tick is the GCD interval: standalone sources refresh only when the
+        /// In Single mode every tick repairs broken sources and refreshes all auto-update sources.
+        /// In PerLayer mode the tick is the GCD interval: standalone sources refresh only when the
         /// helper allows it, and each map widget decides per layer.
         /// </summary>
         private void TimerTick(object sender, EventArgs e)
@@ -843,7 +843,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         }
 
         /// <summary>
-        /// In System mode only adding or removing a map widget, or a Reset, changes the set of
+        /// In PerLayer mode only adding or removing a map widget, or a Reset, changes the set of
         /// per-layer intervals, so only these cases rebuild the timer. Only the first new or old
         /// item is examined.
         /// </summary>
@@ -1163,7 +1163,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             UpdateDataSources(widgetVM);
             var widgetContainer = new WidgetContainerViewModel(widgetVM, this);
             // The container is added before it is hosted. The add marks the view modified and, for
-            // a map widget in System mode, rebuilds the timer.
+            // a map widget in PerLayer mode, rebuilds the timer.
             WidgetContainers.Add(widgetContainer);
             HostWidget(widgetContainer);
             AssignWidgetColors();
@@ -1220,7 +1220,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             }
             _timer.Stop();
             _timer.Tick -= TimerTick;
-            // Per-layer intervals are prepared only in System mode, so only that mode clears them.
+            // Per-layer intervals are prepared only in PerLayer mode, so only that mode clears them.
             if (IntervalType != IntervalType.PerLayer)
             {
                 return;
@@ -1234,7 +1234,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
         }
 
         /// <summary>
-        /// Manual mode refreshes everything every Interval seconds. System mode uses the GCD of all
+        /// Single mode refreshes everything every Interval seconds. PerLayer mode uses the GCD of all
         /// intervals, and a result of 0 leaves the timer stopped.
         /// </summary>
         private void SetupTimer()

@@ -470,7 +470,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator.Config
       set
       {
         // Picking an icon closes the drop-down that belongs to this slot. Slot 1 is the acceptable
-        // state for Indicator and the below state for ThreeState.
+        // state for TwoState and the below state for ThreeState.
         SetProperty(ref _icon1, value);
         if (IndicatorType == IndicatorType.TwoState)
           IsAcceptableIconsOpen = false;
@@ -532,7 +532,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator.Config
       get { return _icon2; }
       set
       {
-        // Slot 2 is the unacceptable state for Indicator and the between state for ThreeState.
+        // Slot 2 is the unacceptable state for TwoState and the between state for ThreeState.
         SetProperty(ref _icon2, value);
         if (IndicatorType == IndicatorType.TwoState)
           IsUnacceptableIconsOpen = false;
