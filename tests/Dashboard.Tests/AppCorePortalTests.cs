@@ -124,6 +124,31 @@ namespace Dashboard.Tests
         }
 
         [Fact]
+        public async Task RememberedSignIn_SignsInWithTheSavedNameAndPassword()
+        {
+            using (var listener = TestPortal.Serve())
+            {
+                TestPortal.Use(listener);
+                var key = AppCore.Call(typeof(Portal), "GetCredentialManagerKey", Portal.SharingUrl, false);
+                try
+                {
+                    Assert.True(await Portal.SignIn("tester", "secret"));
+
+                    // The next start: the token of this session is gone, the vault keeps the sign-in.
+                    IdentityManager.Current.RemoveCredential(IdentityManager.Current.FindCredential(new IdentityManager.ServerInfo(Portal.SharingUrl, true)));
+                    TestPortal.Use(listener);
+                    Assert.True(await Portal.SignInUsingCachedCredential(Portal.Authentication));
+
+                    Assert.Equal("tester", Portal.Instance.CurrentUser.UserName);
+                }
+                finally
+                {
+                    AppCore.Call(AppCore.Type("Infrastructure.Common.CredentialManager"), "DeleteCredential", key);
+                }
+            }
+        }
+
+        [Fact]
         public async Task UpdateItem_SendsTheTokenAndDetails_AndSucceedsWhenThePortalReturnsTheItem()
         {
             using (var listener = await SignedInPortal((request, body, response) => "{\"success\":true,\"id\":\"item1\"}"))

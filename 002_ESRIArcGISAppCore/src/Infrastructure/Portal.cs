@@ -983,11 +983,10 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 IdentityManager.Current.GenerateTokenOptions = CreateGenerateTokenOptions(PortalAuthentication.Token); //Each request equals 1 session
                 var portalInfo = await IdentityManager.Current.GetServerInfoAsync(url);
 
-                // Both urls are reduced to scheme and host by removing the path. Only the hosts
-                // are compared, so a portal and an owning system on different paths of one host
-                // are accepted.
-                var url1 = new Uri(Portal.Url); url1 = new Uri(Portal.Url.Replace(url1.AbsolutePath, ""));
-                var url2 = new Uri(portalInfo.OwningSystemUrl); url2 = new Uri(portalInfo.OwningSystemUrl.Replace(url2.AbsolutePath, ""));
+                // Only the hosts are compared, so a portal and an owning system on different paths
+                // of one host are accepted.
+                var url1 = new Uri(Portal.Url);
+                var url2 = new Uri(portalInfo.OwningSystemUrl);
                 
                 // Signing in with credentials from another host is refused and reported through
                 // the catch below.
@@ -1218,8 +1217,12 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
         /// </summary>
         public static async Task<bool> SignInUsingCachedCredential(PortalAuthentication authenticationType)
         {
-            // The vault is only checked for an entry. The portal initialization itself lets the
+            // A token sign-in takes the name and password that the vault remembers. For other
+            // kinds the vault is only checked for an entry, and the portal initialization lets the
             // IdentityManager challenge handler fetch the credential.
+            var remembered = GetCredentialFromVault(Portal.SharingUrl);
+            if (authenticationType == PortalAuthentication.Token && remembered != null)
+                return await SignIn(remembered.UserName, remembered.Password, false);
             if (CredentialManager.GetCredential(GetCredentialManagerKey(Portal.SharingUrl), Portal.ClientAppType) != null)
             {
                 var results = await InitializeTaskAsync(new ArcGISPortal(), Portal.Url);

@@ -72,6 +72,7 @@ namespace ESRI.ArcGIS.AppCore.SignIn
         OAuthClientInfo info = new OAuthClientInfo
         {
           ClientId = _settings.AppId,
+          PortalUrl = Portal.Url,
           RedirectUri = StandardAppDesktopRedirectUri,
           OAuthAuthorize = this
         };
