@@ -1,10 +1,9 @@
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.OperationsDashboard.Internal.Controls;
 
 namespace ESRI.ArcGIS.OperationsDashboard.Internal {
     /// <summary>
     /// A tablet view: the background map with the row of panels over it. The map keeps its view
-    /// (see SplitContainer.ViewOf) when this view is built again.
+    /// (see ViewLocatorConverter.ViewOf) when this view is built again.
     /// </summary>
     internal partial class TabletOperationView : System.Windows.Controls.UserControl {
         private TabletOperationViewModel _operation;
@@ -18,7 +17,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal {
         }
 
         private void ShowMap() {
-            MapHost.Content = _operation == null ? null : SplitContainer.ViewOf(_operation.MapWidgetContainer);
+            MapHost.Content = _operation == null ? null : ViewLocatorConverter.ViewOf(_operation.MapWidgetContainer);
         }
     }
 }

@@ -1,10 +1,8 @@
 using System.ComponentModel;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
-using ESRI.ArcGIS.AppCore.Widgets;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
 
 namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
@@ -17,7 +15,6 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
     /// </summary>
     class SplitContainer : Grid
     {
-        private static readonly ConditionalWeakTable<WidgetContainerViewModel, FrameworkElement> Views = new ConditionalWeakTable<WidgetContainerViewModel, FrameworkElement>();
         private DesktopOperationViewModel _operation;
 
         public SplitContainer()
@@ -78,23 +75,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Controls
             var container = content as SplitContainerDockingContent;
             if (container != null)
                 return new SplitContainer(container, operation);
-            return new ContentControl { Content = ViewOf(operation.FindWidgetContainer(content)) };
-        }
-
-        /// <summary>
-        /// A widget keeps its view when the view showing it is built again: a map widget's view
-        /// model owns its map control, which can't be put into a second view while the first holds
-        /// it. The view is taken from the place that showed it before.
-        /// </summary>
-        internal static FrameworkElement ViewOf(WidgetContainerViewModel widgetContainer)
-        {
-            if (widgetContainer == null)
-                return null;
-            var view = Views.GetValue(widgetContainer, ViewLocator.LocateAndBind);
-            var place = view.Parent as ContentControl;
-            if (place != null)
-                place.Content = null;
-            return view;
+            return new ContentControl { Content = ViewLocatorConverter.ViewOf(operation.FindWidgetContainer(content)) };
         }
 
         private void Place(UIElement element, bool horizontal, GridLength length)
