@@ -9,6 +9,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Dialogs
     internal class RefreshSettingsDialogViewModel : DialogViewModel
     {
         private readonly OperationViewModel _operation;
+        private int _interval;
 
         public RefreshSettingsDialogViewModel(OperationViewModel operation)
         {
@@ -20,7 +21,16 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Dialogs
         /// <summary>
         /// Seconds between refreshes.
         /// </summary>
-        public int Interval { get; set; }
+        public int Interval
+        {
+            get { return _interval; }
+            set
+            {
+                // OK is enabled only for a positive interval.
+                if (SetProperty(ref _interval, value))
+                    NotifyPropertyChanged(() => CanOk);
+            }
+        }
 
         public IntervalType IntervalType { get; set; }
 
