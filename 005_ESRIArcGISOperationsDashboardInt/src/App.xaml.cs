@@ -381,12 +381,6 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             // the current client certificate whether or not the server certificate is valid.
             if (sslPolicyErrors == SslPolicyErrors.None)
                 return true;
-            // The answers are kept and asked for on the UI thread. Requests from other threads
-            // take turns, so while a host's question is open the next request for it waits and
-            // then reuses the answer.
-            if (!Dispatcher.CheckAccess())
-                lock (_certficateValidationResults)
-                    return Dispatcher.Invoke(() => ValidateCertificate(sender, certificate, chain, sslPolicyErrors));
             // A Yes or No given earlier for this host and port is reused, so the warning is asked
             // at most once per authority for the whole session. Keys are lowercased so differing
             // letter case maps to the same entry.
