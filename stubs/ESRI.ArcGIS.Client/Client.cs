@@ -62,8 +62,6 @@ namespace ESRI.ArcGIS.Client
         public double MinimumResolution { get; set; }
         public double MaximumResolution { get; set; } = double.PositiveInfinity;
         internal bool IsBasemap { get; set; }
-        object _map;
-        public Map Map { get => (Map)_map; internal set => _map = value; }
         public bool IsInitialized { get; private set; }
         public Exception InitializationFailure { get; protected set; }
         public virtual SpatialReference SpatialReference { get; set; }
@@ -85,7 +83,8 @@ namespace ESRI.ArcGIS.Client
         }
 
         internal static LayerInfo[] ReadLayers(IDictionary<string, object> service) =>
-            service.List("layers").Select(l => new LayerInfo { ID = (int)l.Num("id"), Name = l.Str("name"), MinScale = l.Num("minScale"), MaxScale = l.Num("maxScale") }).ToArray();
+            service.List("layers").Select(l => new LayerInfo { ID = (int)l.Num("id"), Name = l.Str("name"), MinScale = l.Num("minScale"), MaxScale = l.Num("maxScale"),
+                DefaultVisibility = l.Bool("defaultVisibility") ?? true }).ToArray();
     }
 
     public class LayerCollection : ObservableCollection<Layer>
@@ -134,8 +133,7 @@ namespace ESRI.ArcGIS.Client
     public class GraphicMouseButtonEventArgs : EventArgs
     {
         public Graphic Graphic { get; set; }
-        public Point Position { get; set; }
-        public Point GetPosition(UIElement relativeTo) => Position;
+        public Point GetPosition(UIElement relativeTo) => new Point();
     }
 
     public class FeatureLayer : GraphicsLayer
@@ -203,6 +201,7 @@ namespace ESRI.ArcGIS.Client
         public string Name { get; set; }
         public double MinScale { get; set; }
         public double MaxScale { get; set; }
+        internal bool DefaultVisibility { get; set; }
     }
 
     public abstract class DynamicLayer : Layer
@@ -250,7 +249,7 @@ namespace ESRI.ArcGIS.Client
     {
         public string Url { get; set; }
         public LayerInfo[] Layers { get; set; }
-        public bool GetLayerVisibility(int layerId) => true;
+        public bool GetLayerVisibility(int layerId) => Layers.Any(l => l.ID == layerId && l.DefaultVisibility);
         internal override async Task ReadServiceAsync()
         {
             var service = await Rest.Json(Url, null, false, null, CancellationToken.None);
@@ -323,9 +322,8 @@ namespace ESRI.ArcGIS.Client
         {
             public GestureType Gesture { get; set; }
             public MapPoint MapPoint { get; set; }
-            public Point Position { get; set; }
             public bool Handled { get; set; }
-            public Point GetPosition(UIElement relativeTo) => Position;
+            public Point GetPosition(UIElement relativeTo) => new Point();
             public IEnumerable<Graphic> DirectlyOver(double radius, IEnumerable<GraphicsLayer> layers) => Enumerable.Empty<Graphic>();
         }
 
@@ -334,8 +332,7 @@ namespace ESRI.ArcGIS.Client
         {
             Layers.CollectionChanged += (s, e) =>
             {
-                if (e.NewItems != null) foreach (Layer l in e.NewItems) { l.Map = this; l.InitializeOnMap(); }
-                if (e.OldItems != null) foreach (Layer l in e.OldItems) if (l.Map == this) l.Map = null;
+                if (e.NewItems != null) foreach (Layer l in e.NewItems) l.InitializeOnMap();
             };
         }
         public LayerCollection Layers { get; } = new LayerCollection();

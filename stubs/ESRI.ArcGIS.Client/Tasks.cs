@@ -64,13 +64,11 @@ namespace ESRI.ArcGIS.Client.Tasks
         public List<OutStatistic> OutStatistics { get; } = new List<OutStatistic>();
     }
 
-    public class FeatureSet : IEnumerable<Graphic>
+    public class FeatureSet
     {
         public FeatureSet() { }
         public FeatureSet(IEnumerable<Graphic> features) { Features = features.ToList(); }
         public IList<Graphic> Features { get; set; } = new List<Graphic>();
-        public IEnumerator<Graphic> GetEnumerator() => Features.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
         public string ToJson(bool includeSpatialReference)
         {
             var features = Features.Select(g =>

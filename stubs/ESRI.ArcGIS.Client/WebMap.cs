@@ -282,9 +282,7 @@ namespace ESRI.ArcGIS.Client.WebMap
 
     public class WebMapViewModel
     {
-        public WebMap WebMap { get; private set; }
-        public ArcGISPortal Portal { get; private set; }
         public static Task<WebMapViewModel> LoadAsync(WebMap webMap, ArcGISPortal portal, CancellationToken cancellationToken, object proxy, object credentials) =>
-            cancellationToken.IsCancellationRequested ? Task.FromCanceled<WebMapViewModel>(cancellationToken) : Task.FromResult(new WebMapViewModel { WebMap = webMap, Portal = portal });
+            cancellationToken.IsCancellationRequested ? Task.FromCanceled<WebMapViewModel>(cancellationToken) : Task.FromResult(new WebMapViewModel());
     }
 }

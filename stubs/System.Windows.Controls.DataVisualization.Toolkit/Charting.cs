@@ -93,8 +93,8 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public Style DataPointStyle { get => (Style)GetValue(DataPointStyleProperty); set => SetValue(DataPointStyleProperty, value); }
-        public Binding IndependentValueBinding { get; set; }
-        public Binding DependentValueBinding { get; set; }
+        private Binding IndependentValueBinding { get; set; }
+        private Binding DependentValueBinding { get; set; }
         public string IndependentValuePath { get => IndependentValueBinding?.Path.Path; set => IndependentValueBinding = new Binding(value); }
         public string DependentValuePath { get => DependentValueBinding?.Path.Path; set => DependentValueBinding = new Binding(value); }
 
