@@ -33,8 +33,11 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             return set;
         }
 
-        public static Task LoadColorRampSets()
+        // Completes after the caller returns (on its dispatcher): the pie chart dialog starts the load in its
+        // constructor and reads its preview, set up later in that constructor, once the load completes.
+        public static async Task LoadColorRampSets()
         {
+            await Task.Yield();
             _sets = new Dictionary<ColorRampSetKey, ColorRampSet>
             {
                 {
@@ -48,7 +51,6 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                         "#FEE6CE #FDAE6B #FD8D3C #E6550D #A63603")
                 },
             };
-            return Task.FromResult(true);
         }
 
         public static void UnloadColorRampSets()
