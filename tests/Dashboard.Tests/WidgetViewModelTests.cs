@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.Widgets;
 using ESRI.ArcGIS.AppCore.Widgets.Dialogs;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
+using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Custom;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.List;
 using Xunit;
 
 namespace Dashboard.Tests
@@ -22,6 +25,19 @@ namespace Dashboard.Tests
 
             // As the operation view asks each widget when a data source is updated.
             Assert.False(widget.ConsumesDataSource("source"));
+        }
+
+        [Fact]
+        public void ListNamesTheAddInsOfItsActionsForTheSavedView()
+        {
+            var list = new ListWidgetViewModel(new ListWidget
+            {
+                FeatureActions = new List<FeatureAction> { new AddinAction { AddinId = "addin1" } },
+                DoubleClickFeatureAction = new AddinAction { AddinId = "addin2" }
+            });
+
+            // The operation view takes each string extension as an add-in id of the saved view.
+            Assert.Equal(new object[] { "addin1", "addin2" }, list.Extensions);
         }
 
         // The add widget dialog's entry for a built-in widget, in a view with no data source and no map.

@@ -114,6 +114,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.BarChart
             return true;
         }
 
+        public override object[] Extensions
+        {
+            get { return Widgets.Common.Util.GetExtensions(BarChartWidget.FeatureActions, BarChartWidget.ClickFeatureAction); }
+        }
+
         private void Widget_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyNameIs(() => BarChartWidget.FeatureActions) || e.PropertyNameIs(() => BarChartWidget.ClickFeatureAction))

@@ -23,6 +23,20 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common
         }
 
         /// <summary>
+        /// A widget's extensions from its actions and its click action: custom actions give their
+        /// adapter's action, add-in actions their add-in id.
+        /// </summary>
+        public static object[] GetExtensions(IEnumerable<FeatureAction> featureActions, FeatureAction clickFeatureAction)
+        {
+            var actions = (featureActions ?? new List<FeatureAction>()).ToList();
+            if (clickFeatureAction != null)
+                actions.Add(clickFeatureAction);
+
+            return actions.Select(fa => fa is CustomAction ? ((CustomAction)fa).Adapter.Action
+                : fa is AddinAction ? ((AddinAction)fa).AddinId : (object)fa).ToArray();
+        }
+
+        /// <summary>
         /// The widgets that consume the data source.
         /// </summary>
         public static IList<WidgetViewModel> GetDependentWidgets(DataSource dataSource, IEnumerable<WidgetViewModel> widgets)

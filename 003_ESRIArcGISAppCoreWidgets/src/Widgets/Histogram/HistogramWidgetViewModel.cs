@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using ESRI.ArcGIS.AppCore.Infrastructure.Framework;
 using ESRI.ArcGIS.AppCore.Widgets.Models;
-using ESRI.ArcGIS.AppCore.Widgets.Models.FeatureActions;
+using ESRI.ArcGIS.AppCore.Widgets.Widgets.Common;
 using ESRI.ArcGIS.AppCore.Widgets.Widgets.Histogram.Config;
 using ESRI.ArcGIS.Client;
 
@@ -114,20 +114,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Histogram
       return true;
     }
 
-    /// <summary>
-    /// Custom actions give their adapter's action, add-in actions their add-in id.
-    /// </summary>
     public override object[] Extensions
     {
-      get
-      {
-        var actions = (HistogramWidget.FeatureActions ?? new List<FeatureAction>()).ToList();
-        if (HistogramWidget.ClickFeatureAction != null)
-          actions.Add(HistogramWidget.ClickFeatureAction);
-
-        return actions.Select(fa => fa is CustomAction ? ((CustomAction)fa).Adapter.Action
-          : fa is AddinAction ? ((AddinAction)fa).AddinId : (object)fa).ToArray();
-      }
+      get { return Util.GetExtensions(HistogramWidget.FeatureActions, HistogramWidget.ClickFeatureAction); }
     }
 
     /// <summary>

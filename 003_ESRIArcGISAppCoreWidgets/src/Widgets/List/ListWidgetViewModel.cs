@@ -111,6 +111,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List
       get { return Util.FindFeatureActions(ListWidget.FeatureActions); }
     }
 
+    public override object[] Extensions
+    {
+      get { return Util.GetExtensions(ListWidget.FeatureActions, ListWidget.DoubleClickFeatureAction); }
+    }
+
     public void ExecuteDoubleClickAction(ListItemViewModel item)
     {
       if (ListWidget.DoubleClickFeatureAction != null)
