@@ -21,5 +21,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
 		{
 			((FeatureViewModel)DataContext).ClickFeatureAction();
 		}
+
+		private void FeatureActionButton_Click(object sender, RoutedEventArgs e)
+		{
+			((ChatFeatureActionViewModel)((FrameworkElement)sender).DataContext).ExecuteAction();
+		}
 	}
 }

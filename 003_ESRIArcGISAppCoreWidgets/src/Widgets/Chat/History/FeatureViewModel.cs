@@ -72,7 +72,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
 
         void FindFeatureActions()
         {
-            FeatureActions = Util.FindFeatureActions(Widget.ChatWidget.FeatureActions).OfType<ChatFeatureActionViewModel>().ToList();
+            FeatureActions = Util.FindFeatureActions(Widget.ChatWidget.FeatureActions).Select(action => new ChatFeatureActionViewModel(this, action)).ToList();
         }
 
         void Messaging_PropertyChanged(object sender, PropertyChangedEventArgs e)
