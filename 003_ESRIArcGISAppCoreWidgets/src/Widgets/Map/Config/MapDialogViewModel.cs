@@ -109,11 +109,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
 
         public override async void Ok()
         {
-            _mapWidget.MapWidget.ShowCoordinates = CoordinateDisplaySetting.ShowCoordinates;
-            _mapWidget.MapWidget.CoordinateNotation = CoordinateDisplaySetting.CoordinateNotation;
             _mapWidget.MapWidget.ShowFeaturePopups = ShowFeaturePopups;
             FeatureActions = FeatureActionList.GetIncludedFeatureActions();
             await _apply(this);
+            // Coordinates are shown on the map that _apply has built.
+            _mapWidget.MapWidget.ShowCoordinates = CoordinateDisplaySetting.ShowCoordinates;
+            _mapWidget.MapWidget.CoordinateNotation = CoordinateDisplaySetting.CoordinateNotation;
             base.Ok();
         }
     }
