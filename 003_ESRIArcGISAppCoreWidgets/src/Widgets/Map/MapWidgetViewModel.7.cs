@@ -108,10 +108,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             return layer != null ? layer.Name : null;
         }
 
+        // Shows the dialog's new sources; CreateDynamicFeatureLayerDataSource has already kept
+        // them with the widget.
         private void AddDataSource(IEnumerable<DataSource> dataSources)
         {
             foreach (var dataSource in dataSources)
-                AddDataSource(dataSource);
+                DataSources.Add(dataSource);
         }
 
         private void RemoveDataSource(IEnumerable<DataSource> dataSources)

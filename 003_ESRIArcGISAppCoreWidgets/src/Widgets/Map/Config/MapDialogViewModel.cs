@@ -129,12 +129,20 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
         public MapDynamicMapServiceViewModel(ArcGISDynamicMapServiceLayer layer, MapWidgetViewModel mapWidget)
         {
             Name = layer.ID;
-            Layers = new List<TreeViewItemViewModel>();
+            Layers = new ObservableCollection<TreeViewItemViewModel>();
+            LoadLayers(layer, mapWidget).CheckErrors();
+        }
+
+        // Offers each sublayer once its layer info has been read from the service.
+        private async Task LoadLayers(ArcGISDynamicMapServiceLayer layer, MapWidgetViewModel mapWidget)
+        {
             if (layer.Layers == null)
                 return;
             foreach (var info in layer.Layers)
             {
                 var featureLayer = new FeatureLayer { Url = layer.Url + "/" + info.ID };
+                if (!await featureLayer.InitializeLayer(false))
+                    continue;
                 var dataSource = mapWidget.DataSources.FirstOrDefault(d => d.FeatureLayer != null && d.FeatureLayer.Url == featureLayer.Url);
                 Layers.Add(new MapFeatureLayerViewModel(null, featureLayer, Name, dataSource));
             }
