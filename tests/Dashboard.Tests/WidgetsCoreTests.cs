@@ -34,6 +34,7 @@ namespace Dashboard.Tests
                 MapTools = new List<MapTool> { new LayerFilteringTool { QueryCollections = new[] { new QueryCollection { LayerId = "parcels", Queries = new[] { new ModelQuery { Name = "Large", WhereClause = "POP > 1000", Parameters = new List<QueryParameter> { new DateQueryParameter { Field = "CREATED", Operator = ">=", RelativeUnit = RelativeDateUnit.Days } } } } } } } },
                 FeatureActions = new List<FeatureAction> { new ZoomToAction() }
             };
+            map.ChangeBasemap("Topographic");
             var view = new OperationView
             {
                 AddInIds = new[] { "addin1" },
@@ -54,6 +55,7 @@ namespace Dashboard.Tests
             Assert.Contains("\"relativeUnit\":\"days\"", json);
             var readMap = Assert.IsType<MapWidget>(Assert.Single(read.Widgets));
             Assert.Equal("web-map", readMap.MapId);
+            Assert.Equal("Topographic", readMap.Basemap);
             var tool = Assert.IsType<LayerFilteringTool>(Assert.Single(readMap.MapTools));
             Assert.Equal("POP > 1000", tool.QueryCollections[0].Queries[0].WhereClause);
             Assert.Equal(map.FeatureActions[0].Id, Assert.IsType<ZoomToAction>(Assert.Single(readMap.FeatureActions)).Id);

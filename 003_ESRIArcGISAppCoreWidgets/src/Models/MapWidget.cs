@@ -17,6 +17,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         private List<FeatureAction> _featureActions;
         private List<DataSource> _persistedDataSources;
         private string _basemap;
+        private bool _turnOffBasemap;
 
         public MapWidget()
         {
@@ -66,9 +67,19 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         }
 
         // The basemap chosen for the map by its id, or null for no basemap; ChangeBasemap sets it.
+        [DataMember(Name = "basemap")]
         public string Basemap
         {
             get { return _basemap; }
+            private set { _basemap = value; }
+        }
+
+        // True when "No basemap" was chosen for the map, so the view opens without one.
+        [DataMember(Name = "turnOffBasemap")]
+        public bool TurnOffBasemap
+        {
+            get { return _turnOffBasemap; }
+            set { SetProperty(ref _turnOffBasemap, value, "TurnOffBasemap"); }
         }
 
         // Shows the basemap with that id on the widget's map, or no basemap for null. Every call is

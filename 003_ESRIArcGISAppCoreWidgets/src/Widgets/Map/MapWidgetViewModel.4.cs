@@ -84,7 +84,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         {
             Map = map;
             WebMap = webmap;
-            ValidateBasemap();
+            // The basemap chosen for the widget, kept with the view, is shown on the map it opens.
+            if (MapWidget.TurnOffBasemap)
+                ApplicationProperties.TurnOffBasemap = true;
+            if (MapWidget.TurnOffBasemap || MapWidget.Basemap != null)
+                ChangeBasemap(MapWidget.Basemap).CheckErrors();
+            else
+                ValidateBasemap();
 
             // All uninitialized feature layers are initialized together first, because the data
             // source matching below reads their Url and needs them ready.

@@ -431,6 +431,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       {
         ApplicationProperties.TurnOffBasemap = null;
       }
+      MapWidget.TurnOffBasemap = ApplicationProperties.TurnOffBasemap ?? false;
 
       // sync up data sources (if any)
       SelectedDataSources.Clear();
