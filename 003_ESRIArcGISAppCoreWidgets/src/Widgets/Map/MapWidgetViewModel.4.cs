@@ -161,8 +161,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             LinkFilteredDataSourcesToParents(featureLayerDataSources);
             AttachToMapEvents();
             // Persisted data sources are added only after all feature layer sources exist and are
-            // linked.
-            foreach (DataSource dataSource in MapWidget.PersistedDataSources)
+            // linked; a selection source left without its parent stays saved but is not offered.
+            foreach (DataSource dataSource in MapWidget.PersistedDataSources.Where(d => !(d is FeatureSelectionDataSource) || d.ParentDataSource != null))
                 DataSources.Add(dataSource);
             IsInitialized = true;
             if (Toolbar != null)

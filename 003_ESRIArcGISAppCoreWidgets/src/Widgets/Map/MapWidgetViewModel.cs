@@ -655,11 +655,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       if (!ProvidedSelectionDataSources.Any())
         return;
 
-      // Every provided selection source's ParentDataSourceId must match the id of a feature layer
-      // data source. Otherwise the indexer throws KeyNotFoundException, and ToDictionary also
-      // throws if two sources share an id.
+      // A selection source whose parent did not load (its layer has gone) stays unlinked.
+      // ToDictionary throws if two sources share an id.
       var lookup = featureLayerDataSources.ToDictionary(f => f.Id);
-      foreach (var selectionDataSource in ProvidedSelectionDataSources)
+      foreach (var selectionDataSource in ProvidedSelectionDataSources.Where(s => lookup.ContainsKey(s.ParentDataSourceId)))
       {
         var parent = lookup[selectionDataSource.ParentDataSourceId];
         selectionDataSource.ParentDataSource = parent;
@@ -674,8 +673,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       if (!ProvidedFilteredDataSources.Any())
         return;
 
-      // Same precondition as for selection sources: every parent id must be present and ids must
-      // be unique.
+      // Every parent id must be present and ids must be unique.
       var lookup = featureLayerDataSources.ToDictionary(f => f.Id);
       foreach (var filteredDataSource in ProvidedFilteredDataSources)
       {
