@@ -84,7 +84,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         {
             Map = map;
             WebMap = webmap;
-            ValidateBasemap();
+            // The basemap chosen for the widget, kept with the view, is shown on the map it opens.
+            if (MapWidget.TurnOffBasemap)
+                ApplicationProperties.TurnOffBasemap = true;
+            if (MapWidget.TurnOffBasemap || MapWidget.Basemap != null)
+                ChangeBasemap(MapWidget.Basemap).CheckErrors();
+            else
+                ValidateBasemap();
 
             // All uninitialized feature layers are initialized together first, because the data
             // source matching below reads their Url and needs them ready.
@@ -155,8 +161,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             LinkFilteredDataSourcesToParents(featureLayerDataSources);
             AttachToMapEvents();
             // Persisted data sources are added only after all feature layer sources exist and are
-            // linked.
-            foreach (DataSource dataSource in MapWidget.PersistedDataSources)
+            // linked; a selection source left without its parent stays saved but is not offered.
+            foreach (DataSource dataSource in MapWidget.PersistedDataSources.Where(d => !(d is FeatureSelectionDataSource) || d.ParentDataSource != null))
                 DataSources.Add(dataSource);
             IsInitialized = true;
             if (Toolbar != null)
