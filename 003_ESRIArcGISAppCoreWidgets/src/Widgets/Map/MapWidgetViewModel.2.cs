@@ -95,6 +95,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 				else if(!string.IsNullOrWhiteSpace(layerName))
 					dynamicMapServiceDataSource.Name = MapName = layerName;
 				dynamicMapServiceDataSource.ServiceName = serviceName;
+				// Kept with the source so that the next load finds its web map layer and sublayer;
+				// the dialog passes no web map layer, and its service name is the layer's id.
+				dynamicMapServiceDataSource.LayerId = webmapLayer != null ? webmapLayer.ID : serviceName;
+				dynamicMapServiceDataSource.SubLayerId = sublayerId;
 
 				dynamicMapServiceDataSource.FeatureLayer = featureLayer;
 				dynamicMapServiceDataSource.AddGroups(groups);

@@ -212,7 +212,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
 
         internal async void InitFeature()
         {
-            if (Initialized)
+            if (Initialized || _loadingFeature)
                 return;
 
             Feature = await FindFeature();
