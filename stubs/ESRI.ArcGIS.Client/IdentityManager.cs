@@ -242,11 +242,17 @@ namespace ESRI.ArcGIS.Client
         public X509Certificate ClientCertificate { get; set; }
         public event EventHandler<DownloadStringCompletedEventArgs> DownloadStringCompleted;
 
+        // The request carries the credential held for the url's server, as the runtime's other clients' requests do.
         WebRequest Create(Uri uri)
         {
+            var held = IdentityManager.Current.CredentialFor(uri.AbsoluteUri);
+            if (!string.IsNullOrEmpty(held?.Token) && !uri.Query.Contains("token="))
+                uri = new Uri(uri.AbsoluteUri + (uri.Query.Length > 0 ? "&" : "?") + "token=" + Uri.EscapeDataString(held.Token));
             var request = WebRequest.Create(uri);
             if (DefaultCachePolicy != null) request.CachePolicy = DefaultCachePolicy;
-            if (ClientCertificate != null && request is HttpWebRequest http) http.ClientCertificates.Add(ClientCertificate);
+            if (held?.Credentials != null) request.Credentials = held.Credentials;
+            var certificate = ClientCertificate ?? held?.ClientCertificate;
+            if (certificate != null && request is HttpWebRequest http) http.ClientCertificates.Add(certificate);
             return request;
         }
 

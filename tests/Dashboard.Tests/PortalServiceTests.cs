@@ -116,6 +116,22 @@ namespace Dashboard.Tests
         }
 
         [Fact]
+        public async Task SecuredServiceDescription_IsReadWithTheSignedInUsersToken()
+        {
+            PortalListener listener = null;
+            using (listener = new PortalListener((request, body, response) => TestPortal.Answer(request, body, listener.Url) ??
+                (request.QueryString["token"] == "tok1" ? "{\"mapName\":\"Quays\",\"layers\":[]}" : "{\"error\":{\"code\":499,\"message\":\"Token Required\"}}")))
+            {
+                TestPortal.Use(listener);
+                Assert.True(await Portal.SignIn("tester", "secret", false));
+
+                var service = await FeatureService.GetServiceInfo(listener.Url + "arcgis/rest/services/Quays/MapServer");
+
+                Assert.Equal("Quays", service.Title);
+            }
+        }
+
+        [Fact]
         public async Task FeatureServiceDataSource_QueriesTheServicesFeaturesAndStatistic()
         {
             using (var listener = TestPortal.Serve())
