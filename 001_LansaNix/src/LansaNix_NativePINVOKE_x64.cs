@@ -120,12 +120,12 @@ partial class LansaNix_NativePINVOKE_x64 {
     public static extern void SWIGRegisterWStringCallback_LansaNix_Native(SWIGWStringDelegate wstringDelegate);
 
     /// <summary>
-    /// Native code passes a UTF-16 pointer and a length. The pointer is first read up to its
-    /// terminating null, so characters after an embedded null never reach the length handling. A
-    /// zero pointer makes the byte conversion throw ArgumentNullException.
+    /// Native code passes a UTF-16 pointer and a length in characters. Exactly that many characters
+    /// are copied, embedded nulls included. A zero pointer makes the conversion throw
+    /// ArgumentNullException.
     /// </summary>
     static string CreateWString(IntPtr cWString, int length) {
-      return new string(System.Text.Encoding.Unicode.GetChars(System.Text.Encoding.Unicode.GetBytes(System.Runtime.InteropServices.Marshal.PtrToStringUni(cWString)), 0, length + 1));
+      return System.Runtime.InteropServices.Marshal.PtrToStringUni(cWString, length);
     }
 
     /// <summary>
