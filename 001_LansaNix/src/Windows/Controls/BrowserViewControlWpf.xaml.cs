@@ -1067,9 +1067,9 @@ namespace LansaNix.Windows.Controls
                     childViewInfo.NewViewInfo.Width = response.NewControl.ViewWidth;
                     childViewInfo.NewViewInfo.Height = response.NewControl.ViewHeight;
                     childViewInfo.NewViewInfo.IsTransparent = response.NewControl.IsTransparent;
-                    // Uses the opener's backing store decision, which matches the child's as long
-                    // as the preference was copied in Allow.
-                    childViewInfo.NewViewInfo.UsesSharedMemory = !CanUseD3DImageBackingStore;
+                    // Uses the child's own backing store decision, which matches the texture type
+                    // built in its CreateTexture.
+                    childViewInfo.NewViewInfo.UsesSharedMemory = !response.NewControl.CanUseD3DImageBackingStore;
                     childViewInfo.NewViewInfo.TargetFrameRate = response.NewControl.MaxFramerate;
                     childViewInfo.Listener = response.NewControl.ViewListener;
                 }
