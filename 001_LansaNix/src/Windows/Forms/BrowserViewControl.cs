@@ -798,9 +798,9 @@ namespace LansaNix.Windows.Forms {
             data.Y = e.Y;
 
             // Maps control coordinates to view coordinates. For example, x=100 in a 200-pixel-wide
-            // control with ViewWidth 640 gives 320. Other modes pass the control coordinates
+            // control with ViewWidth 640 gives 320. Unscaled mode passes the control coordinates
             // through unchanged.
-            if (DisplayMode == DisplayModes.Unscaled) {
+            if (DisplayMode != DisplayModes.Unscaled) {
                 data.X = (int)(((float)e.X) / this.Width * ViewWidth);
                 data.Y = (int)(((float)e.Y) / this.Height * ViewHeight);
             }
