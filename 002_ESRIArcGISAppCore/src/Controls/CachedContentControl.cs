@@ -30,9 +30,10 @@ namespace ESRI.ArcGIS.AppCore.Controls
         public CachedContentControl()
         {
             DefaultStyleKey = typeof(CachedContentControl);
-            // Needs the main window to have a presentation source already when this control is
-            // constructed. M11 of 1.25 gives DpiX of 120.
-            Matrix matrix = PresentationSource.FromVisual(Application.Current.MainWindow).CompositionTarget.TransformToDevice;
+            // Uses the main window's presentation source when it already has one, otherwise the
+            // identity transform. M11 of 1.25 gives DpiX of 120.
+            PresentationSource source = PresentationSource.FromVisual(Application.Current.MainWindow);
+            Matrix matrix = source != null && source.CompositionTarget != null ? source.CompositionTarget.TransformToDevice : Matrix.Identity;
             DpiX = matrix.M11 * 96;
             DpiY = matrix.M22 * 96;
         }
