@@ -36,10 +36,10 @@ namespace ESRI.ArcGIS.AppCore.Controls
             var w = catWidth / count;
             
             int i = MyEnumerableFunctions.IndexOf(sc, this);
-            // Each bar sits one rounded bar width plus a tenth of the range past the one before.
-            // With range 30 and two series, w is 15, so the second bar starts at min + 18 and is
+            // Each bar sits one bar width past the one before.
+            // With range 30 and two series, w is 15, so the second bar starts at min + 15 and is
             // 16 wide.
-            var dv = i * (Math.Round(w) + catRange * 0.1);
+            var dv = i * w;
             var left = min + dv;
             var tl = Math.Round(left);
             var fw = Math.Round(w) + 1;
