@@ -189,6 +189,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
         {
             // Drops the preview so the stored score is the committed one again.
             _rating = Value;
+            UpdateIndicator();
 
             base.OnMouseLeave(e);
         }
