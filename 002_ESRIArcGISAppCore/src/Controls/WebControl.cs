@@ -297,7 +297,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
     {
       if (_webBrowser == null || _webBrowser.BrowserView == null)
       {
-        throw new NullReferenceException();
+        return;
       }
 
       if (!string.IsNullOrEmpty(msg))
@@ -421,14 +421,14 @@ namespace ESRI.ArcGIS.AppCore.Controls
       }
       else if (content is string)
       {
-        var html = @"data:text/html;charset=utf-8," + string.Format(editingHTML, content.ToString());
+        var html = @"data:text/html;charset=utf-8;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(editingHTML, content.ToString())));
         _webBrowser.BrowserView.Load(html);
       }
     }
 
     private void StartEditing()
     {
-      if (!_isStringContent) return;
+      if (!_isStringContent || _webBrowser == null || _webBrowser.BrowserView == null) return;
       _webBrowser.BrowserView.ExecuteScript(@"observer.observe(document.body,  {attributes: !0,childList: !0,characterData:!0,characterDataOldValue:!0,subtree: !0});");
       _webBrowser.BrowserView.ExecuteScript("document.body.contentEditable=true;");
     }
@@ -442,6 +442,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
 
     private void StopEditing()
     {
+      if (_webBrowser == null || _webBrowser.BrowserView == null) return;
       _webBrowser.BrowserView.ExecuteScript(@"observer.disconnect();");
       _webBrowser.BrowserView.ExecuteScript(@"document.body.contentEditable=false;document.designMode='Off';");
     }
@@ -650,7 +651,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
     {
       try
       {
-        var segments = dataUri.Split(',');
+        var segments = dataUri.Split(new[] { ',' }, 2);
         var isBase64 = dataUri.Contains(";base64,");
         var headerSegments = segments[0].Replace("data:", string.Empty).Split(';');
         var mimeType = headerSegments[0];
@@ -659,15 +660,16 @@ namespace ESRI.ArcGIS.AppCore.Controls
         {
           encoding = System.Text.Encoding.GetEncoding(headerSegments[1].Replace("charset=", string.Empty));
         }
-        var data = System.Net.WebUtility.UrlDecode(segments[segments.Length - 1]);
+        var data = Uri.UnescapeDataString(segments[segments.Length - 1]);
         string result = null;
+        byte[] bytes = null;
         if (!isBase64)
         {
           result = encoding != null ? encoding.GetString(encoding.GetBytes(data)) : System.Text.Encoding.ASCII.GetString(System.Text.Encoding.ASCII.GetBytes(data));
         }
         else
         {
-          result = encoding != null ? encoding.GetString(System.Convert.FromBase64String(data)) : System.Text.Encoding.ASCII.GetString(System.Convert.FromBase64String(data));
+          bytes = System.Convert.FromBase64String(data);
         }
         var path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
         if (!Directory.Exists(path))
@@ -686,16 +688,19 @@ namespace ESRI.ArcGIS.AppCore.Controls
           ".pot", ".ppt", ".reg", ".scr", ".shs", ".sys", ".url", ".vb", ".vbe", ".vbs", ".wsc", ".wsf", ".wsh",
           ".xsl", ".htm", ".html"
         };
-        File.WriteAllText(file, result);
-        var confirm = MessageBoxResult.Yes;
-        if (exectuables.Contains(extension.ToLower()))
-        {
-          confirm = DialogManager.ShowMessageBox(string.Format(StringResources.FileDownloadWarning, file), StringResources.FileDownloadCaption,
-                                        MessageBoxButton.YesNo, MessageBoxImage.Warning);
-        }
+        var confirm = DialogManager.ShowMessageBox(string.Format(StringResources.FileDownloadWarning, file), StringResources.FileDownloadCaption,
+                                        MessageBoxButton.YesNo, exectuables.Contains(extension.ToLower()) ? MessageBoxImage.Warning : MessageBoxImage.Question);
         if (confirm == MessageBoxResult.No)
         {
           return;
+        }
+        if (bytes != null)
+        {
+          File.WriteAllBytes(file, bytes);
+        }
+        else
+        {
+          File.WriteAllText(file, result);
         }
         System.Diagnostics.Process.Start(new ProcessStartInfo(file));
       }
@@ -812,7 +817,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
           }
           else
           {
-            var dialog = new NetworkSignInDialogViewModel(ScriptHandler.DisplayName, uri);
+            var dialog = new NetworkSignInDialogViewModel(ScriptHandler != null ? ScriptHandler.DisplayName : host, uri);
             var owner = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.Windows.OfType<Window>().SingleOrDefault(x => x.IsActive);
             var done = DialogManager.ShowDialog(dialog, owner);
             if ((bool)done)
@@ -928,7 +933,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
 
     ~WebControl()
     {
-      Dispose();
+      Dispatcher.BeginInvoke(new Action(Dispose));
     }
 
     public void Dispose()
@@ -974,6 +979,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
         _webBrowser.Dispose();
       }
       _webBrowser = null;
+      GC.SuppressFinalize(this);
     }
 
     #endregion IDisposable Implementation
@@ -1363,6 +1369,10 @@ namespace ESRI.ArcGIS.AppCore.Controls
 
     private void ChangeFontColor(System.Windows.Media.Color color)
     {
+      if (_webBrowser == null || _webBrowser.BrowserView == null)
+      {
+        return;
+      }
       _webBrowser.BrowserView.ExecuteScript(startEditJS);
       var value = System.Drawing.ColorTranslator.ToHtml(System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B));
       _webBrowser.BrowserView.ExecuteScript(string.Format(@"document.execCommand('foreColor', false, '{0}'); window.getSelection().empty();", value));
