@@ -264,12 +264,16 @@ namespace ESRI.ArcGIS.AppCore.Dialogs
                     await SignIn();
                 }
                 else
+                {
+                    Portal.NetworkChallengeCallback = _networkCallBack;
                     return false;
+                }
 
                 return true;
             }
             catch (Exception ex)
             {
+                Portal.NetworkChallengeCallback = _networkCallBack;
                 BackToOrgUrl();
                 ShowSignInStatus = false;
                 IsBusy = false;
