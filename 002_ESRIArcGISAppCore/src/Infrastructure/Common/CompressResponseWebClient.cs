@@ -130,12 +130,11 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                     }
 
                     redirectionVerifier++;
-                    // A relative Location is resolved against the original request URI, not the
-                    // previous hop's URI.
+                    // A relative Location is resolved against the URI of the hop that returned it.
                     Uri responseUri = new Uri(response.Headers["Location"], UriKind.RelativeOrAbsolute);
                     if (!responseUri.IsAbsoluteUri)
                     {
-                        responseUri = new Uri(request.RequestUri, response.Headers["Location"]);
+                        responseUri = new Uri(response.ResponseUri, response.Headers["Location"]);
                     }
 
                     // This must run before GetWebRequest below, since AddCookies reads the shared
