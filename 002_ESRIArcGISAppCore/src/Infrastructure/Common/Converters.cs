@@ -144,8 +144,8 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
             string[] token = ((string)parameter).Split(',');
             string sValue = (bool)value ? token[0] : token[1];
 
-            // Parsing uses the current thread culture, not the converter's culture argument.
-            return double.Parse(sValue);
+            // Parsing uses the invariant culture, not the converter's culture argument.
+            return double.Parse(sValue, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public object ConvertBack(object value, Type typeName, object parameter, System.Globalization.CultureInfo culture)
