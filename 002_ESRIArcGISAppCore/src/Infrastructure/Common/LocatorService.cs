@@ -408,9 +408,9 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                 return null;
 
             // Create suggest request string 
-            string uri = Url.TrimEnd('/') + "/suggest?f=json&text=" + searchText;
+            string uri = Url.TrimEnd('/') + "/suggest?f=json&text=" + Uri.EscapeDataString(searchText ?? string.Empty);
             // The location is serialized as JSON and sent with a clamped distance only when it is
-            // present. The search text is appended as given.
+            // present. The search text is appended URL-encoded.
             if (location != null)
                 uri += "&location=" + location.ToJson() + "&distance=" + GetMaximumRadius(radiusInMeters);
 
@@ -552,7 +552,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
             {
                 // Several specific cultures can share one region. The first match wins, and
                 // DisplayName follows the current UI culture of the .NET Framework.
-                RegionInfo region = new RegionInfo(culture.LCID);
+                RegionInfo region = new RegionInfo(culture.Name);
                 if (region.ThreeLetterISORegionName.ToUpper() == countryCode)
                 {
                     countryCode = region.DisplayName;
