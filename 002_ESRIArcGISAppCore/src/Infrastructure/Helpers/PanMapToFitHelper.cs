@@ -38,6 +38,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Helpers
             {
                 // Get rect of element relative to the map
                 timer.Tick -= timerTickEvent;
+                timer.Stop();
 
                 // Inflating an empty Rect throws, so the margin is only added to real bounds.
                 Rect elementBounds = VisualTreeHelper.GetDescendantBounds(element);
