@@ -320,15 +320,16 @@ public static partial class Portal
 	}
 
 	/// <summary>
-	/// Reports the item removal result only; comments are fetched and removed afterwards, and a
-	/// null comment list skips that step.
+	/// Reports the item removal result only; comments are fetched first and removed only after a
+	/// successful item removal, and a null comment list skips that step.
 	/// </summary>
 	public static async Task<bool> DeleteAsync(this ArcGISPortalItem item)
 	{
+		var comments = await item.GetCommentsAsync();
+
 		var successfullyRemoved = await item.RemoveItemAsync();
 
-		var comments = await item.GetCommentsAsync();
-		if (comments != null)
+		if (successfullyRemoved && comments != null)
 			foreach (var comment in comments)
 				await item.RemoveCommentAsync(comment.Id);
 
