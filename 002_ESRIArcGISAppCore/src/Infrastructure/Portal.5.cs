@@ -40,7 +40,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
 
                 List<HttpContentItem> items = new List<HttpContentItem>()
                                                {
-                                                   new HttpContentItem() { Name = "description", Value = newContent },
+                                                   new HttpContentItem() { Name = "text", Value = newContent },
                                                    new HttpContentItem() { Name = "f", Value = "json" }
                                                };
 
