@@ -35,18 +35,21 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
         /// </summary>
         /// <param name="key">the key of cache data which it's can not null</param>
         /// <param name="data">the cached data of bytes</param>
-        public async void Add(String key, byte[] data)
+        public void Add(String key, byte[] data)
         {
             // Each entry gets a new GUID file name in the Internet cache folder, so keys never map
             // to the same file.
             var guid = Guid.NewGuid();
             var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), guid.ToString());
-            // The key is recorded before the write completes, and Dictionary.Add throws on a
-            // duplicate key; a Get right after Add may find a partly written file.
-            _cachedFiles.Add(key, path);
+            // The key is recorded before the file is written; an existing entry for the key is
+            // replaced and its file deleted, and the write completes before Add returns.
+            string oldPath;
+            if (_cachedFiles.TryGetValue(key, out oldPath) && File.Exists(oldPath))
+                File.Delete(oldPath);
+            _cachedFiles[key] = path;
             using (FileStream targetstream = File.Open(path, FileMode.Create, FileAccess.Write, FileShare.Write))
             {
-                await targetstream.WriteAsync(data, 0, data.Length);
+                targetstream.Write(data, 0, data.Length);
             }
         }
 
