@@ -26,6 +26,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
         private GraphicsLayer _graphicsLayer;
         private Graphic _graphic;
         private SpatialReference _spatialReference;
+        private bool _isCompleting;
 
         public FreehandLineInputHandler(Action<Polyline> completeAction)
         {
@@ -85,7 +86,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 
         private void map_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Escape)
+            if (e.Key == Key.Escape && !_isCompleting)
             {
                 e.Handled = true;
                 // Removing a null graphic when nothing is being drawn still reports null to the
@@ -158,15 +159,18 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
                     _graphic = null;
                     return;
                 }
-                _graphicsLayer.Graphics.Remove(_graphic);
+                Graphic graphic = _graphic;
+                // Cleared before the awaited simplify; a press or release during the await works on
+                // a new line and does not see this one.
+                _graphic = null;
+                _graphicsLayer.Graphics.Remove(graphic);
                 // Set before simplifying so the simplified result carries the attach-time spatial
                 // reference.
-                _graphic.Geometry.SpatialReference = _spatialReference;
-                Geometry simplified = await Simplify(_graphic);
+                graphic.Geometry.SpatialReference = _spatialReference;
+                _isCompleting = true;
+                Geometry simplified = await Simplify(graphic);
+                _isCompleting = false;
                 _completeAction(simplified as Polyline);
-                // Cleared only after the awaited simplify returns; a release during the await sees
-                // the old graphic and can complete it again.
-                _graphic = null;
             }
         }
     }
