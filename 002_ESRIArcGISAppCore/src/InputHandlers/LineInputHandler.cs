@@ -153,15 +153,16 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
     #region Vertex
     private async void CompletePolyline()
     {
-      OnComplete((Polyline)_graphic.Geometry);
-      _graphicsLayer.Graphics.Remove(_graphic);
+      Graphic graphic = _graphic;
+      OnComplete((Polyline)graphic.Geometry);
+      _graphicsLayer.Graphics.Remove(graphic);
       // The spatial reference is set before the await because the geometry service needs it.
-      _graphic.Geometry.SpatialReference = _spatialReference;
-      var geometry = await Simplify(_graphic);
-      _completeAction.Invoke((Polyline)geometry);
-      // The graphic is cleared only after the await, so a click during simplification still sees
+      graphic.Geometry.SpatialReference = _spatialReference;
+      // The graphic is cleared before the await, so a click during simplification no longer sees
       // the old graphic.
       _graphic = null;
+      var geometry = await Simplify(graphic);
+      _completeAction.Invoke((Polyline)geometry);
     }
 
     private void UpdateLastVertex(MapPoint mapPoint)
