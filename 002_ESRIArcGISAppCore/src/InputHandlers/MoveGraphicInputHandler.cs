@@ -74,8 +74,11 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
         {
             if (e.Key == Key.Escape)
             {
-                // Before any press this sets the geometry to null.
-                Graphic.Geometry = _initialGeometry;
+                // Before any press there is no captured geometry, so the current one is kept.
+                if (_initialGeometry != null)
+                {
+                    Graphic.Geometry = _initialGeometry;
+                }
                 _tracking = false;
                 _lastPoint = null;
                 e.Handled = true;
