@@ -31,6 +31,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
         /// </summary>
         private bool _mouseMoved;
         private SpatialReference _spatialReference;
+        private bool _isCompleting;
 
         public PolygonInputHandler(Action<Polygon> completeAction)
         {
@@ -88,7 +89,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 
         private void map_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Escape)
+            if (e.Key == Key.Escape && !_isCompleting)
             {
                 e.Handled = true;
                 _graphicsLayer.Graphics.Remove(_graphic);
@@ -148,11 +149,14 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
             OnComplete(_graphic.Geometry as Polygon);
             _graphicsLayer.Graphics.Remove(_graphic);
             _graphic.Geometry.SpatialReference = _spatialReference;
-            Geometry simplified = await Simplify(_graphic);
-            _completeAction(simplified as Polygon);
-            // Cleared only after the awaited simplify, so events during the await still see the
+            Graphic graphic = _graphic;
+            // Cleared before the awaited simplify, so events during the await no longer see the
             // old graphic.
             _graphic = null;
+            _isCompleting = true;
+            Geometry simplified = await Simplify(graphic);
+            _isCompleting = false;
+            _completeAction(simplified as Polygon);
         }
 
         private void UpdateLastVertex(MapPoint mapPoint)
