@@ -54,6 +54,11 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
         private Map _map;
 
         /// <summary>
+        /// True while a finished polyline is being simplified; input is ignored until it is handed over.
+        /// </summary>
+        private bool _isCompleting;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="PolylineArrowInputHandler"/> class.
         /// </summary>
         /// <param name="completeAction">A delegate used when the polyline is complete or cancelled.</param>
@@ -111,7 +116,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 
         private void map_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Key == Key.Escape)
+            if (e.Key == Key.Escape && !_isCompleting)
             {
                 e.Handled = true;
                 // Cancelling removes the preview and reports null to the caller.
@@ -129,7 +134,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
             var point = e.GetPosition(mapView);
             // A second press at exactly the same screen position while a line is in progress is
             // treated as a double-click that finishes the line.
-            if ((point == _click) && (_graphic != null))
+            if ((point == _click) && (_graphic != null) && !_isCompleting)
             {
                 // Setting this blocks the MouseUp that follows, so finishing the line does not add
                 // another vertex.
@@ -169,7 +174,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
         {
             // Any move after MouseDown, including a pan drag, means this release does not add a
             // vertex.
-            if (_mouseMoved) { return; }
+            if (_mouseMoved || _isCompleting) { return; }
 
             var mapView = sender as Map;
             var mapPoint = mapView.ScreenToMap(e.GetPosition(mapView));
@@ -185,17 +190,19 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
             // The geometry is given the map's spatial reference as it was cloned at Attach time,
             // before it is simplified.
             _graphic.Geometry.SpatialReference = _spatialReference;
+            _isCompleting = true;
             var geometry = await Simplify(_graphic);
 
             // The caller receives the simplified geometry, and it still includes the arrow path.
             _completeAction.Invoke((Polyline)geometry);
 
             _graphic = null;
+            _isCompleting = false;
         }
 
         private void UpdateLastVertex(MapPoint mapPoint)
         {
-            if (_graphic == null) { return; }
+            if (_graphic == null || _isCompleting) { return; }
 
             var pl = _graphic.Geometry as Polyline;
             pl.Paths[0][pl.Paths[0].Count - 1] = mapPoint;
@@ -225,9 +232,6 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
             dy = dy / ds * arrowLength;
 
             var arrow = new PointCollection();
-            // A vertical segment returns an empty path, and that empty path is still added as path
-            // 1.
-            if (mapPt2.X - mapPt1.X == 0) { return arrow;  }
             // The barbs sit one arrow length back from the tip, offset sideways by the
             // perpendicular (-dy, dx) and (dy, -dx). Each one makes a 45 degree angle with the
             // line.
