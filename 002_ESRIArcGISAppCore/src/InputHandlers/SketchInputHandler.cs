@@ -185,7 +185,12 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 					// units.
 					double halfWidth = (DefaultSize.Value.Width / 2) * map.Resolution;
 					double halfHeight = (DefaultSize.Value.Height / 2) * map.Resolution;
-					_graphic.Geometry = CreateGeometry(new MapPoint(_anchor.X - halfWidth, _anchor.Y - halfHeight), new MapPoint(_anchor.X + halfWidth, _anchor.Y + halfHeight));
+					// A circle takes its centre from the first point, so it is given the anchor and a
+					// corner.
+					if (this is SketchCircle)
+						_graphic.Geometry = CreateGeometry(_anchor, new MapPoint(_anchor.X + halfWidth, _anchor.Y + halfHeight));
+					else
+						_graphic.Geometry = CreateGeometry(new MapPoint(_anchor.X - halfWidth, _anchor.Y - halfHeight), new MapPoint(_anchor.X + halfWidth, _anchor.Y + halfHeight));
 				}
 
 				// The feedback graphic is removed before the await so it is not left on screen
