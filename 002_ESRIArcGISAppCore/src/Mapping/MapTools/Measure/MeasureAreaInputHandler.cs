@@ -72,6 +72,7 @@ namespace ESRI.ArcGIS.AppCore.Mapping.MapTools.Measure
                 // A null result tells the caller the drawing was cancelled.
                 _completeAction(null);
                 _graphic = null;
+                _polygon = null;
             }
         }
 
