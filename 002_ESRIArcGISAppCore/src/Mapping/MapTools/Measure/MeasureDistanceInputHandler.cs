@@ -111,6 +111,7 @@ namespace ESRI.ArcGIS.AppCore.Mapping.MapTools.Measure
                 // A null result tells the caller the measurement was cancelled.
                 _completeAction(null);
                 _graphic = null;
+                _polyline = null;
             }
         }
 
