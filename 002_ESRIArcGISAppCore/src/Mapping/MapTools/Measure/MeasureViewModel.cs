@@ -220,16 +220,19 @@ namespace ESRI.ArcGIS.AppCore.Mapping.MapTools.Measure
 
             MapScreen.InputHandler = new MeasureAreaInputHandler(this, async polygon => 
             {
-                MeasureGraphic = new Graphic
+                var graphic = new Graphic
                 {
                     Geometry = polygon,
                     Symbol = symbol
                 };
+                MeasureGraphic = graphic;
                 // A busy text is shown while the area is computed by the geometry service.
                 MeasureValue = StringResources.MeasureBusy;
-                // The value is written after the await; if the user has drawn again in the
-                // meantime, an earlier result can arrive after a later one.
-                MeasureValueInBaseUnit = await CalculateAreaSquareMeters(polygon);
+                // The value is written after the await, and only if this polygon's graphic is
+                // still the one shown; a result for an older drawing is dropped.
+                var area = await CalculateAreaSquareMeters(polygon);
+                if (MeasureGraphic == graphic)
+                    MeasureValueInBaseUnit = area;
 
             }) { Symbol = symbol };
         }
