@@ -134,7 +134,7 @@ namespace ESRI.ArcGIS.AppCore.SignIn
       {
         IsBusy = true;
         IDictionary<string, string> p = DecodeParameters(uri);
-        // Only a response with a code ends the wait and detaches the handler.
+        // A response with a code or an error ends the wait and detaches the handler.
         if (p.ContainsKey("code"))
         {
           _webBrowser.Navigating -= WebBrowserOnNavigating;
@@ -143,6 +143,7 @@ namespace ESRI.ArcGIS.AppCore.SignIn
         }
         else if (p.ContainsKey("error"))
         {
+          _webBrowser.Navigating -= WebBrowserOnNavigating;
           _webBrowser.Visibility = Visibility.Collapsed;
           string errorDescription = p.ContainsKey("error_description") ? p["error_description"] : null;
           // Falls back to the error code when no description is given or it is empty.
