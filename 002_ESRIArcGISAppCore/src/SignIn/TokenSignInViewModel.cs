@@ -153,7 +153,7 @@ namespace ESRI.ArcGIS.AppCore.SignIn
         isSignInSuccessful = await Infrastructure.Portal.SignIn(_username, password, _rememberPassword);
       else if (authenticateType == PortalAuthentication.NetworkHttp)
       {
-        var usernames = _username.Split('\\');
+        var usernames = (_username ?? string.Empty).Split('\\');
         NetworkCredential credential = null;
         if (usernames.Length > 1)
           credential = new NetworkCredential(usernames[1], password, usernames[0]);
