@@ -77,16 +77,25 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
             if (!string.IsNullOrEmpty(jsonData))
             {
                 var jss = new JavaScriptSerializer();
-                Dictionary<string, object> e = jss.Deserialize<Dictionary<string, object>>(jsonData);
+                Dictionary<string, object> e;
+                try
+                {
+                    e = jss.Deserialize<Dictionary<string, object>>(jsonData);
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                if (e == null) return;
                 e = new Dictionary<string, object>(e, StringComparer.InvariantCultureIgnoreCase);
 
                 object[] parameters = null;
-                string functionName = e.ContainsKey("functionName") ? e["functionName"].ToString() : null;
+                string functionName = e.ContainsKey("functionName") && e["functionName"] != null ? e["functionName"].ToString() : null;
                 long? returnMessageId = null;
-                if (e.ContainsKey("clientMessageId")) returnMessageId = Convert.ToInt64(e["clientMessageId"]);
 
                 try
                 {
+                    if (e.ContainsKey("clientMessageId")) returnMessageId = Convert.ToInt64(e["clientMessageId"]);
                     long? hostMessageId = null;
                     if (e.ContainsKey("hostMessageId")) hostMessageId = Convert.ToInt64(e["hostMessageId"]);
                     if (hostMessageId != null && _callbacks.ContainsKey(hostMessageId.Value))
@@ -96,7 +105,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
                         if (tcs == null) return;
                         if (e.ContainsKey("args"))
                         {
-                            tcs.TrySetResult(new Dictionary<string, object>((e["args"] as IDictionary<string, object>), StringComparer.InvariantCultureIgnoreCase));
+                            var replyArgs = e["args"] as IDictionary<string, object>;
+                            tcs.TrySetResult(replyArgs == null ? null : new Dictionary<string, object>(replyArgs, StringComparer.InvariantCultureIgnoreCase));
                         }
                         else
                         {
