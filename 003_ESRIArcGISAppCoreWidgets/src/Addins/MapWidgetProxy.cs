@@ -123,16 +123,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
         {
             GraphicsLayerProxy graphicsLayer = GetGraphicsLayerProxy(layerId);
             // Turns a map scale into a map resolution at 96 DPI in the layer's own spatial
-            // reference. The minimum scale is stored as MinimumResolution, matching the names as
-            // written.
-            graphicsLayer.Layer.MinimumResolution = ESRI.ArcGIS.Client.Geometry.Geometry.GetResolution(minScale, graphicsLayer.Layer.SpatialReference, 96.0);
+            // reference. The minimum scale (largest denominator) is stored as MaximumResolution.
+            graphicsLayer.Layer.MaximumResolution = ESRI.ArcGIS.Client.Geometry.Geometry.GetResolution(minScale, graphicsLayer.Layer.SpatialReference, 96.0);
         }
 
         public void SetGraphicsLayerMaxScale(string layerId, double maxScale)
         {
             GraphicsLayerProxy graphicsLayer = GetGraphicsLayerProxy(layerId);
-            // The maximum scale is stored as MaximumResolution, converted at the same 96 DPI.
-            graphicsLayer.Layer.MaximumResolution = ESRI.ArcGIS.Client.Geometry.Geometry.GetResolution(maxScale, graphicsLayer.Layer.SpatialReference, 96.0);
+            // The maximum scale is stored as MinimumResolution, converted at the same 96 DPI.
+            graphicsLayer.Layer.MinimumResolution = ESRI.ArcGIS.Client.Geometry.Geometry.GetResolution(maxScale, graphicsLayer.Layer.SpatialReference, 96.0);
         }
 
         /// <summary>
