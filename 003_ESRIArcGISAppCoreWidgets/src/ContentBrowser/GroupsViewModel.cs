@@ -27,6 +27,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
         private ArcGISPortalGroup _selectedGroup;
         private Boolean _hasNoGroups;
         private Boolean _isLoadingGroups;
+        private Int32 _groupSearchVersion;
         #endregion
        
         #region Constructors
@@ -113,12 +114,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
         }
         private async void GetGroupItems(String groupId)
         {
+            var version = ++_groupSearchVersion;
             try
             {
                 IsBusy = true;
                 var query = String.Format("group:{0}", groupId);
                 SearchResultInfo<ArcGISPortalItem> result = await Portal.Instance.SearchItemsTaskAsync(
                     ItemTypes, query, QuerySortField.Name, QuerySortOrder.Asc, CMaxItems, 1);
+                if (version != _groupSearchVersion)
+                    return;
                 // A null result is passed on as null items rather than an empty list.
                 IEnumerable<ArcGISPortalItem> items = result == null ? null : result.Results;
                 SetItems(items, false);
@@ -139,7 +143,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
             finally
             {
                 // Runs even if the search throws, so the panel never stays busy.
-                IsBusy = false;
+                if (version == _groupSearchVersion)
+                    IsBusy = false;
             }
         }
 
