@@ -203,7 +203,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
 
             // copy the edited property changes back over.
             if (EditingTagList != EditItem.TagList)
-                EditItem.Tags = string.IsNullOrEmpty(EditingTagList) ? null : EditingTagList.Split(',');
+                EditItem.Tags = string.IsNullOrEmpty(EditingTagList) ? null : EditingTagList.Split(',').Select(t => t.Trim()).ToArray();
 
             // Nothing is sent to the portal unless title, thumbnail, snippet, tags or description
             // differ from the stored item.
