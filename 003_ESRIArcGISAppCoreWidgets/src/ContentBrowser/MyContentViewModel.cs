@@ -15,6 +15,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
   {
     PortalFolderViewModel _selectedFolder;
     SortOrderOption _selectedSortOption;
+    int _folderContentRequest;
 
     public MyContentViewModel(ContentBrowserDialogViewModel owner, IList<ItemType> types) : base(owner, types)
     {
@@ -113,10 +114,16 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
       // Clears the shown items before the await so the previous folder's content is not displayed
       // while the new one loads.
       Items = null;
+      var request = ++_folderContentRequest;
       if (_selectedFolder == null)
+      {
+        IsBusy = false;
         return;
+      }
       IsBusy = true;
       var userContent = await _selectedFolder.GetItemsAsync();
+      if (request != _folderContentRequest)
+        return;
 
       IsBusy = false;
       SetFolderContent(userContent);
