@@ -249,13 +249,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
             filterOptions.Add(new FilterOption(StringResources.ResultsFromMyContent, " AND owner:" + Portal.Instance.CurrentUser.UserName, false));
 
             var groups = await Portal.GetGroupsAsync(Portal.Instance.CurrentUser);
-            if (groups != null)
+            if (groups != null && groups.Any())
             {
                 // Example: groups a and b give " AND (group:a OR group:b)". The trailing " OR " is
                 // then cut.
                 string groupsPart = groups.Aggregate(" AND (", (current, group) => current + "group:" + group.Id + " OR ");
-                // With an empty, non-null group list the seed is shorter than " OR ", so Remove
-                // throws.
+                // Only a non-empty group list reaches here, so the trailing " OR " is always
+                // present.
                 groupsPart = groupsPart.Remove(groupsPart.Length - " OR ".Length);
                 groupsPart += ")";
                 filterOptions.Add(new FilterOption(StringResources.ResultsFromMyGroups, groupsPart, false));
