@@ -278,7 +278,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                     else
                     {
                         // Whitelist check
-                        if (_whitelistedDoamins.FirstOrDefault(dm => uri.AbsoluteUri.ToLower().Contains(dm)) == null)
+                        if (_whitelistedDoamins.FirstOrDefault(dm => uri.Host.ToLowerInvariant().EndsWith(dm)) == null)
                         {
                             return null;
                         }
