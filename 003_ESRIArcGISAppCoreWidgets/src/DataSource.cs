@@ -408,8 +408,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets
         {
           foreach (var graphic in graphics)
           {
+            var rawValue = graphic.Attributes[field];
+            if (rawValue == null)
+              continue;
             count++;
-            var value = Convert.ToDouble(graphic.Attributes[field]);
+            var value = Convert.ToDouble(rawValue);
             // The first value seeds sum, min and max, because NaN would otherwise spread through
             // Math.Min, Math.Max and addition.
             sum = (count == 1) ? value : sum + value;
