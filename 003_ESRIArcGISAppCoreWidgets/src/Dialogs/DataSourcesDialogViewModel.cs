@@ -275,7 +275,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
 
         public bool CanAddFilter
         {
-            get { return SelectedDataSource != null && !SelectedDataSource.DataSource.IsBroken; }
+            get { return SelectedDataSource != null && SelectedDataSource.DataSource is FeatureServiceDataSource && !SelectedDataSource.DataSource.IsBroken; }
         }
 
         public void AddFilter()
