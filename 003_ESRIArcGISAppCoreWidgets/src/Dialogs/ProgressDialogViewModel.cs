@@ -22,9 +22,16 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
         private async void StartTask(Task task)
         {
             // The dialog closes only after the task ends and at least 1.5 seconds have passed. If
-            // the task faults or is cancelled, the await throws and DialogResult is not set.
-            await Task.WhenAll(task, Task.Delay(1500));
-            DialogResult = true;
+            // the task faults or is cancelled, DialogResult is set to false.
+            try
+            {
+                await Task.WhenAll(task, Task.Delay(1500));
+                DialogResult = true;
+            }
+            catch (Exception)
+            {
+                DialogResult = false;
+            }
         }
 
         public string Message
