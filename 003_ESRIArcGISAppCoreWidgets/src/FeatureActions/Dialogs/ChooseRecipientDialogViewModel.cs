@@ -22,12 +22,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Dialogs
             Recipients = new ObservableCollection<ChooseRecipientViewModel>();
             foreach (var conversation in chatWidget.Conversations)
             {
-                if (!AddRoom(chatWidget, conversation))
-                    AddDirectMessage(chatWidget, conversation);
+                bool added = AddRoom(chatWidget, conversation);
+                if (!added)
+                    added = AddDirectMessage(chatWidget, conversation);
 
-                // The active conversation's entry was just appended, so it is the last item in the
+                // When the active conversation's entry was just appended, it is the last item in the
                 // list.
-                if (conversation == chatWidget.ActiveConversation)
+                if (added && conversation == chatWidget.ActiveConversation)
                     SelectedRecipient = Recipients[Recipients.Count - 1];
             }
 
