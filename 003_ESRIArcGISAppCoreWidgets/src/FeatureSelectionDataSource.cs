@@ -187,9 +187,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                 if (selectedObjectIds.Length > 0)
                 {
                     // A requested ID list is narrowed to IDs that are also selected, so a query
-                    // can never reach features outside the selection. If nothing overlaps, the
-                    // list becomes empty.
+                    // can never reach features outside the selection. If nothing overlaps, an
+                    // empty FeatureSet is returned.
                     clientQuery.ObjectIDs = clientQuery.ObjectIDs.Intersect(selectedObjectIds).ToArray();
+                    if (clientQuery.ObjectIDs.Length == 0)
+                    {
+                        return new FeatureSet();
+                    }
                 }
             }
             else
