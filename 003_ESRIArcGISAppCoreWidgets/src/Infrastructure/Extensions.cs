@@ -141,6 +141,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Infrastructure
             Domain domain = null;
 
             Field field = dataSource.FindField(fieldName);
+            if (field == null)
+                return value;
             FeatureType type = graphic.GetFeatureType(dataSource);
             // A domain declared on the feature's type takes precedence over the field's own
             // domain.
