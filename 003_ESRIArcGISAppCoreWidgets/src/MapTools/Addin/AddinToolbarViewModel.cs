@@ -78,9 +78,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.Addin
             var size = new Dictionary<string, object>();
             // If both dimensions are non-positive or nothing would change, no SizeChanged event
             // would fire, so the current size is returned at once instead of waiting forever.
-            if (width <= 0 && height <= 0 || 
-                (width == WebControl.ActualWidth && 
-                 height == WebControl.ActualHeight))
+            if ((width <= 0 || width == WebControl.ActualWidth) && 
+                (height <= 0 || height == WebControl.ActualHeight))
             {
                 size.Add("width", WebControl.ActualWidth);
                 size.Add("height", WebControl.ActualHeight);
