@@ -118,7 +118,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.BasemapGallery
             SearchResultInfo<ArcGISPortalItem> result = await ESRI.ArcGIS.AppCore.Infrastructure.Portal.SearchItemsTaskAsync(AppCore.Infrastructure.Portal.Instance,
                 itemsQuery, QuerySortField.Title, QuerySortOrder.asc, 100, 1);
 
-            if (result.Results != null)
+            if (result != null && result.Results != null)
             {
                 // The group can hold other item types. Only web maps are kept, since only those
                 // are offered as basemaps.
