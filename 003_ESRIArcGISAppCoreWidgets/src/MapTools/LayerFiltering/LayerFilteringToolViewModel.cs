@@ -111,6 +111,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering
             if (e.Args.PropertyNameIs(() => e.Item.WhereClause))
             {
                 var featureLayer = e.Item.FeatureLayer;
+                var originalWhere = _originalWhereClauses.ContainsKey(featureLayer) ? _originalWhereClauses[featureLayer] : null;
 
                 var filters = new List<Query>();
                 foreach (var queryViewModel in e.Item.Queries.Where(q => q.IsSelected && q.Query != null))
@@ -135,7 +136,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering
                 var query = dataSource.ApplyFilters(null, null);
                 // When no filter yields a query, the Where captured at build time is put back
                 // instead of leaving the layer unfiltered.
-                featureLayer.Where = (query != null) ? query.WhereClause : (_originalWhereClauses.ContainsKey(featureLayer) ? _originalWhereClauses[featureLayer] : null);
+                featureLayer.Where = (query != null) ? query.WhereClause : originalWhere;
                 featureLayer.Update();
             }
         }
@@ -159,10 +160,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering
                 return;
             }
 
-            // Must run before Clear so every tracked layer is reset and the dictionary is empty
-            // for the Adds below.
-            RestoreOriginalFeatureLayersWhereClause();
-
             foreach (var queryCollectionViewModel in QueryCollections)
             {
                 // Reselecting all features on old collections resets their WhereClause before they
@@ -170,6 +167,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.LayerFiltering
                 var allFeaturesViewModel = queryCollectionViewModel.Queries.FirstOrDefault(q => q.Query == null);
                 allFeaturesViewModel.IsSelected = true;
             }
+
+            // Must run before Clear so every tracked layer is reset and the dictionary is empty
+            // for the Adds below.
+            RestoreOriginalFeatureLayersWhereClause();
             QueryCollections.Clear();
 
             if (LayerFilterTool.QueryCollections == null)
