@@ -51,13 +51,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
       var hasExtent = (
         attributes != null
         && attributes.ContainsKey(LocatorService.XminField)
-        && !string.IsNullOrEmpty(attributes[LocatorService.XminField].ToString())
+        && !string.IsNullOrEmpty(Convert.ToString(attributes[LocatorService.XminField]))
         && attributes.ContainsKey(LocatorService.XmaxField)
-        && !string.IsNullOrEmpty(attributes[LocatorService.XmaxField].ToString())
+        && !string.IsNullOrEmpty(Convert.ToString(attributes[LocatorService.XmaxField]))
         && attributes.ContainsKey(LocatorService.YminField)
-        && !string.IsNullOrEmpty(attributes[LocatorService.YminField].ToString())
+        && !string.IsNullOrEmpty(Convert.ToString(attributes[LocatorService.YminField]))
         && attributes.ContainsKey(LocatorService.YmaxField)
-        && !string.IsNullOrEmpty(attributes[LocatorService.YmaxField].ToString())
+        && !string.IsNullOrEmpty(Convert.ToString(attributes[LocatorService.YmaxField]))
       );
       if (!hasExtent)
       {
