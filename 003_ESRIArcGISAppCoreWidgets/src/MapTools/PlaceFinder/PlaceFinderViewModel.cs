@@ -400,11 +400,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
                     _queryCancelTokenSource.Cancel();
                 }
 
+                var queryCancelTokenSource = new CancellationTokenSource();
                 try
                 {
                     // The token source is disposed and set to null when the loop ends, so a later
                     // search only cancels one that is still running.
-                    using (_queryCancelTokenSource = new CancellationTokenSource())
+                    using (_queryCancelTokenSource = queryCancelTokenSource)
                     {
                         foreach (var searchLayer in SearchLayers)
                         {
@@ -417,11 +418,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
                                     var featureLayer = layer as FeatureLayer;
                                     if (featureLayer == null)
                                     {
-                                        await ExecuteMapServiceLayerQuery(searchText, layer, searchLayer, _queryCancelTokenSource.Token, results);
+                                        await ExecuteMapServiceLayerQuery(searchText, layer, searchLayer, queryCancelTokenSource.Token, results);
                                     }
                                     else
                                     {
-                                        await ExecuteQuery(searchText, searchLayer.Field, featureLayer, _queryCancelTokenSource.Token, results);
+                                        await ExecuteQuery(searchText, searchLayer.Field, featureLayer, queryCancelTokenSource.Token, results);
                                     }
                                     break;
                                 }
@@ -431,7 +432,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
                 }
                 finally
                 {
-                    _queryCancelTokenSource = null;
+                    if (_queryCancelTokenSource == queryCancelTokenSource)
+                    {
+                        _queryCancelTokenSource = null;
+                    }
                 }
             }
         }
@@ -499,7 +503,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
                     _cachedSubLayers.Add(subLayerUrl, featureLayer);
                 }
 
-                await ExecuteQuery(searchText, searchLayer.Field, featureLayer, _queryCancelTokenSource.Token, results);
+                await ExecuteQuery(searchText, searchLayer.Field, featureLayer, token, results);
             }
         }
 
@@ -556,6 +560,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
                 builder.Append(searchField.Name);
             }
             var serviceField = featureLayer.FindField(searchField.Name);
+            if (serviceField == null)
+            {
+                return null;
+            }
 
             if (serviceField.Domain is CodedValueDomain)
             {
@@ -590,14 +598,22 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
                 }
                 string existing = builder.ToString();
                 // Each further match repeats the field expression joined with OR; with a text
-                // field NAME and keys 1 and 4 the result is "UPPER(NAME) =1 OR UPPER(NAME) =4 ".
+                // numeric field CODE and keys 1 and 4 the result is "CODE =1 OR CODE =4 "; text keys
+                // are quoted and upper-cased.
                 for (int i = 0, count = values.Count; i < count; i++)
                 {
                     if (i > 0)
                     {
                         builder.AppendFormat(" OR {0}", existing);
                     }
-                    builder.AppendFormat(" ={0} ", values[i]);
+                    if (searchField.DataType == FieldType.Text)
+                    {
+                        builder.AppendFormat(" ='{0}' ", values[i].ToString().ToUpper().Replace("'", "''"));
+                    }
+                    else
+                    {
+                        builder.AppendFormat(" ={0} ", values[i]);
+                    }
                 }
                 return builder.ToString();
             }
