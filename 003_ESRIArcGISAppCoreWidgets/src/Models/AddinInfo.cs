@@ -140,21 +140,22 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
             // other parameters are kept.
             foreach (string key in nameValueCollection.AllKeys)
             {
-                if (key.ToLower() == "locale")
+                if (key != null && key.ToLower() == "locale")
                 {
                     nameValueCollection[key] = System.Globalization.CultureInfo.CurrentCulture.Name;
                 }
-                if (key.ToLower() == "rtl")
+                if (key != null && key.ToLower() == "rtl")
                 {
                     nameValueCollection[key] = System.Globalization.CultureInfo.CurrentCulture.TextInfo.IsRightToLeft.ToString().ToLower();
                 }
+                string pair = (key == null ? nameValueCollection[key] : string.Format("{0}={1}", key, nameValueCollection[key]));
                 if (query != null)
                 {
-                    query = string.Format("{0}&{1}={2}", query, key, nameValueCollection[key]);
+                    query = string.Format("{0}&{1}", query, pair);
                 }
                 else
                 {
-                    query = string.Format("{0}={1}", key, nameValueCollection[key]);
+                    query = pair;
                 }
             }
             // This check is a plain text search, so any parameter whose name ends in "locale" also
