@@ -278,6 +278,6 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         /// Gets or sets a value indicating whether to show the labels.
         /// </summary>
         [DataMember(Name = "showLabels")]
-        public bool ShowLabels { get { return _showLabels; } set { _showLabels = value; }}
+        public bool ShowLabels { get { return _showLabels; } set { SetProperty(ref _showLabels, value, "ShowLabels"); }}
     }
 }
