@@ -154,35 +154,35 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
             var parameter1 = (SketchShapeType)parameter;
             if (parameter1 == SketchShapeType.Circle && value1.Contains(SketchShapeType.Circle))
             {
-                return true;
+                return Visibility.Visible;
             }
             if (parameter1 == SketchShapeType.Extent && value1.Contains(SketchShapeType.Extent))
             {
-                return true;
+                return Visibility.Visible;
             }
             if (parameter1 == SketchShapeType.Freehand_Polygon && value1.Contains(SketchShapeType.Freehand_Polygon))
             {
-                return true;
+                return Visibility.Visible;
             }
             if (parameter1 == SketchShapeType.Freehand_Polyline && value1.Contains(SketchShapeType.Freehand_Polyline))
             {
-                return true;
+                return Visibility.Visible;
             }
             if (parameter1 == SketchShapeType.Line && value1.Contains(SketchShapeType.Line))
             {
-                return true;
+                return Visibility.Visible;
             }
             if (parameter1 == SketchShapeType.Point && value1.Contains(SketchShapeType.Point))
             {
-                return true;
+                return Visibility.Visible;
             }
             if (parameter1 == SketchShapeType.Polygon && value1.Contains(SketchShapeType.Polygon))
             {
-                return true;
+                return Visibility.Visible;
             }
             if (parameter1 == SketchShapeType.Polyline && value1.Contains(SketchShapeType.Polyline))
             {
-                return true;
+                return Visibility.Visible;
             }
             return Visibility.Collapsed;
         }
