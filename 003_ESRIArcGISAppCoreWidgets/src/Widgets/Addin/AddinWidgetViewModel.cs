@@ -242,7 +242,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
 
                 foreach (Dictionary<string, object> dsConfig in dsConfigs)
                 {
-                    if (dsConfig["dataSourceId"].ToString() == dataSourceId)
+                    if (dsConfig.ContainsKey("dataSourceId") && dsConfig["dataSourceId"].ToString() == dataSourceId)
                         removedItems.Add(dsConfig);
                 }
 
