@@ -438,7 +438,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin.Config
 
         private void MapWidgetSelected()
         {
-            if (!_initialized || !ShowMapSelector)
+            if (!_initialized || !ShowMapSelector || SelectedMapWidget == null)
             {
                 return;
             }
