@@ -104,7 +104,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Config
                     else
                         explorerConfiguration = initialValue.ChatWidget.ClickFeatureAction;
 
-                    if (initialValue.ChatWidget.ClickFeatureAction.GetType() == featureAction.Value.GetType())
+                    if (explorerConfiguration != null && explorerConfiguration.GetType() == featureAction.Value.GetType())
                     {
                         var viewModel = new FeatureActionListItemViewModel(null, explorerConfiguration, featureAction.Metadata);
                         ClickFeatureActions.Add(viewModel);
