@@ -84,6 +84,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
             // from the previous map.
             DataSource = null;
             NoDataSource = false;
+            Feature = null;
+            Initialized = false;
 
             if (_messaging.MapWidget == null)
                 return;
@@ -94,6 +96,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.History
             // re-evaluate.
             foreach (ChatFeatureActionViewModel featureAction in this.FeatureActions)
                 featureAction.NotifyPropertyChanged(() => featureAction.CanExecuteAction);
+            // The click button's state is read again, which queries the entry's feature anew.
+            NotifyPropertyChanged(() => IsClickEnabled);
         }
 
         public string ClickTooltip { get { return Widget.ChatWidget.ClickFeatureAction.GetDisplayName(); } }
