@@ -225,11 +225,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
                     // invitation, and any other bodiless message is dropped.
                     if (message.Body != null && (message.Type != Matrix.Xmpp.MessageType.Normal || message.Element<Matrix.Xmpp.Muc.User.X>() == null))
                     {
-                        Contact contact = FindContact(message.From);
+                        Matrix.Jid peer = message.From.Bare == UserSession.UserId.Bare ? message.To : message.From;
+                        Contact contact = FindContact(peer);
                         if (contact == null)
                         {
-                            // The sender is not in the roster, so a contact is created for it.
-                            contact = UserSession.CreateContactForRoomOccupant(message.From);
+                            // The peer is not in the roster, so a contact is created for it.
+                            contact = UserSession.CreateContactForRoomOccupant(peer);
                         }
 
                         DirectMessageViewModel viewModel = new DirectMessageViewModel(this, contact);
