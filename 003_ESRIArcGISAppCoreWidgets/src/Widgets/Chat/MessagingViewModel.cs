@@ -146,7 +146,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
 
             System.Windows.Media.FontFamily fontFamily = null;
             // Matches the font name against installed families, ignoring case. If nothing matches,
-            // fontFamily stays null and is assigned as it is.
+            // fontFamily stays null and the box keeps its current font family.
             foreach (System.Windows.Media.FontFamily family in System.Windows.Media.Fonts.SystemFontFamilies)
             {
                 if (String.Compare(fontInfo.Name, family.ToString(), true) == 0)
@@ -156,7 +156,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
                 }
             }
 
-            rtb.FontFamily = fontFamily;
+            if (fontFamily != null)
+                rtb.FontFamily = fontFamily;
             rtb.FontSize = fontInfo.Size;
             CurrentTextColor = fontInfo.Color;
             _textIsBold = fontInfo.Bold;
