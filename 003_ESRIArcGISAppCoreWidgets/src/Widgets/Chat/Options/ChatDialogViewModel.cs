@@ -61,8 +61,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Options
             if (chatlSettings == null)
                 chatlSettings = new ChatLocalSettings();
             // Loads the settings again before saving so the stored ConnectionInfo is kept and only
-            // FontInfo is replaced. SelectedFont must be set here, or ToString throws.
-            chatlSettings.FontInfo = new FontInfo() { Name = SelectedFont.ToString(), Size = FontSize, Color = CurrentTextColor, Bold = Bold, Italic = Italic, Underline = Underline };
+            // FontInfo is replaced. If no font is selected, the saved font name (or the default) is kept.
+            string fontName = SelectedFont != null ? SelectedFont.ToString()
+                : (chatlSettings.FontInfo != null && chatlSettings.FontInfo.Name != null ? chatlSettings.FontInfo.Name : "Segoe UI");
+            chatlSettings.FontInfo = new FontInfo() { Name = fontName, Size = FontSize, Color = CurrentTextColor, Bold = Bold, Italic = Italic, Underline = Underline };
 
             WidgetSettings.SaveWidgetSettings<ChatLocalSettings>(_chatWidget, chatlSettings);
             base.Ok();
