@@ -316,6 +316,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Toolbars
                 {
                     // When the move ends, the subscription and highlight are removed and the
                     // selection is cleared, which also brings back the colour button.
+                    this.SelectedGraphic.Shape = Geometry.Clone(this.SelectedGraphic.Graphic.Geometry);
                     this.SelectedGraphic.Graphic.PropertyChanged -= SelectedGraphic_PropertyChanged;
                     _graphicsLayer.Graphics.Remove(_selPointGraphic);
                     this.SelectedGraphic = null;
