@@ -255,8 +255,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector
     }
 
     /// <summary>
-    /// Selection sources take the map id from their parent, which must be a FeatureLayerDataSource
-    /// or the cast throws. Other types give null.
+    /// Selection and filtered sources take the map id from their parent, which must be a
+    /// FeatureLayerDataSource or the cast throws. Other types give null.
     /// </summary>
     private MapWidgetViewModel FindMapWidget(DataSource dataSource)
     {
@@ -264,6 +264,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector
       if (dataSource is FeatureLayerDataSource)
         mapId = ((FeatureLayerDataSource)dataSource).MapId;
       else if (dataSource is FeatureSelectionDataSource)
+        mapId = ((FeatureLayerDataSource)dataSource.ParentDataSource).MapId;
+      else if (dataSource is FilteredFeatureLayerDataSource)
         mapId = ((FeatureLayerDataSource)dataSource.ParentDataSource).MapId;
       else
         return null;
@@ -280,8 +282,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector
       string mapId;
       if (dataSource is DynamicMapServiceDataSource)
         mapId = ((DynamicMapServiceDataSource)dataSource).MapId;
-
-      if (dataSource is FeatureLayerDataSource)
+      else if (dataSource is FeatureLayerDataSource)
         mapId = ((FeatureLayerDataSource)dataSource).MapId;
       else if (dataSource is FeatureSelectionDataSource)
         mapId = ((FeatureLayerDataSource)dataSource.ParentDataSource).MapId;
