@@ -76,6 +76,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.DataSourceSelector
         var dynamicDataSource = dataSource as DynamicMapServiceDataSource;
 
         var serviceGroupNode = GetServiceGroup(dynamicDataSource);
+        if (serviceGroupNode == null)
+        {
+          Children.Add(new DataSourceViewModel(_dataSourceSelector, this, dataSource, Name));
+          return;
+        }
         var parentGroup = GetParentGroup(serviceGroupNode, dynamicDataSource);
 
         if (parentGroup != null)
