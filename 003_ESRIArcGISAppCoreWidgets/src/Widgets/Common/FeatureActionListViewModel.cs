@@ -286,7 +286,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common
 
         public bool CanMoveSelectedToolDown
         {
-            get { return this.Items.Count > 1 && this.Items.CurrentPosition < this.Items.Count - 1 && !IsFiltered; }
+            get { return this.Items.Count > 1 && this.Items.CurrentPosition >= 0 && this.Items.CurrentPosition < this.Items.Count - 1 && !IsFiltered; }
         }
         public void MoveSelectedToolDown()
         {
