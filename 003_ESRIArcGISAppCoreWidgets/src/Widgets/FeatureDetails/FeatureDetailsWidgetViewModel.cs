@@ -290,9 +290,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.FeatureDetails
 
                 if (!string.IsNullOrEmpty(FeatureDetailsWidget.DataSourceId))
                 {
-                    // If no data source with this id is found, null is passed and the query call
-                    // will throw.
-                    UpdateWidget(OperationViewModel.Instance.FindDataSource(FeatureDetailsWidget.DataSourceId));
+                    // If no data source with this id is found, no query is run.
+                    DataSource dataSource = OperationViewModel.Instance.FindDataSource(FeatureDetailsWidget.DataSourceId);
+                    if (dataSource != null)
+                    {
+                        UpdateWidget(dataSource);
+                    }
                 }
 
                 NotifyPropertyChanged(() => AreDataSourcesDefined);
@@ -304,8 +307,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.FeatureDetails
             // Snapshot of the old panels so matching ones can be reused after the list is cleared.
             var currentFeatures = new List<FeatureViewModel>(this._featurePanels);
             _featurePanels.Clear();
-            // With no features the list stays empty, but Current is not cleared here.
-            if (Features == null) return;
+            // With no features the list stays empty and Current is cleared.
+            if (Features == null)
+            {
+                Current = null;
+                return;
+            }
 
             DataSource dataSource = OperationViewModel.Instance.FindDataSource(FeatureDetailsWidget.DataSourceId);
             if (dataSource != null)
