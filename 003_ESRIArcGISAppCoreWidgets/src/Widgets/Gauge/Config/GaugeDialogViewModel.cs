@@ -651,20 +651,21 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Gauge.Config
             // because the old instances do not belong to the new arrays and the lookup is by name.
             Fields = fields.ToArray();
             NumericFields = numericFields.ToArray();
-            // When there are no numeric fields, Field keeps its previous value here; it is only
-            // cleared in the invalid data source branch.
+            // When there are no numeric fields, Field is cleared.
             if (NumericFields != null && NumericFields.Length > 0)
                 Field = field1 == null ? NumericFields[0] : field1;
+            else
+                Field = null;
             if (DataSource.SupportsDisplayName && Fields.Length > 0)
                 NameField = field4 == null ? Fields[0] : field4;
             else
                 NameField = null;
 
-            // When no match is found, the previous selection is kept, even if it came from an
-            // unrelated data source.
-            MinValueField = field2 == null ? MinValueField : field2;
-            MaxValueField = field3 == null ? MaxValueField : field3;
-            ThresholdField = field6 == null ? ThresholdField : field6;
+            // When no match is found, the first numeric field is chosen, as in OnInitializing.
+            var firstNumericField = NumericFields.Length > 0 ? NumericFields[0] : null;
+            MinValueField = field2 ?? firstNumericField;
+            MaxValueField = field3 ?? firstNumericField;
+            ThresholdField = field6 ?? firstNumericField;
 
             // The numeric validators are put back only for the same parent, so typed min, max and
             // threshold values survive switching between related sources.
