@@ -258,7 +258,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Histogram.Config
     public override void Ok()
     {
       // Included feature actions are copied to the preview before base.Ok runs.
-      PreviewHistogramWidget.FeatureActions = FeatureActionList.GetIncludedFeatureActions();
+      if (FeatureActionList != null)
+      {
+        PreviewHistogramWidget.FeatureActions = FeatureActionList.GetIncludedFeatureActions();
+      }
       base.Ok();
     }
 
