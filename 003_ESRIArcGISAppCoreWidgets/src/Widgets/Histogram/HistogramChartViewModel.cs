@@ -86,9 +86,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Histogram
       if (e.PropertyNameIs(() => _widget.HistogramWidget.MinValue))
       {
         NotifyPropertyChanged(() => MinValue);
+        NotifyPropertyChanged(() => MaxValue);
       }
       else if (e.PropertyNameIs(() => _widget.HistogramWidget.MaxValue))
       {
+        NotifyPropertyChanged(() => MinValue);
         NotifyPropertyChanged(() => MaxValue);
       }
     }
