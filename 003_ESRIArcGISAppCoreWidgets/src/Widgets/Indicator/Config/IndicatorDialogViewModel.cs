@@ -654,11 +654,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Indicator.Config
       _initialValue.Color1 = Color1;
       _initialValue.Color2 = Color2;
       _initialValue.Color3 = Color3;
-      // Icon1 to Icon3 are dereferenced here. They are given values in OnInitializing or the
-      // IndicatorType setter.
-      _initialValue.Icon1 = Icon1.Icon;
-      _initialValue.Icon2 = Icon2.Icon;
-      _initialValue.Icon3 = Icon3.Icon;
+      // Icon1 to Icon3 are given values in OnInitializing or the IndicatorType setter. An icon that
+      // was never set keeps the widget's current value.
+      _initialValue.Icon1 = Icon1 != null ? Icon1.Icon : _initialValue.Icon1;
+      _initialValue.Icon2 = Icon2 != null ? Icon2.Icon : _initialValue.Icon2;
+      _initialValue.Icon3 = Icon3 != null ? Icon3.Icon : _initialValue.Icon3;
 
       _initialValue.Statistic = Statistic;
       _initialValue.RaiseAlerts = RaiseAlerts;
