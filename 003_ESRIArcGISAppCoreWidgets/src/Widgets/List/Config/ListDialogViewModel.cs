@@ -216,11 +216,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.List.Config
 
       FieldViewModel specifiedSortField = null;
       FieldViewModel specifiedItemDescriptionField = null;
-      // SortField is dereferenced without a null check, so this branch relies on a sort field
-      // having been chosen for the previous source whenever it shares a parent.
+      // A sort field is carried over only when one was chosen for the previous source and it
+      // shares a parent.
       if ((fields.Count > 0) && isSameDataSource)
       {
-        specifiedSortField = fields.FirstOrDefault(f => f.Name == SortField.Name);
+        if (SortField != null)
+        {
+          specifiedSortField = fields.FirstOrDefault(f => f.Name == SortField.Name);
+        }
         if (ItemDescriptionField != null)
         {
           specifiedItemDescriptionField = fields.FirstOrDefault(f => f.Name == ItemDescriptionField.Name);
