@@ -103,7 +103,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                     dataSource = new FeaturePopupDataSource(popupInfo, workingLayer.LayerInfo.Fields, workingLayer);
                     // The new source is cached by sublayer URL so later clicks reuse it without
                     // initializing the layer again.
-                    popupDatasources.Add(subLayerUrl, dataSource as FeaturePopupDataSource);
+                    popupDatasources[subLayerUrl] = dataSource as FeaturePopupDataSource;
                 }
 
                 IdentifyOperation operation = new IdentifyOperation();
@@ -163,7 +163,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                     RemoveFeedback(mapWidget);
                     return null;
                 }
-                popupDataSources.Add(layer.Url, new FeaturePopupDataSource(popupInfo, workingLayer.LayerInfo.Fields, workingLayer));
+                popupDataSources[layer.Url] = new FeaturePopupDataSource(popupInfo, workingLayer.LayerInfo.Fields, workingLayer);
             }
             DataSource dataSource = popupDataSources[layer.Url];
 
