@@ -141,6 +141,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             Tools.Clear();
             foreach (MapTool tool in MapWidget.MapWidget.MapTools)
             {
+                if (tool == null || tool is CustomTool && (((((CustomTool)tool).Adapter == null) || (((CustomTool)tool).Adapter.Visual == null))))
+                    continue;
+
+                if (tool is AddinTool && (((AddinTool)tool).AddinInfo == null))
+                    continue;
+
                 MapToolViewModel mapToolVM;
                 if (!oldToolViewModels.TryGetValue(tool, out mapToolVM))
                 {
