@@ -244,12 +244,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 							//child layers will then have the correct edit rights and fields info immediately
 							if (ds.ParentDataSource == null)
 								dSources.Add(ds);
+							else
+								dSources.Insert(0, ds);
 						}
 						else await ds.RefreshAsync();
 					}
-					// Walks the collected parent sources from last to first; each is a top-level
-					// source, because only sources with no ParentDataSource were put into dSources
-					// above.
+					// Walks the collected sources from last to first; top-level sources were appended
+					// and sublayers inserted at the front above, so parents are handled before their
+					// sublayers.
 					for (int i = dSources.Count - 1; i >= 0; i--)
 					{
 						DynamicMapServiceDataSource dms = dSources[i] as DynamicMapServiceDataSource;
