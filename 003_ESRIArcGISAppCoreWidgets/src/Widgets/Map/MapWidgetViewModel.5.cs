@@ -65,7 +65,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         _selectionQuery = new Query { ReturnGeometry = true };
         var queryResult = await dataSource.ParentDataSource.ExecuteQueryObjectIDs(ids.ToArray(), _selectionQuery);
         _selectionQuery = null;
-        if (queryResult.Canceled) return;
+        if (queryResult.Canceled)
+        {
+          // A failed query (one with an error) must not leave later selection changes ignored.
+          if (queryResult.Error != null) _ignoreSelectionChanged = false;
+          return;
+        }
 
         foreach (var feature in queryResult.Features)
         {
@@ -167,7 +172,18 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         query.ReturnGeometry = true;
         query.OutFields = new OutFields { "*" };
         query.ObjectIDs = reversed.ToArray();
-        var queryFeature = await dataSource.ParentDataSource.ExecuteQuery(query, cancellationToken);
+        FeatureSet queryFeature;
+        try
+        {
+          queryFeature = await dataSource.ParentDataSource.ExecuteQuery(query, cancellationToken);
+        }
+        catch (Exception e) when (!(e is OperationCanceledException))
+        {
+          // A failed query must not leave later selection changes ignored.
+          _ignoreSelectionChanged = false;
+          throw;
+        }
+        if (queryFeature != null && queryFeature.Features != null)
         foreach (var feature in queryFeature.Features)
         {
           try
