@@ -128,7 +128,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                     }
 
                     // next layer?
-                    if (Layers[j].ID == wml.Id)
+                    if (j < Layers.Count && Layers[j].ID == wml.Id)
                         j++;
                 }
 
