@@ -119,6 +119,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             foreach (var updatedGraphic in result.Features)
             {
                 var graphic = featureLayer.FindGraphic(updatedGraphic);
+                if (graphic == null)
+                    continue;
                 UpdateMapPoint(graphic, updatedGraphic.Geometry as Client.Geometry.MapPoint);
                 graphic.CopyAttributes(updatedGraphic);
                 // Graphics that were found are taken out of the list. Whatever remains no longer
