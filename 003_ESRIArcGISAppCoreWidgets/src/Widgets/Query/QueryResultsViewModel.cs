@@ -345,7 +345,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
             }
 
             IsGettingResults = false;
-            return true;
+            return _currentResults != null;
         }
 
         /// <summary>
