@@ -50,6 +50,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Controls
         private void Initialize()
         {
             _featureActionList = new FeatureActionListViewModel();
+            // The view model rebuilds its items on each load and reports every tick and move.
+            _featureActionList.FeatureActionsUpdated += (s, e) => SetSelectedFeatureActions();
 
             Loaded += FeatureActionList_Loaded;
         }
