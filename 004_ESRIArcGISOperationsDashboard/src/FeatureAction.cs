@@ -38,9 +38,9 @@ namespace ESRI.ArcGIS.OperationsDashboard
         /// </summary>        
         public bool Configure(Window owner)
         {
-            // The owner window is not passed on; the inner action is always given null as its
-            // owner.
-            return InternalFeatureAction.Configure(null);
+            // The owner window's view model is passed on to the inner action, which finds the
+            // window by it.
+            return InternalFeatureAction.Configure(owner == null ? null : owner.DataContext as ViewModel);
         }
 
         /// <summary>
