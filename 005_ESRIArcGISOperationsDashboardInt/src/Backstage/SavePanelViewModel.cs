@@ -318,7 +318,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
                     Title = Title,
                     Summary = Summary,
                     Description = Description,
-                    FolderId = SelectedFolder.Id,
+                    FolderId = SelectedFolder != null ? SelectedFolder.Id : null,
                     Tags = TagList,
                     Thumbnail = GetThumbnailStream()
                 };
