@@ -39,7 +39,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
             if (IsOwner)
             {
                 _sharePeoplePanel = new SharePeoplePanelViewModel(this, _operationViewModel);
-                PeopleSelected = true;
+                _type = ShareType.People;
+                _sharePeoplePanel.Activate();
             }
             else
             {
