@@ -257,6 +257,9 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
 
         private async void UpdateSettings()
         {
+            if (GroupShareSettings == null)
+                return;
+
             IsBusy = true;
 
             var shareGroupIds = new List<string>();
@@ -270,22 +273,32 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.Backstage
 
             var groupIds = shareGroupIds.ToArray();
 
-            // Only items the user owns are updated; the others are skipped without notice.
-            if (_propagateSettings)
+            try
             {
-                // Update share settings on referenced items
-                foreach (var referencedItem in ReferencedItems)
+                // Only items the user owns are updated; the others are skipped without notice.
+                if (_propagateSettings)
                 {
-                    if (referencedItem.IsOwner)
-                        await referencedItem.Item.UpdateSharingTaskAsync(_sharedWithEveryone, _sharedWithOrganization, groupIds);
+                    // Update share settings on referenced items
+                    foreach (var referencedItem in ReferencedItems)
+                    {
+                        if (referencedItem.IsOwner)
+                            await referencedItem.Item.UpdateSharingTaskAsync(_sharedWithEveryone, _sharedWithOrganization, groupIds);
+                    }
                 }
+
+                // The view itself is updated after its referenced items, so it does not become visible
+                // before the data it uses.
+                await _operationViewModel.ContentItem.UpdateSharingTaskAsync(_sharedWithEveryone, _sharedWithOrganization, groupIds);
             }
-
-            // The view itself is updated after its referenced items, so it does not become visible
-            // before the data it uses.
-            await _operationViewModel.ContentItem.UpdateSharingTaskAsync(_sharedWithEveryone, _sharedWithOrganization, groupIds);
-
-            IsBusy = false;
+            catch (Exception ex)
+            {
+                IsModified = true;
+                DialogManager.ShowMessageBox(ex.Message, StringResources.Share, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         public void CopyLinkToClipboard()
