@@ -26,6 +26,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
     internal class OperationViewExporter
     {
         OperationViewModel _operationViewModel;
+        List<WidgetViewModel> _excludedWidgets;
         public OperationViewExporter(OperationViewModel operationViewModel)
         {
             _operationViewModel = operationViewModel;
@@ -130,6 +131,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
 
             // Only one of the two layouts is written, chosen by the same flag that picked the type
             // keyword at creation.
+            _excludedWidgets = excludedWidgets;
             if (tabletLayout)
                 data.TabletLayout = this.CreateTabletLayout(excludedWidgets);
             else
@@ -149,8 +151,9 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             var windows = new List<WindowInfo>();
             foreach (var widget in _operationViewModel.Widgets)
             {
-                // Excluded widgets are not filtered here, so the desktop layout can reference
-                // widgets left out of the saved widget list.
+                // Excluded widgets are skipped so the desktop layout matches the saved widget list.
+                if (_excludedWidgets != null && _excludedWidgets.Contains(widget))
+                    continue;
                 if (widget is MapWidgetViewModel)
                 {
                     layout.Root = new WidgetDockingContent()
