@@ -1014,9 +1014,13 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             await operationViewItem.GetData();
             var task = SaveOperationView(operationViewItem);
             var progressMessage = string.Format(StringResources.SavingMessage, operationViewItem.Title);
-            DialogManager.ShowDialog(new AppCore.Widgets.Dialogs.ProgressDialogViewModel(task, StringResources.Save, progressMessage), this);
-            // Modified is cleared and the content item switched whatever the progress dialog
-            // returns.
+            bool? success = DialogManager.ShowDialog(new AppCore.Widgets.Dialogs.ProgressDialogViewModel(task, StringResources.Save, progressMessage), this);
+            // Modified is cleared and the content item switched only when the progress dialog
+            // returns true.
+            if (!success.GetValueOrDefault() || (success == null))
+            {
+                return null;
+            }
             Modified = false;
             ContentItem = operationViewItem;
             ESRI.ArcGIS.AppCore.Infrastructure.Common.RecentItems.InstanceFor("RecentOperationViews").MakeRecent(ContentItem);
