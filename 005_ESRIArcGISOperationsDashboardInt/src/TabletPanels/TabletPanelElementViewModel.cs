@@ -29,11 +29,11 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal.TabletPanels
         {
             var opView = MainViewModel.Instance.Operation as TabletOperationViewModel;
 
-            // Only CanConfigure depends on IsConfiguring here; CanEnlarge also reads it but is
-            // raised only when WidgetContainer changes.
+            // CanConfigure and CanEnlarge both depend on IsConfiguring here.
             if (e.PropertyNameIs(() => opView.IsConfiguring))
             {
                 NotifyPropertyChanged(() => CanConfigure);
+                NotifyPropertyChanged(() => CanEnlarge);
             }
 
             if (e.PropertyNameIs(() => opView.MovingWidget))
