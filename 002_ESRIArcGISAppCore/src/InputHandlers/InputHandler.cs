@@ -45,9 +45,11 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
     {
       // With no service the caller still gets a geometry, just not a simplified one.
       if (GeometryService == null) return graphic.Geometry;
-      var result = await GeometryService.SimplifyTaskAsync(new[] {graphic});
-      // An empty or missing result falls back to the input geometry, so a non-null graphic
-      // geometry never comes back as null.
+      SimplifyResult result;
+      try { result = await GeometryService.SimplifyTaskAsync(new[] {graphic}); }
+      catch (System.Exception) { return graphic.Geometry; }
+      // A failed request, or an empty or missing result, falls back to the input geometry, so a
+      // non-null graphic geometry never comes back as null.
       return result != null && result.Results != null && result.Results.Count() > 0
         ? result.Results[0].Geometry
         : graphic.Geometry;
