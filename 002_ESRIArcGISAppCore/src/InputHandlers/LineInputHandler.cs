@@ -24,6 +24,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
     private Point _click;
     private bool _mouseMoved;
     private SpatialReference _spatialReference;
+    private bool _isCompleting;
 
     #endregion
 
@@ -94,7 +95,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 
     private void map_KeyDown(object sender, KeyEventArgs e)
     {
-      if (e.Key == Key.Escape)
+      if (e.Key == Key.Escape && !_isCompleting)
       {
         e.Handled = true;
 
@@ -161,7 +162,9 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
       // The graphic is cleared before the await, so a click during simplification no longer sees
       // the old graphic.
       _graphic = null;
+      _isCompleting = true;
       var geometry = await Simplify(graphic);
+      _isCompleting = false;
       _completeAction.Invoke((Polyline)geometry);
     }
 

@@ -41,6 +41,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
         /// The spatial reference used to create the polyline.
         /// </summary>
         private SpatialReference _spatialReference;
+        private bool _isCompleting;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PolylineInputHandler"/> class.
@@ -132,7 +133,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 
         private void map_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Key == Key.Escape)
+            if (e.Key == Key.Escape && !_isCompleting)
             {
                 e.Handled = true;
                 _graphicsLayer.Graphics.Remove(_graphic);
@@ -195,16 +196,19 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
         private async void CompletePolyline()
         {
             // Only complete when a MouseDown event has created a partial polyline.
-            OnComplete((Polyline)_graphic.Geometry);
+            Graphic graphic = _graphic;
+            OnComplete((Polyline)graphic.Geometry);
 
-            _graphicsLayer.Graphics.Remove(_graphic);
+            _graphicsLayer.Graphics.Remove(graphic);
 
-            _graphic.Geometry.SpatialReference = _spatialReference;
-            var geometry = await Simplify(_graphic);
+            graphic.Geometry.SpatialReference = _spatialReference;
+            // Cleared before the await, so a click during simplification starts a new line.
+            _graphic = null;
+            _isCompleting = true;
+            var geometry = await Simplify(graphic);
+            _isCompleting = false;
 
             _completeAction.Invoke((Polyline)geometry);
-
-            _graphic = null;
         }
 
         private void UpdateLastVertex(MapPoint mapPoint)

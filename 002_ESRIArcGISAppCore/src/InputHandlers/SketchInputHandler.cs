@@ -22,6 +22,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 		MapPoint _anchor;
 		Graphic _graphic;
 		SpatialReference _spatialReference;
+		bool _isCompleting;
 		Action<Geometry> _completeAction;
 
 		public SketchInputHandler(Action<Geometry> completeAction)
@@ -70,7 +71,7 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 
 		void map_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (e.Key == Key.Escape)
+			if (e.Key == Key.Escape && !_isCompleting)
 			{
 				e.Handled = true;
 				// Removing a null graphic when no sketch is active is allowed to fall through; the
@@ -195,15 +196,18 @@ namespace ESRI.ArcGIS.AppCore.InputHandlers
 
 				// The feedback graphic is removed before the await so it is not left on screen
 				// while simplification runs.
-				_graphicsLayer.Graphics.Remove(_graphic);
+				Graphic graphic = _graphic;
+				_graphicsLayer.Graphics.Remove(graphic);
 				// The spatial reference is set from the copy taken in Attach, since the sketched
 				// geometry is built from bare coordinates.
-				_graphic.Geometry.SpatialReference = _spatialReference;
-				Geometry simplifiedGeometry = await Simplify(_graphic);
-				_completeAction(simplifiedGeometry);
-				// Clearing the graphic ends the sketch, so later moves do nothing until the next
-				// press or double tap.
+				graphic.Geometry.SpatialReference = _spatialReference;
+				// Clearing the graphic ends the sketch before the await, so later moves do nothing
+				// until the next press or double tap.
 				_graphic = null;
+				_isCompleting = true;
+				Geometry simplifiedGeometry = await Simplify(graphic);
+				_isCompleting = false;
+				_completeAction(simplifiedGeometry);
 			}
 		}
 
