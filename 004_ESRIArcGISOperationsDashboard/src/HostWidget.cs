@@ -45,10 +45,10 @@ namespace ESRI.ArcGIS.OperationsDashboard
             get { return _widget.CanConfigure; }
         }
 
-        // As for a feature action, the owner window is not passed on.
+        // As for a feature action, the owner window's view model is passed on.
         public bool Configure(Window owner, IList<DataSource> dataSources)
         {
-            return _widget.Configure(null, dataSources.Select(d => d.InternalDataSource).ToList());
+            return _widget.Configure(owner == null ? null : owner.DataContext as ESRI.ArcGIS.AppCore.Infrastructure.Framework.ViewModel, dataSources.Select(d => d.InternalDataSource).ToList());
         }
 
         public string[] DataSourceIds
