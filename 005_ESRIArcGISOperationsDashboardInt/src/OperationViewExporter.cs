@@ -71,9 +71,9 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
 
 
         /// <summary>
-        /// Returns the new item right after creation; the content upload runs in the background
-        /// under a progress dialog and may still be pending or may fail after return. A null result
-        /// means the created item was not an ArcGISPortalItem and nothing was saved.
+        /// Returns the new item once its content upload, run under a progress dialog, has
+        /// succeeded. A null result means the created item was not an ArcGISPortalItem, or the
+        /// upload failed or was cancelled.
         /// </summary>
         internal async Task<ArcGISPortalItem> ExportLayout(bool tabletLayout, List<WidgetViewModel> excludedWidgets)
         {
@@ -99,7 +99,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                 await vm.GetData(); // pre-refresh item properties
                 var saveTask = this.SaveOperationView(tabletLayout, vm, excludedWidgets);
                 var message = string.Format(StringResources.SavingMessage, vm.Title);
-                DialogManager.ShowDialog(new ProgressDialogViewModel(saveTask, StringResources.Save, message), this);
+                if (DialogManager.ShowDialog(new ProgressDialogViewModel(saveTask, StringResources.Save, message), this) != true)
+                    return null;
             }
             return item;
         }
