@@ -208,7 +208,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 // found.
                 SearchResultInfo<ArcGISPortalItem> groupResults = await AppCore.Infrastructure.Portal.Instance.SearchItemsTaskAsync(gQuery, QuerySortField.Relevance, QuerySortOrder.Ascending, 100, 1);
 
-                if (groupResults.Results != null)
+                if (groupResults != null && groupResults.Results != null)
                 {
                     // Matches by item type and exact title, so SetBasemap may receive null when no
                     // item matches.
