@@ -18,6 +18,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
         private const int _cMaxItems = 100;        // Maximum number of items returned by ExecuteSearch
         private string _resultDescription;
         private string _searchString;
+        private int _searchVersion;
         /// <summary>
         /// Stays null until the first search, which is what triggers the one-time load of filter
         /// options.
@@ -123,6 +124,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
         /// </summary>
         private async void GetItems()
         {
+            // A newer search drops the result of an earlier one that is still pending.
+            var version = ++_searchVersion;
+            IsBusy = false;
             ResultDescription = null;
             Items = null;
             NoItemsInfo = null;
@@ -143,6 +147,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
                 pageInfo = await Portal.SearchItemsTaskAsync(Portal.Instance, ItemTypes, searchCriteria,
                                                                                SelectedSortOption.SortOption, SelectedSortOption.SortOrder,
                                                                                _cMaxItems, 1);
+                if (version != _searchVersion)
+                    return;
                 items = pageInfo == null ? null : pageInfo.Results;
                 IsBusy = false;
             }
