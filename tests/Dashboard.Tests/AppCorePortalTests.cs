@@ -10,6 +10,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using ESRI.ArcGIS.AppCore.Infrastructure;
+using ESRI.ArcGIS.AppCore.Infrastructure.Common;
 using ESRI.ArcGIS.Client;
 using ESRI.ArcGIS.Client.Portal;
 using Xunit;
@@ -240,6 +241,24 @@ namespace Dashboard.Tests
             Assert.Equal("Dashboard-127.0.0.1-" + hash, key(url));
             Assert.StartsWith("Dashboard-not a url-", key("not a url"));
             Assert.Null(key(null));
+        }
+
+        // The place finder's suggestions: the typed text reaches the locator whole, "&" and "#" included.
+        [Fact]
+        public async Task LocatorSuggest_SendsTheTypedTextWhole_AndReadsTheSuggestions()
+        {
+            string text = null;
+            using (var listener = new PortalListener((request, body, response) =>
+            {
+                text = request.QueryString["text"];
+                return "{\"suggestions\":[{\"text\":\"Bread & Butter #2, Mill Street\",\"magicKey\":\"k1\"}]}";
+            }))
+            {
+                var result = await new LocatorService(listener.Url + "arcgis/rest/services/World/GeocodeServer").SuggestAsync("Bread & Butter #2", null, 0, CancellationToken.None);
+
+                Assert.Equal("Bread & Butter #2", text);
+                Assert.Equal("k1", Assert.Single(result.Result.Suggestions).MagicKey);
+            }
         }
     }
 }

@@ -20,6 +20,10 @@ namespace Dashboard.Tests
                         "{\"id\":\"fs1\",\"title\":\"Parcels\",\"type\":\"Feature Service\",\"owner\":\"tester\"}]}";
                 case "/sharing/rest/community/users/tester/tags":
                     return "{\"tags\":[]}";
+                case "/sharing/rest/community/users/tester":
+                    return "{\"username\":\"tester\",\"groups\":[]}";
+                case "/sharing/rest/search":
+                    return "{\"total\":1,\"start\":1,\"num\":1,\"nextStart\":-1,\"results\":[{\"id\":\"map1\",\"title\":\"City map\",\"type\":\"Web Map\",\"owner\":\"tester\"}]}";
             }
             return TestPortal.Answer(request, body, url);
         }
@@ -56,6 +60,28 @@ namespace Dashboard.Tests
 
                 Assert.True(dialog.DialogResult);
                 Assert.Equal("map1", dialog.SelectedItem.Id);
+            }
+        }
+
+        // A search by a user who is in no group: the portal's results are listed, and no "my groups" filter (it would
+        // hold no group) is offered.
+        [Fact]
+        public async Task Search_ListsThePortalsResults_AndOffersNoGroupFilterToAUserInNoGroup()
+        {
+            PortalListener listener = null;
+            using (listener = new PortalListener((request, body, response) => Answer(request, body, listener.Url)))
+            {
+                TestPortal.Use(listener);
+                Assert.True(await Portal.SignIn("tester", "secret", false));
+
+                var dialog = new ContentBrowserDialogViewModel(ItemType.WebMap) { SearchText = "city" };
+                dialog.Search();
+                var search = Assert.IsType<SearchResultsViewModel>(dialog.ActivePanel);
+                for (var i = 0; i < 100 && search.Items == null; i++)
+                    await Task.Delay(50);
+
+                Assert.Equal("map1", Assert.IsType<ItemViewModel>(Assert.Single(search.Items)).Item.Id);
+                Assert.DoesNotContain(search.FilterOptions, f => f.Caption == ESRI.ArcGIS.AppCore.Widgets.Resources.Localization.StringResources.ResultsFromMyGroups);
             }
         }
     }

@@ -79,6 +79,31 @@ namespace Dashboard.Tests
             Assert.Equal("POP >= 10 and (NAME like '%O''Neil%' or NAME IS NULL )", written.WhereClause);
         }
 
+        // A date condition read and written back under a culture that puts the day first keeps its date.
+        [Fact]
+        public void QueryDefinitionKeepsAnAbsoluteDateUnderADayFirstCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var layer = Layer();
+                layer.LayerInfo.Fields.Add(new Field { Name = "CREATED", Type = Field.FieldType.Date });
+                var definition = new QueryDefinitionViewModel(null) { FeatureLayer = layer };
+
+                definition.InitializeUsingExistingQuery(new ModelQuery { Name = "Dated", WhereClause = "CREATED > '2020-12-31 12:00:00'" });
+                var written = new ModelQuery();
+                definition.UpdateQuery(written);
+
+                Assert.Null(definition.ParseError);
+                Assert.EndsWith("'2020-12-31 12:00:00'", written.WhereClause.Trim());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void QueryDefinitionWithAnUnknownFieldReportsTheParseError()
         {
@@ -123,6 +148,18 @@ namespace Dashboard.Tests
                 Assert.StartsWith(listener.Url + "ext/index.html?locale=", info.RuntimeInfo.Url);
                 Assert.Contains(info, CrossPlatformAddInHelper.FindWidgetAddinInfos());
             }
+        }
+
+        // The progress dialog of a save that fails: it closes with false, so the view is not marked saved.
+        [Fact]
+        public async Task ProgressDialogOfAFailedSaveClosesWithFalse()
+        {
+            var dialog = new ProgressDialogViewModel(Task.Run(() => throw new System.Net.WebException("refused")), "Save", "Saving");
+
+            for (var i = 0; i < 100 && dialog.DialogResult == null; i++)
+                await Task.Delay(50);
+
+            Assert.False(dialog.DialogResult);
         }
     }
 }
