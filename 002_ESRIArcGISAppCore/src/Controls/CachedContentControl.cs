@@ -22,7 +22,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
         /// Looked up as a resource, not a template part, so it must be reachable from this
         /// control's resource scope.
         /// </summary>
-        private const string StoryboradName = "VisibilityStory";
+        private const string StoryboardName = "VisibilityStory";
 
         /// <summary>
         /// Initializes a new instance of the <see cref="CachedContentControl" /> class.
@@ -57,7 +57,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
             _layoutRoot = Template.FindName(RootElementName, this) as FrameworkElement;
             // The storyboard is run against the layout root, so its targets resolve inside the
             // template.
-            _storyBoard = FindResource(StoryboradName) as Storyboard;
+            _storyBoard = FindResource(StoryboardName) as Storyboard;
             base.OnApplyTemplate();
         }
 

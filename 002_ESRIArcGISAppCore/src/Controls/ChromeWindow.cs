@@ -73,7 +73,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
         {
             SystemCommands.MinimizeWindow(this);
         }
-        private DelegateCommand _maxmizeWindowCommand;
+        private DelegateCommand _maximizeWindowCommand;
         /// <summary>
         /// This will maximize or restore the window.
         /// </summary>
@@ -81,12 +81,12 @@ namespace ESRI.ArcGIS.AppCore.Controls
         {
             get
             {
-                if (_maxmizeWindowCommand == null)
+                if (_maximizeWindowCommand == null)
                 {
-                    _maxmizeWindowCommand = new DelegateCommand
+                    _maximizeWindowCommand = new DelegateCommand
                         (new System.Action<object>(MaximizeWindow));
                 }
-                return _maxmizeWindowCommand;
+                return _maximizeWindowCommand;
             }
         }
         /// <summary>

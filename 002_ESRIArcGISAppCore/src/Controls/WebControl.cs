@@ -41,7 +41,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
 
     private const string themeJS = @"document.body.style.color='{0}';";
 
-    private const string hyperlinkClickhanlderJs = @"
+    private const string hyperlinkClickHandlerJs = @"
    var forEach = Array.prototype.forEach; var links = document.getElementsByTagName('a');
     forEach.call(links, function (link) {
         link.onclick = function (e) {
@@ -485,7 +485,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
           {
               _isStringContent = true;
               _webBrowser.BrowserView.ExecuteScript(coherentJs);
-              _webBrowser.BrowserView.ExecuteScript(hyperlinkClickhanlderJs);
+              _webBrowser.BrowserView.ExecuteScript(hyperlinkClickHandlerJs);
               _webBrowser.BrowserView.ExecuteScript(editingJs);
               var brush = Foreground as System.Windows.Media.SolidColorBrush;
               if (brush != null)
@@ -681,7 +681,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
             var file = System.IO.Path.Combine(path, originUrl != null ?
             new Uri(originUrl).Host + "_" + Guid.NewGuid().ToString() + GetDefaultExtension(mimeType) :
          Guid.NewGuid().ToString() + extension);
-        var exectuables = new List<string>
+        var executables = new List<string>
         {
           ".application", ".ade", ".adp", ".asp", ".bas", ".bat", ".chm", ".cmd", ".com",".dll", ".crt",
           ".exe", ".js", ".jse", ".lnk", ".mdb", ".mde", ".msc", ".msi", ".msp", ".mst", ".ocx", ".pcd", ".pif",
@@ -689,7 +689,7 @@ namespace ESRI.ArcGIS.AppCore.Controls
           ".xsl", ".htm", ".html"
         };
         var confirm = DialogManager.ShowMessageBox(string.Format(StringResources.FileDownloadWarning, file), StringResources.FileDownloadCaption,
-                                        MessageBoxButton.YesNo, exectuables.Contains(extension.ToLower()) ? MessageBoxImage.Warning : MessageBoxImage.Question);
+                                        MessageBoxButton.YesNo, executables.Contains(extension.ToLower()) ? MessageBoxImage.Warning : MessageBoxImage.Question);
         if (confirm == MessageBoxResult.No)
         {
           return;
