@@ -27,7 +27,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
     public static class CrossPlatformAddInHelper
     {
         private static Dictionary<string, AddinInfo> _availableAddins = new Dictionary<string, AddinInfo>();
-        private static string[] _whitelistedDoamins = new string[] { ".esri.com", ".arcgis.com" };
+        private static string[] _whitelistedDomains = new string[] { ".esri.com", ".arcgis.com" };
         private static LocalWebServer _localWebServer;
 
         #region Public Properties
@@ -278,7 +278,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                     else
                     {
                         // Whitelist check
-                        if (_whitelistedDoamins.FirstOrDefault(dm => uri.Host.ToLowerInvariant().EndsWith(dm)) == null)
+                        if (_whitelistedDomains.FirstOrDefault(dm => uri.Host.ToLowerInvariant().EndsWith(dm)) == null)
                         {
                             return null;
                         }

@@ -133,15 +133,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets
 
                 //Determine the service type
 
-                var dateFiled = this.FeatureLayer.LayerInfo.Fields.FirstOrDefault((field) => { return field.Type == Field.FieldType.Date; });
-                if (dateFiled == null)
+                var dateField = this.FeatureLayer.LayerInfo.Fields.FirstOrDefault((field) => { return field.Type == Field.FieldType.Date; });
+                if (dateField == null)
                 {
                     // With no date field, the flag is set while _serverType stays null, and that
                     // null is what GetFilter receives.
                     _dateFormatInitialized = true;
                     return true;
                 }
-                _serverType = await QueryDateHelper.GetDataSource(FeatureLayer.Url, dateFiled);
+                _serverType = await QueryDateHelper.GetDataSource(FeatureLayer.Url, dateField);
 
                 // An empty answer is not cached, so the next query tries again. Any exception also
                 // yields false, and the caller then marks the source broken.

@@ -25,7 +25,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
     {
         #region Private Members
 
-        private static List<string> _certifcateWhiteList = new List<string>();
+        private static List<string> _certificateWhiteList = new List<string>();
         private IAddinController _cpAddinController;
         private DispatcherTimer _callbacksTimer;
         private bool _allowDataAccess, _allowPortalAccess;
@@ -50,7 +50,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
 
         public void Deactivate()
         {
-            _certifcateWhiteList.Clear();
+            _certificateWhiteList.Clear();
             StopTimer();
             foreach (var callback in _callbacks)
             {
@@ -247,14 +247,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Addins
         public bool OnCertifiateValidationError(string url, CertificateError error)
         {
             var authority = new Uri(url);
-            if (_certifcateWhiteList.Contains(authority.Authority.ToLower()))
+            if (_certificateWhiteList.Contains(authority.Authority.ToLower()))
             {
                 return true;
             }
             var result = DialogManager.ShowMessageBox(string.Format(StringResources.ValidateCertificateMessage, string.Format("{0}://{1}", authority.Scheme, authority.Authority)), StringResources.ValidateCertificateCaption, MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (result == MessageBoxResult.Yes)
             {
-                _certifcateWhiteList.Add(authority.Authority.ToLower());
+                _certificateWhiteList.Add(authority.Authority.ToLower());
             }
             return result == MessageBoxResult.Yes;
         }

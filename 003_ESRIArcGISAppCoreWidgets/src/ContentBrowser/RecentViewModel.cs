@@ -17,7 +17,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
 
     public void Activate()
     {
-      RetreiveItems();
+      RetrieveItems();
     }
 
     public void Deactivate()
@@ -30,7 +30,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
     /// Reloads the owner's recent list on every activation; items are shown in the order the list
     /// keeps, with no sorting here.
     /// </summary>
-    async void RetreiveItems()
+    async void RetrieveItems()
     {
       IsBusy = true;
       // Cleared first so stale items are not shown while loading.

@@ -54,7 +54,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             if (e.OldValue != null)
             {
                 var coll = (ObservableCollection<Field>)e.OldValue;
-                coll.CollectionChanged -= FieldsToColumnDefintionsBehavior_CollectionChanged;
+                coll.CollectionChanged -= FieldsToColumnDefinitionsBehavior_CollectionChanged;
             }
             // Columns are rebuilt on every assignment, including null, which leaves the grid with
             // no columns.
@@ -62,7 +62,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             if (e.NewValue != null)
             {
                 var coll = (ObservableCollection<Field>)e.NewValue;
-                coll.CollectionChanged += FieldsToColumnDefintionsBehavior_CollectionChanged;
+                coll.CollectionChanged += FieldsToColumnDefinitionsBehavior_CollectionChanged;
             }
         }
         #endregion
@@ -71,7 +71,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
         /// <summary>
         /// Called when the contents of the Fields collection have changed.
         /// </summary>
-        private void FieldsToColumnDefintionsBehavior_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        private void FieldsToColumnDefinitionsBehavior_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             // Reset carries no item lists, so the only way to stay in step is a full rebuild from
             // Fields.

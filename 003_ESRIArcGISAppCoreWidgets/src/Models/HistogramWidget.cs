@@ -15,7 +15,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         private string _description;
         private string _field;
         private int _intervalCount;
-        private bool _useProportialValues;
+        private bool _useProportionalValues;
         private Color _color;
         private BarChartAxisValue _minValue;
         private BarChartAxisValue _maxValue;
@@ -83,8 +83,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Models
         [DataMember(Name = "useProportionalValues")]
         public bool UseProportionalValues
         {
-            get { return _useProportialValues; }
-            set { SetProperty(ref _useProportialValues, value, "UseProportionalValues"); }
+            get { return _useProportionalValues; }
+            set { SetProperty(ref _useProportionalValues, value, "UseProportionalValues"); }
         }
 
         /// <summary>

@@ -47,8 +47,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Dialogs
                 if (Room != null)
                     return new BitmapImage(new Uri("/ESRI.ArcGIS.AppCore.Widgets;component/Resources/Images/ChatRoom16.png", UriKind.Relative));
 
-                if (Contact.Avitar != null)
-                    return Contact.Avitar;
+                if (Contact.Avatar != null)
+                    return Contact.Avatar;
 
                 return new BitmapImage(new Uri("/ESRI.ArcGIS.AppCore.Widgets;component/Resources/Images/UnknownUser.png", UriKind.Relative));
             }

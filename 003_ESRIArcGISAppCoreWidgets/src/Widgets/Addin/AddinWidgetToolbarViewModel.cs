@@ -89,18 +89,18 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
         /// </summary>
         private void DrawComplete(Geometry geometry, bool cancelled = false)
         {
-            var paramters = new Dictionary<string, object>();
-            paramters.Add("mapWidgetId", this.MapWidget.Id);
+            var parameters = new Dictionary<string, object>();
+            parameters.Add("mapWidgetId", this.MapWidget.Id);
             if (cancelled || geometry == null)
             {
-                paramters.Add("cancelled", true);
+                parameters.Add("cancelled", true);
             }
             else
             {
                 // The geometry is sent as JSON text, not as an object.
-                paramters.Add("geometry", geometry.ToJson());
+                parameters.Add("geometry", geometry.ToJson());
             }
-            this._addinController.PostMessage(paramters, "DrawComplete");
+            this._addinController.PostMessage(parameters, "DrawComplete");
 
             // Deactivation runs only after the message is posted, so the extension is told about
             // the result even when the handler is then removed.

@@ -60,7 +60,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
             get { return _presencesRO; }
         }
 
-        public ImageSource Avitar
+        public ImageSource Avatar
         {
             get { return _avatar; }
         }
@@ -136,7 +136,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
 
                     var image = await _avatarManager.Find(_xmppClient, _rosterItem.Jid, hash);
                     _avatar = image;
-                    NotifyPropertyChanged(() => Avitar);
+                    NotifyPropertyChanged(() => Avatar);
                 }
             }
         }

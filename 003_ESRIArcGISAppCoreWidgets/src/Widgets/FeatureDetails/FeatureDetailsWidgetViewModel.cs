@@ -327,7 +327,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.FeatureDetails
                         // Panels are matched by the object id field, compared as text without
                         // regard to case; a feature without that attribute makes the indexer
                         // throw.
-                        FeatureViewModel panel = currentFeatures.Where(featurePanel => string.Compare(featurePanel.FearureId, feature.Attributes[dataSource.ObjectIdField].ToString(), true) == 0).FirstOrDefault();
+                        FeatureViewModel panel = currentFeatures.Where(featurePanel => string.Compare(featurePanel.FeatureId, feature.Attributes[dataSource.ObjectIdField].ToString(), true) == 0).FirstOrDefault();
                         if (panel == null)
                         {
                             _featurePanels.Add(new FeatureViewModel(feature, dataSource, popupInfo));
@@ -347,7 +347,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.FeatureDetails
                 {
                     // Keeps the same feature selected across refreshes when it is still present;
                     // otherwise this yields null and the first panel is chosen below.
-                    Current = _featurePanels.Where(featurePanel => string.Compare(featurePanel.FearureId, Current.FearureId, true) == 0).FirstOrDefault();
+                    Current = _featurePanels.Where(featurePanel => string.Compare(featurePanel.FeatureId, Current.FeatureId, true) == 0).FirstOrDefault();
                 }
 
                 if (Current == null)

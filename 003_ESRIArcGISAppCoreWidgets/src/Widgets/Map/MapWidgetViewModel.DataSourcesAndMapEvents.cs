@@ -777,7 +777,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 			//If we aren't following a feature, and we haven't requested that a map move to the followed feature by clicking the
 			//publish button, then set IsCenteringOnFollowedFeature to false. Else the followed feature might not be visible when another
 			//feause is followed and the new feature is added to the map.
-			if (_mapExtentChangedRequestdByFollowedFeature == false && IsCenteringOnFollowedFeature)
+			if (_mapExtentChangedRequestedByFollowedFeature == false && IsCenteringOnFollowedFeature)
 			{
 				IsCenteringOnFollowedFeature = false;
 			}
@@ -800,7 +800,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 				OperationViewModel.Instance.UpdateDataSource(d);
 			}
 
-			_mapExtentChangedRequestdByFollowedFeature = false;
+			_mapExtentChangedRequestedByFollowedFeature = false;
 		}
 
 		public Point PopupLocation

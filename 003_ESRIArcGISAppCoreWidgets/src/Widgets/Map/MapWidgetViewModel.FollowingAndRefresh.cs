@@ -273,11 +273,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             {
                 var mapLayerCollection = Map.Layers;
                 // The feedback layer is created on first access and looked up by id each time.
-                if (mapLayerCollection[FollowedFeatureFeedbacGraphicLayerId] == null)
+                if (mapLayerCollection[FollowedFeatureFeedbackGraphicLayerId] == null)
                 {
-                    MappingUtils.CreateFeedbackLayer(Map, FollowedFeatureFeedbacGraphicLayerId);
+                    MappingUtils.CreateFeedbackLayer(Map, FollowedFeatureFeedbackGraphicLayerId);
                 }
-                return mapLayerCollection[FollowedFeatureFeedbacGraphicLayerId] as GraphicsLayer;
+                return mapLayerCollection[FollowedFeatureFeedbackGraphicLayerId] as GraphicsLayer;
             }
         }
         private DynamicMapServiceDataSource GetParentDynamicMapServiceDataSource(DataSource dataSource)
@@ -348,7 +348,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         {
             // The flag is set before PanTo so the extent-change that follows can be told apart
             // from a user pan.
-            _mapExtentChangedRequestdByFollowedFeature = true;
+            _mapExtentChangedRequestedByFollowedFeature = true;
             Map.PanTo(FollowedFeature.Geometry.Extent.GetCenter());
             return true;
         }
@@ -368,9 +368,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 IsBusy = true;
                 // Both repairs are awaited in turn. The notice appears only when neither found
                 // anything to repair; it shows as the widget's error, so the user is not stopped.
-                var unitializedExist = await RepairUnitializedFeatureLayerDataSources();
+                var uninitializedExist = await RepairUninitializedFeatureLayerDataSources();
                 var brokenExist = await RepairBrokenFeatureLayerDataSources();
-                if (!unitializedExist & !brokenExist)
+                if (!uninitializedExist & !brokenExist)
                 {
                     Error = new Exception(Properties.Resources.ResolveLayerProblemsNotRepairable);
                 }

@@ -54,7 +54,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 {
                     // The second repair runs only if the first pass still leaves the map broken.
                     // Its result is combined so a change from either pass raises the notice.
-                    bool changed2 = await RepairUnitializedFeatureLayerDataSources();
+                    bool changed2 = await RepairUninitializedFeatureLayerDataSources();
                     changed = changed || changed2;
                 }
             }
@@ -181,10 +181,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
                 // Only repaired sources that are still in ProvidedFeatureLayerDataSources get
                 // their feature layer properties updated.
-                IEnumerable<FeatureLayerDataSource> reparedBrokenFeatureLayerDataSources
+                IEnumerable<FeatureLayerDataSource> repairedBrokenFeatureLayerDataSources
                     = brokenFeatureLayerDataSources.Intersect(ProvidedFeatureLayerDataSources);
 
-                UpdateFeatureLayerProperties(reparedBrokenFeatureLayerDataSources);
+                UpdateFeatureLayerProperties(repairedBrokenFeatureLayerDataSources);
 
                 // Selection and filtered data sources are linked to the repaired parents, so
                 // derived sources follow the parent again.
@@ -205,7 +205,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         }
 
         // detect and repair uninitialized FeatureLayerDataSources
-        private async Task<bool> RepairUnitializedFeatureLayerDataSources()
+        private async Task<bool> RepairUninitializedFeatureLayerDataSources()
         {
             List<FeatureLayerDataSource> initialized = new List<FeatureLayerDataSource>();
             foreach (FeatureLayerDataSource d in ProvidedFeatureLayerDataSources.Where(ds => ds.IsBroken))

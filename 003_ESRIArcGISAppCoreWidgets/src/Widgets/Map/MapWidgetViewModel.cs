@@ -37,7 +37,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
   {
     #region constants
 
-    const string FollowedFeatureFeedbacGraphicLayerId = "FollowedFeatureFeedback";
+    const string FollowedFeatureFeedbackGraphicLayerId = "FollowedFeatureFeedback";
     const string AcceleratedWebMapLayerId = "AcceleratedWebMap";
 
     #endregion
@@ -58,7 +58,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
     private FeatureLayer _followedFeatureLayer;
     private bool _isCenteringOnFollowedFeature;
-    private bool _mapExtentChangedRequestdByFollowedFeature;
+    private bool _mapExtentChangedRequestedByFollowedFeature;
 
 
     private MapPoint _popupMapLocation;
@@ -435,7 +435,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 
       // sync up data sources (if any)
       SelectedDataSources.Clear();
-      foreach (var ds in dialog.SelectedDataSourcees)
+      foreach (var ds in dialog.SelectedDataSources)
       {
         SelectedDataSources.Add(ds.DataSource);
       }

@@ -263,7 +263,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
             // it, the extent change did not come from following, and centring is on. A pan happens
             // only after a successful refresh leaves the feature off centre.
             if (dataSource.FeatureLayer == FollowedFeatureLayer &&
-                !_mapExtentChangedRequestdByFollowedFeature &&
+                !_mapExtentChangedRequestedByFollowedFeature &&
                 IsCenteringOnFollowedFeature &&
                 (await RefreshFollowedFeature(dataSource)) &&
                 !IsFollowedFeatureCenteredOnMap)

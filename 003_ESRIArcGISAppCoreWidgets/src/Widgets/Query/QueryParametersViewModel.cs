@@ -27,12 +27,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
             _query = query;
             Caption = String.Format(StringResources.QueryParametersCaptionFormat, query.Query.Name);
             // Runs at construction, before the page is shown.
-            UpdatParameters();
+            UpdateParameters();
         }
 
         //If there is a DateRange input, it should use a Date input.  coming in we need to update the non-DateRange input
         //to have the same value - at least the date part - then when querying the proper "to" date can be set.
-        private void UpdatParameters()
+        private void UpdateParameters()
         {
             for (int i = 0; i < Parameters.Count; i++)
             {

@@ -30,7 +30,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Common.FeaturePanels
         /// <summary>
         /// The object id of the feature, as text.
         /// </summary>
-        public string FearureId
+        public string FeatureId
         {
             get
             {

@@ -38,7 +38,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
             SelectedMapTools = widget.MapTools != null ? new List<MapTool>(widget.MapTools) : new List<MapTool>();
             CoordinateDisplaySetting = new CoordinateDisplaySettingViewModel(this, widget.ShowCoordinates, widget.CoordinateNotation);
             ShowFeaturePopups = widget.ShowFeaturePopups;
-            SelectedDataSourcees = mapWidget.DataSources.Select(d => new DataSourceViewModel(null, null, d, null)).ToList();
+            SelectedDataSources = mapWidget.DataSources.Select(d => new DataSourceViewModel(null, null, d, null)).ToList();
             // The basemap shown: none when it is turned off, else the one chosen or the web map's own.
             _selectedBasemap = (mapWidget.ApplicationProperties.TurnOffBasemap ?? false) ? DialogResources.Resources.NoBasemap :
                 widget.Basemap ?? (mapWidget.WebMap != null ? WebmapHelper.GetBasemapId(mapWidget.WebMap.Basemap) : null);
@@ -103,7 +103,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map.Config
         // Whether a click on the map shows the popups of the features there.
         public bool ShowFeaturePopups { get; set; }
 
-        public IList<DataSourceViewModel> SelectedDataSourcees { get; private set; }
+        public IList<DataSourceViewModel> SelectedDataSources { get; private set; }
 
         public IList<MapDynamicMapServiceViewModel> DynamicServices { get; private set; }
 

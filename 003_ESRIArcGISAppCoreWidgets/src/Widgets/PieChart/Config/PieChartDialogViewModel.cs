@@ -451,13 +451,13 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart.Config
       FieldViewModel previousValueField = null;
       FieldViewModel previousSortField = null;
       FieldViewModel previousDisplayField = null;
-      FieldViewModel previousLableField = null;
+      FieldViewModel previousLabelField = null;
       if (isFromSameParent)
       {
         previousValueField = ValueField;
         previousSortField = SortField;
         previousDisplayField = DisplayField;
-        previousLableField = LabelField;
+        previousLabelField = LabelField;
       }
       var prevFieldsList = Fields.ToList();
       Fields.Clear();
@@ -509,8 +509,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart.Config
           previousSortField = SortFields.FirstOrDefault(f => f.Name == previousSortField.Name);
         if (previousDisplayField != null)
           previousDisplayField = NameFields.FirstOrDefault(f => f.Name == previousDisplayField.Name);
-        if (previousLableField != null)
-          previousLableField = LabelFields.FirstOrDefault(f => f.Name == previousLableField.Name);
+        if (previousLabelField != null)
+          previousLabelField = LabelFields.FirstOrDefault(f => f.Name == previousLabelField.Name);
       }
       switch (PreviewPieChartWidget.DisplayType)
       {
@@ -540,7 +540,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.PieChart.Config
       // Sources without display-name support get null rather than the "none" entry.
       DisplayField = previousDisplayField ?? (DataSource.SupportsDisplayName ? none : null);
       SortField = previousSortField ?? none;
-      LabelField = previousLableField ?? none;
+      LabelField = previousLabelField ?? none;
     }
 
     /// <summary>
