@@ -32,7 +32,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
     internal partial class App : Application, IWebRequestCreate
     {
         private readonly AppSettings _appSettings = new AppSettings();
-        private Dictionary<string, bool> _certficateValidationResults;
+        private Dictionary<string, bool> _certificateValidationResults;
         private string USER_AGENT;
         private bool browserMode;
 
@@ -49,7 +49,7 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             // gets the user agent set in Create.
             WebRequest.RegisterPrefix("http://", this);
             WebRequest.RegisterPrefix("https://", this);
-            _certficateValidationResults = new Dictionary<string, bool>();
+            _certificateValidationResults = new Dictionary<string, bool>();
             ServicePointManager.ServerCertificateValidationCallback = ValidateCertificate;
             InstallRuntime();
 
@@ -384,8 +384,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             // A Yes or No given earlier for this host and port is reused, so the warning is asked
             // at most once per authority for the whole session. Keys are lowercased so differing
             // letter case maps to the same entry.
-            if (httpWebRequest != null && _certficateValidationResults.ContainsKey(httpWebRequest.RequestUri.Authority.ToLower()))
-                return _certficateValidationResults[httpWebRequest.RequestUri.Authority.ToLower()];
+            if (httpWebRequest != null && _certificateValidationResults.ContainsKey(httpWebRequest.RequestUri.Authority.ToLower()))
+                return _certificateValidationResults[httpWebRequest.RequestUri.Authority.ToLower()];
             // Without an HttpWebRequest there is no host to show or remember, so a certificate
             // error is rejected outright.
             if (httpWebRequest == null)
@@ -394,8 +394,8 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
                                                                MessageBoxButton.YesNo, MessageBoxImage.Warning);
             // The containment check guards against a second prompt for the same authority
             // finishing first, which would make Add throw on a duplicate key.
-            if (httpWebRequest != null && !_certficateValidationResults.ContainsKey(httpWebRequest.RequestUri.Authority.ToLower()))
-                _certficateValidationResults.Add(httpWebRequest.RequestUri.Authority.ToLower(), continueMessage == MessageBoxResult.Yes);
+            if (httpWebRequest != null && !_certificateValidationResults.ContainsKey(httpWebRequest.RequestUri.Authority.ToLower()))
+                _certificateValidationResults.Add(httpWebRequest.RequestUri.Authority.ToLower(), continueMessage == MessageBoxResult.Yes);
             return continueMessage == MessageBoxResult.Yes;
         }
         /// <summary>

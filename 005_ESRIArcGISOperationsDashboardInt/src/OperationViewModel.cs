@@ -394,11 +394,11 @@ namespace ESRI.ArcGIS.OperationsDashboard.Internal
             IsInitialized = _unInitializedDataSources == 0 && _unInitializedWidgets == 0;
         }
 
-        private DataSource GetRootDataSource(DataSource dataSouce)
+        private DataSource GetRootDataSource(DataSource dataSource)
         {
             // Follows ParentDataSource links up to the topmost source. The service URL is taken
             // from that source.
-            return dataSouce.ParentDataSource != null ? GetRootDataSource(dataSouce.ParentDataSource) : dataSouce;
+            return dataSource.ParentDataSource != null ? GetRootDataSource(dataSource.ParentDataSource) : dataSource;
         }
 
         /// <summary>
