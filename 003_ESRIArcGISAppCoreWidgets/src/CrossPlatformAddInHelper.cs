@@ -122,8 +122,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                         catch { }
 
 
-                        bool result2 = await StartDebugServer(debugOptions);
-                        if (result2)
+                        bool debugServerStarted = await StartDebugServer(debugOptions);
+                        if (debugServerStarted)
                         {
                             // load devmode extensions
                             LoadDebugExtensions();

@@ -364,9 +364,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.ContentBrowser
             // Selects the item only if it is in the active panel's list. Otherwise the existing
             // selection decides whether Ok runs. Every entry in Items must be an ItemViewModel, or
             // the cast throws.
-            foreach (ItemViewModel item2 in ActivePanel.Items)
+            foreach (ItemViewModel panelItem in ActivePanel.Items)
             {
-                if (item2 == item)
+                if (panelItem == item)
                 {
                     ActivePanel.SelectedItem = item;
                     break;

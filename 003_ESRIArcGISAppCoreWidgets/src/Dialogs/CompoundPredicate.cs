@@ -88,12 +88,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
 
                 var simplePredicate1 = Predicates.OfType<SimplePredicate>().FirstOrDefault(simplePredicate => simplePredicate.Subtype == null);
 
-                Predicate compoundPredicate2 = Predicates.OfType<SimplePredicate>().FirstOrDefault(simplePredicate => simplePredicate.Subtype != null);
+                Predicate subtypeOrCompoundPredicate = Predicates.OfType<SimplePredicate>().FirstOrDefault(simplePredicate => simplePredicate.Subtype != null);
 
-                if (compoundPredicate2 == null)
-                    compoundPredicate2 = Predicates[1] as CompoundPredicate;
+                if (subtypeOrCompoundPredicate == null)
+                    subtypeOrCompoundPredicate = Predicates[1] as CompoundPredicate;
                 
-                return simplePredicate1 != null && compoundPredicate2 != null;
+                return simplePredicate1 != null && subtypeOrCompoundPredicate != null;
             }
         }
 

@@ -54,8 +54,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 {
                     // The second repair runs only if the first pass still leaves the map broken.
                     // Its result is combined so a change from either pass raises the notice.
-                    bool changed2 = await RepairUninitializedFeatureLayerDataSources();
-                    changed = changed || changed2;
+                    bool uninitializedChanged = await RepairUninitializedFeatureLayerDataSources();
+                    changed = changed || uninitializedChanged;
                 }
             }
             finally

@@ -225,16 +225,15 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 nonRefreshedGraphics.Remove(graphic);
             }
 
-            // Despite the name, this list holds the graphics that are not selected and are not the
-            // followed feature. Selected graphics outside the extent stay so they can be refreshed
-            // by object ID.
-            var selectedGraphics = (from g in nonRefreshedGraphics
+            // This list holds the graphics that are not selected and are not the followed feature.
+            // Selected graphics outside the extent stay so they can be refreshed by object ID.
+            var unselectedGraphics = (from g in nonRefreshedGraphics
                                                 where !g.Selected &&
                                                 !(FollowedFeatureLayer == featureLayer && g == FollowedFeature)
                                                 select g).ToList();
 
             // Remove non-selected graphics that no longer display in the map
-            foreach (Client.Graphic g in selectedGraphics)
+            foreach (Client.Graphic g in unselectedGraphics)
             {
                 try
                 {

@@ -28,12 +28,12 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Options
         {
             _chatWidget = chatWidget;
             // Load Local Settings
-            var chatlSettings = WidgetSettings.LoadWidgetSettings<ChatLocalSettings>(chatWidget);
+            var localSettings = WidgetSettings.LoadWidgetSettings<ChatLocalSettings>(chatWidget);
 
             FontInfo FontInfo = null;
-            if (chatlSettings != null)
+            if (localSettings != null)
             {
-                FontInfo = chatlSettings.FontInfo;
+                FontInfo = localSettings.FontInfo;
             }
 
             // Used when nothing is saved yet: Segoe UI, 12 points, black, no bold, italic or
@@ -57,16 +57,16 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat.Options
 
         public override void Ok()
         {
-            var chatlSettings = WidgetSettings.LoadWidgetSettings<ChatLocalSettings>(_chatWidget);
-            if (chatlSettings == null)
-                chatlSettings = new ChatLocalSettings();
+            var localSettings = WidgetSettings.LoadWidgetSettings<ChatLocalSettings>(_chatWidget);
+            if (localSettings == null)
+                localSettings = new ChatLocalSettings();
             // Loads the settings again before saving so the stored ConnectionInfo is kept and only
             // FontInfo is replaced. If no font is selected, the saved font name (or the default) is kept.
             string fontName = SelectedFont != null ? SelectedFont.ToString()
-                : (chatlSettings.FontInfo != null && chatlSettings.FontInfo.Name != null ? chatlSettings.FontInfo.Name : "Segoe UI");
-            chatlSettings.FontInfo = new FontInfo() { Name = fontName, Size = FontSize, Color = CurrentTextColor, Bold = Bold, Italic = Italic, Underline = Underline };
+                : (localSettings.FontInfo != null && localSettings.FontInfo.Name != null ? localSettings.FontInfo.Name : "Segoe UI");
+            localSettings.FontInfo = new FontInfo() { Name = fontName, Size = FontSize, Color = CurrentTextColor, Bold = Bold, Italic = Italic, Underline = Underline };
 
-            WidgetSettings.SaveWidgetSettings<ChatLocalSettings>(_chatWidget, chatlSettings);
+            WidgetSettings.SaveWidgetSettings<ChatLocalSettings>(_chatWidget, localSettings);
             base.Ok();
         }
 

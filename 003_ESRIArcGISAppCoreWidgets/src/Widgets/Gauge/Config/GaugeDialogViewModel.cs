@@ -619,11 +619,11 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Gauge.Config
             }
 
             //these hold the selected items, before the fields are replaced
-            FieldViewModel field1 = null;
-            FieldViewModel field2 = null;
-            FieldViewModel field3 = null;
-            FieldViewModel field4 = null;
-            FieldViewModel field6 = null;
+            FieldViewModel matchingField = null;
+            FieldViewModel matchingMinValueField = null;
+            FieldViewModel matchingMaxValueField = null;
+            FieldViewModel matchingNameField = null;
+            FieldViewModel matchingThresholdField = null;
             DoubleValidation minValue = MinValue;
             DoubleValidation maxValue = MaxValue;
             DoubleValidation thresholdValue = ThresholdValue;
@@ -634,17 +634,17 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Gauge.Config
                 if (numericFields.Count > 0)
                 {
                     if (Field != null)
-                        field1 = numericFields.FirstOrDefault(f => f.Name == Field.Name);
+                        matchingField = numericFields.FirstOrDefault(f => f.Name == Field.Name);
                     if (MinValueField != null)
-                        field2 = numericFields.FirstOrDefault(f => f.Name == MinValueField.Name);
+                        matchingMinValueField = numericFields.FirstOrDefault(f => f.Name == MinValueField.Name);
                     if (MaxValueField != null)
-                        field3 = numericFields.FirstOrDefault(f => f.Name == MaxValueField.Name);
+                        matchingMaxValueField = numericFields.FirstOrDefault(f => f.Name == MaxValueField.Name);
                     if (ThresholdField != null)
-                        field6 = numericFields.FirstOrDefault(f => f.Name == ThresholdField.Name);
+                        matchingThresholdField = numericFields.FirstOrDefault(f => f.Name == ThresholdField.Name);
                 }
 
                 if (NameField != null && fields.Count > 0)
-                    field4 = fields.FirstOrDefault(f => f.Name == NameField.Name);
+                    matchingNameField = fields.FirstOrDefault(f => f.Name == NameField.Name);
             }
 
             // The selected fields are looked up before Fields and NumericFields are replaced,
@@ -653,19 +653,19 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Gauge.Config
             NumericFields = numericFields.ToArray();
             // When there are no numeric fields, Field is cleared.
             if (NumericFields != null && NumericFields.Length > 0)
-                Field = field1 == null ? NumericFields[0] : field1;
+                Field = matchingField == null ? NumericFields[0] : matchingField;
             else
                 Field = null;
             if (DataSource.SupportsDisplayName && Fields.Length > 0)
-                NameField = field4 == null ? Fields[0] : field4;
+                NameField = matchingNameField == null ? Fields[0] : matchingNameField;
             else
                 NameField = null;
 
             // When no match is found, the first numeric field is chosen, as in OnInitializing.
             var firstNumericField = NumericFields.Length > 0 ? NumericFields[0] : null;
-            MinValueField = field2 ?? firstNumericField;
-            MaxValueField = field3 ?? firstNumericField;
-            ThresholdField = field6 ?? firstNumericField;
+            MinValueField = matchingMinValueField ?? firstNumericField;
+            MaxValueField = matchingMaxValueField ?? firstNumericField;
+            ThresholdField = matchingThresholdField ?? firstNumericField;
 
             // The numeric validators are put back only for the same parent, so typed min, max and
             // threshold values survive switching between related sources.
