@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 {
-    internal static class Geoprocessing
+    internal static class MapServiceMetadata
     {
         /// <summary>
         /// The sublayers a dynamic map service describes.

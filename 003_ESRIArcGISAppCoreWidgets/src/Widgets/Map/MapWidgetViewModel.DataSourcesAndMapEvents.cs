@@ -40,8 +40,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
 			else {
 				// No layer name was passed in, so the sublayer name is looked up from the dynamic
 				// map service metadata at the feature layer's URL.
-				Geoprocessing.WebServiceInfo info =
-				await Geoprocessing.WebServiceMetadataCache.GetDynamicMapServiceMetadata(featureLayer.Url);
+				MapServiceMetadata.WebServiceInfo info =
+				await MapServiceMetadata.WebServiceMetadataCache.GetDynamicMapServiceMetadata(featureLayer.Url);
 				string subLayerName = GetSubLayerName(info, sublayerId);
 				sublayerDetails = ", " + subLayerName;
 			}

@@ -102,7 +102,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         }
 
         // The name of the service's sublayer with that id, or null.
-        private static string GetSubLayerName(Geoprocessing.WebServiceInfo info, int sublayerId)
+        private static string GetSubLayerName(MapServiceMetadata.WebServiceInfo info, int sublayerId)
         {
             var layer = info == null ? null : info.Layers.FirstOrDefault(l => l.Id == sublayerId);
             return layer != null ? layer.Name : null;
