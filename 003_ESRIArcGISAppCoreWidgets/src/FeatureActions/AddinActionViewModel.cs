@@ -83,7 +83,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions
             if (_webcontrol == null)
             {
                 var ctx = new AddinScriptHandler(this, AddinAction.AddinInfo.UseDataFromView, AddinAction.AddinInfo.AccessPortalServices);
-                ((IScreen)ctx).Activate();
+                ctx.Activate();
                 _webcontrol = new WebControl()
                 {
                     ScriptHandler = ctx,

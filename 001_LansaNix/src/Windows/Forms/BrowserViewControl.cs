@@ -24,7 +24,7 @@ namespace LansaNix.Windows.Forms {
         /// </summary>
         [System.ComponentModel.Description("The width of the view texture.")]
         [System.ComponentModel.Category("View")]
-        [System.ComponentModel.DefaultValue((int)640)]
+        [System.ComponentModel.DefaultValue(640)]
         public int ViewWidth {
             get {
                 return this.m_ViewWidth;
@@ -46,7 +46,7 @@ namespace LansaNix.Windows.Forms {
         /// </summary>
         [System.ComponentModel.Category("View")]
         [System.ComponentModel.Description("The height of the view texture.")]
-        [System.ComponentModel.DefaultValue((int)480)]
+        [System.ComponentModel.DefaultValue(480)]
         public int ViewHeight {
             get {
                 return this.m_ViewHeight;

@@ -23,7 +23,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Config
             // The handler is activated here and deactivated in both Ok and Cancel, so every way
             // out of the dialog must go through one of those.
             AddinController = new AddinScriptHandler(this, cpAddinAction.AddinInfo.UseDataFromView, cpAddinAction.AddinInfo.AccessPortalServices);
-            ((IScreen)AddinController).Activate();
+            AddinController.Activate();
         }
 
         public bool AllowDebug
@@ -57,7 +57,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Config
 
         public override void Ok()
         {
-            ((IScreen)AddinController).Deactivate();
+            AddinController.Deactivate();
             base.Ok();
         }
 
@@ -79,7 +79,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.FeatureActions.Config
 
         public override void Cancel()
         {
-            ((IScreen)AddinController).Deactivate();
+            AddinController.Deactivate();
             base.Cancel();
         }
 

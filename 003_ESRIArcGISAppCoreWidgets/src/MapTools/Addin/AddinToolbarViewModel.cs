@@ -143,10 +143,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.Addin
 
             // The script handler is created and activated before the web control that uses it.
             ScriptHandler = new AddinScriptHandler(_addinToolVM, _addinToolVM.AddinTool.AddinInfo.UseDataFromView, _addinToolVM.AddinTool.AddinInfo.AccessPortalServices);
-            ((IScreen)ScriptHandler).Activate();
+            ScriptHandler.Activate();
             WebControl = new WebControl
             {
-                ScriptHandler = (IScriptHandler)ScriptHandler,
+                ScriptHandler = ScriptHandler,
                 Source = _addinToolVM.Url,
                 DisposePolicy = DisposePolicy.OnDeactivate,
                 AllowDebug = _addinToolVM.AddinTool.AddinInfo.IsLocalItem,
@@ -169,7 +169,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.Addin
             // dropped, so no message is posted to a deactivated handler.
             DeactivateDrawing();
             MapWidget.Map.SizeChanged -= AvailableSizeChanged;
-            ((IScreen)ScriptHandler).Deactivate();
+            ScriptHandler.Deactivate();
             ScriptHandler = null;
             WebControl.Dispose();
             WebControl = null;

@@ -35,7 +35,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.MapTools.PlaceFinder
         private const int MaxSearchResults = 12;
 
         private readonly GeocodeService _geocodeService;
-        private readonly SpatialReference _wgs84SpatialReference = new SpatialReference((int) WKIDs.Geographic);
+        private readonly SpatialReference _wgs84SpatialReference = new SpatialReference(WKIDs.Geographic);
         private readonly ISuggestionsProvider _suggestionsProvider;
         private LocatorService _locatorService;
         private CancellationTokenSource _cts;
