@@ -302,8 +302,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                     clientQuery.ObjectIDs = clientQuery.ObjectIDs.Intersect(oids).ToArray();
             }
 
-            var result = await base.ExecuteQuery(clientQuery, cancelToken);
-            return result;
+            return await base.ExecuteQuery(clientQuery, cancelToken);
         }
 
     }

@@ -56,8 +56,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
                     // layer is kept.
                     if (this.FeatureLayer == null)
                     {
-                        var result = await this.Initialize();
-                        return result;
+                        return await this.Initialize();
                     }
                     else
                     {

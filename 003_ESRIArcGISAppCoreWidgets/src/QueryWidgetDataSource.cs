@@ -37,9 +37,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
       var newSpatialFilter = await this.CombineSpatialFilters(queryIn != null ? queryIn.SpatialFilter : null);
 
       // The stored filter is joined to the incoming query with "And".
-      var result = await this.ParentDataSource.ExecuteQuery(new QueryWrapper(queryIn, this.WhereClause, newSpatialFilter, "And"));
-      
-      return result;
+      return await this.ParentDataSource.ExecuteQuery(new QueryWrapper(queryIn, this.WhereClause, newSpatialFilter, "And"));
     }
 
     private async Task<Geometry> CombineSpatialFilters(Geometry geometry)
@@ -57,8 +55,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
       if (this.SpatialFilter is Envelope && geometry is Envelope)
         return (this.SpatialFilter as Envelope).Intersection(geometry as Envelope);
 
-      var result = await AppCore.Infrastructure.Common.GeometryService.Intersect(this.SpatialFilter, geometry);
-      return result;
+      return await AppCore.Infrastructure.Common.GeometryService.Intersect(this.SpatialFilter, geometry);
     }
 
     public override async Task<FeatureSet> ExecuteQuery(ESRI.ArcGIS.Client.Tasks.Query clientQuery, CancellationToken cancelToken)
@@ -93,8 +90,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
         clientQuery.ObjectIDs = queryObjectIDs;
       }
 
-      FeatureSet fs = await base.ExecuteQuery(clientQuery, cancelToken);
-      return fs;
+      return await base.ExecuteQuery(clientQuery, cancelToken);
     }
 
     public async override Task<QueryResult> ExecuteQueryStatistic(Statistic statistic, Query queryIn)
@@ -111,9 +107,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets
 
       var newSpatialFilter = await this.CombineSpatialFilters(queryIn != null ? queryIn.SpatialFilter : null);
 
-      var result = await this.ParentDataSource.ExecuteQueryStatistic(statistic, new QueryWrapper(queryIn, this.WhereClause, newSpatialFilter, "And"));
-
-      return result;
+      return await this.ParentDataSource.ExecuteQueryStatistic(statistic, new QueryWrapper(queryIn, this.WhereClause, newSpatialFilter, "And"));
     }
   }
 }

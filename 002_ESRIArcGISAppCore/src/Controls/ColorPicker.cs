@@ -145,10 +145,9 @@ namespace ESRI.ArcGIS.AppCore.Controls
                 Margin = new Thickness(0, 0, SwatchMargin, 5)
             };
 
-            double tmpLight = HDRColor.L;
             // Lightness is replaced by a value held near 0.575; a lightness of 0.6 gives 0.575 +
             // 0.04 = 0.615.
-            HDRColor.L = 0.575 + (tmpLight / 15);
+            HDRColor.L = 0.575 + (HDRColor.L / 15);
 
             StackPanel colorStackPanel = new StackPanel();
 

@@ -130,8 +130,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             // The addItem response only carries the new id, so the item is fetched again to return
             // a fully populated ArcGISPortalItem; GetItem's result, possibly null, is returned as
             // is.
-            var item = await GetItem(newItem.Id);
-            return item;
+            return await GetItem(newItem.Id);
         }
 
         /// <summary>

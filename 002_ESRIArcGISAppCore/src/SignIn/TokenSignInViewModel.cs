@@ -245,14 +245,12 @@ namespace ESRI.ArcGIS.AppCore.SignIn
 
     async Task<bool> AutoCertificateSignIn()
     {
-      var flag = await Infrastructure.Portal.SignIn(ClientCertificate);
-      return flag;
+      return await Infrastructure.Portal.SignIn(ClientCertificate);
     }
 
     async Task<bool> AutoNetworkSignIn()
     {
-      var flag = await Infrastructure.Portal.SignIn(CredentialCache.DefaultCredentials, false);
-      return flag;
+      return await Infrastructure.Portal.SignIn(CredentialCache.DefaultCredentials, false);
     }
 
     public bool IsBusy

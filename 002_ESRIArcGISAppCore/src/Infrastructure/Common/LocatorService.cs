@@ -347,8 +347,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                 // get null both on error and when there is no result, so they must handle null.
                 AddressToLocationsResult result = await locator.AddressToLocationsTaskAsync(parameters, cancelToken);
 
-                var list = result == null ? null : result.Results;
-                return list;
+                return result == null ? null : result.Results;
             }
             catch (Exception )
             {

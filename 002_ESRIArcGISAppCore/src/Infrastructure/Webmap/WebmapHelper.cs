@@ -54,8 +54,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Webmap
             {
                 return new WebmapResult() { Error = new Exception("Failed to load webmap item.")};
             }
-            WebmapResult webmap = await GetWebmap(item);
-            return webmap;
+            return await GetWebmap(item);
         }
        public static async Task<WebmapResult> GetWebmap(ArcGISPortalItem item)
         {

@@ -112,8 +112,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Chat
                         }
                         // The new entry exists only in memory until Save writes the index file.
                         Avatars.Avatars.Add(new Avatar { Contact = user.Bare, Hash = inHash });
-                        var im = SaveImage(inHash, vcard.Photo.Binval);
-                        return im;
+                        return SaveImage(inHash, vcard.Photo.Binval);
                   }
 
                   return null;

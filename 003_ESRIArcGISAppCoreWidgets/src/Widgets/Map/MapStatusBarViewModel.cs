@@ -136,8 +136,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
                 double originalMax = Math.Log10(_mapWidget.Map.MaximumResolution);
                 double originalMin = Math.Log10(_mapWidget.Map.MinimumResolution);
 
-                double result = Math.Min(1, Math.Max(1 - (Math.Log10(_mapWidget.Map.Resolution)- originalMin) / (originalMax - originalMin), 0));
-                return result;
+                return Math.Min(1, Math.Max(1 - (Math.Log10(_mapWidget.Map.Resolution)- originalMin) / (originalMax - originalMin), 0));
             }
             set
             {

@@ -255,9 +255,7 @@ namespace ESRI.ArcGIS.AppCore.Mapping.MapTools.Measure
                 polygon = await GeometryService.Project(polygon,
                     new SpatialReference(WKIDs.CylindricalEqualAreaWorld)) as Polygon;
 
-            double retuVal = await GeometryService.GetArea(polygon);
-
-            return retuVal;
+            return await GeometryService.GetArea(polygon);
         }
 
         #region Measure value related
