@@ -48,15 +48,15 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
             // gives 128.
             if (Saturation == 0)
             {
-                byte value = Convert.ToByte(Math.Round((Value / 100d) * 255d));
+                byte value = Convert.ToByte(Math.Round((Value / (double)maxValue) * 255d));
                 return new Color() { A = alpha, R = value, G = value, B = value };
             }
             else
             {
                 double red = 0d, green = 0d, blue = 0d;
-                double hue = Hue / 360d;
-                double saturation = Saturation / 100d;
-                double value = Value / 100d;
+                double hue = Hue / (double)maxHue;
+                double saturation = Saturation / (double)maxSaturation;
+                double value = Value / (double)maxValue;
 
                 // Hue 360 is the same as hue 0; folding it keeps the sector index in 0–5, so one
                 // case always sets the channels.
@@ -167,13 +167,13 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 // 0–360.
                 if (hue < 0)
                 {
-                    hue += 360;
+                    hue += maxHue;
                 }
             }
 
             Hue = (short)Math.Round(hue);
-            Saturation = (byte)Math.Round(saturation * 100);
-            Value = (byte)Math.Round(value * 100);
+            Saturation = (byte)Math.Round(saturation * maxSaturation);
+            Value = (byte)Math.Round(value * maxValue);
         }
     }
 }
