@@ -11,7 +11,7 @@ namespace ESRI.ArcGIS.AppCore.Dialogs
     /// </summary>
     internal class NetworkSignInDialogViewModel : DialogViewModel
     {
-        #region Filed
+        #region Fields
 
         private string _userName;
         private bool _isPasswordEmpty = true;

@@ -150,37 +150,37 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var value1 = (List<SketchShapeType>)value;
-            var parameter1 = (SketchShapeType)parameter;
-            if (parameter1 == SketchShapeType.Circle && value1.Contains(SketchShapeType.Circle))
+            var shapeTypes = (List<SketchShapeType>)value;
+            var shapeType = (SketchShapeType)parameter;
+            if (shapeType == SketchShapeType.Circle && shapeTypes.Contains(SketchShapeType.Circle))
             {
                 return Visibility.Visible;
             }
-            if (parameter1 == SketchShapeType.Extent && value1.Contains(SketchShapeType.Extent))
+            if (shapeType == SketchShapeType.Extent && shapeTypes.Contains(SketchShapeType.Extent))
             {
                 return Visibility.Visible;
             }
-            if (parameter1 == SketchShapeType.Freehand_Polygon && value1.Contains(SketchShapeType.Freehand_Polygon))
+            if (shapeType == SketchShapeType.Freehand_Polygon && shapeTypes.Contains(SketchShapeType.Freehand_Polygon))
             {
                 return Visibility.Visible;
             }
-            if (parameter1 == SketchShapeType.Freehand_Polyline && value1.Contains(SketchShapeType.Freehand_Polyline))
+            if (shapeType == SketchShapeType.Freehand_Polyline && shapeTypes.Contains(SketchShapeType.Freehand_Polyline))
             {
                 return Visibility.Visible;
             }
-            if (parameter1 == SketchShapeType.Line && value1.Contains(SketchShapeType.Line))
+            if (shapeType == SketchShapeType.Line && shapeTypes.Contains(SketchShapeType.Line))
             {
                 return Visibility.Visible;
             }
-            if (parameter1 == SketchShapeType.Point && value1.Contains(SketchShapeType.Point))
+            if (shapeType == SketchShapeType.Point && shapeTypes.Contains(SketchShapeType.Point))
             {
                 return Visibility.Visible;
             }
-            if (parameter1 == SketchShapeType.Polygon && value1.Contains(SketchShapeType.Polygon))
+            if (shapeType == SketchShapeType.Polygon && shapeTypes.Contains(SketchShapeType.Polygon))
             {
                 return Visibility.Visible;
             }
-            if (parameter1 == SketchShapeType.Polyline && value1.Contains(SketchShapeType.Polyline))
+            if (shapeType == SketchShapeType.Polyline && shapeTypes.Contains(SketchShapeType.Polyline))
             {
                 return Visibility.Visible;
             }
@@ -206,37 +206,37 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var value1 = (SketchShapeType)value;
-            var parameter1 = (SketchShapeType)parameter;
-            if (parameter1 == SketchShapeType.Circle && value1 == SketchShapeType.Circle)
+            var selectedShapeType = (SketchShapeType)value;
+            var shapeType = (SketchShapeType)parameter;
+            if (shapeType == SketchShapeType.Circle && selectedShapeType == SketchShapeType.Circle)
             {
                 return true;
             }
-            if (parameter1 == SketchShapeType.Extent && value1 == SketchShapeType.Extent)
+            if (shapeType == SketchShapeType.Extent && selectedShapeType == SketchShapeType.Extent)
             {
                 return true;
             }
-            if (parameter1 == SketchShapeType.Freehand_Polygon && value1 == SketchShapeType.Freehand_Polygon)
+            if (shapeType == SketchShapeType.Freehand_Polygon && selectedShapeType == SketchShapeType.Freehand_Polygon)
             {
                 return true;
             }
-            if (parameter1 == SketchShapeType.Freehand_Polyline && value1 == SketchShapeType.Freehand_Polyline)
+            if (shapeType == SketchShapeType.Freehand_Polyline && selectedShapeType == SketchShapeType.Freehand_Polyline)
             {
                 return true;
             }
-            if (parameter1 == SketchShapeType.Line && value1 == SketchShapeType.Line)
+            if (shapeType == SketchShapeType.Line && selectedShapeType == SketchShapeType.Line)
             {
                 return true;
             }
-            if (parameter1 == SketchShapeType.Point && value1 == SketchShapeType.Point)
+            if (shapeType == SketchShapeType.Point && selectedShapeType == SketchShapeType.Point)
             {
                 return true;
             }
-            if (parameter1 == SketchShapeType.Polygon && value1 == SketchShapeType.Polygon)
+            if (shapeType == SketchShapeType.Polygon && selectedShapeType == SketchShapeType.Polygon)
             {
                 return true;
             }
-            if (parameter1 == SketchShapeType.Polyline && value1 == SketchShapeType.Polyline)
+            if (shapeType == SketchShapeType.Polyline && selectedShapeType == SketchShapeType.Polyline)
             {
                 return true;
             }
@@ -245,37 +245,37 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Addin
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var value1 = (bool)value;
-            var parameter1 = (SketchShapeType)parameter;
-            if (parameter1 == SketchShapeType.Circle)
+            var isChecked = (bool)value;
+            var shapeType = (SketchShapeType)parameter;
+            if (shapeType == SketchShapeType.Circle)
             {
                 return SketchShapeType.Circle;
             }
-            if (parameter1 == SketchShapeType.Extent)
+            if (shapeType == SketchShapeType.Extent)
             {
                 return SketchShapeType.Extent;
             }
-            if (parameter1 == SketchShapeType.Freehand_Polygon)
+            if (shapeType == SketchShapeType.Freehand_Polygon)
             {
                 return SketchShapeType.Freehand_Polygon;
             }
-            if (parameter1 == SketchShapeType.Freehand_Polyline)
+            if (shapeType == SketchShapeType.Freehand_Polyline)
             {
                 return SketchShapeType.Freehand_Polyline;
             }
-            if (parameter1 == SketchShapeType.Line)
+            if (shapeType == SketchShapeType.Line)
             {
                 return SketchShapeType.Line;
             }
-            if (parameter1 == SketchShapeType.Point)
+            if (shapeType == SketchShapeType.Point)
             {
                 return SketchShapeType.Point;
             }
-            if (parameter1 == SketchShapeType.Polygon)
+            if (shapeType == SketchShapeType.Polygon)
             {
                 return SketchShapeType.Polygon;
             }
-            if (parameter1 == SketchShapeType.Polyline)
+            if (shapeType == SketchShapeType.Polyline)
             {
                 return SketchShapeType.Polyline;
             }
