@@ -448,11 +448,9 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             {
                 case Field.FieldType.Date:
                     DateTime date;
-                    // The stored value is invariant text; typed text in the user's culture is read
-                    // next. A failed parse leaves date at DateTime.MinValue, so an unparsable value
-                    // is appended as it stands.
-                    if (!DateTime.TryParseExact(value, "G", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
-                        DateTime.TryParse(value, out date);
+                    // A failed parse leaves date at DateTime.MinValue, so an unparsable value is
+                    // appended as it stands.
+                    QueryDateHelper.TryParseValue(value, out date);
                     if (date == DateTime.MinValue)
                     {
                         query.WhereClause += value;
@@ -547,11 +545,10 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
             {
                 if (Field.Type == Field.FieldType.Date && DateValueType == DateValueType.Absolute)
                 {
-                    // Invariant text is read first, then the user's culture. DateTime.Parse throws
-                    // on text it cannot read; the error check on Value is expected to have
-                    // rejected such text first.
+                    // DateTime.Parse throws on text it cannot read; the error check on Value is
+                    // expected to have rejected such text first.
                     DateTime dateValue;
-                    if (!DateTime.TryParseExact(value, "G", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateValue))
+                    if (!QueryDateHelper.TryParseValue(value, out dateValue))
                         dateValue = DateTime.Parse(value);
                     // An unspecified kind is treated as local time before conversion.
                     if (dateValue.Kind == DateTimeKind.Unspecified)
@@ -705,8 +702,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Dialogs
                                 return Resources.Localization.StringResources.InvalidNumberError;
                         }
                         DateTime dateResult;
-                        if (DateValueType == DateValueType.Absolute && !DateTime.TryParseExact(OriginalValue, "G", CultureInfo.InvariantCulture, DateTimeStyles.None, out dateResult)
-                            && !DateTime.TryParse(OriginalValue, out dateResult))
+                        if (DateValueType == DateValueType.Absolute && !QueryDateHelper.TryParseValue(OriginalValue, out dateResult))
                         {
                             return Resources.Localization.StringResources.InvalidDateError;
                         }

@@ -59,6 +59,14 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Helpers
             return date;
         }
 
+        // Reads a condition's date value: the invariant text it is stored as, else text typed in
+        // the user's culture. False, with DateTime.MinValue, when neither reads.
+        public static bool TryParseValue(string value, out DateTime date)
+        {
+            return DateTime.TryParseExact(value, "G", CultureInfo.InvariantCulture, DateTimeStyles.None, out date)
+                || DateTime.TryParse(value, out date);
+        }
+
         // Finds the dialect by asking the layer a date query in each form; the first the server
         // accepts wins. Null when none is accepted.
         public static async Task<string> GetDataSource(string url, Field dateField)

@@ -136,8 +136,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
                 return;
             // A Value that does not parse as a date sets _dateValue to DateTime.MinValue, because
             // TryParse clears its out argument.
-            if (!DateTime.TryParseExact(Predicate.Value, "G", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _dateValue))
-                DateTime.TryParse(Predicate.Value, out _dateValue);
+            ESRI.ArcGIS.AppCore.Infrastructure.Helpers.QueryDateHelper.TryParseValue(Predicate.Value, out _dateValue);
             // The backing field is set directly so the setter does not write back into
             // Predicate.Value, and only the notification is raised.
             NotifyPropertyChanged(() => DateValue);

@@ -134,9 +134,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Query
 				if (paramValue.Predicate.DateValueType == DateValueType.Absolute)
 				{
 					DateTime date = DateTime.MinValue;
-					// The stored value is invariant text; typed text in the user's culture is read next.
-					if (!DateTime.TryParseExact(predValue, "G", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
-						DateTime.TryParse(predValue, out date);
+					QueryDateHelper.TryParseValue(predValue, out date);
 
 					// A value that does not parse stays at MinValue, and a real MinValue date
 					// would also take this path.
