@@ -170,16 +170,15 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
             }
             finally
             {
-                _loadingLock.Release();
-
-                // Clears the shared list only after the lock is released, so it is empty again
-                // once the load is done.
+                // Clears the shared list before the lock is released, so a load or clear that
+                // starts next keeps its own list.
                 if (_itemsBeingLoaded != null)
                 {
                     _itemsBeingLoaded.Clear();
                 }
 
                 _itemsBeingLoaded = null;
+                _loadingLock.Release();
             }
         }
 
@@ -194,14 +193,13 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
             }
             finally
             {
-                _loadingLock.Release();
-
                 if (_itemsBeingLoaded != null)
                 {
                     _itemsBeingLoaded.Clear();
                 }
 
                 _itemsBeingLoaded = null;
+                _loadingLock.Release();
             }
         }
 
