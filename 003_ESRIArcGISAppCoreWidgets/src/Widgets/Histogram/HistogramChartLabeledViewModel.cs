@@ -8,8 +8,14 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Histogram
     public HistogramChartLabeledViewModel(HistogramWidgetViewModel widget) : base(widget)
     {
       // Adds a second subscription so changes to UseProportionalValues reach this view model's
-      // bindings.
+      // bindings; Deactivate removes it.
       Widget.HistogramWidget.PropertyChanged += HistogramWidget_PropertyChanged;
+    }
+
+    public override void Deactivate()
+    {
+      Widget.HistogramWidget.PropertyChanged -= HistogramWidget_PropertyChanged;
+      base.Deactivate();
     }
 
     private void HistogramWidget_PropertyChanged(object sender, PropertyChangedEventArgs e)

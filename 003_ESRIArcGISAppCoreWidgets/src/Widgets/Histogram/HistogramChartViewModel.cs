@@ -73,7 +73,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Histogram
     /// <summary>
     /// Called after the screen has been deactivated.
     /// </summary>
-    public void Deactivate()
+    public virtual void Deactivate()
     {
       _widget.HistogramWidget.PropertyChanged -= _widget_PropertyChanged;
     }
