@@ -58,6 +58,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
 
         static ArcGISPortal _instance;
         static List<string> _networkIWARetryCount = new List<string>();
+        static bool _initializingOrganization;
 
         #endregion Fields
 
@@ -550,9 +551,9 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                     serverTokenUrl = string.Format("{0}/sharing/rest/generateToken", credentialRequestInfos.ServerInfo.TokenServiceUrl.TrimEnd(new char[] { '/' }));
                 }
 
-                var token = await IdentityManager.Current.GenerateCredentialAsync(credentials.UserName, credentials.Password, serverTokenUrl, generateTokenOptionsCopy);
                 try
                 {
+                    var token = await IdentityManager.Current.GenerateCredentialAsync(credentials.UserName, credentials.Password, serverTokenUrl, generateTokenOptionsCopy);
                     if (token != null)
                     {
                         if (token.ValidUntil == null || token.ValidUntil == DateTime.MinValue)
@@ -614,7 +615,7 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 }
                 catch
                 {
-                    CredentialManager.DeleteCredential(Portal.GetCredentialManagerKey(Instance.CurrentUser.UserName));
+                    DeleteCredentialFromVault(serverInfo.ServerUrl);
                 }
             }
 
@@ -645,7 +646,8 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 info = Properties.Resources.PrimaryCredentialsFailed;
                 Debug.WriteLine("<{0}> {1} : {2}", Assembly.GetExecutingAssembly().GetName(), info, ex.Message);
                 ExceptionHandlerDialog.ShowException(ex, Properties.Resources.LogInExceptionCaption);
-            } // Fall-through if the primary, user credentials fail
+                completeHandler(null, ex);
+            }
             finally
             {
                 info = Properties.Resources.EnsureViewClosed;
@@ -1131,16 +1133,25 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
                 PortalUrl = Portal.Url,
                 RedirectUri = "https://portal.example/oauth/callback"
             };
-            // The sign-out handler clears the retry entry for this name. Each call adds another
-            // OAuthChallenge and SignedOut handler, and none are ever removed.
-            EventHandler<SignedOutEventArgs> eh = (sender, e) => { _networkIWARetryCount.RemoveAll(r => r == username); }; // Clear lists of username...
+            // The sign-out handler clears the retry entry for this name and then removes itself.
+            // The OAuthChallenge handler is removed once this sign-in is done.
+            EventHandler<SignedOutEventArgs> eh = null;
+            eh = (sender, e) => { _networkIWARetryCount.RemoveAll(r => r == username); SignedOut -= eh; }; // Clear lists of username...
             // The OAuth challenge is answered only for sharing urls. The redirect and client id
             // from the challenge replace the initial ones before a new OAuth sign-in starts.
-            IdentityManager.Current.OAuthChallenge += async (sender, e) => { if (e.Url != null && e.Url.Contains("sharing/rest")) { Debug.WriteLine("<{0}> {1}", Assembly.GetExecutingAssembly().GetName(), "OAuthChallenge, e.Url = " + e.Url); oauthInfo.RedirectUri = e.RedirectUri; oauthInfo.ClientId = e.ClientId; await SignIn(oauthInfo); } };
+            EventHandler<IdentityManager.OAuthChallengeEventArgs> challenged = async (sender, e) => { if (e.Url != null && e.Url.Contains("sharing/rest")) { Debug.WriteLine("<{0}> {1}", Assembly.GetExecutingAssembly().GetName(), "OAuthChallenge, e.Url = " + e.Url); oauthInfo.RedirectUri = e.RedirectUri; oauthInfo.ClientId = e.ClientId; await SignIn(oauthInfo); } };
+            IdentityManager.Current.OAuthChallenge += challenged;
             SignedOut += eh;
 
-            var results = await IdentityManager.Current.GenerateCredentialWithOAuthAsync(oauthInfo);
-            return results != null;
+            try
+            {
+                var results = await IdentityManager.Current.GenerateCredentialWithOAuthAsync(oauthInfo);
+                return results != null;
+            }
+            finally
+            {
+                IdentityManager.Current.OAuthChallenge -= challenged;
+            }
         }
 
         /// <summary>
@@ -1446,8 +1457,20 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure
         /// </summary>
         private static async Task<ESRI.ArcGIS.Client.Portal.PortalInitializeResult> InitializeTaskAsync(this ArcGISPortal portal, string url)
         {
-            if (Portal.Authentication == PortalAuthentication.OAuth2 && Regex.Match(url, "(?i:^https://www.arcgis.com/sharing/rest/portals/[a-z0-9]{16}$)").Success)
-                await Portal.SignInAnonymously().ContinueWith(t => SignInUsingCachedCredential(Portal.Authentication));
+            // The cached sign-in initializes the portal url again, so it is not started from
+            // within itself.
+            if (Portal.Authentication == PortalAuthentication.OAuth2 && !_initializingOrganization && Regex.Match(url, "(?i:^https://www.arcgis.com/sharing/rest/portals/[a-z0-9]{16}$)").Success)
+            {
+                _initializingOrganization = true;
+                try
+                {
+                    await Portal.SignInAnonymously().ContinueWith(t => SignInUsingCachedCredential(Portal.Authentication)).Unwrap();
+                }
+                finally
+                {
+                    _initializingOrganization = false;
+                }
+            }
 
             var results = await portal.InitializeTaskAsync(url, Portal.ClientAppType);
 
