@@ -399,7 +399,7 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
         {
           if (webmap != null && webmap.Service != null && webmap.Service.Basemaps != null && webmap.Service.Basemaps.Any())
           {
-            var webmapBasemap = webmap.Basemap;
+            var webmapBasemap = webmap.Service.Basemaps.FirstOrDefault(b => WebmapHelper.GetBasemapId(b) == basemap);
             string webmapBasemapId = WebmapHelper.GetBasemapId(webmapBasemap);
 
             return webmapBasemapId;
@@ -415,8 +415,8 @@ namespace ESRI.ArcGIS.AppCore.Widgets.Widgets.Map
       }
       else
       {
-        // When the web map's service lists basemaps, the web map's current basemap id takes
-        // precedence over the dialog's choice.
+        // When the web map's service lists the chosen basemap, its id is taken; else the dialog's
+        // choice as it is.
         this.MapWidget.ChangeBasemap(changeWebMapBasemapAction(WebMap, dialog.SelectedBasemap) ?? dialog.SelectedBasemap);
       }
 
