@@ -243,6 +243,42 @@ namespace Dashboard.Tests
             Assert.Null(key(null));
         }
 
+        // A portal whose sharing url has moved for good hands out its session cookie on the way; saving an item keeps it.
+        [Fact]
+        public async Task UpdateItem_CarriesTheCookieThatTheMovedSharingUrlSet()
+        {
+            var moved = false;
+            string cookie = null;
+            PortalListener listener = null;
+            using (listener = new PortalListener((request, body, response) =>
+            {
+                var path = request.Url.AbsolutePath.TrimEnd('/');
+                if (moved && path == "/sharing/rest")
+                {
+                    response.StatusCode = 301;
+                    response.RedirectLocation = listener.Url + "sharing/rest/home";
+                    response.AppendHeader("Set-Cookie", "portalSession=s1; path=/");
+                    return "";
+                }
+                if (path == "/sharing/rest/home")
+                    return "{}";
+                if (path.EndsWith("/update"))
+                {
+                    cookie = request.Headers["Cookie"];
+                    return "{\"success\":true,\"id\":\"item1\"}";
+                }
+                return TestPortal.Answer(request, body, listener.Url);
+            }))
+            {
+                TestPortal.Use(listener);
+                Assert.True(await Portal.SignIn("tester", "secret", false));
+                moved = true;
+
+                Assert.True(await Portal.UpdateItem(new ArcGISPortalItem(Portal.Instance) { Id = "item1" }, null, "{}", "Ops", null, null, null, null));
+                Assert.Contains("portalSession=s1", cookie ?? "");
+            }
+        }
+
         // The place finder's suggestions: the typed text reaches the locator whole, "&" and "#" included.
         [Fact]
         public async Task LocatorSuggest_SendsTheTypedTextWhole_AndReadsTheSuggestions()

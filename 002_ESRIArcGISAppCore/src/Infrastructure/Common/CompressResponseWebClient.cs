@@ -95,8 +95,8 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
         }
 
         /// <summary>
-        /// Automatic redirects are turned off, so a 302 arrives here. Each hop's cookies are saved
-        /// before the next request is built.
+        /// Automatic redirects are turned off, so a redirect arrives here. Each hop's cookies are
+        /// saved before the next request is built.
         /// </summary>
         private WebResponse GetWebResponseAndHandleRedirection(WebRequest request, IAsyncResult result)
         {
@@ -118,9 +118,10 @@ namespace ESRI.ArcGIS.AppCore.Infrastructure.Common
                 // The limit comes from the request's MaximumAutomaticRedirections when it is an
                 // HttpWebRequest, otherwise 50.
                 var maximumAllowedRedirections = request is HttpWebRequest ? (request as HttpWebRequest).MaximumAutomaticRedirections : 50;
-                // Only 302 Found is followed here. Any other status, including other 3xx codes, is
-                // returned to the caller as it is.
-                while (httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.Found)
+                // 301, 302, 303 and 307 are followed here. Any other status is returned to the
+                // caller as it is.
+                while (httpWebResponse != null && (httpWebResponse.StatusCode == HttpStatusCode.Found || httpWebResponse.StatusCode == HttpStatusCode.MovedPermanently
+                    || httpWebResponse.StatusCode == HttpStatusCode.SeeOther || httpWebResponse.StatusCode == HttpStatusCode.TemporaryRedirect))
                 {
                     // The counter is checked before it is incremented, so the exception comes only
                     // once the count has already passed the limit.
